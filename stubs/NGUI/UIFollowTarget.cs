@@ -40,8 +40,6 @@ public class UIFollowTarget : MonoBehaviour
 			// On the UI camera's near plane, kept within the screen edges.
 			pos = new Vector3(Mathf.Min(w, Mathf.Max(0f, pos.x)), Mathf.Min(h, Mathf.Max(0f, pos.y)), 0f);
 			transform.position = uiCamera.ScreenToWorldPoint(pos);
-			Vector3 local = transform.localPosition;
-			transform.localPosition = new Vector3(Mathf.Round(local.x), Mathf.Round(local.y), 0f);
 		}
 	}
 }

@@ -20,11 +20,11 @@ public class UIGrid : MonoBehaviour
 	/// <summary>Lay out again on the next Update.</summary>
 	public bool repositionNow = false;
 
-	bool m_Started;
+	bool m_Laid;
 
 	void Start()
 	{
-		m_Started = true;
+		m_Laid = true;
 		Reposition();
 	}
 
@@ -40,7 +40,7 @@ public class UIGrid : MonoBehaviour
 	/// <summary>Places the active children cell by cell from the grid's origin, x rightward and y downward (before Start: done at Start).</summary>
 	public void Reposition()
 	{
-		if (!m_Started)
+		if (!m_Laid)
 		{
 			repositionNow = true;
 			return;
