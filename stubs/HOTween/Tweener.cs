@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Holoville.HOTween.Core;
+using Holoville.HOTween.Core.Easing;
 using UnityEngine;
 
 namespace Holoville.HOTween
@@ -136,7 +137,7 @@ namespace Holoville.HOTween
 				}
 			}
 			float t = m_Duration > 0f ? Mathf.Min(1f, time / m_Duration) : 1f;
-			float f = m_Ease == EaseType.EaseInQuad ? t * t : t * (2f - t);
+			float f = m_Ease == EaseType.EaseInQuad ? Quad.EaseIn(t, 0f, 1f, 1f) : Quad.EaseOut(t, 0f, 1f, 1f);
 			foreach (PropTween p in m_Props)
 			{
 				p.Set(m_Target, Lerp(p.m_From, p.m_To, f));

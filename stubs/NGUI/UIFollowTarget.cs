@@ -37,7 +37,7 @@ public class UIFollowTarget : MonoBehaviour
 			{
 				pos = new Vector3(w - pos.x, h - pos.y, -pos.z);
 			}
-			// On the UI camera's near plane, kept within the screen edges.
+			// At the UI camera's depth, kept within the screen edges.
 			pos = new Vector3(Mathf.Min(w, Mathf.Max(0f, pos.x)), Mathf.Min(h, Mathf.Max(0f, pos.y)), 0f);
 			transform.position = uiCamera.ScreenToWorldPoint(pos);
 		}
