@@ -4,6 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
+#pragma warning disable SYSLIB0050
+
 namespace UnityEngine
 {
 	internal static class Engine

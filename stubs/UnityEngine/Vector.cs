@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")";
+			return "(" + (x + 0f).ToString("F1") + ", " + (y + 0f).ToString("F1") + ")";
 		}
 	}
 
@@ -127,7 +127,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ")";
+			return "(" + (x + 0f).ToString("F1") + ", " + (y + 0f).ToString("F1") + ", " + (z + 0f).ToString("F1") + ")";
 		}
 	}
 
@@ -228,7 +228,7 @@ namespace UnityEngine
 			float d = (float)(radians * Mathf.Rad2Deg) % 360f;
 			if (d < 0f)
 				d += 360f;
-			return d >= 359.9999f ? 0f : d;
+			return d >= 359.9999f ? 0f : d + 0f;
 		}
 
 		internal static Quaternion Normalize(Quaternion q)
@@ -315,7 +315,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ", " + w.ToString("F1") + ")";
+			return "(" + (x + 0f).ToString("F1") + ", " + (y + 0f).ToString("F1") + ", " + (z + 0f).ToString("F1") + ", " + (w + 0f).ToString("F1") + ")";
 		}
 	}
 
