@@ -1,0 +1,179 @@
+// Stand-in for Player.IO's BigDB (the game's server database): tables kept in memory for the whole process; nothing is sent.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PlayerIOClient
+{
+	/// <summary>
+	/// The database. Tables live in static memory, so they survive reconnects. Loads answer copies; Save writes a copy
+	/// back. An index orders by the object property of the same name, except "Matchmaking" (RankedSkill, highest first);
+	/// objects without the property are not in the index. All callbacks run at once.
+	/// </summary>
+	public class BigDB
+	{
+		private static readonly Dictionary<string, Dictionary<string, DatabaseObject>> s_Tables = new Dictionary<string, Dictionary<string, DatabaseObject>>();
+		private static int s_NextKey;
+
+		/// <summary>Empties every table (for tests).</summary>
+		public static void ResetAll()
+		{
+			s_Tables.Clear();
+			s_NextKey = 0;
+		}
+
+		private static Dictionary<string, DatabaseObject> Table(string table)
+		{
+			Dictionary<string, DatabaseObject> rows;
+			if (!s_Tables.TryGetValue(table, out rows))
+			{
+				rows = new Dictionary<string, DatabaseObject>();
+				s_Tables[table] = rows;
+			}
+			return rows;
+		}
+
+		internal static void Store(DatabaseObject obj)
+		{
+			Table(obj.m_Table)[obj.Key] = obj.Copy(obj.m_Table, obj.Key);
+		}
+
+		public void Load(string table, string key, Action<DatabaseObject> successCallback)
+		{
+			Load(table, key, successCallback, null);
+		}
+
+		/// <summary>Answers the object, or a PlayerIOError to the error callback when the key is missing (null to the success callback when none is given).</summary>
+		public void Load(string table, string key, Action<DatabaseObject> successCallback, Action<PlayerIOError> errorCallback)
+		{
+			DatabaseObject row;
+			if (key != null && Table(table).TryGetValue(key, out row))
+			{
+				successCallback(row.Copy(table, key));
+			}
+			else if (errorCallback != null)
+			{
+				errorCallback(new PlayerIOError("No object with key '" + key + "' in table " + table));
+			}
+			else
+			{
+				successCallback(null);
+			}
+		}
+
+		/// <summary>Answers the object, creating (and storing) an empty one when the key is missing.</summary>
+		public void LoadOrCreate(string table, string key, Action<DatabaseObject> successCallback)
+		{
+			if (!Table(table).ContainsKey(key))
+			{
+				Store(new DatabaseObject().Copy(table, key));
+			}
+			Load(table, key, successCallback);
+		}
+
+		/// <summary>Stores obj under key (a new key when null) and answers the stored object.</summary>
+		public void CreateObject(string table, string key, DatabaseObject obj, Action<DatabaseObject> successCallback)
+		{
+			if (key == null)
+			{
+				s_NextKey++;
+				key = "obj" + s_NextKey;
+			}
+			if (Table(table).ContainsKey(key))
+			{
+				Debug.LogError("BigDB: object '" + key + "' already exists in table " + table);
+				return;
+			}
+			Store((obj ?? new DatabaseObject()).Copy(table, key));
+			Load(table, key, successCallback);
+		}
+
+		/// <summary>The objects of the index range, ordered by the index, at most limit of them.</summary>
+		public void LoadRange(string table, string index, object[] path, object start, object stop, int limit, Action<DatabaseObject[]> successCallback)
+		{
+			List<DatabaseObject> rows = Select(table, index, path, start, stop);
+			if (rows.Count > limit)
+			{
+				rows.RemoveRange(limit, rows.Count - limit);
+			}
+			successCallback(rows.ToArray());
+		}
+
+		/// <summary>The first object of the index whose value is path[0], or null.</summary>
+		public void LoadSingle(string table, string index, object[] path, Action<DatabaseObject> successCallback, Action<PlayerIOError> errorCallback)
+		{
+			List<DatabaseObject> rows = Select(table, index, path, null, null);
+			successCallback(rows.Count > 0 ? rows[0] : null);
+		}
+
+		public void DeleteRange(string table, string index, object[] path, object start, object stop, Action successCallback)
+		{
+			foreach (DatabaseObject row in Select(table, index, path, start, stop))
+			{
+				Table(table).Remove(row.Key);
+			}
+			successCallback();
+		}
+
+		private static List<DatabaseObject> Select(string table, string index, object[] path, object start, object stop)
+		{
+			string property = index;
+			bool descending = false;
+			if (index == "Matchmaking")
+			{
+				property = "RankedSkill";
+				descending = true;
+			}
+			List<DatabaseObject> rows = new List<DatabaseObject>();
+			foreach (KeyValuePair<string, DatabaseObject> pair in Table(table))
+			{
+				object value = pair.Value.GetValue(property);
+				if (value == null)
+				{
+					continue;
+				}
+				if (path != null && path.Length > 0 && Compare(value, path[0]) != 0)
+				{
+					continue;
+				}
+				if ((start != null && Compare(value, start) < 0) || (stop != null && Compare(value, stop) > 0))
+				{
+					continue;
+				}
+				rows.Add(pair.Value.Copy(table, pair.Key));
+			}
+			rows.Sort(delegate(DatabaseObject a, DatabaseObject b)
+			{
+				int c = Compare(a.GetValue(property), b.GetValue(property));
+				if (c == 0)
+				{
+					c = string.CompareOrdinal(a.Key, b.Key);
+				}
+				return descending ? -c : c;
+			});
+			return rows;
+		}
+
+		private static int Compare(object a, object b)
+		{
+			if (a == null || b == null)
+			{
+				return a == b ? 0 : (a == null ? -1 : 1);
+			}
+			if (IsNumber(a) && IsNumber(b))
+			{
+				return Convert.ToDouble(a).CompareTo(Convert.ToDouble(b));
+			}
+			if (a.GetType() == b.GetType() && a is IComparable)
+			{
+				return a is string ? string.CompareOrdinal((string)a, (string)b) : ((IComparable)a).CompareTo(b);
+			}
+			return string.CompareOrdinal(Convert.ToString(a), Convert.ToString(b));
+		}
+
+		private static bool IsNumber(object o)
+		{
+			return o is int || o is float || o is double || o is long || o is uint || o is short;
+		}
+	}
+}

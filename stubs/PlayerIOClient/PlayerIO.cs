@@ -1,0 +1,118 @@
+// Stand-in for the Player.IO client (PlayerIO, Client, Multiplayer, Connection, Message, PlayerIOError); the game's server is not rebuilt, nothing is sent.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PlayerIOClient
+{
+	/// <summary>Entry point: connecting answers at once with a client for the user id given.</summary>
+	public static class PlayerIO
+	{
+		public static void UnityInit(MonoBehaviour behaviour)
+		{
+		}
+
+		public static void Connect(string gameId, string connectionId, string userId, object auth, object partnerId, Action<Client> successCallback, Action<PlayerIOError> errorCallback)
+		{
+			if (string.IsNullOrEmpty(userId))
+			{
+				if (errorCallback != null)
+				{
+					errorCallback(new PlayerIOError("No user id given"));
+				}
+				return;
+			}
+			successCallback(new Client(userId));
+		}
+	}
+
+	/// <summary>A connected user: the database and the multiplayer service.</summary>
+	public class Client
+	{
+		private readonly string m_UserId;
+		private readonly BigDB m_BigDB = new BigDB();
+		private readonly Multiplayer m_Multiplayer = new Multiplayer();
+
+		internal Client(string userId)
+		{
+			m_UserId = userId;
+		}
+
+		public string ConnectUserId
+		{
+			get { return m_UserId; }
+		}
+
+		public BigDB BigDB
+		{
+			get { return m_BigDB; }
+		}
+
+		public Multiplayer Multiplayer
+		{
+			get { return m_Multiplayer; }
+		}
+	}
+
+	/// <summary>Multiplayer service: joining a room answers with a connection to a room that never sends anything.</summary>
+	public class Multiplayer
+	{
+		public void CreateJoinRoom(string roomId, string roomType, bool visible, object roomData, object joinData, Action<Connection> successCallback, Action<PlayerIOError> errorCallback)
+		{
+			successCallback(new Connection());
+		}
+	}
+
+	/// <summary>A room connection: Send records the message (in Sent); no message ever arrives.</summary>
+	public class Connection
+	{
+		public readonly List<Message> Sent = new List<Message>();
+		private readonly List<Action<object, Message>> m_Handlers = new List<Action<object, Message>>();
+
+		public bool Connected
+		{
+			get { return true; }
+		}
+
+		public void AddOnMessage(Action<object, Message> handler)
+		{
+			m_Handlers.Add(handler);
+		}
+
+		public void Send(string type, string arg0, int arg1)
+		{
+			Sent.Add(new Message(type, arg0, arg1));
+		}
+	}
+
+	/// <summary>A message: its type and its values.</summary>
+	public class Message
+	{
+		private readonly string m_Type;
+		private readonly object[] m_Values;
+
+		internal Message(string type, params object[] values)
+		{
+			m_Type = type;
+			m_Values = values;
+		}
+
+		public string Type
+		{
+			get { return m_Type; }
+		}
+
+		public string GetString(int index)
+		{
+			return (string)m_Values[index];
+		}
+	}
+
+	/// <summary>An error answered to an error callback.</summary>
+	public class PlayerIOError : Exception
+	{
+		public PlayerIOError(string message) : base(message)
+		{
+		}
+	}
+}
