@@ -14,8 +14,8 @@ namespace com.shephertz.app42.paas.sdk.csharp
 
 namespace com.shephertz.app42.paas.sdk.csharp.pushNotification
 {
-	/// <summary>The SDK's push-notification answer (the game imports this namespace only).</summary>
-	public class PushNotification
+	/// <summary>The SDK's push service; the game only imports this namespace, so no member is written.</summary>
+	public class PushNotificationService
 	{
 	}
 }
