@@ -48,6 +48,11 @@ public class GameManager
 			m_MissionController.tag = "MissionController";
 			m_MissionController.AddComponent<MissionController>();
 		}
+		// Drops store purchases, the magnet and the Astral Giant as pickups.
+		if (m_MissionController.GetComponent<PickupSpawner>() == null)
+		{
+			m_MissionController.AddComponent<PickupSpawner>();
+		}
 		Object.DontDestroyOnLoad(m_MissionController);
 	}
 
