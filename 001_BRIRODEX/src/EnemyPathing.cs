@@ -118,7 +118,8 @@ public class EnemyPathing : AIPath
 
 	/// <summary>
 	/// While jumping out of a portal the enemy is carried by a tween and does not path. distance
-	/// over jumpSpeed is the time the jump takes, e.g. 24 units at 8 take 3 seconds.
+	/// over jumpSpeed is the time the jump takes, e.g. 24 units at 8 take 3 seconds, after which it
+	/// lands by itself if the portal has not released it yet.
 	/// </summary>
 	public void SetIsJumping(bool state, float distance, float jumpSpeed)
 	{
@@ -164,6 +165,16 @@ public class EnemyPathing : AIPath
 	/// </summary>
 	protected new void Update()
 	{
+		// A jump given a length lands by itself once that time is over.
+		if(isJumping && jumpTime > 0)
+		{
+			jumpTime -= Time.deltaTime;
+			if(jumpTime <= 0)
+			{
+				isJumping = false;
+				canMove = true;
+			}
+		}
 		bool moving = velocity.sqrMagnitude > sleepVelocity * sleepVelocity;
 		if(hasDied)
 		{
