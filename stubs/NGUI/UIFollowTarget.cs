@@ -19,8 +19,8 @@ public class UIFollowTarget : MonoBehaviour
 			return;
 		}
 		Vector3 pos = gameCamera.WorldToScreenPoint(target.position);
-		float w = Host.ScreenWidth;
-		float h = Host.ScreenHeight;
+		float w = Screen.width;
+		float h = Screen.height;
 		bool onScreen = pos.z > 0f && pos.x > 0f && pos.x < w && pos.y > 0f && pos.y < h;
 		bool show = disableIfVisible ? !onScreen : onScreen;
 		if (show != m_Shown)
