@@ -31,15 +31,20 @@ namespace Holoville.HOTween
 
 		internal static void Add(ABSTweenComponent tween)
 		{
-			if (!s_Running.Contains(tween))
-			{
-				s_Running.Add(tween);
-			}
 			if (s_Driver == null)
 			{
+				if (!ReferenceEquals(s_Driver, null))
+				{
+					// The driver was destroyed with the scene objects: the tweens it ran are gone with it.
+					s_Running.Clear();
+				}
 				GameObject go = new GameObject("HOTween");
 				Object.DontDestroyOnLoad(go);
 				s_Driver = go.AddComponent<HOTween>();
+			}
+			if (!s_Running.Contains(tween))
+			{
+				s_Running.Add(tween);
 			}
 		}
 

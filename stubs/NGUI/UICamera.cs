@@ -8,8 +8,8 @@ public class UICamera : MonoBehaviour
 
 	static Camera s_Current;
 	static RaycastHit s_LastHit;
-	static float s_Frame = -1f;
-	static float s_Processed = -1f;
+	static int s_Frame = -1;
+	static int s_Processed = -1;
 	static bool s_HitThisFrame;
 	static bool s_Down;
 	static bool s_Dragging;
@@ -36,7 +36,7 @@ public class UICamera : MonoBehaviour
 
 	void Update()
 	{
-		float frame = Time.realtimeSinceStartup;
+		int frame = Time.frameCount;
 		if (frame != s_Frame)
 		{
 			s_Frame = frame;
