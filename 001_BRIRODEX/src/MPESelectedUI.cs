@@ -289,7 +289,7 @@ public class MPESelectedUI : MonoBehaviour {
                             hudMan.IncreaseGoldAnim(ItemManager.Instance.GetGold(), upgradeInfo.UpgradeCost[upgradeInfo.currentIndex + 1] / 2 + ItemManager.Instance.GetGold());
                             ItemManager.Instance.AddGold(upgradeInfo.UpgradeCost[upgradeInfo.currentIndex + 1] / 2);
                         }
-                        else if (upgradeInfo.cCostType == UpgradeStatCollection.CurrencyCost.DarkMatter)
+                        else if (upgradeInfo.cCostType == UpgradeStatCollection.CurrencyCost.DM)
                         {
                             hudMan.IncreaseDMAnim(ItemManager.Instance.GetDarkMatter(), upgradeInfo.UpgradeCost[upgradeInfo.currentIndex + 1] / 2 + ItemManager.Instance.GetDarkMatter());
                             ItemManager.Instance.AddDarkMatter(upgradeInfo.UpgradeCost[upgradeInfo.currentIndex + 1] / 2);
@@ -307,7 +307,7 @@ public class MPESelectedUI : MonoBehaviour {
                             hudMan.IncreaseGoldAnim(ItemManager.Instance.GetGold(), buildProd.CostToBuild / 2 + ItemManager.Instance.GetGold());
                             ItemManager.Instance.AddGold(buildProd.CostToBuild / 2);
                         }
-                        else if (buildProd.cCostType == UpgradeStatCollection.CurrencyCost.DarkMatter)
+                        else if (buildProd.cCostType == UpgradeStatCollection.CurrencyCost.DM)
                         {
                             hudMan.IncreaseDMAnim(ItemManager.Instance.GetDarkMatter(), buildProd.CostToBuild / 2 + ItemManager.Instance.GetDarkMatter());
                             ItemManager.Instance.AddDarkMatter(buildProd.CostToBuild / 2);
@@ -318,7 +318,7 @@ public class MPESelectedUI : MonoBehaviour {
                     if(obstacleInfo != null)
                     {
                         obstacleInfo.CancelRemoval();
-                        if(obstacleInfo.currencyType == UpgradeStatCollection.CurrencyCost.DarkMatter)
+                        if(obstacleInfo.currencyType == UpgradeStatCollection.CurrencyCost.DM)
                         {
                             // Cancelling an obstacle removal refunds the full removeCost, not
                             // half, which matches the header set in "Cancel" that hides the
@@ -387,7 +387,7 @@ public class MPESelectedUI : MonoBehaviour {
 				// obstacleInfo is set only by UpdateButtonOptions for an object with MPEObstacle,
 				// and the Remove button is shown only in that case.
 				cost = obstacleInfo.removeCost;
-				if(obstacleInfo.currencyType == UpgradeStatCollection.CurrencyCost.DarkMatter)
+				if(obstacleInfo.currencyType == UpgradeStatCollection.CurrencyCost.DM)
 				{
                     cType = "darkOrb";
 				}
@@ -432,7 +432,7 @@ public class MPESelectedUI : MonoBehaviour {
             if(upgradeInfo.currentIndex < upgradeInfo.Level.Length - 1)
             {
                 upgrade.SetActive(true);
-                if (upgradeInfo.cCostType == UpgradeStatCollection.CurrencyCost.DarkMatter)
+                if (upgradeInfo.cCostType == UpgradeStatCollection.CurrencyCost.DM)
                 {
                     upgradeCTypeSprite.spriteName = "darkOrb";
                 }
@@ -442,16 +442,16 @@ public class MPESelectedUI : MonoBehaviour {
                 }
                 upgradeCostLabel.text = upgradeInfo.UpgradeCost[upgradeInfo.currentIndex + 1].ToString();
             }
-            // Only Default buildings carry a ProductionCollection. Collect needs produced value
+            // Only Economy buildings carry a ProductionCollection. Collect needs produced value
             // above zero and no upgrade running.
-            if(upgradeInfo.bType == UpgradeStatCollection.buildingType.Default)
+            if(upgradeInfo.bType == UpgradeStatCollection.BuildingType.Economy)
             {
                 prodCollection = SelectedObject.GetComponent<ProductionCollection>();
                 if (prodCollection.currentProductionValue > 0 && upgradeInfo.IsUpgrading() != 1)
                 {
                     collect.gameObject.SetActive(true);
                 }
-                if (prodCollection.pType == ProductionCollection.ProductionType.DarkMatter)
+                if (prodCollection.pType == ProductionCollection.ProductionType.DM)
                 {
                     collectTypeSprite.spriteName = "darkOrb";
                 }
@@ -502,7 +502,7 @@ public class MPESelectedUI : MonoBehaviour {
             {
                 remove.gameObject.SetActive(true);
                 removeCost.text = obstacleInfo.removeCost.ToString();
-                if(obstacleInfo.currencyType == UpgradeStatCollection.CurrencyCost.DarkMatter)
+                if(obstacleInfo.currencyType == UpgradeStatCollection.CurrencyCost.DM)
                 {
                     removeCTypeSprite.spriteName = "darkOrb";
                 }

@@ -247,7 +247,7 @@ public class MPRaidHUDManager : MonoBehaviour
 				DMCurrencyChange += pC[i].currentProductionValue;
 				GoldCurrencyChange += pC[i].currentProductionValue;
 			}
-			else if (pC[i].pType == ProductionCollection.ProductionType.DarkMatter)
+			else if (pC[i].pType == ProductionCollection.ProductionType.DM)
 			{
 				pC[i].UpdateCollectionStolen(sc);
 				DMCurrencyChange += pC[i].currentProductionValue;

@@ -434,7 +434,7 @@ public class MPTutorialManager : MonoBehaviour {
 				break;
 			case MPTutorialStep.ArrowDirection.North:
 				commLink.m_arrow.gameObject.transform.localRotation = Quaternion.identity;  
-				commLink.m_arrow.gameObject.transform.Rotate(new Vector3(0,0,1), 0);
+				commLink.m_arrow.gameObject.transform.Rotate(new Vector3(0,0,1), 0f);
 				break;
 			case MPTutorialStep.ArrowDirection.West:
 				commLink.m_arrow.gameObject.transform.localRotation = Quaternion.identity;  

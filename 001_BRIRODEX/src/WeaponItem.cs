@@ -1,4 +1,4 @@
-using UnityEngine;
+using System;
 
 /// <summary>
 /// A weapon of the squad store, from itemXML/weapons.xml: upgrade rows are {cost, damage, range,
@@ -34,7 +34,7 @@ public class WeaponItem : StoreItem
 
 	public void UpdateLevelValues()
 	{
-		int[] row = upgradeValues[Mathf.Clamp(curLevel, 1, maxLevel) - 1];
+		int[] row = upgradeValues[Math.Clamp(curLevel, 1, maxLevel) - 1];
 		damage = row[1];
 		range = row[2];
 		fireRate = row[3];
