@@ -31,7 +31,7 @@ namespace UnityEngine
 		internal static bool s_InFixedUpdate;
 
 		const BindingFlags kFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		static Dictionary<string, MethodInfo[]> s_MethodCache = new Dictionary<string, MethodInfo[]>();
+		static Dictionary<(Type, string), MethodInfo[]> s_MethodCache = new Dictionary<(Type, string), MethodInfo[]>();
 
 		internal static void Clear()
 		{
@@ -182,7 +182,7 @@ namespace UnityEngine
 		/// <summary>The methods of that name on the type and its bases, most derived first (any access).</summary>
 		static MethodInfo[] Methods(Type type, string name)
 		{
-			string key = type.AssemblyQualifiedName + "|" + name;
+			(Type, string) key = (type, name);
 			MethodInfo[] found;
 			if (s_MethodCache.TryGetValue(key, out found))
 				return found;
@@ -527,7 +527,12 @@ namespace UnityEngine
 				s_MakingAssets = assets;
 			}
 			foreach (Component c in sources)
-				((Component)map[c]).CopyFrom(c, map);
+			{
+				Component copy = (Component)map[c];
+				copy.CopyFrom(c, map);
+				if (c is Behaviour)
+					((Behaviour)copy).m_Enabled = ((Behaviour)c).m_Enabled;
+			}
 			root.m_Name = src.m_Name + "(Clone)";
 			Transform t = root.m_Transform;
 			t.m_LocalPosition = position ?? src.m_Transform.position;

@@ -147,6 +147,16 @@ namespace UnityEngine
 			Application.LoadNow(name, false);
 		}
 
+		/// <summary>Sets a camera's projection: orthographic with that half height, or perspective with that vertical field of view (degrees). The default is perspective, 60 degrees.</summary>
+		public static void SetProjection(Camera camera, bool orthographic, float sizeOrFieldOfView)
+		{
+			camera.m_Orthographic = orthographic;
+			if (orthographic)
+				camera.m_OrthographicSize = sizeOrFieldOfView;
+			else
+				camera.m_FieldOfView = sizeOrFieldOfView;
+		}
+
 		/// <summary>Mouse position in pixels (origin bottom left) and button 0; GetMouseButtonDown/Up follow from the change on the next frame.</summary>
 		public static void SetMouse(Vector3 position, bool button0Held)
 		{

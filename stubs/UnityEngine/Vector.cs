@@ -16,7 +16,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + (x + 0f).ToString("F1") + ", " + (y + 0f).ToString("F1") + ")";
+			return "(" + Vector3.F(x) + ", " + Vector3.F(y) + ")";
 		}
 	}
 
@@ -66,6 +66,12 @@ namespace UnityEngine
 		public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
 		{
 			return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
+		}
+
+		/// <summary>One decimal as Unity prints it (no "-0.0").</summary>
+		internal static string F(float v)
+		{
+			return (Math.Round(v, 1, MidpointRounding.AwayFromZero) + 0.0).ToString("F1");
 		}
 
 		internal static float Dot(Vector3 a, Vector3 b)
@@ -127,7 +133,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + (x + 0f).ToString("F1") + ", " + (y + 0f).ToString("F1") + ", " + (z + 0f).ToString("F1") + ")";
+			return "(" + F(x) + ", " + F(y) + ", " + F(z) + ")";
 		}
 	}
 
@@ -251,7 +257,7 @@ namespace UnityEngine
 				return identity;
 			Vector3 r = Vector3.Cross(up, f);
 			if (r.sqrMagnitude < 1e-8f)
-				r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : new Vector3(1f, 0f, 0f), f);
+				r = Vector3.Cross(new Vector3(0f, 0f, f.y > 0f ? -1f : 1f), f);
 			r = Vector3.Normalize(r);
 			Vector3 u = Vector3.Cross(f, r);
 			return FromAxes(r, u, f);
@@ -315,7 +321,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return "(" + (x + 0f).ToString("F1") + ", " + (y + 0f).ToString("F1") + ", " + (z + 0f).ToString("F1") + ", " + (w + 0f).ToString("F1") + ")";
+			return "(" + Vector3.F(x) + ", " + Vector3.F(y) + ", " + Vector3.F(z) + ", " + Vector3.F(w) + ")";
 		}
 	}
 
