@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.PlayerPrefs (the engine is not rebuilt here): kept in memory, Save writes them to PlayerPrefs.txt under Application.persistentDataPath, read back on first use.
+// Stand-in for Unity's UnityEngine.PlayerPrefs (the engine is not rebuilt here): ints and strings kept in memory, Save writes them to PlayerPrefs.txt under Application.persistentDataPath, read back on first use.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,8 +29,6 @@ namespace UnityEngine
 							string key = Uri.UnescapeDataString(p[1]);
 							if (p[0] == "i")
 								s_Values[key] = int.Parse(p[2]);
-							else if (p[0] == "f")
-								s_Values[key] = float.Parse(p[2], System.Globalization.CultureInfo.InvariantCulture);
 							else
 								s_Values[key] = Uri.UnescapeDataString(p[2]);
 						}
@@ -101,9 +99,8 @@ namespace UnityEngine
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Values)
 			{
-				string kind = kv.Value is int ? "i" : (kv.Value is float ? "f" : "s");
-				string value = kv.Value is float ? ((float)kv.Value).ToString("R", System.Globalization.CultureInfo.InvariantCulture)
-					: (kv.Value is int ? kv.Value.ToString() : Uri.EscapeDataString((string)kv.Value));
+				string kind = kv.Value is int ? "i" : "s";
+				string value = kv.Value is int ? kv.Value.ToString() : Uri.EscapeDataString((string)kv.Value);
 				sb.Append(kind).Append('\t').Append(Uri.EscapeDataString(kv.Key)).Append('\t').Append(value).Append('\n');
 			}
 			File.WriteAllText(FilePath, sb.ToString());

@@ -73,8 +73,8 @@ namespace UnityEngine
 				return (TextAsset)o;
 			foreach (string ext in new string[] { ".xml", ".txt" })
 			{
-				string file = Path.Combine(Root, path + ext);
-				if (File.Exists(file))
+				string file = FindFile(path + ext);
+				if (file != null)
 				{
 					TextAsset t = new TextAsset();
 					t.m_Text = File.ReadAllText(file);
@@ -84,6 +84,34 @@ namespace UnityEngine
 				}
 			}
 			return null;
+		}
+
+		/// <summary>The file under Root at that path, matched without regard to case as on the game's platforms.</summary>
+		static string FindFile(string path)
+		{
+			string file = Path.Combine(Root, path);
+			if (File.Exists(file))
+				return file;
+			string current = Root;
+			string[] parts = path.Split('/');
+			for (int i = 0; i < parts.Length; i++)
+			{
+				if (!Directory.Exists(current))
+					return null;
+				string match = null;
+				foreach (string entry in i == parts.Length - 1 ? Directory.GetFiles(current) : Directory.GetDirectories(current))
+				{
+					if (string.Equals(Path.GetFileName(entry), parts[i], StringComparison.OrdinalIgnoreCase))
+					{
+						match = entry;
+						break;
+					}
+				}
+				if (match == null)
+					return null;
+				current = match;
+			}
+			return current;
 		}
 
 		static GameObject LoadObject(string path)
