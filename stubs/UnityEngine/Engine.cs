@@ -449,6 +449,12 @@ namespace UnityEngine
 				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
 				return;
 			}
+			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).m_GameObject : null);
+			if (go != null && go.m_IsAsset)
+			{
+				Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+				return;
+			}
 			obj.m_DestroyPending = true;
 			s_PendingDestroy.Add(obj);
 		}

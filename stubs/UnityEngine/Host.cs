@@ -54,7 +54,7 @@ namespace UnityEngine
 			set { Resources.s_Root = value; }
 		}
 
-		/// <summary>Destroys every scene object and asset at once (no messages), clears PlayerPrefs (memory and file), input, time, the level name, prefabs, scenes, logs and the last URL.</summary>
+		/// <summary>Destroys every scene object and asset at once (no messages), clears PlayerPrefs (memory and file), input, time, the level name, prefabs, scenes, layer names, logs, the last URL, Online and the screen size.</summary>
 		public static void Reset()
 		{
 			Engine.Clear();
@@ -76,6 +76,8 @@ namespace UnityEngine
 			Logs.Clear();
 			Errors.Clear();
 			Online = false;
+			ScreenWidth = 960;
+			ScreenHeight = 640;
 		}
 
 		/// <summary>Runs frames: Start for new components, FixedUpdate, Update, invokes, coroutines, LateUpdate, then the end of frame (WaitForEndOfFrame, Destroy, LoadLevel).</summary>
