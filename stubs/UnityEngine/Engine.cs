@@ -146,6 +146,19 @@ namespace UnityEngine
 				RefreshLive(child.m_GameObject);
 		}
 
+		/// <summary>Makes the object and its children assets: out of the scene, never updated.</summary>
+		internal static void MarkAsset(GameObject go)
+		{
+			go.m_IsAsset = true;
+			foreach (Component c in go.m_Components)
+			{
+				if (c is MonoBehaviour)
+					s_Behaviours.Remove((MonoBehaviour)c);
+			}
+			foreach (Transform child in go.m_Transform.m_Children)
+				MarkAsset(child.m_GameObject);
+		}
+
 		// ---- finding components ----
 
 		internal static Component FindInChildren(GameObject go, Type type)

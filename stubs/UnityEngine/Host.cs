@@ -102,7 +102,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Makes prefab (and its children) an asset answered by Resources.Load(resourcePath). Build it with CreatePrefab to keep its components from getting Awake.</summary>
+		/// <summary>Makes prefab (and its children) an asset answered by Resources.Load(resourcePath). Build it with CreatePrefab (children too, or parented under it) to keep its components from getting Awake.</summary>
 		public static void SetPrefab(string resourcePath, GameObject prefab)
 		{
 			MakeAsset(prefab);
@@ -113,20 +113,8 @@ namespace UnityEngine
 		{
 			if (go.m_Transform.m_Parent != null && !go.m_Transform.m_Parent.m_GameObject.m_IsAsset)
 				go.m_Transform.SetParent(null, true);
-			MarkAsset(go);
+			Engine.MarkAsset(go);
 			Engine.RefreshLive(go);
-		}
-
-		static void MarkAsset(GameObject go)
-		{
-			go.m_IsAsset = true;
-			foreach (Component c in go.m_Components)
-			{
-				if (c is MonoBehaviour)
-					Engine.s_Behaviours.Remove((MonoBehaviour)c);
-			}
-			foreach (Transform child in go.m_Transform.m_Children)
-				MarkAsset(child.m_GameObject);
 		}
 
 		/// <summary>Names a user layer for LayerMask.NameToLayer (Unity's project settings).</summary>

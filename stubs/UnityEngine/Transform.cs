@@ -102,6 +102,8 @@ namespace UnityEngine
 				rotation = rot;
 				m_LocalScale = newParent == null ? scale : Vector3.Divide(scale, newParent.lossyScale);
 			}
+			if (newParent != null && newParent.m_GameObject.m_IsAsset && !m_GameObject.m_IsAsset)
+				Engine.MarkAsset(m_GameObject);
 			Engine.RefreshLive(m_GameObject);
 		}
 
