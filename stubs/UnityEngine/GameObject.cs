@@ -44,7 +44,13 @@ namespace UnityEngine
 		public int layer
 		{
 			get { return m_Layer; }
-			set { m_Layer = value; }
+			set
+			{
+				if (value < 0 || value > 31)
+					Debug.LogError("A game object can only be in one layer. The layer needs to be in the range [0...31]");
+				else
+					m_Layer = value;
+			}
 		}
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
