@@ -31,7 +31,7 @@ namespace UnityEngine
 		internal static bool s_InFixedUpdate;
 
 		const BindingFlags kFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-		static Dictionary<string, MethodInfo[]> s_MethodCache = new Dictionary<string, MethodInfo[]>();
+		static Dictionary<(Type, string), MethodInfo[]> s_MethodCache = new Dictionary<(Type, string), MethodInfo[]>();
 
 		internal static void Clear()
 		{
@@ -146,6 +146,19 @@ namespace UnityEngine
 				RefreshLive(child.m_GameObject);
 		}
 
+		/// <summary>Makes the object and its children assets: out of the scene, never updated.</summary>
+		internal static void MarkAsset(GameObject go)
+		{
+			go.m_IsAsset = true;
+			foreach (Component c in go.m_Components)
+			{
+				if (c is MonoBehaviour)
+					s_Behaviours.Remove((MonoBehaviour)c);
+			}
+			foreach (Transform child in go.m_Transform.m_Children)
+				MarkAsset(child.m_GameObject);
+		}
+
 		// ---- finding components ----
 
 		internal static Component FindInChildren(GameObject go, Type type)
@@ -182,7 +195,7 @@ namespace UnityEngine
 		/// <summary>The methods of that name on the type and its bases, most derived first (any access).</summary>
 		static MethodInfo[] Methods(Type type, string name)
 		{
-			string key = type.AssemblyQualifiedName + "|" + name;
+			(Type, string) key = (type, name);
 			MethodInfo[] found;
 			if (s_MethodCache.TryGetValue(key, out found))
 				return found;
@@ -449,6 +462,12 @@ namespace UnityEngine
 				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
 				return;
 			}
+			GameObject go = obj as GameObject ?? (obj is Component ? ((Component)obj).m_GameObject : null);
+			if (go != null && go.m_IsAsset)
+			{
+				Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+				return;
+			}
 			obj.m_DestroyPending = true;
 			s_PendingDestroy.Add(obj);
 		}
@@ -527,7 +546,12 @@ namespace UnityEngine
 				s_MakingAssets = assets;
 			}
 			foreach (Component c in sources)
-				((Component)map[c]).CopyFrom(c, map);
+			{
+				Component copy = (Component)map[c];
+				copy.CopyFrom(c, map);
+				if (c is Behaviour)
+					((Behaviour)copy).m_Enabled = ((Behaviour)c).m_Enabled;
+			}
 			root.m_Name = src.m_Name + "(Clone)";
 			Transform t = root.m_Transform;
 			t.m_LocalPosition = position ?? src.m_Transform.position;
