@@ -10,7 +10,6 @@ public class EnemyPathing : AIPath
 {
 	public Animation anim;
 	public string lastAnim = string.Empty;
-	public bool canSearch = true;
 	public RVOController rvocont;
 	/** Velocity below which the enemy counts as standing */
 	public float sleepVelocity = 0.2f;
@@ -132,17 +131,6 @@ public class EnemyPathing : AIPath
 	public void setSeperationVelocity(Vector3 vel)
 	{
 		seperationVelocity = vel;
-	}
-
-	public Vector3 GetFeetPosition()
-	{
-		return transform.position;
-	}
-
-	public void SearchPath()
-	{
-		if(canSearch)
-			TrySearchPath();
 	}
 
 	/// <summary>

@@ -9,7 +9,6 @@ public class MonkeyPathing : AIPath
 {
 	public Animation anim;
 	public string lastAnim = string.Empty;
-	public bool canSearch = true;
 	public RVOController rvocont;
 	/** Velocity below which the enemy counts as standing */
 	public float sleepVelocity = 0.2f;
@@ -110,17 +109,6 @@ public class MonkeyPathing : AIPath
 		isJumping = state;
 		if(state)
 			canMove = false;
-	}
-
-	public Vector3 GetFeetPosition()
-	{
-		return transform.position;
-	}
-
-	public void SearchPath()
-	{
-		if(canSearch)
-			TrySearchPath();
 	}
 
 	/// <summary>
