@@ -7,13 +7,15 @@ using Xunit;
 
 /// <summary>
 /// Base of every test: a fresh engine (no objects, empty PlayerPrefs, time 0) and the game's
-/// singletons dropped, so each test starts as a first run of the game.
+/// singletons dropped, so each test starts as a first run of the game; and the host's part of a
+/// scene: objects built inactive, given their inspector values, then woken as a scene load does.
 /// </summary>
 public abstract class GameTest
 {
 	protected GameTest()
 	{
 		Host.Reset();
+		Host.Quiet = true;
 		foreach (Type type in typeof(ItemManager).Assembly.GetTypes())
 		{
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -24,5 +26,60 @@ public abstract class GameTest
 				}
 			}
 		}
+	}
+
+	/// <summary>An inactive object (under parent when given): its components wait for SetActive(true) to wake.</summary>
+	protected static GameObject Inactive(string name, GameObject parent = null)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		return go;
+	}
+
+	/// <summary>An active object holding one component, under parent when given.</summary>
+	protected static T Make<T>(string name, GameObject parent = null) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>Sets a field as the inspector does, private ones too.</summary>
+	protected static T Set<T>(T target, string field, object value)
+	{
+		Field(target.GetType(), field).SetValue(target, value);
+		return target;
+	}
+
+	/// <summary>Reads a field, private ones too.</summary>
+	protected static V Get<V>(object target, string field)
+	{
+		return (V)Field(target.GetType(), field).GetValue(target);
+	}
+
+	static FieldInfo Field(Type type, string name)
+	{
+		for (Type t = type; t != null; t = t.BaseType)
+		{
+			FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null)
+			{
+				return f;
+			}
+		}
+		throw new MissingFieldException(type.Name, name);
+	}
+
+	/// <summary>What a button does when tapped: HandleClick(its name) to its panel.</summary>
+	protected static void Click(Component panel, string button)
+	{
+		panel.SendMessage("HandleClick", button);
 	}
 }
