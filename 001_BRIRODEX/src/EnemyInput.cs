@@ -10,11 +10,12 @@ public class EnemyInput : MonoBehaviour
 
 	void Awake()
 	{
-		// Without an inspector value the topmost parent is the enemy.
+		// Without an inspector value the enemy is the nearest parent with a path follower (the
+		// topmost one would be the level's "Enemies" container).
 		if(rootObject == null)
 		{
 			Transform t = transform;
-			while(t.parent != null)
+			while(t.parent != null && t.GetComponent<AIPath>() == null)
 				t = t.parent;
 			rootObject = t.gameObject;
 		}

@@ -47,6 +47,7 @@ namespace UnityEngine
 			s_EndPass = 0;
 			s_FixedAccumulator = 0f;
 			s_InFixedUpdate = false;
+			Triggers.Clear();
 		}
 
 		internal static Object[] TypedArray(Type type, IList items)
@@ -696,6 +697,7 @@ namespace UnityEngine
 			{
 				s_FixedAccumulator -= Time.s_FixedDeltaTime;
 				RunMessage("FixedUpdate");
+				Triggers.Step();
 			}
 			s_InFixedUpdate = false;
 			RunMessage("Update");

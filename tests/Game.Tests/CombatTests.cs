@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The mission scene's part that every combat job needs: the camera, HUD camera, cursors, the
+/// squad (AstarAI, Player, a gatling gun, a hit proxy), the "Enemies" container, the pickup
+/// prefabs and the Combat Manager, built as the scene holds them.
+/// </summary>
+public abstract class MissionTest : GameTest
+{
+	protected Camera cam;
+	protected GameObject squad;
+	protected GameObject enemies;
+
+	protected void BuildScene()
+	{
+		Host.SetPrefab("Pickups/Pickup_Antimatter", PickupPrefab("Pickup_Antimatter", typeof(Antimatter), typeof(ResourcePickup)));
+		Host.SetPrefab("Pickups/Pickup_GoldCoin", PickupPrefab("Pickup_GoldCoin", typeof(GoldCoin)));
+		GameManager.Instance.ToString();
+		cam = Make<Camera>("Main Camera");
+		cam.gameObject.tag = "MainCamera";
+		new GameObject("HUD Camera").tag = "HUDCamera";
+		new GameObject("Attack Cursor").tag = "AttackCursor";
+		new GameObject("Move Cursor").tag = "MoveCursor";
+		new GameObject("Player Target");
+		new GameObject("ObjManager");
+		squad = new GameObject("Squad");
+		enemies = new GameObject("Enemies");
+	}
+
+	static GameObject PickupPrefab(string name, params System.Type[] kinds)
+	{
+		GameObject prefab = Host.CreatePrefab(name);
+		foreach (System.Type kind in kinds)
+		{
+			prefab.AddComponent(kind);
+		}
+		prefab.AddComponent<Pickup>();
+		prefab.AddComponent<SphereCollider>().isTrigger = true;
+		return prefab;
+	}
+
+	/// <summary>The Combat Manager, woken once the scene around it stands.</summary>
+	protected CombatManager StartCombat()
+	{
+		CombatManager combat = Make<CombatManager>("Combat Manager");
+		Host.Step(2);
+		return combat;
+	}
+
+	/// <summary>A gun with its projectile prefab (laser with its animator) and muzzle.</summary>
+	protected static GatlingGun Gun(GameObject holder, float damage)
+	{
+		GameObject proj = Host.CreatePrefab("Laser");
+		GameObject mod = Host.CreatePrefab("MODifyer");
+		mod.transform.parent = proj.transform;
+		Host.CreatePrefab("Animator").AddComponent<Animation>().transform.parent = mod.transform;
+		GameObject go = Inactive("Gun", holder);
+		go.transform.localPosition = new Vector3(0, 1, 0);
+		GatlingGun gun = go.AddComponent<GatlingGun>();
+		gun.weaponProjectile = proj;
+		gun.muzzleJoint = new GameObject("Muzzle");
+		gun.muzzleJoint.transform.parent = go.transform;
+		gun.muzzleJoint.transform.localPosition = Vector3.zero;
+		gun.gunShotAudio = go.AddComponent<AudioSource>();
+		gun.hitEffect = Host.CreatePrefab("Hit");
+		gun.hitEffect.AddComponent<Animation>();
+		gun.damage = damage;
+		gun.fireRate = 4;
+		gun.range = 14;
+		gun.accuracy = 1;
+		go.SetActive(true);
+		return gun;
+	}
+
+	/// <summary>A squad member: tagged Player for slot 0, else named "Ninja Companion N".</summary>
+	protected GameObject Ninja(int slot, Vector3 pos, float damage = 10)
+	{
+		GameObject go = Inactive(slot == 0 ? "Ninja" : "Ninja Companion " + slot, squad);
+		go.tag = slot == 0 ? "Player" : "Companions";
+		go.transform.position = pos;
+		go.AddComponent<Seeker>();
+		go.AddComponent<RVOController>();
+		AstarAI ai = go.AddComponent<AstarAI>();
+		GameObject model = new GameObject("Ninja Model");
+		model.transform.parent = go.transform;
+		ai.anim = Make<Animation>("Mesh", model);
+		ai.speedBuff = new GameObject("SpeedBuff");
+		ai.speedBuff.transform.parent = go.transform;
+		Make<Animation>("Anim", new GameObject("Fx")).transform.parent.parent = ai.speedBuff.transform;
+		ai.iceBlockFx = Host.CreatePrefab("Ice");
+		ai.iceBreakFx = Host.CreatePrefab("IceBreak");
+		ai.iceBlockLoop = Host.CreatePrefab("IceLoop");
+		ai.transform_copy = Host.CreatePrefab("Copy").transform;
+		Player player = go.AddComponent<Player>();
+		player.slotID = slot;
+		Gun(go, damage);
+		GameObject hit = Inactive("HitProxy", squad);
+		hit.layer = 16;
+		hit.AddComponent<BoxCollider>().size = new Vector3(2, 4, 2);
+		hit.AddComponent<InputManager>();
+		Set(hit.AddComponent<TriggerHelper>(), "toAttach", go);
+		go.SetActive(true);
+		hit.SetActive(true);
+		return go;
+	}
+
+	/// <summary>
+	/// An enemy of kind T under "Enemies": pathing P, a touch and hit collider (EnemyInput) and,
+	/// when given, a gun.
+	/// </summary>
+	protected T Enemy<T, P>(Vector3 pos, bool gun = true) where T : Component where P : Component
+	{
+		GameObject go = Inactive(typeof(T).Name, enemies);
+		go.tag = "Enemies";
+		go.transform.position = pos;
+		go.AddComponent<Seeker>();
+		go.AddComponent<RVOController>();
+		go.AddComponent<P>();
+		go.AddComponent<InputManager>();
+		T enemy = go.AddComponent<T>();
+		GameObject touch = Inactive("Touch", go);
+		touch.layer = 15;
+		touch.transform.localPosition = new Vector3(0, 0.5f, 0);
+		touch.AddComponent<BoxCollider>().size = new Vector3(3, 7, 3);
+		touch.AddComponent<EnemyInput>();
+		touch.SetActive(true);
+		if (gun)
+		{
+			Gun(go, 10);
+		}
+		return enemy;
+	}
+
+	/// <summary>The player taps the object on screen: a click through the main camera.</summary>
+	protected void Tap(GameObject target)
+	{
+		Vector3 aim = target.transform.position + new Vector3(0, 2, 0);
+		cam.transform.position = aim + new Vector3(0, 30, -30);
+		cam.transform.rotation = Quaternion.LookRotation(aim - cam.transform.position);
+		Host.SetMouse(new Vector3(Screen.width / 2, Screen.height / 2, 0), true);
+		Host.Step();
+		Host.SetMouse(Vector3.zero, false);
+		Host.Step();
+	}
+}
+
+/// <summary>
+/// E4: squad combat.
+/// </summary>
+public class CombatTests : MissionTest
+{
+	[Fact]
+	public void TappedEnemyIsShotDeadAndDropsLootTheSquadPicksUp()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, new Vector3(0, 0, 0), 25);
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 10), false);
+		soldier.darkMatterDropRate = 2;
+		soldier.darkMatterValue = 5;
+		soldier.goldDropRate = 1;
+		soldier.goldValue = 10;
+		soldier.gameObject.SetActive(true);
+		PlayerPrefs.SetInt("Magnet", 1);
+		CombatManager combat = StartCombat();
+		combat.EnableDoubleRewards();
+
+		Tap(soldier.gameObject);
+		Assert.Contains(soldier.gameObject, combat.targetArray);
+		Host.Step(60);
+		Assert.Empty(Host.Errors);
+		Assert.True(soldier.GetComponent<EnemyPathing>().GetDeathStatus());
+		Host.Step(300);
+		Assert.True(soldier == null);
+		Assert.Empty(combat.lvlEnemyContainer);
+		Host.Step(450);
+		Assert.Equal(20, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(20, ItemManager.Instance.GetGold());
+		Assert.Empty(Host.Errors);
+	}
+}
