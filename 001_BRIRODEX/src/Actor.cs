@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Base of the units that carry their own health bar on the HUD (robot monkeys, tanks). Start
-/// picks up the touch input on the same object; the subclass builds the bar.
+/// picks up the touch input on the unit (or its touch collider); the subclass builds the bar.
 /// </summary>
 public class Actor : MonoBehaviour
 {
@@ -21,6 +21,8 @@ public class Actor : MonoBehaviour
 	protected void Start()
 	{
 		input = GetComponent<InputManager>();
+		if(input == null)
+			input = GetComponentInChildren<InputManager>();
 	}
 
 	/// <summary>

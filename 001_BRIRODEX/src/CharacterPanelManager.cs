@@ -42,7 +42,7 @@ public class CharacterPanelManager : SquadPanelManager
 		}
 	}
 
-	public void RefreshItems()
+	private void RefreshItems()
 	{
 		characters = ItemManager.Instance.GetCharacters();
 		foreach(CharacterItem character in characters)
