@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Base of the units that carry their own health bar on the HUD (robot monkeys, tanks). Start
+/// Base of the units that carry their own health bar on the HUD (enemies, robot monkeys, tanks). Start
 /// picks up the touch input on the unit (or its touch collider); the subclass builds the bar.
 /// </summary>
 public class Actor : MonoBehaviour

@@ -175,21 +175,24 @@ public class MonkeyPathing : AIPath
 		}
 
 		bool held = isPaused || hasDied || isBlownUp || isJumping || isStunned || inLove || isRunOver || isDebuffed || inBlackHole;
-		if(rvocont == null)
-			return;
+		Vector3 vel = Vector3.zero;
 		if(canMove && !held && target != null && Vector3.Distance(transform.position, target.position) > 2)
 		{
-			Vector3 vel = CalculateVelocity(GetFeetPosition());
+			vel = CalculateVelocity(GetFeetPosition());
 			if(targetDirection != Vector3.zero)
 				RotateTowards(targetDirection);
 			if(vel.sqrMagnitude <= sleepVelocity * sleepVelocity)
 				vel = Vector3.zero;
+		}
+		if(rvocont != null)
+		{
 			rvocont.Move(vel);
+			velocity = rvocont.velocity;
 		}
 		else
 		{
-			rvocont.Move(Vector3.zero);
+			transform.position += vel * Time.deltaTime;
+			velocity = vel;
 		}
-		velocity = rvocont.velocity;
 	}
 }

@@ -98,7 +98,7 @@ public class Player : MonoBehaviour
 				m_HealthBar.SetActive(false);
 		}
 
-		if(weapon == null || IsDead())
+		if(weapon == null || IsDead() || (m_AI != null && m_AI.GetFrozen()))
 			return;
 		if(m_Target == null || !TargetAlive(m_Target) || m_bInVehicle)
 		{
