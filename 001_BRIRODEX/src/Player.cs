@@ -211,7 +211,7 @@ public class Player : MonoBehaviour
 	/// </summary>
 	void TakeDamage(float damage)
 	{
-		if(m_bInvincible || m_bInVehicle || IsDead())
+		if(m_bInvincible || m_bInVehicle || IsDead() || m_Health <= 0)
 			return;
 		m_Health -= damage * m_fDamageModifier;
 		ShowHealth();
