@@ -54,7 +54,7 @@ namespace UnityEngine
 			set { Resources.s_Root = value; }
 		}
 
-		/// <summary>Destroys every scene object and asset at once (no messages), clears PlayerPrefs (memory and file), input, time, the level name, prefabs, scenes, logs and the last URL.</summary>
+		/// <summary>Destroys every scene object and asset at once (no messages), clears PlayerPrefs (memory and file), input, time, the level name, prefabs, scenes, layer names, logs, the last URL, Online and the screen size.</summary>
 		public static void Reset()
 		{
 			Engine.Clear();
@@ -76,6 +76,8 @@ namespace UnityEngine
 			Logs.Clear();
 			Errors.Clear();
 			Online = false;
+			ScreenWidth = 960;
+			ScreenHeight = 640;
 		}
 
 		/// <summary>Runs frames: Start for new components, FixedUpdate, Update, invokes, coroutines, LateUpdate, then the end of frame (WaitForEndOfFrame, Destroy, LoadLevel).</summary>
@@ -100,7 +102,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Makes prefab (and its children) an asset answered by Resources.Load(resourcePath). Build it with CreatePrefab to keep its components from getting Awake.</summary>
+		/// <summary>Makes prefab (and its children) an asset answered by Resources.Load(resourcePath). Build it with CreatePrefab (children too, or parented under it) to keep its components from getting Awake.</summary>
 		public static void SetPrefab(string resourcePath, GameObject prefab)
 		{
 			MakeAsset(prefab);
@@ -111,20 +113,8 @@ namespace UnityEngine
 		{
 			if (go.m_Transform.m_Parent != null && !go.m_Transform.m_Parent.m_GameObject.m_IsAsset)
 				go.m_Transform.SetParent(null, true);
-			MarkAsset(go);
+			Engine.MarkAsset(go);
 			Engine.RefreshLive(go);
-		}
-
-		static void MarkAsset(GameObject go)
-		{
-			go.m_IsAsset = true;
-			foreach (Component c in go.m_Components)
-			{
-				if (c is MonoBehaviour)
-					Engine.s_Behaviours.Remove((MonoBehaviour)c);
-			}
-			foreach (Transform child in go.m_Transform.m_Children)
-				MarkAsset(child.m_GameObject);
 		}
 
 		/// <summary>Names a user layer for LayerMask.NameToLayer (Unity's project settings).</summary>
@@ -145,6 +135,16 @@ namespace UnityEngine
 		public static void LoadScene(string name)
 		{
 			Application.LoadNow(name, false);
+		}
+
+		/// <summary>Sets a camera's projection: orthographic with that half height, or perspective with that vertical field of view (degrees). The default is perspective, 60 degrees.</summary>
+		public static void SetProjection(Camera camera, bool orthographic, float sizeOrFieldOfView)
+		{
+			camera.m_Orthographic = orthographic;
+			if (orthographic)
+				camera.m_OrthographicSize = sizeOrFieldOfView;
+			else
+				camera.m_FieldOfView = sizeOrFieldOfView;
 		}
 
 		/// <summary>Mouse position in pixels (origin bottom left) and button 0; GetMouseButtonDown/Up follow from the change on the next frame.</summary>
