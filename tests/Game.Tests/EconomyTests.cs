@@ -33,4 +33,26 @@ public class EconomyTests : GameTest
 		Assert.Equal("Speed Boost", items.GetAbilityByID("TG104").itemName);
 		Assert.Equal(2, items.GetAbilityUpgrade("TG104").abilityLevel);
 	}
+
+	[Fact]
+	public void BoughtLevelsAndCappedGoldAreReadBackAfterARestart()
+	{
+		ItemManager items = ItemManager.Instance;
+		CharacterItem cleopatra = items.GetCharacterByName("Cleopatra");
+		Assert.False(cleopatra.isOwned);
+		Assert.Equal(8000, cleopatra.price);
+		items.SaveItemLevel(cleopatra, 2);
+		Assert.True(cleopatra.isOwned);
+		Assert.Equal(150, cleopatra.maxHealth);
+		Assert.Equal(4000, cleopatra.price);
+		items.AddGold(150000000);
+		Assert.Equal(100000000, items.GetGold());
+
+		Host.PersistentDataPath = Host.PersistentDataPath;
+		typeof(ItemManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		Assert.Equal(100000000, ItemManager.Instance.GetGold());
+		CharacterItem saved = ItemManager.Instance.GetCharacterByName("Cleopatra");
+		Assert.True(saved.isOwned);
+		Assert.Equal(2, saved.curLevel);
+	}
 }
