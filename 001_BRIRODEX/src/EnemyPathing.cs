@@ -5,115 +5,21 @@ using UnityEngine;
 /// bosses. It walks to target through its RVOController while allowed to and picks the animation
 /// for the state the Enemy script sets (firing, blown up, dead, stunned, roaring, ...).
 /// </summary>
-[RequireComponent(typeof(Seeker))]
-public class EnemyPathing : AIPath
+public class EnemyPathing : PathingBase
 {
-	public Animation anim;
-	public string lastAnim = string.Empty;
-	public RVOController rvocont;
-	/** Velocity below which the enemy counts as standing */
-	public float sleepVelocity = 0.2f;
-
 	/// <summary>
 	/// Clip the boss plays while it stands exposed between attacks; empty for soldiers.
 	/// </summary>
 	protected string m_BossIdleClip = string.Empty;
 
-	protected bool isPaused;
-	protected bool isFiring;
-	protected bool isAttacking;
-	protected bool isPatrolling;
-	protected bool hasDied;
-	protected bool isBlownUp;
-	protected bool isStunned;
-	protected bool inLove;
-	protected bool isRunOver;
-	protected bool isDebuffed;
-	protected bool isSlowed;
-	protected bool inBlackHole;
-	protected bool isThrowing;
-	protected bool isLaserAttack;
-	protected bool isJumping;
 	protected bool isRoaring;
 	protected bool isSweeping;
 	protected bool isBossIdle;
-	protected bool playOnce;
 	protected float jumpTime;
-	protected float originalSpeed;
-	protected Vector3 velocity = Vector3.zero;
-	protected Vector3 seperationVelocity = Vector3.zero;
 
-	protected override void Start()
-	{
-		rvocont = GetComponent<RVOController>();
-		if(anim == null)
-			anim = GetComponentInChildren<Animation>();
-		originalSpeed = speed;
-		// Each enemy walks to its own copy of the scene's "Player Target".
-		if(target == null)
-		{
-			GameObject playerTarget = GameObject.Find("Player Target");
-			if(playerTarget != null)
-				target = Instantiate(playerTarget.transform, transform.position, Quaternion.identity) as Transform;
-		}
-		base.Start();
-		PlayAnim("Idle");
-	}
-
-	/// <summary>
-	/// Plays a clip unless it is the one already playing and records it as lastAnim.
-	/// </summary>
-	protected void PlayAnim(string clip)
-	{
-		if(clip == lastAnim)
-			return;
-		if(anim != null)
-		{
-			if(lastAnim != string.Empty)
-				anim.Stop(lastAnim);
-			anim.Play(clip);
-		}
-		lastAnim = clip;
-	}
-
-	public void SetPause(bool state)			{ isPaused = state; }
-	public bool GetPause()						{ return isPaused; }
-	public void SetFiringStatus(bool state)		{ isFiring = state; }
-	public void SetAttackingStatus(bool state)	{ isAttacking = state; }
-	public void SetPatrolStatus(bool state)		{ isPatrolling = state; }
-	public void SetHasDied(bool state)			{ hasDied = state; }
-	public bool GetDeathStatus()				{ return hasDied; }
-	public bool GetBlownStatus()				{ return isBlownUp; }
-	public bool GetStunned()					{ return isStunned; }
-	public bool GetInLove()						{ return inLove; }
-	public bool GetRunOver()					{ return isRunOver; }
-	public bool GetDebuffStatus()				{ return isDebuffed; }
-	public bool GetIsJumping()					{ return isJumping; }
-	public void SetStunned(bool state)			{ isStunned = state; }
-	public void SetInLove(bool state)			{ inLove = state; }
-	public void SetRunOver(bool state)			{ isRunOver = state; }
-	public void SetDebuff(bool state)			{ isDebuffed = state; }
-	public void SetBlackHole(bool state)		{ inBlackHole = state; }
-	public void SetThrow(bool state)			{ isThrowing = state; }
-	public void SetLaserAttack(bool state)		{ isLaserAttack = state; }
 	public void SetRoar(bool state)				{ isRoaring = state; }
 	public void SetSweep(bool state)			{ isSweeping = state; }
 	public void SetBossIdle(bool state)			{ isBossIdle = state; }
-
-	public void SetBlownUp(bool state)
-	{
-		isBlownUp = state;
-		playOnce = false;
-	}
-
-	/// <summary>
-	/// A slowed enemy walks at half speed until the slow ends.
-	/// </summary>
-	public void SetSlowed(bool state)
-	{
-		isSlowed = state;
-		speed = state ? originalSpeed * 0.5f : originalSpeed;
-	}
 
 	/// <summary>
 	/// While jumping out of a portal the enemy is carried by a tween and does not path. distance
@@ -133,25 +39,7 @@ public class EnemyPathing : AIPath
 		seperationVelocity = vel;
 	}
 
-	/// <summary>
-	/// Turns the body towards dir on the ground plane; a zero vector leaves the facing to the
-	/// walking direction.
-	/// </summary>
-	public void RotateTowardsPlayer(Vector3 dir)
-	{
-		dir.y = 0;
-		if(dir == Vector3.zero || hasDied || isStunned || inLove)
-			return;
-		Quaternion rot = Quaternion.Slerp(transform.rotation, Quaternion.LookRotation(dir), turningSpeed * Time.deltaTime);
-		Vector3 euler = rot.eulerAngles;
-		transform.rotation = Quaternion.Euler(new Vector3(0, euler.y, 0));
-	}
-
-	/// <summary>
-	/// Animation first, by priority: dead, blown up, jumping, boss attacks, stunned or charmed,
-	/// throwing, firing, walking, attack stance, idle. Then movement while nothing holds it.
-	/// </summary>
-	protected new void Update()
+	protected override void UpdateJump()
 	{
 		// A jump given a length lands by itself once that time is over.
 		if(isJumping && jumpTime > 0)
@@ -163,23 +51,11 @@ public class EnemyPathing : AIPath
 				canMove = true;
 			}
 		}
-		bool moving = velocity.sqrMagnitude > sleepVelocity * sleepVelocity;
-		if(hasDied)
-		{
-			// An enemy killed by a blast keeps BlownDeath; the Enemy script waits for either clip.
-			if(!playOnce && lastAnim != "Death" && lastAnim != "BlownDeath")
-				PlayAnim(isBlownUp || lastAnim == "BlownBack" ? "BlownDeath" : "Death");
-			playOnce = true;
-		}
-		else if(isBlownUp)
-		{
-			PlayAnim("BlownBack");
-		}
-		else if(isJumping)
-		{
-			PlayAnim("Walk");
-		}
-		else if(isRoaring)
+	}
+
+	protected override bool PlayBossClip()
+	{
+		if(isRoaring)
 		{
 			PlayAnim("Roar");
 		}
@@ -191,52 +67,15 @@ public class EnemyPathing : AIPath
 		{
 			PlayAnim(m_BossIdleClip);
 		}
-		else if(isStunned || inLove || isDebuffed || isRunOver || inBlackHole)
-		{
-			PlayAnim("Idle");
-		}
-		else if(isThrowing || isFiring || isLaserAttack)
-		{
-			PlayAnim(moving ? "WalkAttack" : "Attack");
-			// A throw or a shot plays its clip once, then the stance comes back.
-			if(anim != null && !anim.isPlaying)
-			{
-				isThrowing = false;
-				isFiring = false;
-			}
-		}
-		else if(moving)
-		{
-			PlayAnim("Walk");
-		}
-		else if(isAttacking)
-		{
-			PlayAnim("AttackStill");
-		}
 		else
 		{
-			PlayAnim("Idle");
+			return false;
 		}
+		return true;
+	}
 
-		bool held = isPaused || hasDied || isBlownUp || isJumping || isStunned || inLove || isRunOver || isDebuffed || inBlackHole || isRoaring || isSweeping || isBossIdle;
-		Vector3 vel = Vector3.zero;
-		if(canMove && !held && target != null && Vector3.Distance(transform.position, target.position) > 2)
-		{
-			vel = CalculateVelocity(GetFeetPosition()) + seperationVelocity;
-			if(targetDirection != Vector3.zero)
-				RotateTowards(targetDirection);
-			if(vel.sqrMagnitude <= sleepVelocity * sleepVelocity)
-				vel = Vector3.zero;
-		}
-		if(rvocont != null)
-		{
-			rvocont.Move(vel);
-			velocity = rvocont.velocity;
-		}
-		else
-		{
-			transform.position += vel * Time.deltaTime;
-			velocity = vel;
-		}
+	protected override bool BossHeld()
+	{
+		return isRoaring || isSweeping || isBossIdle;
 	}
 }
