@@ -179,4 +179,29 @@ public class CombatTests : MissionTest
 		Assert.Equal(20, ItemManager.Instance.GetGold());
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void HardEnemyShootsASquadMemberDownUnlessPaused()
+	{
+		PlayerPrefs.SetInt("Difficulty", 2);
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 12));
+		soldier.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		soldier.gameObject.SetActive(true);
+		CombatManager combat = StartCombat();
+		Assert.Equal(200, soldier.CheckHealth());
+		Assert.Equal(20, soldier.damage);
+
+		combat.ToggleEnemies(false);
+		Host.Step(150);
+		Assert.Equal(100, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+
+		combat.ToggleEnemies(true);
+		Host.Step(600);
+		Assert.True(ninja.GetComponent<AstarAI>().GetDeathStatus());
+		Assert.Empty(combat.GetPlayerArray());
+		Assert.Contains(soldier.gameObject, combat.attackerList);
+		Assert.Empty(Host.Errors);
+	}
 }
