@@ -110,9 +110,9 @@ public abstract class MissionTest : GameTest
 	/// An enemy of kind T under "Enemies": pathing P, a touch and hit collider (EnemyInput) and,
 	/// when given, a gun.
 	/// </summary>
-	protected T Enemy<T, P>(Vector3 pos, bool gun = true) where T : Component where P : Component
+	protected T Enemy<T, P>(Vector3 pos, bool gun = true, bool inScene = true) where T : Component where P : Component
 	{
-		GameObject go = Inactive(typeof(T).Name, enemies);
+		GameObject go = Inactive(typeof(T).Name, inScene ? enemies : null);
 		go.tag = "Enemies";
 		go.transform.position = pos;
 		go.AddComponent<Seeker>();
@@ -130,6 +130,15 @@ public abstract class MissionTest : GameTest
 		{
 			Gun(go, 10);
 		}
+		return enemy;
+	}
+
+	/// <summary>An enemy prefab that Resources.Load(path) answers.</summary>
+	protected T EnemyPrefab<T, P>(string path) where T : Component where P : Component
+	{
+		T enemy = Enemy<T, P>(Vector3.zero, true, false);
+		Host.SetPrefab(path, enemy.gameObject);
+		enemy.gameObject.SetActive(true);
 		return enemy;
 	}
 
