@@ -213,4 +213,45 @@ public class CombatTests : MissionTest
 		Assert.Contains(soldier.gameObject, combat.attackerList);
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>E13: the HUD starts recording unless the setting is off; the results' replay button stops it and opens the view.</summary>
+	[Fact]
+	public void RecordingFollowsTheSettingAndTheReplayViewOpensFromResults()
+	{
+		Kamcord.Reset();
+		PlayerPrefs.SetInt("RecordVideo", 0);
+		Hud();
+		Host.Step();
+		Assert.False(Kamcord.IsRecording());
+		PlayerPrefs.SetInt("RecordVideo", 1);
+		Hud();
+		Host.Step();
+		Assert.True(Kamcord.IsRecording());
+
+		GameObject panel = Inactive("PostBattlePanel");
+		PostBattleManager results = panel.AddComponent<PostBattleManager>();
+		results.m_GameCenter = new GameObject("GameCenter");
+		results._WavesCompleted = Make<UILabel>("Waves", panel);
+		results._TotalTime = Make<UILabel>("Time", panel);
+		panel.SetActive(true);
+		Host.Step();
+		Click(results, "Kamcord");
+		Assert.False(Kamcord.IsRecording());
+		Assert.Equal(1, Kamcord.VideosRecorded);
+		Assert.Equal(1, Kamcord.ViewsShown);
+		Assert.Empty(Host.Errors);
+	}
+
+	static HUDManager Hud()
+	{
+		new GameObject("parentAnchor");
+		GameObject go = Inactive("HUD");
+		HUDManager hud = go.AddComponent<HUDManager>();
+		hud.dmLabel = Make<UILabel>("DM", go);
+		hud.goldLabel = Make<UILabel>("Gold", go);
+		hud.tgLabel = Make<UILabel>("TG", go);
+		hud.dmLabel.text = hud.goldLabel.text = hud.tgLabel.text = "0";
+		go.SetActive(true);
+		return hud;
+	}
 }
