@@ -133,6 +133,36 @@ public abstract class MissionTest : GameTest
 		return enemy;
 	}
 
+	/// <summary>
+	/// The body the enemy kinds' prefabs carry: model (AR_Walk with its rig and mesh), shadow,
+	/// health pivot, weapon mesh, effects, the HUD health bar prefab.
+	/// </summary>
+	protected static void Body(Enemy enemy)
+	{
+		GameObject bar = Host.CreatePrefab("EnemyHUD");
+		bar.AddComponent<UIFollowTarget>();
+		Host.CreatePrefab("Progress Bar").AddComponent<UISlider>().transform.parent = bar.transform;
+		Host.SetPrefab("HUD/EnemyHUD", bar);
+		GameObject go = enemy.gameObject;
+		GameObject model = new GameObject("AR_Walk");
+		model.transform.parent = go.transform;
+		model.AddComponent<TagScript>();
+		Make<SkinnedMeshRenderer>("Mesh", model);
+		new GameObject("root_jt").transform.parent = new GameObject("rig_gp").transform;
+		GameObject.Find("rig_gp").transform.parent = model.transform;
+		new GameObject("Shadow").transform.parent = go.transform;
+		new GameObject("c_head_ct").transform.parent = go.transform;
+		enemy.m_HealthPivot = new GameObject("HealthPivot");
+		enemy.m_HealthPivot.transform.parent = go.transform;
+		enemy.weaponMesh = new GameObject("WeaponMesh").transform;
+		enemy.weaponMesh.parent = go.transform;
+		enemy.slowEffect = Host.CreatePrefab("Slow");
+		enemy.minimizerEffect = Host.CreatePrefab("Min");
+		enemy.coilFX = Host.CreatePrefab("Coil");
+		enemy.stunFX = new GameObject("Stun");
+		enemy.stunFX.transform.parent = go.transform;
+	}
+
 	/// <summary>An enemy prefab that Resources.Load(path) answers.</summary>
 	protected T EnemyPrefab<T, P>(string path) where T : Component where P : Component
 	{
@@ -253,5 +283,35 @@ public class CombatTests : MissionTest
 		hud.dmLabel.text = hud.goldLabel.text = hud.tgLabel.text = "0";
 		go.SetActive(true);
 		return hud;
+	}
+
+}
+
+/// <summary>
+/// E5: the enemy kinds.
+/// </summary>
+public class EnemyTests : MissionTest
+{
+	[Fact]
+	public void GrenadierAggroesThrowsAGrenadeThatBlowsASquadMemberUp()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyGrenader grenadier = Enemy<EnemyGrenader, EnemyPathing>(new Vector3(0, 0, 12), false);
+		Body(grenadier);
+		grenadier.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		grenadier.m_GrenadeAttach = new GameObject("Hand");
+		grenadier.m_GrenadeAttach.transform.parent = grenadier.transform;
+		grenadier.m_GrenadePrefab = Host.CreatePrefab("Grenade");
+		grenadier.m_GrenadePrefab.AddComponent<Grenade>();
+		grenadier.damage = 30;
+		grenadier.gameObject.SetActive(true);
+		StartCombat();
+
+		Host.Step(240);
+		Assert.True(grenadier.IsAttacking());
+		Assert.Equal(70, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+		Assert.True(ninja.GetComponent<AstarAI>().GetBlownStatus());
+		Assert.Empty(Host.Errors);
 	}
 }
