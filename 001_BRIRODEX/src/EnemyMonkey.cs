@@ -1471,6 +1471,7 @@ public class EnemyMonkey : Actor {
 	}
 	
 	protected void OnTouchStart(Gesture gesture){
+		TouchStarted();
 	}
 	
 	public void TouchStarted(){

@@ -139,14 +139,12 @@ public abstract class MissionTest : GameTest
 	/// </summary>
 	protected static void Body(Enemy enemy)
 	{
-		GameObject bar = Host.CreatePrefab("EnemyHUD");
-		bar.AddComponent<UIFollowTarget>();
-		Host.CreatePrefab("Progress Bar").AddComponent<UISlider>().transform.parent = bar.transform;
-		Host.SetPrefab("HUD/EnemyHUD", bar);
+		EnemyHud();
 		GameObject go = enemy.gameObject;
 		GameObject model = new GameObject("AR_Walk");
 		model.transform.parent = go.transform;
 		model.AddComponent<TagScript>();
+		model.AddComponent<Animation>();
 		Make<SkinnedMeshRenderer>("Mesh", model);
 		new GameObject("root_jt").transform.parent = new GameObject("rig_gp").transform;
 		GameObject.Find("rig_gp").transform.parent = model.transform;
@@ -161,6 +159,14 @@ public abstract class MissionTest : GameTest
 		enemy.coilFX = Host.CreatePrefab("Coil");
 		enemy.stunFX = new GameObject("Stun");
 		enemy.stunFX.transform.parent = go.transform;
+	}
+
+	protected static void EnemyHud()
+	{
+		GameObject bar = Host.CreatePrefab("EnemyHUD");
+		bar.AddComponent<UIFollowTarget>();
+		Host.CreatePrefab("Progress Bar").AddComponent<UISlider>().transform.parent = bar.transform;
+		Host.SetPrefab("HUD/EnemyHUD", bar);
 	}
 
 	/// <summary>An enemy prefab that Resources.Load(path) answers.</summary>
@@ -312,6 +318,56 @@ public class EnemyTests : MissionTest
 		Assert.True(grenadier.IsAttacking());
 		Assert.Equal(70, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
 		Assert.True(ninja.GetComponent<AstarAI>().GetBlownStatus());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void TappedLaserMonkeyIsTargetedAndBurnsASquadMemberWithItsEyes()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyMonkey monkey = Enemy<EnemyMonkey, MonkeyPathing>(new Vector3(0, 0, 12), false);
+		GameObject go = monkey.gameObject;
+		GameObject model = new GameObject("RB_Idle");
+		model.transform.parent = go.transform;
+		model.AddComponent<TagScript>();
+		model.AddComponent<Animation>();
+		Make<SkinnedMeshRenderer>("Mesh", model);
+		new GameObject("root_jt").transform.parent = new GameObject("jionts_gp").transform;
+		GameObject.Find("jionts_gp").transform.parent = model.transform;
+		new GameObject("Shadow").transform.parent = go.transform;
+		new GameObject("c_jaw_jt").transform.parent = go.transform;
+		monkey.m_HealthPivot = new GameObject("HealthPivot");
+		monkey.m_HealthPivot.transform.parent = go.transform;
+		monkey.m_AttackPoint = new GameObject("Eyes").transform;
+		monkey.m_AttackPoint.parent = go.transform;
+		monkey.m_AttackPoint.localPosition = new Vector3(0, 2, 0);
+		monkey.slowEffect = Host.CreatePrefab("Slow");
+		monkey.minimizerEffect = Host.CreatePrefab("Min");
+		monkey.coilFX = Host.CreatePrefab("Coil");
+		monkey.stunFX = new GameObject("Stun");
+		monkey.m_GrenadePrefab = Host.CreatePrefab("Grenade");
+		monkey.m_GrenadePrefab.AddComponent<Grenade>();
+		monkey.laserEyeEffect = Host.CreatePrefab("LaserEyes");
+		EyeLaser laser = monkey.laserEyeEffect.AddComponent<EyeLaser>();
+		Host.CreatePrefab("Muzzle").AddComponent<Animation>().transform.parent = laser.transform;
+		laser.hitEffect = Host.CreatePrefab("LaserHit");
+		laser.hitEffect.AddComponent<Animation>();
+		monkey.gunAudio = go.AddComponent<AudioSource>();
+		monkey.monkeyType = EnemyMonkey.MonkeyType.LaserEyes;
+		monkey.m_MaxHealth = 100;
+		monkey.laserDamage = 2;
+		EnemyHud();
+		go.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		go.SetActive(true);
+		CombatManager combat = StartCombat();
+
+		Tap(go);
+		Assert.Contains(go, combat.targetArray);
+		Host.Step(120);
+		Assert.True(monkey.IsAttacking());
+		float health = Get<float>(ninja.GetComponent<Player>(), "m_Health");
+		Assert.InRange(health, 1, 99);
 		Assert.Empty(Host.Errors);
 	}
 }
