@@ -14,10 +14,18 @@ public class CameraShake : MonoBehaviour
 
 	public void ShakeDelayRelay(float delay, float duration)
 	{
-		StartCoroutine(Shake(delay, duration));
+		StartCoroutine(ShakeAfter(delay, duration));
 	}
 
-	IEnumerator Shake(float delay, float duration)
+	/// <summary>
+	/// The "Shake" message the bosses and their portals send: a shake of that many seconds now.
+	/// </summary>
+	void Shake(float duration)
+	{
+		StartCoroutine(ShakeAfter(0f, duration));
+	}
+
+	IEnumerator ShakeAfter(float delay, float duration)
 	{
 		yield return new WaitForSeconds(delay);
 		if (!enabled)

@@ -370,4 +370,39 @@ public class EnemyTests : MissionTest
 		Assert.InRange(health, 1, 99);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void CommanderRoarsAtTheSquadAndTakesHitsOnlyWhileIdle()
+	{
+		BuildScene();
+		cam.gameObject.AddComponent<CameraShake>();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyCommander boss = Enemy<EnemyCommander, CommanderPathing>(new Vector3(0, 0, 8), false);
+		Body(boss);
+		Host.SetPrefab("HUD/CommanderHUD", Resources.Load("HUD/EnemyHUD") as GameObject);
+		boss.transform.FindChild("Shadow").gameObject.AddComponent<AudioSource>();
+		boss.hitFX = Host.CreatePrefab("BossHit");
+		boss.sweepFX = Host.CreatePrefab("Sweep");
+		boss.sweepFX.AddComponent<AudioSource>();
+		boss.roarFX = Host.CreatePrefab("Roar");
+		boss.roarFX.AddComponent<AudioSource>();
+		boss.bossMarker = new GameObject("Marker");
+		boss.glow = new GameObject("Glow");
+		boss.gunAudio = boss.gameObject.AddComponent<AudioSource>();
+		boss.m_MaxHealth = 500;
+		boss.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		boss.gameObject.SetActive(true);
+		StartCombat();
+
+		boss.SendMessage("TakeDamage", 50);
+		Assert.Equal(500, boss.CheckHealth());
+		Host.Step(60);
+		Assert.Equal(10, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+		Assert.True(ninja.GetComponent<AstarAI>().GetBlownStatus());
+		Host.Step(120);
+		Assert.False(boss.invicible);
+		boss.SendMessage("TakeDamage", 50);
+		Assert.Equal(450, boss.CheckHealth());
+		Assert.Empty(Host.Errors);
+	}
 }
