@@ -373,6 +373,14 @@ public class Player : MonoBehaviour
 		return m_bAttackPose;
 	}
 
+	/// <summary>
+	/// The "setAttackPose" message the formation sends when it orders the squad to move.
+	/// </summary>
+	void setAttackPose(bool state)
+	{
+		m_bAttackPose = state;
+	}
+
 	public void SetMuzzleInactive()
 	{
 		if(weapon != null && weapon.muzzleJoint != null)

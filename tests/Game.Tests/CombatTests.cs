@@ -405,4 +405,38 @@ public class EnemyTests : MissionTest
 		Assert.Equal(450, boss.CheckHealth());
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void FrostGiantBreathFreezesASquadMemberWhoseIceATapBreaks()
+	{
+		PlayerPrefs.SetInt("FrostGiantTutorial", 1);
+		BuildScene();
+		cam.gameObject.AddComponent<CameraShake>();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		ninja.GetComponent<Player>().m_MaxHealth = 400;
+		EnemyGiant giant = Enemy<EnemyGiant, GiantPathing>(new Vector3(0, 0, 4), false);
+		Body(giant);
+		Transform model = giant.transform.FindChild("AR_Walk");
+		new GameObject("frstG_01_finalRig_root_jt").transform.parent = new GameObject("frstG_01_finalRig_joints_gp").transform;
+		GameObject.Find("frstG_01_finalRig_joints_gp").transform.parent = model;
+		new GameObject("frstG_01_finalRig_c_head_ct_gp1").transform.parent = model;
+		giant.hitFX = Host.CreatePrefab("SwipeHit");
+		giant.sweepFX = Host.CreatePrefab("Sweep");
+		giant.sweepFX.AddComponent<AudioSource>();
+		giant.roarFX = Host.CreatePrefab("Breath");
+		giant.roarFX.AddComponent<AudioSource>();
+		giant.gunAudio = giant.gameObject.AddComponent<AudioSource>();
+		giant.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		giant.gameObject.SetActive(true);
+		StartCombat();
+		ninja.GetComponent<AstarAI>().DetermineTargetFormation(new Vector3(0, 0, -1));
+
+		Host.Step(150);
+		Assert.Equal(100, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+		Assert.True(ninja.GetComponent<AstarAI>().GetFrozen());
+		Tap(GameObject.Find("HitProxy"));
+		Host.Step();
+		Assert.False(ninja.GetComponent<AstarAI>().GetFrozen());
+		Assert.Empty(Host.Errors);
+	}
 }
