@@ -98,6 +98,7 @@ public abstract class MissionTest : GameTest
 		Gun(go, damage);
 		GameObject hit = Inactive("HitProxy", squad);
 		hit.layer = 16;
+		hit.tag = go.tag;
 		hit.AddComponent<BoxCollider>().size = new Vector3(2, 4, 2);
 		hit.AddComponent<InputManager>();
 		Set(hit.AddComponent<TriggerHelper>(), "toAttach", go);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -44,6 +45,62 @@ public class PortalTests : MissionTest
 		Assert.Equal(1, mode.totalKills);
 		Assert.Equal(5, mode.toRewardDarkMatter);
 		Assert.Equal(2, mode.toRewardGold);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void SquadEnteringTheTriggerOpensAPortalWhoseWavesComeAndThenItCloses()
+	{
+		BuildScene();
+		EnemyPrefab<Enemy, EnemyPathing>("Characters/Alien Viking Enemy");
+		GameObject ninja = Ninja(0, new Vector3(0, 0, -20));
+		CombatManager combat = StartCombat();
+		GameObject portal = Inactive("Portal");
+		portal.transform.position = new Vector3(0, 0, 10);
+		new GameObject("EnterPoint").transform.parent = portal.transform;
+		portal.transform.FindChild("EnterPoint").localPosition = new Vector3(0, 0, -4);
+		GameObject zone = Inactive("Trigger", portal);
+		zone.transform.localPosition = new Vector3(0, 0, -10);
+		zone.AddComponent<BoxCollider>().isTrigger = true;
+		zone.GetComponent<BoxCollider>().size = new Vector3(10, 4, 4);
+		zone.AddComponent<Rigidbody>();
+		zone.AddComponent<StageTrigger>();
+		zone.SetActive(true);
+		StagePortal stage = portal.AddComponent<StagePortal>();
+		stage.isActive = true;
+		stage.Era = StagePortal.EnemyEra.Viking;
+		stage.EnemyWaveList = new List<StagePortal.EnemyType> { StagePortal.EnemyType.Alien_Base, StagePortal.EnemyType.Alien_Base };
+		stage.CountPerWave = new List<int> { 2, 1 };
+		stage.DMCountRate = new List<Vector2> { new Vector2(1, 5), new Vector2(1, 5) };
+		stage.GoldCountRate = new List<Vector2> { new Vector2(0, 0), new Vector2(0, 0) };
+		stage.HealthDamage = new List<Vector2> { new Vector2(60, 0), new Vector2(80, 0) };
+		stage.m_Portal = new GameObject("Portal FX");
+		stage.m_PortalSpawn = Make<Animation>("Spawn", portal);
+		stage.m_PortalEnd = Make<Animation>("End", portal);
+		stage.HitFXPrefab_1 = Host.CreatePrefab("Hearts");
+		stage.HitFXPrefab_2 = Host.CreatePrefab("Heart");
+		stage.HitAxeFX = Host.CreatePrefab("Axe");
+		portal.SetActive(true);
+		Host.Step(30);
+		Assert.Empty(combat.lvlEnemyContainer);
+
+		ninja.transform.position = new Vector3(0, 0, 0);
+		Host.Step(2);
+		Assert.Equal(2, combat.lvlEnemyContainer.Count);
+		Assert.Equal(60, combat.lvlEnemyContainer[0].GetComponent<Enemy>().CheckHealth());
+		Host.Step();
+		foreach (GameObject alien in combat.lvlEnemyContainer.ToArray())
+		{
+			alien.SendMessage("TakeDamage", 100);
+		}
+		Host.Step(150);
+		Assert.Single(combat.lvlEnemyContainer);
+		Assert.Equal(80, combat.lvlEnemyContainer[0].GetComponent<Enemy>().CheckHealth());
+		Host.Step();
+		combat.lvlEnemyContainer[0].SendMessage("TakeDamage", 100);
+		Host.Step(150);
+		Assert.Empty(combat.lvlEnemyContainer);
+		Assert.True(portal == null);
 		Assert.Empty(Host.Errors);
 	}
 }
