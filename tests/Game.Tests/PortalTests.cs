@@ -103,4 +103,40 @@ public class PortalTests : MissionTest
 		Assert.True(portal == null);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void BarracksSendsAnEnemyEveryTenSecondsUpToFive()
+	{
+		BuildScene();
+		EnemyPrefab<Enemy, EnemyPathing>("Characters/Ninja Enemy");
+		GameObject ninja = Ninja(0, Vector3.zero);
+		CombatManager combat = StartCombat();
+		GameObject portal = Inactive("Barracks");
+		portal.transform.position = new Vector3(0, 0, 10);
+		new GameObject("EnterPoint").transform.parent = portal.transform;
+		GameObject zone = Inactive("Trigger", portal);
+		zone.transform.localPosition = new Vector3(0, 0, -10);
+		zone.AddComponent<BoxCollider>().isTrigger = true;
+		zone.AddComponent<Rigidbody>();
+		zone.AddComponent<PortalTrigger>();
+		zone.SetActive(true);
+		PortalBarracks barracks = portal.AddComponent<PortalBarracks>();
+		barracks.spawnedEnemyHealth = 70;
+		barracks.m_Portal = new GameObject("Portal FX");
+		barracks.m_PortalSpawn = Make<Animation>("Spawn", portal);
+		barracks.HitFXPrefab_1 = Host.CreatePrefab("Hearts");
+		barracks.HitFXPrefab_2 = Host.CreatePrefab("Heart");
+		barracks.HitAxeFX = Host.CreatePrefab("Axe");
+		portal.SetActive(true);
+		Host.Step(2);
+		Assert.True(barracks.startSpawning);
+		ninja.transform.position = new Vector3(0, 0, -300);
+
+		Host.Step(305);
+		Assert.Single(combat.lvlEnemyContainer);
+		Assert.Equal(70, combat.lvlEnemyContainer[0].GetComponent<Enemy>().CheckHealth());
+		Host.Step(2100);
+		Assert.Equal(5, combat.lvlEnemyContainer.Count);
+		Assert.Empty(Host.Errors);
+	}
 }
