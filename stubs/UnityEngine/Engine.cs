@@ -483,10 +483,11 @@ namespace UnityEngine
 			{
 				foreach (Transform child in go.m_Transform.m_Children.ToArray())
 					DestroyNow(child.m_GameObject);
-				foreach (Component c in go.m_Components.ToArray())
-					DestroyComponent(c);
+				// Unlinked before its Transform is marked destroyed (a destroyed object no longer equals itself).
 				if (go.m_Transform.m_Parent != null)
 					go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
+				foreach (Component c in go.m_Components.ToArray())
+					DestroyComponent(c);
 				go.m_Transform.m_Parent = null;
 				go.m_Live = false;
 				s_Objects.Remove(go);

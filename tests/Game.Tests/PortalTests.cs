@@ -139,4 +139,83 @@ public class PortalTests : MissionTest
 		Assert.Equal(5, combat.lvlEnemyContainer.Count);
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>A building that falls to the squad's shots (TowerObject), with its rubble.</summary>
+	static TowerObject Tower(string name, Vector3 pos, float health)
+	{
+		GameObject go = Inactive(name);
+		go.transform.position = pos;
+		TowerObject tower = go.AddComponent<TowerObject>();
+		tower.m_MaxHealth = health;
+		tower.liveObjects = new GameObject("Standing");
+		tower.liveObjects.transform.parent = go.transform;
+		tower.destroyedObjects = new GameObject("Rubble");
+		tower.destroyedObjects.transform.parent = go.transform;
+		return tower;
+	}
+
+	/// <summary>E6 prison and E7 tesla machine.</summary>
+	[Fact]
+	public void ShieldedPrisonFallsOnlyAfterItsGeneratorAndFreesTheTeslaMachineThatATapPowersUp()
+	{
+		BuildScene();
+		Ninja(0, new Vector3(0, 0, 6));
+		StartCombat();
+		TowerObject generator = Tower("Generator", new Vector3(10, 0, 0), 100);
+		generator.gameObject.SetActive(true);
+		GameObject pilon = new GameObject("Pilon");
+		foreach (string part in new[] { "Sparks", "Beam", "Blast", "Shield" })
+		{
+			new GameObject(part).transform.parent = pilon.transform;
+		}
+		pilon.transform.GetChild(0).gameObject.SetActive(false);
+		pilon.transform.GetChild(2).gameObject.SetActive(false);
+		GameObject mod = new GameObject("MODifyer");
+		mod.transform.parent = pilon.transform.GetChild(2);
+		Make<Animation>("Animator", mod);
+		GameObject machineGo = Inactive("Tesla Machine");
+		machineGo.transform.position = new Vector3(0, 0, 20);
+		machineGo.AddComponent<InputManager>();
+		machineGo.AddComponent<AudioSource>();
+		machineGo.AddComponent<BoxCollider>().isTrigger = true;
+		machineGo.GetComponent<BoxCollider>().size = new Vector3(6, 4, 6);
+		machineGo.AddComponent<Rigidbody>();
+		TeslaMachine machine = machineGo.AddComponent<TeslaMachine>();
+		machine.teslaFX = new GameObject("Tesla FX");
+		machine.teslaFX.SetActive(false);
+		machineGo.SetActive(true);
+		TowerObject prison = Tower("Prison", new Vector3(0, 0, 0), 200);
+		prison.isPrison = true;
+		PrisonEvents events = prison.gameObject.AddComponent<PrisonEvents>();
+		events.shielded = true;
+		events.generators = new List<GameObject> { generator.gameObject };
+		events.pilons = new List<GameObject> { pilon };
+		events.blocker = new List<GameObject>();
+		events.m_Explosions = new GameObject[0];
+		events.explosionSound = prison.gameObject.AddComponent<AudioSource>();
+		events.additionalEvent = machineGo;
+		prison.gameObject.SetActive(true);
+		Host.Step();
+
+		prison.SendMessage("TakeDamage", 500f);
+		Host.Step(30);
+		Assert.False(prison.GetDestructionStatus());
+		Tap(machineGo);
+		Assert.False(machine.teslaFX.activeSelf);
+		generator.SendMessage("TakeDamage", 500f);
+		Host.Step(2);
+		Assert.Equal(3, pilon.transform.childCount);
+		prison.SendMessage("TakeDamage", 500f);
+		Host.Step(30);
+		Assert.True(prison == null);
+		Assert.Equal(1, pilon.transform.childCount);
+		Assert.True(pilon.transform.GetChild(0).gameObject.activeSelf);
+		Assert.False(machine.shielded);
+
+		Tap(machineGo);
+		Host.Step(300);
+		Assert.True(machine.active);
+		Assert.True(machine.teslaFX.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
 }
