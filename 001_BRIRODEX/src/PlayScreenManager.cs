@@ -328,6 +328,7 @@ public class PlayScreenManager : MonoBehaviour {
 	
 	void OpenMisssionScreen()
 	{
+		LoadManager.Instance.LoadScene("MissionScreen", true);
 	}
 	
 	

@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A2-A8: main menu, scene loading, music, settings, rate prompt, no-internet warning, debug menu.
+/// </summary>
+public class MenuTests : GameTest
+{
+	/// <summary>The music object the first scene holds ("BackgroundMusic", tag "Music") and its chapter prefabs.</summary>
+	static MusicManager Music()
+	{
+		foreach (string chapter in new[] { "Colonial", "Egypt", "Viking" })
+		{
+			GameObject prefab = Host.CreatePrefab(chapter);
+			prefab.AddComponent<AudioSource>().volume = 0.25f;
+			Host.SetPrefab("Music/" + chapter, prefab);
+		}
+		GameObject go = Inactive("BackgroundMusic");
+		go.tag = "Music";
+		MusicManager music = go.AddComponent<MusicManager>();
+		go.SetActive(true);
+		return music;
+	}
+
+	/// <summary>The loading scene: its progress label, loader and loading UI.</summary>
+	static void LoadingScene(List<string> shown)
+	{
+		Host.SetScene("LoadingScene", () =>
+		{
+			UILabel label = Make<UILabel>("PercentageLabel");
+			Make<LoadingUIManager>("LoadingUI");
+			Make<LevelLoader>("Loader");
+			label.gameObject.AddComponent<Recorder>().Set(label, shown);
+		});
+	}
+
+	/// <summary>Keeps each text the label shows, frame by frame (the player's eye).</summary>
+	class Recorder : MonoBehaviour
+	{
+		UILabel m_Label;
+		List<string> m_Shown;
+
+		public void Set(UILabel label, List<string> shown)
+		{
+			m_Label = label;
+			m_Shown = shown;
+		}
+
+		void LateUpdate()
+		{
+			if (m_Shown.Count == 0 || m_Shown[m_Shown.Count - 1] != m_Label.text)
+			{
+				m_Shown.Add(m_Label.text);
+			}
+		}
+	}
+
+	static PlayScreenManager MainMenu()
+	{
+		GameManager.Instance.ToString();
+		GameObject go = Inactive("PlayScreen");
+		PlayScreenManager menu = go.AddComponent<PlayScreenManager>();
+		foreach (string f in new[] { "rewardScreen", "treasurePanel", "multiplayerStarted", "multiplayerNotStarted", "singleplayerStarted", "singleplayerNotStarted", "socialNetworking", "socialNetworkingAndroid", "rewardScreenAndroid", "m_GameCenter" })
+		{
+			Set(menu, f, new GameObject(f));
+		}
+		foreach (string f in new[] { "timeGemLabel", "darkMatterLabel", "goldLabel", "shieldLabel" })
+		{
+			Set(menu, f, Make<UILabel>(f, go));
+		}
+		foreach (string f in new[] { "earnTimeGems", "earnTimeGemsAndroid" })
+		{
+			GameObject popup = new GameObject(f);
+			new GameObject("highlight").transform.parent = popup.transform;
+			Set(menu, f, popup.transform);
+		}
+		go.SetActive(true);
+		Host.Step();
+		return menu;
+	}
+
+	static MissionController Mission()
+	{
+		return GameObject.Find("MissionController").GetComponent<MissionController>();
+	}
+
+	[Fact]
+	public void MainMenuShowsCurrenciesAndStartsTheStoryForANewPlayer()
+	{
+		ItemManager.Instance.AddGold(300);
+		PlayScreenManager menu = MainMenu();
+		Assert.Equal("300", Get<UILabel>(menu, "goldLabel").text);
+		Assert.Equal("0", Get<UILabel>(menu, "darkMatterLabel").text);
+		Assert.Equal("50", Get<UILabel>(menu, "timeGemLabel").text);
+		Assert.True(Get<GameObject>(menu, "singleplayerNotStarted").activeSelf);
+
+		Click(menu, "Treasures");
+		Assert.True(Get<GameObject>(menu, "treasurePanel").activeSelf);
+		ItemManager.Instance.AddDarkMatter(40);
+		Click(menu, "Back");
+		Assert.False(Get<GameObject>(menu, "treasurePanel").activeSelf);
+		Assert.Equal("40", Get<UILabel>(menu, "darkMatterLabel").text);
+
+		Click(menu, "PlayStory");
+		Host.Step();
+		Assert.Equal("ComicCutsceneTest01", Application.loadedLevelName);
+		Assert.False(GameManager.Instance.m_isMultiplayer);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void MainMenuSendsAReturningPlayerToMissionSelectAndOpensChallengeAndBase()
+	{
+		PlayerPrefs.SetString("FurthestCompleted", "1-3");
+		PlayScreenManager menu = MainMenu();
+		Assert.True(Mission().goToMissionSelect);
+		Assert.True(Get<GameObject>(menu, "singleplayerStarted").activeSelf);
+		Click(menu, "PlayStory");
+		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+
+		Click(menu, "PlayChallenge");
+		Assert.True(Mission().m_bBattleMode);
+		Assert.Equal("Viking Arena", Mission().levelToLoad);
+		Assert.Equal("SquadSetup", LoadManager.Instance.ScenetoLoad);
+
+		Click(menu, "MPEditor");
+		Assert.True(Mission().m_bTimeRaid);
+		Assert.Equal(4, Mission().squadSize);
+		Assert.True(GameManager.Instance.m_isMultiplayer);
+		Assert.Equal("MP Editor", LoadManager.Instance.ScenetoLoad);
+		Host.Step();
+		Assert.Equal("LoadingScene", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void LoadingGoesThroughTheLoadingSceneWithProgressAndMusicFades()
+	{
+		MusicManager music = Music();
+		GameManager.Instance.ToString();
+		List<string> shown = new List<string>();
+		LoadingScene(shown);
+		bool built = false;
+		Host.SetScene("MissionScreen", () => built = true);
+		Host.Step();
+		AudioSource bgm = music.m_Audio.GetComponent<AudioSource>();
+		Assert.Equal(0.25f, music.m_fVolume);
+
+		LoadManager.Instance.LoadScene("MissionScreen", true);
+		Host.Step(10);
+		Assert.True(bgm.volume < 0.25f);
+		for (int i = 0; i < 100 && Application.loadedLevelName != "MissionScreen"; i++)
+		{
+			Host.Step();
+		}
+		Assert.True(built);
+		Assert.Equal(new[] { "0%\nLoading...", "30%\nLoading...", "60%\nLoading...", "90%\nLoading..." }, shown);
+		Assert.NotNull(GameObject.Find("MissionController"));
+		Host.Step(30);
+		Assert.Empty(Object.FindObjectsOfType(typeof(LoadingUIManager)));
+		Assert.Equal(0.15f, bgm.volume, 3);
+		Assert.True(bgm.isPlaying);
+		Assert.Empty(Host.Errors);
+	}
+}
