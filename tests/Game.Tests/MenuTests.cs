@@ -13,7 +13,8 @@ public class MenuTests : GameTest
 		foreach (string chapter in new[] { "Colonial", "Egypt", "Viking" })
 		{
 			GameObject prefab = Host.CreatePrefab(chapter);
-			prefab.AddComponent<AudioSource>().volume = 0.25f;
+			// The music prefabs loop, as their AudioSource's inspector says.
+			Set(prefab.AddComponent<AudioSource>(), "m_Loop", true).volume = 0.25f;
 			Host.SetPrefab("Music/" + chapter, prefab);
 		}
 		GameObject go = Inactive("BackgroundMusic");
@@ -161,6 +162,89 @@ public class MenuTests : GameTest
 		Assert.Empty(Object.FindObjectsOfType(typeof(LoadingUIManager)));
 		Assert.Equal(0.15f, bgm.volume, 3);
 		Assert.True(bgm.isPlaying);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void MusicFollowsTheChapterAndTheSavedOnOffChoice()
+	{
+		MusicManager music = Music();
+		Host.Step();
+		music.ChangeMusic(2, true);
+		Host.Step(40);
+		Assert.Equal("Egypt(Clone)", music.m_Audio.name);
+		Assert.Single(music.GetComponentsInChildren<AudioSource>());
+		AudioSource egypt = music.m_Audio.GetComponent<AudioSource>();
+		Assert.True(egypt.isPlaying);
+		Assert.Equal(0.25f, egypt.volume);
+
+		Host.LoadScene("Level 1-1");
+		ObjectivePanelManager pause = Make<ObjectivePanelManager>("ObjectivePanel");
+		Host.Step();
+		Click(pause, "MusicButton");
+		Assert.False(egypt.isPlaying);
+		Assert.Equal(0, PlayerPrefs.GetInt("PlayMusic"));
+
+		// The next launch's music object obeys the saved choice, whatever the chapter.
+		Object.Destroy(music.gameObject);
+		Host.Step();
+		music = Music();
+		music.ChangeMusic(3);
+		Assert.False(music.GetMusicToggle());
+		Assert.False(music.m_Audio.GetComponent<AudioSource>().isPlaying);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void SettingsTogglesAreSavedAndLinksAndSupportMailGoOut()
+	{
+		MusicManager music = Music();
+		GameObject go = Inactive("SettingsPanel");
+		SettingsPanelManager settings = go.AddComponent<SettingsPanelManager>();
+		UIFont large = Make<UIFont>("Large");
+		Set(settings, "large", large);
+		Set(settings, "normal", Make<UIFont>("Normal"));
+		foreach (string f in new[] { "music", "sfx", "record", "aim" })
+		{
+			Set(settings, f + "OnLabel", Make<UILabel>(f + "On", go));
+			Set(settings, f + "OffLabel", Make<UILabel>(f + "Off", go));
+		}
+		Set(settings, "btnLegal", new GameObject("Legal"));
+		Set(settings, "legalButtons", Inactive("LegalButtons"));
+		go.SetActive(true);
+		Host.Step();
+		Assert.Same(large, settings.musicOnLabel.font);
+		Assert.Equal(1, PlayerPrefs.GetInt("RecordVideo"));
+		Assert.Equal(0, PlayerPrefs.GetInt("AimAssist"));
+
+		Click(settings, "MusicOff");
+		Assert.Same(large, settings.musicOffLabel.font);
+		Assert.Equal(0, PlayerPrefs.GetInt("PlayMusic"));
+		Assert.False(music.m_Audio.GetComponent<AudioSource>().isPlaying);
+		Click(settings, "MusicOn");
+		Assert.Equal(1, PlayerPrefs.GetInt("PlayMusic"));
+		Assert.True(music.m_Audio.GetComponent<AudioSource>().isPlaying);
+		Click(settings, "AimAssistOn");
+		Assert.Equal(1, PlayerPrefs.GetInt("AimAssist"));
+		Assert.Same(large, settings.aimOnLabel.font);
+		Click(settings, "RecordOff");
+		Assert.Equal(0, PlayerPrefs.GetInt("RecordVideo"));
+		Assert.Same(large, settings.recordOffLabel.font);
+		Click(settings, "SfxOn");
+		Assert.Same(large, settings.sfxOnLabel.font);
+
+		Click(settings, "Support");
+		Assert.Equal("support@studio.example: Customer Support", EtceteraAndroid.Emails[EtceteraAndroid.Emails.Count - 1]);
+		Click(settings, "Twitter");
+		Assert.Equal("https://twitter.com/ExampleStudio", Host.LastOpenedURL);
+		Click(settings, "Facebook");
+		Assert.StartsWith("https://www.facebook.com/", Host.LastOpenedURL);
+		Click(settings, "Legal");
+		Assert.True(settings.legalButtons.activeSelf);
+		Assert.False(settings.btnLegal.activeSelf);
+		Click(settings, "Close");
+		Host.Step();
+		Assert.True(settings == null);
 		Assert.Empty(Host.Errors);
 	}
 }
