@@ -247,4 +247,61 @@ public class MenuTests : GameTest
 		Assert.True(settings == null);
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>The store screen before squad setup, with the squad setup panel beside it (inactive; its own
+	/// squad scene, job D1, is not built here, so its Start logs errors once it opens).</summary>
+	static StoreManager Store()
+	{
+		GameObject popup = Host.CreatePrefab("RateAppPopup");
+		popup.AddComponent<RateAppManager>();
+		Host.SetPrefab("HUD/RateAppPopup", popup);
+		new GameObject("HUDCamera").tag = "HUDCamera";
+		StoreManager store = Make<StoreManager>("Store");
+		foreach (string f in new[] { "treasurePanel", "guardiansPanel", "weaponsPanel", "boostsPanel", "specialsPanel" })
+		{
+			Set(store, f, Make<UIPanel>(f, store.gameObject));
+			((UIPanel)store.GetType().GetField(f).GetValue(store)).gameObject.SetActive(false);
+		}
+		store.charPanel = new GameObject("CharacterPanel");
+		GameObject squad = Inactive("SquadSetup");
+		store.squadSetup = squad.AddComponent<SquadSetupManager>();
+		store.squadSetup.nextBtn = new GameObject("Next");
+		store.squadSetup.nextBtn.AddComponent<BoxCollider>();
+		store.squadSetup.goldText = Make<UILabel>("Gold", squad);
+		store.squadSetup.orbText = Make<UILabel>("Orbs", squad);
+		store.squadSetup.timeGemText = Make<UILabel>("Gems", squad);
+		return store;
+	}
+
+	[Fact]
+	public void RatePromptShowsOnceBeforeLevelOneThreeAndRemembersTheAnswer()
+	{
+		GameManager.Instance.ToString();
+		Mission().levelToLoad = "Level 1-3";
+		Click(Store(), "Next");
+		RateAppManager prompt = (RateAppManager)Object.FindObjectsOfType(typeof(RateAppManager))[0];
+		Assert.Equal(1, PlayerPrefs.GetInt("AskedForReview"));
+		Click(prompt, "Yes");
+		Host.Step();
+		Assert.Equal("market://details?id=com.gamestudio.ntp", Host.LastOpenedURL);
+		Assert.Equal(3, PlayerPrefs.GetInt("AskedForReview"));
+		Assert.Empty(Object.FindObjectsOfType(typeof(RateAppManager)));
+		Assert.True(GameObject.Find("SquadSetup").activeSelf);
+
+		Click(Store(), "Next");
+		Assert.Empty(Object.FindObjectsOfType(typeof(RateAppManager)));
+
+		PlayerPrefs.SetInt("AskedForReview", 0);
+		Mission().levelToLoad = "Level 1-4";
+		Click(Store(), "Next");
+		Assert.Empty(Object.FindObjectsOfType(typeof(RateAppManager)));
+		Mission().levelToLoad = "Level 1-3";
+		Click(Store(), "Next");
+		prompt = (RateAppManager)Object.FindObjectsOfType(typeof(RateAppManager))[0];
+		Click(prompt, "No");
+		Host.Step();
+		Assert.Equal("info@gamestudio.example: Customer Support", EtceteraAndroid.Emails[EtceteraAndroid.Emails.Count - 1]);
+		Assert.Equal(1, PlayerPrefs.GetInt("AskedForReview"));
+		Assert.Empty(Object.FindObjectsOfType(typeof(RateAppManager)));
+	}
 }
