@@ -304,4 +304,29 @@ public class MenuTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt("AskedForReview"));
 		Assert.Empty(Object.FindObjectsOfType(typeof(RateAppManager)));
 	}
+
+	[Fact]
+	public void NoInternetWarningShowsInTheRaidAndClosesToTheMissionScreen()
+	{
+		GameManager.Instance.ToString();
+		ServerController server = Make<ServerController>("ServerController");
+		server.hasFailedLoading = true;
+		GameObject noInternet = Inactive("NoInternet");
+		NoInternetManager warning = noInternet.AddComponent<NoInternetManager>();
+		GameObject window = Inactive("Window", noInternet);
+		Set(warning, "windowContainer", window);
+		noInternet.SetActive(true);
+		Make<MPManager>("MPManager");
+		Host.Step(5);
+		Assert.False(window.activeSelf);
+		Host.Step(10);
+		Assert.True(window.activeSelf);
+		Assert.False(server.hasFailedLoading);
+
+		Click(warning, "Close");
+		Host.Step();
+		Assert.Equal("LoadingScene", Application.loadedLevelName);
+		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+		Assert.Empty(Host.Errors);
+	}
 }
