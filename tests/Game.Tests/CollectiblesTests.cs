@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
@@ -103,6 +104,87 @@ public class CollectiblesTests : GameTest
 		Assert.True(screen.cutscenePanel.activeSelf);
 		Click(screen, "Close");
 		Assert.False(screen.gameObject.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>The mission's combat manager and followed camera, the squad's progress on MissionController.</summary>
+	static CameraFollow MissionScene()
+	{
+		GameManager.Instance.ToString();
+		Host.LoadScene("Level 1-2");
+		GameObject antimatter = Host.CreatePrefab("Pickup_Antimatter");
+		antimatter.AddComponent<Antimatter>();
+		Host.SetPrefab("Pickups/Pickup_Antimatter", antimatter);
+		GameObject gold = Host.CreatePrefab("Pickup_GoldCoin");
+		gold.AddComponent<GoldCoin>();
+		Host.SetPrefab("Pickups/Pickup_GoldCoin", gold);
+		GameObject boost = Host.CreatePrefab("SpeedBoostAudio");
+		boost.AddComponent<AudioSource>();
+		Host.SetPrefab("Abilities/SpeedBoostAudio", boost);
+		Make<CombatManager>("Combat Manager");
+		new GameObject("ObjManager");
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		CameraFollow follow = cam.AddComponent<CameraFollow>();
+		Host.Step();
+		return follow;
+	}
+
+	/// <summary>A popup prefab as the HUD holds it, found items being shown by Instantiate then UpdateCollectible(id).</summary>
+	static T Popup<T>(string name, Action<T> fill, string id, GameObject parent = null) where T : Component
+	{
+		GameObject prefab = Host.CreatePrefab(name);
+		fill(prefab.AddComponent<T>());
+		GameObject popup = (GameObject)Object.Instantiate(prefab);
+		if (parent != null)
+		{
+			popup.transform.parent = parent.transform;
+		}
+		ItemManager.Instance.AddCollectible(id);
+		popup.SendMessage("UpdateCollectible", id);
+		Host.Step();
+		return popup.GetComponent<T>();
+	}
+
+	[Fact]
+	public void FoundCollectiblesPauseTheMissionShowTheirEntryAndCloseToResume()
+	{
+		CameraFollow camera = MissionScene();
+		MissionController mission = GameObject.Find("MissionController").GetComponent<MissionController>();
+		ChronoFactManager fact = Popup<ChronoFactManager>("ChronoFactPanel", FillFact, "Chrono_1-2");
+		Assert.True(Get<bool>(camera, "m_bPaused"));
+		Assert.Equal("The Midnight Ride", fact.nameTitle.text);
+		Assert.Equal(1, mission.collectedFacts);
+		Assert.Equal(1, PlayerPrefs.GetInt("Chrono_1-2"));
+		Click(fact, "Close");
+		Host.Step();
+		Assert.False(Get<bool>(camera, "m_bPaused"));
+		Assert.True(fact == null);
+
+		NinjaScrollHandler scroll = Popup<NinjaScrollHandler>("NinjaScroll", s => s.scrollText = Make<UILabel>("Text", s.gameObject), "Scroll_1-2", new GameObject("HUD"));
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(Get<bool>(camera, "m_bPaused"));
+		Assert.Equal("The shadow moves where the lantern does not shine.", scroll.scrollText.text);
+		Assert.Equal(1, mission.collectedScrolls);
+		Click(scroll, "Close");
+		Host.Step();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(scroll == null);
+
+		ArtifactHandler artifact = Popup<ArtifactHandler>("ArtifactPanel", a =>
+		{
+			a.nameLabel = Make<UILabel>("Name", a.gameObject);
+			a.levelLabel = Make<UILabel>("Level", a.gameObject);
+			a.artifactHolder = Holder(a.gameObject);
+		}, "Artifact_1-7");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("Musket of the Minutemen", artifact.nameLabel.text);
+		Click(artifact, "Close");
+		Host.Step();
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(Get<bool>(camera, "m_bPaused"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Artifact_1-7"));
 		Assert.Empty(Host.Errors);
 	}
 }
