@@ -416,6 +416,7 @@ public class LevelSelectManager : MonoBehaviour {
 			}
 			else if(missionCon.furthestChapter < 3)
 			{
+				missionCon.currentMission = "Level "+(missionCon.furthestChapter+1)+"-1";
 				LoadChapter(missionCon.furthestChapter+1);	
 			}
 			else
