@@ -79,7 +79,8 @@ public class CharacterPanelManager : SquadPanelManager
 
 	/// <summary>
 	/// Unlock codes are "chapter-mission", as for weapons: the character is available once the
-	/// chosen level or the furthest progress is past it. The first time, it is granted at level 1.
+	/// chosen level or the furthest progress is past it. Only Retro and Blackbeard
+	/// come owned; the others are then bought.
 	/// </summary>
 	public bool CheckLock(int index)
 	{
@@ -98,16 +99,9 @@ public class CharacterPanelManager : SquadPanelManager
 		int currentChapter = System.Convert.ToInt16(compare[0]);
 		int currentMission = System.Convert.ToInt16(compare[1]);
 
-		bool unlocked = currentChapter > unlockChapter || missionCon.furthestChapter > unlockChapter ||
+		return currentChapter > unlockChapter || missionCon.furthestChapter > unlockChapter ||
 			(currentChapter == unlockChapter && currentMission > unlockMission) ||
 			(unlockChapter == missionCon.furthestChapter && unlockMission <= missionCon.furthestMission);
-		if(unlocked && !PlayerPrefs.HasKey(characters[index].itemID))
-		{
-			ItemManager.Instance.SaveItemLevel(characters[index], 1);
-			characters[index].isOwned = true;
-			characters[index].UpdateLevelValues();
-		}
-		return unlocked;
 	}
 
 	/// <summary>

@@ -1,0 +1,214 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// C2-C5: the squad screen's store panels (characters, weapons, abilities, helmets), their
+/// purchase and upgrade windows and the need-more popup they open.
+/// </summary>
+public class SquadStoreTests : GameTest
+{
+	GameObject m_Root;
+	Camera m_Camera;
+	GameObject[] m_Slots = new GameObject[4];
+	SquadSetupManager m_Squad;
+	CharacterPanelManager m_Chars;
+	WeaponPanelManager m_Weapons;
+	PurchaseWindowManager m_Purchase;
+	UpgradeReduxWindowManager m_Upgrade;
+
+	/// <summary>What the inspector holds: every empty widget, GameObject or Transform field of c gets a child of its own.</summary>
+	internal static T Fill<T>(T c) where T : Component
+	{
+		for (System.Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				bool widget = typeof(UIWidget).IsAssignableFrom(f.FieldType);
+				if (f.GetValue(c) != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) ||
+					!(widget || f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform) || f.FieldType == typeof(UIAtlas[])))
+				{
+					continue;
+				}
+				GameObject child = new GameObject(f.Name);
+				child.transform.parent = c.transform;
+				if (f.FieldType == typeof(GameObject))
+				{
+					f.SetValue(c, child);
+				}
+				else if (f.FieldType == typeof(Transform))
+				{
+					f.SetValue(c, child.transform);
+				}
+				else if (widget)
+				{
+					Component w = child.AddComponent(f.FieldType);
+					f.SetValue(c, w);
+					if (w is UILabel)
+					{
+						((UILabel)w).font = child.AddComponent<UIFont>();
+					}
+				}
+				else
+				{
+					f.SetValue(c, new UIAtlas[] { child.AddComponent<UIAtlas>(), child.AddComponent<UIAtlas>(), child.AddComponent<UIAtlas>() });
+				}
+			}
+		}
+		return c;
+	}
+
+	internal static GameObject Child(string name, GameObject parent, Vector3 position = default(Vector3))
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = position;
+		return go;
+	}
+
+	/// <summary>A prefab under Resources/path: a guardian with its animation and weapon slot.</summary>
+	internal static void Guardian(string path)
+	{
+		GameObject p = Host.CreatePrefab(path);
+		p.AddComponent<Animation>();
+		GameObject slot = Host.CreatePrefab("WeaponSlot");
+		slot.tag = "WeaponSlot";
+		slot.transform.parent = p.transform;
+		Host.SetPrefab(path, p);
+	}
+
+	/// <summary>The NeedMorePanel prefab the windows spawn under the HUD camera.</summary>
+	internal static void NeedMorePrefab()
+	{
+		GameObject p = Host.CreatePrefab("NeedMorePanel");
+		Host.CreatePrefab("Anchor").AddComponent<UIAnchor>().transform.parent = p.transform;
+		NeedMoreManager m = p.AddComponent<NeedMoreManager>();
+		Fill(m).popupDarkener = Host.CreatePrefab("Darkener").AddComponent<BoxCollider>();
+		m.header.text = "Not Enough ?Currency";
+		m.missingLabel.text = "Buy the Missing \n ?Amount \n?Currency";
+		Host.SetPrefab("HUD/NeedMorePanel", p);
+	}
+
+	/// <summary>A store tile of panel at a screen spot: its buy button, drag copy and labels.</summary>
+	internal static SquadItemManager Tile(string name, GameObject panel, string itemType, Vector3 position)
+	{
+		GameObject go = Child(name, panel, position);
+		go.AddComponent<BoxCollider>().size = new Vector3(40, 40, 1);
+		GameObject buy = Child("Buy_soft", go, new Vector3(0, -100, 0));
+		buy.AddComponent<BoxCollider>();
+		Child("Background", buy).AddComponent<UISprite>().spriteName = "btn_buy";
+		Child("Sprite (coin)", buy).AddComponent<UISprite>().spriteName = "coin";
+		SquadItemManager tile = go.AddComponent<SquadItemManager>();
+		tile.buySoft = Child("Cost", buy).AddComponent<UILabel>();
+		tile.charDrag = Child("Drag", go).AddComponent<UISprite>().transform;
+		tile.squadPanelMan = panel;
+		tile.itemType = itemType;
+		return Fill(tile);
+	}
+
+	/// <summary>The squad screen as the scene holds it, asleep until Wake.</summary>
+	void BuildSquadScreen(string level)
+	{
+		m_Root = Inactive("UI Root (2D)");
+		GameObject cam = Child("Camera", m_Root);
+		cam.tag = "HUDCamera";
+		m_Camera = cam.AddComponent<Camera>();
+		Host.SetProjection(m_Camera, true, 320);
+		cam.AddComponent<UICamera>();
+		Child("DragLabel", m_Root);
+		Child("CharacterStorage", m_Root);
+		Child("WeaponStorage", m_Root);
+		GameObject darkener = Child("PopupDarkener", m_Root);
+		for (int i = 0; i < 4; i++)
+		{
+			m_Slots[i] = Child("CharacterSlot_" + i, m_Root, new Vector3(-300 + 150 * i, 200, 10));
+			m_Slots[i].AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+			Child("Spotlight", m_Slots[i]).AddComponent<Light>();
+			Child("MO_SquadSetupPlatformLightV02", Child("platform_" + i, m_Root));
+		}
+		GameObject squad = Child("SquadPanel", m_Root);
+		m_Squad = Fill(squad.AddComponent<SquadSetupManager>());
+		m_Squad.charSlots = m_Slots;
+
+		GameObject chars = Child("CharactersPanel", squad);
+		m_Chars = chars.AddComponent<CharacterPanelManager>();
+		m_Chars.popupDarkener = darkener;
+		m_Chars.storeItems = new SquadItemManager[] { Tile("CharacterStoreItem_0", chars, "Characters", new Vector3(-300, -100, 10)), Tile("CharacterStoreItem_1", chars, "Characters", new Vector3(-100, -100, 10)), Tile("CharacterStoreItem_2", chars, "Characters", new Vector3(100, -100, 10)) };
+		m_Squad.charPanel = m_Chars;
+
+		GameObject weapons = Child("WeaponsPanel", squad);
+		m_Weapons = weapons.AddComponent<WeaponPanelManager>();
+		m_Weapons.popupDarkener = darkener;
+		m_Weapons.storeItems = new SquadItemManager[0];
+
+		m_Purchase = Fill(Child("PurchaseWindow", m_Root).AddComponent<PurchaseWindowManager>());
+		m_Purchase.popupDarkener = darkener;
+		m_Upgrade = Fill(Child("UpgradeRedux", m_Root).AddComponent<UpgradeReduxWindowManager>());
+		m_Upgrade.popupDarkener = darkener;
+
+		Guardian("Characters/Retro");
+		Guardian("Characters/GeorgeWashington");
+		NeedMorePrefab();
+		GameManager.Instance.m_MissionController.GetComponent<MissionController>().levelToLoad = level;
+	}
+
+	void Wake()
+	{
+		m_Root.SetActive(true);
+		Host.Step(2);
+	}
+
+	/// <summary>Presses at a world spot, moves the finger (and the dragged copy, as NGUI's drag does) to another, releases.</summary>
+	void Drag(Transform dragged, Vector3 from, Vector3 to)
+	{
+		Host.SetMouse(new Vector3(480 + from.x, 320 + from.y, 0), true);
+		Host.Step();
+		Host.SetMouse(new Vector3(480 + to.x, 320 + to.y, 0), true);
+		Host.Step();
+		dragged.position = to;
+		Host.SetMouse(new Vector3(480 + to.x, 320 + to.y, 0), false);
+		Host.Step();
+	}
+
+	[Fact]
+	public void CharacterIsBoughtForGoldUpgradedAndDraggedIntoASquadSlot()
+	{
+		ItemManager.Instance.AddGold(3000);
+		BuildSquadScreen("Level 1-4");
+		Wake();
+		Assert.Empty(Host.Errors);
+		SquadItemManager george = m_Chars.storeItems[2];
+		Assert.Equal("2500", george.buySoft.text);
+		Assert.Equal("BUY NOW!", george.itemStatusLabel.text);
+
+		Click(george, "Buy_soft");
+		Assert.Equal("George Washington", m_Purchase.nameLabel.text);
+		Click(m_Purchase, "Purchase");
+		Assert.Equal(500, ItemManager.Instance.GetGold());
+		Assert.Equal(1, PlayerPrefs.GetInt("TG003"));
+		Assert.Equal("500", m_Squad.goldText.text);
+		Assert.Equal("UPGRADE", george.itemStatusLabel.text);
+
+		// Level 2 costs 2000: short by 1500, the need-more popup opens and nothing is spent.
+		Click(george, "Buy_soft");
+		Click(m_Upgrade, "Purchase");
+		Assert.Equal(500, ItemManager.Instance.GetGold());
+		NeedMoreManager needMore = GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>();
+		Assert.Equal("Buy the Missing \n 1500 \nGold", needMore.missingLabel.text);
+		Click(needMore, "Close");
+		Host.Step();
+
+		ItemManager.Instance.AddGold(2000);
+		Click(george, "Buy_soft");
+		Click(m_Upgrade, "Purchase");
+		Assert.Equal(500, ItemManager.Instance.GetGold());
+		Assert.Equal(2, PlayerPrefs.GetInt("TG003"));
+		Assert.Equal("L2", george.levelLabel.text);
+
+		Drag(george.charDrag, george.transform.position, m_Slots[1].transform.position);
+		Assert.Equal(2, m_Chars.equippedIndex[1]);
+		Assert.NotNull(m_Slots[1].transform.Find("GeorgeWashington"));
+		Assert.Equal(0, m_Chars.equippedIndex[0]);
+		Assert.Empty(Host.Errors);
+	}
+}
