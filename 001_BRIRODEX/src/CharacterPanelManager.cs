@@ -268,11 +268,11 @@ public class CharacterPanelManager : SquadPanelManager
 		WeaponPanelManager weaponsPanel = panel.GetComponent<WeaponPanelManager>();
 		if(weaponsPanel.equippedIndex[slot] >= 0)
 			return;
-		int weaponIndex = weaponsPanel.GetIndexByName(defaultWeapon);
+		int weaponIndex = weaponsPanel.weapons.FindIndex(w => w.prefabName == defaultWeapon);
 		if(weaponIndex < 0 || !weaponsPanel.weapons[weaponIndex].isOwned || weaponsPanel.weapons[weaponIndex].isEquipped)
 		{
-			string prefab = weaponsPanel.GetNextAvailableWeapon();
-			weaponIndex = weaponsPanel.weapons.FindIndex(w => w.prefabName == prefab);
+			defaultWeapon = weaponsPanel.GetNextAvailableWeapon();
+			weaponIndex = weaponsPanel.weapons.FindIndex(w => w.prefabName == defaultWeapon);
 		}
 		if(weaponIndex >= 0)
 			weaponsPanel.EquipItem(weaponIndex, characterSlot);

@@ -139,7 +139,11 @@ public class SquadStoreTests : GameTest
 		GameObject weapons = Child("WeaponsPanel", squad);
 		m_Weapons = weapons.AddComponent<WeaponPanelManager>();
 		m_Weapons.popupDarkener = darkener;
-		m_Weapons.storeItems = new SquadItemManager[0];
+		m_Weapons.storeItems = new SquadItemManager[4];
+		for (int i = 0; i < 4; i++)
+		{
+			m_Weapons.storeItems[i] = Tile("WeaponStoreItem_" + i, weapons, "Weapons", new Vector3(-300 + 150 * i, -250, 10));
+		}
 
 		m_Purchase = Fill(Child("PurchaseWindow", m_Root).AddComponent<PurchaseWindowManager>());
 		m_Purchase.popupDarkener = darkener;
@@ -209,6 +213,55 @@ public class SquadStoreTests : GameTest
 		Assert.Equal(2, m_Chars.equippedIndex[1]);
 		Assert.NotNull(m_Slots[1].transform.Find("GeorgeWashington"));
 		Assert.Equal(0, m_Chars.equippedIndex[0]);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void WeaponsAreBoughtUpgradedEquippedSortedAndPagedAndStayLockedUntilTheirMission()
+	{
+		ItemManager.Instance.AddDarkMatter(2300);
+		BuildSquadScreen("Level 1-4");
+		Wake();
+		SquadItemManager[] tiles = m_Weapons.storeItems;
+		Assert.True(m_Weapons.weapons[0].isOwned);
+		Assert.Equal("BUY NOW!", tiles[2].itemStatusLabel.text);
+		Assert.Equal("LOCKED", tiles[3].itemStatusLabel.text);
+
+		Click(tiles[2], "Buy_soft");
+		Click(m_Purchase, "Purchase");
+		Click(tiles[2], "Buy_soft");
+		Click(m_Upgrade, "Purchase");
+		Assert.Equal(0, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(2, PlayerPrefs.GetInt("W003"));
+		Assert.Equal(40f, m_Weapons.weapons[2].damage);
+
+		Drag(tiles[2].charDrag, tiles[2].transform.position, m_Slots[0].transform.position);
+		Assert.True(m_Weapons.weapons[2].isEquipped);
+		Assert.Equal("Shotgun", m_Slots[0].transform.Find("Retro/WeaponSlot").GetChild(0).name);
+
+		// Paging sorts the equipped shotgun first; pages of four stop at the last weapon.
+		Click(m_Weapons, "Next");
+		Click(m_Weapons, "Next");
+		Click(m_Weapons, "Next");
+		Assert.Equal("Shotgun", m_Weapons.weapons[0].itemName);
+		Assert.Equal(0, m_Weapons.equippedIndex[0]);
+		Assert.Equal("Dragon", tiles[0].nameLabel.text);
+		Assert.False(tiles[1].gameObject.activeSelf);
+
+		// Dragon Fire is bought with time gems, the other weapons with dark matter.
+		Click(tiles[0], "Buy_soft");
+		Click(m_Purchase, "Purchase");
+		Assert.Equal(25, ItemManager.Instance.GetTimeGems());
+		Assert.True(PlayerPrefs.HasKey("W009"));
+
+		Click(m_Weapons, "Back");
+		Click(m_Weapons, "Back");
+		Assert.Equal("Machine", tiles[3].nameLabel.text);
+		Assert.Equal("LOCKED", tiles[3].itemStatusLabel.text);
+		GameManager.Instance.m_MissionController.GetComponent<MissionController>().levelToLoad = "Level 1-5";
+		m_Weapons.SetUpdateItems(true);
+		Host.Step();
+		Assert.Equal("BUY NOW!", tiles[3].itemStatusLabel.text);
 		Assert.Empty(Host.Errors);
 	}
 }
