@@ -71,6 +71,7 @@ public class SquadStoreTests : GameTest
 	{
 		GameObject p = Host.CreatePrefab(path);
 		p.AddComponent<Animation>();
+		p.tag = path.EndsWith("Retro") ? "Player" : "Companions";
 		GameObject slot = Host.CreatePrefab("WeaponSlot");
 		slot.tag = "WeaponSlot";
 		slot.transform.parent = p.transform;
@@ -262,6 +263,55 @@ public class SquadStoreTests : GameTest
 		m_Weapons.SetUpdateItems(true);
 		Host.Step();
 		Assert.Equal("BUY NOW!", tiles[3].itemStatusLabel.text);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void AbilityIsUpgradedForGoldOnceItsGuardianHasTheLevel()
+	{
+		BuildSquadScreen("Level 1-4");
+		SquadSetupAbilityManager abilities = Fill(Child("AbilitiesPanel", m_Squad.gameObject).AddComponent<SquadSetupAbilityManager>());
+		abilities.squadSetup = m_Squad;
+		abilities.abilitySlots = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject slot = abilities.abilitySlots[i] = Child("AbilitySlot_" + i, abilities.gameObject);
+			Child("costBackground", Child("Buy_soft-" + i, slot)).AddComponent<UISprite>();
+			Child("LevelLabel", slot).AddComponent<UILabel>();
+			Child("NameLabel", slot).AddComponent<UILabel>();
+			Child("CharSprite", slot).AddComponent<UISprite>();
+			Child("Lock", slot);
+		}
+		UpgradeWindowManager window = Fill(Child("UpgradeWindow", m_Root).AddComponent<UpgradeWindowManager>());
+		m_Squad.abilityPanel = abilities.transform;
+		Wake();
+		MissionController mc = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
+		CharacterItem retro = ItemManager.Instance.GetCharacterByName("Retro");
+		mc.characters.Add(retro);
+		mc.abilityNames.Add(retro.abilityName);
+		m_Squad.abilityPanel.SendMessage("UpdateAbilities", m_Slots);
+		Assert.Equal("L1", abilities.abilitySlots[0].transform.Find("LevelLabel").GetComponent<UILabel>().text);
+		Assert.False(abilities.abilitySlots[1].activeSelf);
+
+		// Chrono Blast level 2 needs Retro at level 3.
+		Click(abilities, "Buy_soft-0");
+		Assert.True(abilities.cantUpgrade.activeSelf);
+		Assert.Equal("Upgrade Retro to level 3 to upgrade Chrono Blast", abilities.upgradeCharLabel.text);
+
+		ItemManager.Instance.SaveItemLevel(retro, 3);
+		ItemManager.Instance.AddGold(2500);
+		m_Squad.abilityPanel.SendMessage("UpdateAbilities", m_Slots);
+		Click(abilities, "Buy_soft-0");
+		Assert.Equal("2000", window.costLabel.text);
+		Click(window, "Purchase");
+		Assert.Equal(500, ItemManager.Instance.GetGold());
+		Assert.Equal("TG101_2", PlayerPrefs.GetString("Chrono Blast"));
+		Assert.Equal("L2", abilities.abilitySlots[0].transform.Find("LevelLabel").GetComponent<UILabel>().text);
+		Assert.Equal("500", m_Squad.goldText.text);
+
+		// Level 3 costs 4000 and Retro must reach level 5 first.
+		Click(abilities, "Buy_soft-0");
+		Assert.Equal("Upgrade Retro to level 5 to upgrade Chrono Blast", abilities.upgradeCharLabel.text);
 		Assert.Empty(Host.Errors);
 	}
 }
