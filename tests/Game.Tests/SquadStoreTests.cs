@@ -314,4 +314,50 @@ public class SquadStoreTests : GameTest
 		Assert.Equal("Upgrade Retro to level 5 to upgrade Chrono Blast", abilities.upgradeCharLabel.text);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void HelmetIsBoughtWithTimeGemsEquippedByDragAndRemoved()
+	{
+		BuildSquadScreen("Level 1-4");
+		GameObject ninja = Child("NinjaSlot_0", m_Root, new Vector3(300, 0, 10));
+		ninja.AddComponent<BoxCollider>().size = new Vector3(60, 60, 1);
+		Child("Spotlight", ninja).AddComponent<Light>();
+		Child("HeadSlot", Child("Ninja", ninja)).tag = "HeadSlot";
+		GameObject panel = Child("CustomizePanel", m_Squad.gameObject);
+		CustomizePanelManager custom = panel.AddComponent<CustomizePanelManager>();
+		custom.popupDarkener = m_Chars.popupDarkener;
+		custom.storeItems = new SquadItemManager[4];
+		for (int i = 0; i < 4; i++)
+		{
+			custom.storeItems[i] = Tile("CustomStoreItem_" + i, panel, "Customizables", new Vector3(-300 + 150 * i, 100, 10));
+			custom.storeItems[i].removeBtn = Child("Remove", custom.storeItems[i].gameObject);
+		}
+		Wake();
+		SquadItemManager visor = custom.storeItems[3];
+		Assert.Equal("BUY NOW!", visor.itemStatusLabel.text);
+
+		Click(visor, "Buy_soft");
+		Assert.Equal("30", m_Purchase.costLabel.text);
+		Assert.Equal("timeGem", m_Purchase.currencySprite.spriteName);
+		Click(m_Purchase, "Purchase");
+		Assert.Equal(20, ItemManager.Instance.GetTimeGems());
+		Assert.Equal(1, PlayerPrefs.GetInt("H004"));
+		Assert.Equal("\nOwned", visor.itemStatusLabel.text);
+
+		Drag(visor.charDrag, visor.transform.position, ninja.transform.position);
+		Assert.Equal("SpaceVisor", ninja.transform.Find("Ninja/HeadSlot").GetChild(0).name);
+		Assert.True(visor.removeBtn.activeSelf);
+
+		Click(visor, "Remove");
+		Assert.Equal(0, ninja.transform.Find("Ninja/HeadSlot").childCount);
+		Assert.Equal(-1, custom.equippedIndex[0]);
+		Assert.False(visor.removeBtn.activeSelf);
+
+		// Not enough time gems for the hat: nothing is bought.
+		Click(custom.storeItems[0], "Buy_soft");
+		Click(m_Purchase, "Purchase");
+		Assert.Equal(20, ItemManager.Instance.GetTimeGems());
+		Assert.False(PlayerPrefs.HasKey("H001"));
+		Assert.Empty(Host.Errors);
+	}
 }
