@@ -30,7 +30,7 @@ public class GuardiansStore : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Returns the name of the weapon whose prefabName equals the defaultWeapon of character entry
+	/// Returns the name of the weapon whose prefabName equals the defaultWeapon of guardian
 	/// index, or an empty string when no weapon matches.
 	/// </summary>
 	public string GetDefaultWeapon(int index)
@@ -45,7 +45,7 @@ public class GuardiansStore : MonoBehaviour
 			
 		foreach(XmlNode weapon in weaponsList)
 		{
-			if(weapon.SelectSingleNode("prefabName").InnerText == charactersList[index].SelectSingleNode("defaultWeapon").InnerText)
+			if(weapon.SelectSingleNode("prefabName").InnerText == guardians[index].defaultWeapon)
 			{
 				return weapon.SelectSingleNode("name").InnerText;
 			

@@ -85,6 +85,9 @@ public class GuardiansStoreItem : MonoBehaviour
 	{
 		switch(name)
 		{
+			case "Buy":
+				purchasePanel.UpdateWindow(nameLabel.text, charSprite.spriteName, costLabel.text, gameObject, "coin");
+				break;
 			case "Select":
 				
 				SelectItem();

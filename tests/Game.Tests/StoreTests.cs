@@ -1,0 +1,113 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// C6-C11: the main store's sections (guardians, specials, treasures), its purchase window, the
+/// need-more popup, the navigation and the offer popups of a mission.
+/// </summary>
+public class StoreTests : GameTest
+{
+	GameObject m_Root;
+	StoreManager m_Store;
+	MainStorePurchaseWindow m_Window;
+
+	static GameObject Child(string name, GameObject parent)
+	{
+		return SquadStoreTests.Child(name, parent);
+	}
+
+	/// <summary>A store section: a panel under the store, closed until its button opens it.</summary>
+	GameObject Section(string name)
+	{
+		GameObject go = Child(name, m_Store.gameObject);
+		go.AddComponent<UIPanel>();
+		go.SetActive(false);
+		return go;
+	}
+
+	/// <summary>The store scene as it holds its sections and the shared purchase window, asleep until Wake.</summary>
+	void BuildStore(string level)
+	{
+		GameManager.Instance.m_MissionController.GetComponent<MissionController>().levelToLoad = level;
+		m_Root = Inactive("UI Root (2D)");
+		m_Root.AddComponent<UIRoot>();
+		GameObject cam = Child("Camera", m_Root);
+		cam.tag = "HUDCamera";
+		cam.AddComponent<Camera>();
+		SquadStoreTests.NeedMorePrefab();
+		GameObject store = Child("StorePanel", m_Root);
+		store.tag = "Store";
+		m_Store = SquadStoreTests.Fill(store.AddComponent<StoreManager>());
+		m_Store.guardiansPanel = Section("GuardiansPanel").GetComponent<UIPanel>();
+		m_Store.treasurePanel = Section("TreasurePanel").GetComponent<UIPanel>();
+		m_Store.boostsPanel = Section("BoostsPanel").GetComponent<UIPanel>();
+		m_Store.specialsPanel = Section("SpecialsPanel").GetComponent<UIPanel>();
+		m_Store.weaponsPanel = Section("WeaponsPanel").GetComponent<UIPanel>();
+
+		m_Window = SquadStoreTests.Fill(Child("MainStorePurchaseWindow", m_Root).AddComponent<MainStorePurchaseWindow>());
+		foreach (GameObject con in new GameObject[] { m_Window.itemCon, m_Window.treasureCon })
+		{
+			Child("itemSprite", con).AddComponent<UISprite>();
+			Child("itemNameLabel", con).AddComponent<UILabel>();
+			Child("itemAmountLabel", con).AddComponent<UILabel>();
+			GameObject purchase = Child("Purchase", con);
+			Child("Cost", purchase).AddComponent<UILabel>();
+			Child("timeGem", purchase);
+			con.SetActive(false);
+		}
+		SquadStoreTests.Fill(Child("MainStoreUpgradeWindow", m_Root).AddComponent<UpgradeWindowManager>());
+	}
+
+	void Wake()
+	{
+		m_Root.SetActive(true);
+		Host.Step(2);
+	}
+
+	[Fact]
+	public void GuardianIsBoughtThroughThePurchaseWindowsBalanceCheck()
+	{
+		BuildStore("Level 1-4");
+		GameObject panel = m_Store.guardiansPanel.gameObject;
+		GuardiansStore guardians = SquadStoreTests.Fill(panel.AddComponent<GuardiansStore>());
+		guardians.panel = Child("Scroll", panel).AddComponent<UIDraggablePanel>();
+		GameObject grid = Child("Grid", panel);
+		for (int i = 0; i < 7; i++)
+		{
+			GameObject go = Child("Item_" + i, grid);
+			Child("Buy", go).AddComponent<BoxCollider>();
+			GuardiansStoreItem item = go.AddComponent<GuardiansStoreItem>();
+			item.guardianPanel = guardians;
+			SquadStoreTests.Fill(item);
+			item.ownedSprite.gameObject.SetActive(false);
+			item.lockedSprite.gameObject.SetActive(false);
+			item.selectBG.gameObject.SetActive(false);
+		}
+		ItemManager.Instance.AddGold(1000);
+		Wake();
+		Click(m_Store, "TimeGuardians");
+		Host.Step();
+		GuardiansStoreItem george = guardians.itemHandlers[2];
+		Assert.Equal("2500", george.costLabel.text);
+		Assert.True(guardians.itemHandlers[3].lockedSprite.gameObject.activeSelf);
+		Assert.False(guardians.itemHandlers[3].transform.Find("Buy").collider.enabled);
+		Assert.True(guardians.itemHandlers[0].ownedSprite.gameObject.activeSelf);
+
+		Click(george, "Buy");
+		Click(m_Window, "Purchase");
+		Assert.False(PlayerPrefs.HasKey("George Washington"));
+		NeedMoreManager needMore = GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>();
+		Assert.Equal("Buy the Missing \n 1500 \nGold", needMore.missingLabel.text);
+		Click(needMore, "Close");
+		Host.Step();
+
+		ItemManager.Instance.AddGold(2000);
+		Click(george, "Buy");
+		Click(m_Window, "Purchase");
+		Assert.Equal(1, PlayerPrefs.GetInt("George Washington"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Laser Rifle"));
+		Assert.True(george.ownedSprite.gameObject.activeSelf);
+		Assert.False(george.transform.Find("Buy").gameObject.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
+}
