@@ -110,4 +110,49 @@ public class StoreTests : GameTest
 		Assert.False(george.transform.Find("Buy").gameObject.activeSelf);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void MagnetAndRemoveAdsAreBoughtForTimeGemsAndTheirFlagsSaved()
+	{
+		BuildStore("Level 1-4");
+		GameObject panel = m_Store.specialsPanel.gameObject;
+		SpecialsStore specials = SquadStoreTests.Fill(panel.AddComponent<SpecialsStore>());
+		for (int i = 0; i < 2; i++)
+		{
+			SpecialsStoreItem item = Child("Item_" + i, panel).AddComponent<SpecialsStoreItem>();
+			item.specialsPanel = specials;
+			item.costLabel = Child("Cost", Child("Buy", item.gameObject)).AddComponent<UILabel>();
+			SquadStoreTests.Fill(item).ownedGO.SetActive(false);
+		}
+		ItemManager.Instance.AddTimeGems(300);
+		Wake();
+		Click(m_Store, "Specials");
+		Host.Step();
+		SpecialsStoreItem magnet = specials.itemHandlers[0];
+		SpecialsStoreItem noAds = specials.itemHandlers[1];
+		Assert.Equal("Remove Ads", noAds.nameLabel.text);
+
+		Click(magnet, "Buy");
+		Click(m_Window, "Purchase");
+		Assert.Equal(1, PlayerPrefs.GetInt("Magnet"));
+		Assert.Equal(150, ItemManager.Instance.GetTimeGems());
+		Assert.Equal("150", m_Store.tgLabel.text);
+		Assert.True(magnet.ownedGO.activeSelf);
+
+		// 150 gems are short of 200: the need-more popup can only send the player to the shop.
+		Click(noAds, "Buy");
+		Click(m_Window, "Purchase");
+		Assert.False(PlayerPrefs.HasKey("BoughtNoAds"));
+		Assert.Equal("Enter Shop", GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>().costLabel.text);
+		Click(GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>(), "Close");
+		Host.Step();
+
+		ItemManager.Instance.AddTimeGems(50);
+		Click(noAds, "Buy");
+		Click(m_Window, "Purchase");
+		Assert.Equal(1, PlayerPrefs.GetInt("BoughtNoAds"));
+		Assert.Equal(0, ItemManager.Instance.GetTimeGems());
+		Assert.True(noAds.ownedGO.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
 }
