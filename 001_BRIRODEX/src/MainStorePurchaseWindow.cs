@@ -77,7 +77,7 @@ public class MainStorePurchaseWindow : MonoBehaviour
 				SpawnNeedMore();
 				needMore.SendMessage("SetPurchasePanel",this.gameObject);		
 				needMore.SendMessage("SetCurrency","Time Gems");
-				needMore.SendMessage("SetItemsCost",itemCost);
+				needMore.SendMessage("SetItemsCost",(int)itemCost);
 				
 				needMore.SendMessage("UpdateWindow");
 
@@ -129,7 +129,7 @@ public class MainStorePurchaseWindow : MonoBehaviour
 				SpawnNeedMore();
 				needMore.SendMessage("SetPurchasePanel",this.gameObject);		
 				needMore.SendMessage("SetCurrency",currencyType);
-				needMore.SendMessage("SetItemsCost",itemCost);
+				needMore.SendMessage("SetItemsCost",(int)itemCost);
 				needMore.SendMessage("UpdateWindow");
 				
 			}

@@ -155,4 +155,58 @@ public class StoreTests : GameTest
 		Assert.True(noAds.ownedGO.activeSelf);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void TimeGemPacksArePaidOnlyThroughTheAppStoreAndOtherPacksForTimeGems()
+	{
+		BuildStore("Level 1-4");
+		Child("ServerController", m_Root).AddComponent<IAPManager>();
+		GameObject panel = m_Store.treasurePanel.gameObject;
+		SquadStoreTests.Fill(panel.AddComponent<TreasuresStore>());
+		Child("Scroll", panel).AddComponent<UIDraggablePanel>();
+		for (int i = 0; i < 12; i++)
+		{
+			SquadStoreTests.Fill(Child(i > 0 && i < 5 ? "Item_0" + i : "Item_" + i, panel).AddComponent<TreasureStoreItem>());
+		}
+		Wake();
+		Click(m_Store, "Treasures");
+		Host.Step();
+		TreasureStoreItem[] items = panel.GetComponent<TreasuresStore>().itemHandlers;
+		Assert.Equal("600 Time Gems", items[1].amountLabel.text);
+
+		// The app store answers unpaid: no gems.
+		Click(items[1], "Buy");
+		Assert.Equal(50, ItemManager.Instance.GetTimeGems());
+
+		// 170 gems for the Galaxy Pack are more than the 50 held.
+		Click(items[8], "Buy");
+		Click(m_Window, "Purchase");
+		Assert.Equal(0, ItemManager.Instance.GetDarkMatter());
+		NeedMoreManager needMore = GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>();
+		Assert.Equal("Enter Shop", needMore.costLabel.text);
+		Click(needMore, "Close");
+		Host.Step();
+
+		AppStore.AnswerPaid(true);
+		try
+		{
+			Click(items[1], "Buy");
+		}
+		finally
+		{
+			AppStore.AnswerPaid(false);
+		}
+		Assert.Equal(650, ItemManager.Instance.GetTimeGems());
+		Assert.Equal("650", m_Store.tgLabel.text);
+
+		Click(items[5], "Buy");
+		Click(m_Window, "Purchase");
+		Click(items[11], "Buy");
+		Click(m_Window, "Purchase");
+		Assert.Equal(1000, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(1000, ItemManager.Instance.GetGold());
+		Assert.Equal(630, PlayerPrefs.GetInt("InvTimeGem"));
+		Assert.Equal("1000", m_Store.goldLabel.text);
+		Assert.Empty(Host.Errors);
+	}
 }
