@@ -360,4 +360,47 @@ public class SquadStoreTests : GameTest
 		Assert.False(PlayerPrefs.HasKey("H001"));
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void NeedMorePopupBuysTheShortfallWithTimeGemsOrClosesLeavingAllUnchanged()
+	{
+		ItemManager.Instance.AddGold(1000);
+		BuildSquadScreen("Level 1-4");
+		Wake();
+		SquadItemManager george = m_Chars.storeItems[2];
+		Click(george, "Buy_soft");
+		Click(m_Purchase, "Purchase");
+		NeedMoreManager needMore = GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>();
+		Assert.Equal("Not Enough Gold", needMore.header.text);
+		Assert.Equal("14", needMore.costLabel.text);
+		Click(needMore, "Close");
+		Host.Step();
+		Assert.Null(GameObject.Find("NeedMorePanel"));
+		Assert.Equal(1000, ItemManager.Instance.GetGold());
+		Assert.Equal(50, ItemManager.Instance.GetTimeGems());
+		Assert.False(PlayerPrefs.HasKey("TG003"));
+
+		// 1500 gold short costs 14 time gems; the purchase then goes through.
+		Click(george, "Buy_soft");
+		Click(m_Purchase, "Purchase");
+		Click(GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>(), "Buy");
+		Host.Step();
+		Assert.Null(GameObject.Find("NeedMorePanel"));
+		Assert.Equal(0, ItemManager.Instance.GetGold());
+		Assert.Equal(36, ItemManager.Instance.GetTimeGems());
+		Assert.Equal(1, PlayerPrefs.GetInt("TG003"));
+		Assert.Equal("UPGRADE", george.itemStatusLabel.text);
+
+		// Too few time gems for the shortfall: the popup can only send the player to the shop.
+		ItemManager.Instance.SpendTimeGem(30);
+		Click(m_Weapons.storeItems[2], "Buy_soft");
+		Click(m_Purchase, "Purchase");
+		needMore = GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>();
+		Assert.Equal("Buy the Missing \n 1500 \nDark Matter", needMore.missingLabel.text);
+		Click(needMore, "Buy");
+		Assert.Equal("Enter Shop", needMore.costLabel.text);
+		Assert.Equal(0, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(6, ItemManager.Instance.GetTimeGems());
+		Assert.Empty(Host.Errors);
+	}
 }
