@@ -58,6 +58,34 @@ public class StoreTests : GameTest
 		SquadStoreTests.Fill(Child("MainStoreUpgradeWindow", m_Root).AddComponent<UpgradeWindowManager>());
 	}
 
+	SpecialsStore Specials()
+	{
+		GameObject panel = m_Store.specialsPanel.gameObject;
+		SpecialsStore specials = SquadStoreTests.Fill(panel.AddComponent<SpecialsStore>());
+		for (int i = 0; i < 2; i++)
+		{
+			SpecialsStoreItem item = Child("Item_" + i, panel).AddComponent<SpecialsStoreItem>();
+			item.specialsPanel = specials;
+			item.costLabel = Child("Cost", Child("Buy", item.gameObject)).AddComponent<UILabel>();
+			SquadStoreTests.Fill(item).ownedGO.SetActive(false);
+		}
+		return specials;
+	}
+
+	/// <summary>The treasures section with its first twelve packs, and the app store's IAPManager on ServerController.</summary>
+	TreasuresStore Treasures()
+	{
+		Child("ServerController", m_Root).AddComponent<IAPManager>();
+		GameObject panel = m_Store.treasurePanel.gameObject;
+		TreasuresStore treasures = SquadStoreTests.Fill(panel.AddComponent<TreasuresStore>());
+		Child("Scroll", panel).AddComponent<UIDraggablePanel>();
+		for (int i = 0; i < 12; i++)
+		{
+			SquadStoreTests.Fill(Child(i > 0 && i < 5 ? "Item_0" + i : "Item_" + i, panel).AddComponent<TreasureStoreItem>());
+		}
+		return treasures;
+	}
+
 	void Wake()
 	{
 		m_Root.SetActive(true);
@@ -115,15 +143,7 @@ public class StoreTests : GameTest
 	public void MagnetAndRemoveAdsAreBoughtForTimeGemsAndTheirFlagsSaved()
 	{
 		BuildStore("Level 1-4");
-		GameObject panel = m_Store.specialsPanel.gameObject;
-		SpecialsStore specials = SquadStoreTests.Fill(panel.AddComponent<SpecialsStore>());
-		for (int i = 0; i < 2; i++)
-		{
-			SpecialsStoreItem item = Child("Item_" + i, panel).AddComponent<SpecialsStoreItem>();
-			item.specialsPanel = specials;
-			item.costLabel = Child("Cost", Child("Buy", item.gameObject)).AddComponent<UILabel>();
-			SquadStoreTests.Fill(item).ownedGO.SetActive(false);
-		}
+		SpecialsStore specials = Specials();
 		ItemManager.Instance.AddTimeGems(300);
 		Wake();
 		Click(m_Store, "Specials");
@@ -160,14 +180,7 @@ public class StoreTests : GameTest
 	public void TimeGemPacksArePaidOnlyThroughTheAppStoreAndOtherPacksForTimeGems()
 	{
 		BuildStore("Level 1-4");
-		Child("ServerController", m_Root).AddComponent<IAPManager>();
-		GameObject panel = m_Store.treasurePanel.gameObject;
-		SquadStoreTests.Fill(panel.AddComponent<TreasuresStore>());
-		Child("Scroll", panel).AddComponent<UIDraggablePanel>();
-		for (int i = 0; i < 12; i++)
-		{
-			SquadStoreTests.Fill(Child(i > 0 && i < 5 ? "Item_0" + i : "Item_" + i, panel).AddComponent<TreasureStoreItem>());
-		}
+		GameObject panel = Treasures().gameObject;
 		Wake();
 		Click(m_Store, "Treasures");
 		Host.Step();
@@ -207,6 +220,72 @@ public class StoreTests : GameTest
 		Assert.Equal(1000, ItemManager.Instance.GetGold());
 		Assert.Equal(630, PlayerPrefs.GetInt("InvTimeGem"));
 		Assert.Equal("1000", m_Store.goldLabel.text);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void StoreSectionsOpenAndCloseAndBackLeavesForTheMissionScreen()
+	{
+		BuildStore("Level 1-4");
+		SpecialsStore specials = Specials();
+		TreasuresStore treasures = Treasures();
+		Wake();
+		Click(m_Store, "Specials");
+		Assert.True(specials.gameObject.activeSelf);
+		Assert.False(m_Store.mainNav.activeSelf);
+		Click(m_Store, "Next");
+		Assert.False(specials.gameObject.activeSelf);
+		Assert.True(m_Store.mainNav.activeSelf);
+
+		Click(m_Store, "Treasures");
+		Host.Step();
+		Click(treasures, "Back");
+		Assert.False(treasures.gameObject.activeSelf);
+		Assert.True(m_Store.mainNav.activeSelf);
+
+		// The need-more popup's shop button takes the player from a purchase to the treasures.
+		Click(m_Store, "Specials");
+		Host.Step();
+		Click(specials.itemHandlers[0], "Buy");
+		Click(m_Window, "Purchase");
+		Host.Step();
+		Click(GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>(), "Buy");
+		Host.Step();
+		Assert.True(treasures.gameObject.activeSelf);
+		Assert.False(specials.gameObject.activeSelf);
+		Assert.Null(GameObject.Find("NeedMorePanel"));
+		Assert.Equal(-800f, m_Window.transform.localPosition.y);
+
+		Click(treasures, "Close");
+		Click(m_Store, "Back");
+		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+		Assert.True(GameManager.Instance.m_MissionController.GetComponent<MissionController>().goToMissionSelect);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void BattleModeLeavesTheStoreOutOfBattleModeAndSquadShopNextOpensTheSquad()
+	{
+		BuildStore("Level 1-4");
+		GameObject squad = Child("Squad", Child("SquadRoot", m_Root));
+		GameObject charPanel = Child("CharactersPanel", squad);
+		charPanel.transform.localPosition = new Vector3(900, 0, 0);
+		squad.transform.parent.gameObject.SetActive(false);
+		SquadShopManager shop = Child("SquadShop", m_Root).AddComponent<SquadShopManager>();
+		shop.charPanel = charPanel;
+		MissionController mc = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
+		mc.m_bBattleMode = true;
+		Wake();
+		Click(shop, "Next");
+		Host.Step(40);
+		Assert.False(shop.gameObject.activeSelf);
+		Assert.True(charPanel.activeInHierarchy);
+		Assert.Equal(Vector3.zero, charPanel.transform.localPosition);
+
+		Click(m_Store, "Back");
+		Assert.False(mc.m_bBattleMode);
+		Assert.False(mc.goToMissionSelect);
+		Assert.Equal("LoadingScene", Host.PendingLevel);
 		Assert.Empty(Host.Errors);
 	}
 }
