@@ -288,4 +288,60 @@ public class StoreTests : GameTest
 		Assert.Equal("LoadingScene", Host.PendingLevel);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void MissionOfferPopupsAreBoughtForTimeGemsOrOpenTheTreasures()
+	{
+		GameManager.Instance.m_MissionController.GetComponent<MissionController>().levelToLoad = "Level 1-4";
+		GameObject root = Inactive("UI Root (2D)");
+		GameObject cam = Child("Camera", root);
+		cam.tag = "HUDCamera";
+		cam.AddComponent<Camera>();
+		Child("parentAnchor", root);
+		HUDManager hud = Child("HUD", root).AddComponent<HUDManager>();
+		hud.kamcordButton = Child("Background", Child("Kamcord", hud.gameObject)).AddComponent<UISprite>();
+		SquadStoreTests.Fill(hud);
+		hud.goldLabel.text = hud.dmLabel.text = hud.tgLabel.text = "0";
+		GameObject leader = Child("Retro", root);
+		leader.tag = "Player";
+		Player player = leader.AddComponent<Player>();
+		Child("WeaponSlot", leader).tag = "WeaponSlot";
+		GameObject sbd = Host.CreatePrefab("SilentButDeadly");
+		sbd.AddComponent<Weapon>();
+		Host.SetPrefab("Weapons/Mission/SilentButDeadly", sbd);
+		PopupManager[] popups = new PopupManager[4];
+		PopupManager.PopupType[] types = { PopupManager.PopupType.Magnet, PopupManager.PopupType.SilentButtDeadly, PopupManager.PopupType.RemoveAds, PopupManager.PopupType.RemoveAds };
+		for (int i = 0; i < 4; i++)
+		{
+			popups[i] = Child("Popup_" + i, root).AddComponent<PopupManager>();
+			popups[i].m_Type = types[i];
+			popups[i].m_Pointers = new GameObject[0];
+		}
+		root.SetActive(true);
+		Host.Step(2);
+
+		// 50 time gems do not buy the 100-gem magnet: the treasures open instead.
+		Click(popups[0], "Buy");
+		Host.Step();
+		Assert.NotNull(GameObject.Find("TreasuresPanel"));
+		Assert.Equal(50, ItemManager.Instance.GetTimeGems());
+		Assert.False(PlayerPrefs.HasKey("Magnet"));
+		Assert.NotNull(popups[0]);
+
+		ItemManager.Instance.AddTimeGems(550);
+		Click(popups[0], "Buy");
+		Click(popups[1], "Buy");
+		Click(popups[2], "Buy");
+		Click(popups[3], "Close");
+		Host.Step();
+		Assert.Equal(1, PlayerPrefs.GetInt("Magnet"));
+		Assert.Equal(1, PlayerPrefs.GetInt("W008"));
+		Assert.Equal(1, PlayerPrefs.GetInt("BoughtNoAds"));
+		Assert.Equal(150, ItemManager.Instance.GetTimeGems());
+		Assert.Equal("150", hud.tgLabel.text);
+		Assert.Equal("Silent But Deadly", player.weapon.weaponInfo.itemName);
+		Assert.Equal("WeaponSlot", player.weapon.transform.parent.name);
+		Assert.Empty(Object.FindObjectsOfType(typeof(PopupManager)));
+		Assert.Empty(Host.Errors);
+	}
 }
