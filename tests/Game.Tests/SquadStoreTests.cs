@@ -221,12 +221,20 @@ public class SquadStoreTests : GameTest
 	public void WeaponsAreBoughtUpgradedEquippedSortedAndPagedAndStayLockedUntilTheirMission()
 	{
 		ItemManager.Instance.AddDarkMatter(2300);
+		PlayerPrefs.SetInt("W002", 5);
 		BuildSquadScreen("Level 1-4");
 		Wake();
 		SquadItemManager[] tiles = m_Weapons.storeItems;
 		Assert.True(m_Weapons.weapons[0].isOwned);
+		Assert.Equal("Fully\nUpgraded", tiles[1].itemStatusLabel.text);
 		Assert.Equal("BUY NOW!", tiles[2].itemStatusLabel.text);
 		Assert.Equal("LOCKED", tiles[3].itemStatusLabel.text);
+
+		// Taps on the locked machine gun and the fully upgraded pistol open no window.
+		Drag(tiles[3].charDrag, tiles[3].transform.position, tiles[3].transform.position);
+		Drag(tiles[1].charDrag, tiles[1].transform.position, tiles[1].transform.position);
+		Assert.Equal("", m_Purchase.nameLabel.text);
+		Assert.Equal(Vector3.zero, m_Upgrade.transform.localPosition);
 
 		Click(tiles[2], "Buy_soft");
 		Click(m_Purchase, "Purchase");
