@@ -9,7 +9,6 @@ using Xunit;
 public class SquadStoreTests : GameTest
 {
 	GameObject m_Root;
-	Camera m_Camera;
 	GameObject[] m_Slots = new GameObject[4];
 	SquadSetupManager m_Squad;
 	CharacterPanelManager m_Chars;
@@ -113,8 +112,7 @@ public class SquadStoreTests : GameTest
 		m_Root = Inactive("UI Root (2D)");
 		GameObject cam = Child("Camera", m_Root);
 		cam.tag = "HUDCamera";
-		m_Camera = cam.AddComponent<Camera>();
-		Host.SetProjection(m_Camera, true, 320);
+		Host.SetProjection(cam.AddComponent<Camera>(), true, 320);
 		cam.AddComponent<UICamera>();
 		Child("DragLabel", m_Root);
 		Child("CharacterStorage", m_Root);
