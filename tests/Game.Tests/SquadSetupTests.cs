@@ -136,4 +136,63 @@ public class SquadSetupTests : GameTest
 		Assert.Equal("LoadingScene", Application.loadedLevelName);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void SquadSlotIsUnlockedAndBackStepsToTheStore()
+	{
+		SquadSetupManager squad = Scene(2);
+		Assert.True(m_Slots[1].collider.enabled);
+		Assert.False(m_Slots[2].collider.enabled);
+		Assert.False(GameObject.Find("platform_2/MO_SquadSetupPlatformLightV02"));
+		Click(squad, "purchaseSquadSlot_2");
+		Assert.True(m_Slots[2].collider.enabled);
+		Assert.False(squad.purchaseSquadSlots[1].activeSelf);
+		Assert.Equal("activePlatform", GameObject.Find("platform_2").GetComponent<UISprite>().spriteName);
+
+		Click(squad, "Next");
+		Host.Step(40);
+		Click(squad, "Next");
+		Host.Step(40);
+		Click(squad, "Back");
+		Host.Step(40);
+		Assert.True(squad.titleLabels[1].activeSelf);
+		Click(squad, "Back");
+		Host.Step(40);
+		Assert.True(squad.titleLabels[0].activeSelf);
+		Assert.Equal(new Vector3(0, -404, 0), squad.charPanel.transform.localPosition);
+		Click(squad, "Back");
+		Host.Step();
+		Assert.True(m_Store.GetComponent<StoreNav>().opened);
+		Assert.False(squad.gameObject.activeSelf);
+		Assert.Equal("", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void BackOnTheRaidSquadAbandonsTheRaid()
+	{
+		PlayerIOClient.BigDB.ResetAll();
+		ServerController server = Make<ServerController>("ServerController");
+		Host.Step();
+		server.m_Client.BigDB.LoadOrCreate("PlayerLevel", "Rival", delegate(PlayerIOClient.DatabaseObject row)
+		{
+			row.Set("isBeingAttacked", true);
+			row.Save();
+		});
+		server.RaidingKey = "Rival";
+		server.isRaiding = true;
+		SquadSetupManager squad = Scene(1);
+		m_Con.m_bTimeRaid = true;
+
+		Click(squad, "Back");
+		Host.Step();
+		server.m_Client.BigDB.Load("PlayerLevel", "Rival", delegate(PlayerIOClient.DatabaseObject row)
+		{
+			Assert.False(row.GetBool("isBeingAttacked"));
+		});
+		Assert.False(server.isRaiding);
+		Assert.True(server.showAd);
+		Assert.Equal("MP Editor", LoadManager.Instance.ScenetoLoad);
+		Assert.Empty(Host.Errors);
+	}
 }
