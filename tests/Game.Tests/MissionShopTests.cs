@@ -1,0 +1,225 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Unity's part of a mission scene for the HUD's panels: the cameras, the HUD, the squad (walking
+/// left off), the Combat Manager and the pickup and need-more prefabs.
+/// </summary>
+public abstract class HudSceneTest : GameTest
+{
+	protected MissionController m_Con;
+	protected HUDManager m_Hud;
+	protected CombatManager m_Combat;
+	protected GameObject m_HudCamera;
+	protected List<GameObject> m_Squad = new List<GameObject>();
+
+	protected static GameObject Child(string name, GameObject parent)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	protected static T Child<T>(string name, GameObject parent) where T : Component
+	{
+		return Child(name, parent).AddComponent<T>();
+	}
+
+	static GameObject Pool(string name, System.Type kind)
+	{
+		GameObject prefab = Host.CreatePrefab(name);
+		prefab.AddComponent(kind);
+		prefab.AddComponent<Pickup>();
+		return prefab;
+	}
+
+	static GameObject NeedMorePrefab()
+	{
+		GameObject prefab = Host.CreatePrefab("NeedMorePanel");
+		NeedMoreManager needMore = prefab.AddComponent<NeedMoreManager>();
+		needMore.header = Child<UILabel>("Header", prefab);
+		needMore.header.text = "Not Enough ?Currency";
+		needMore.missingLabel = Child<UILabel>("Missing", prefab);
+		needMore.missingLabel.text = "Buy the Missing \n ?Amount \n?Currency";
+		needMore.costLabel = Child<UILabel>("Cost", prefab);
+		needMore.costSprite = Child<UISprite>("CostSprite", prefab);
+		needMore.currencyImage = Child<UISprite>("Currency", prefab);
+		needMore.container = Child("Container", prefab);
+		needMore.popupDarkener = Child<BoxCollider>("Darkener", prefab);
+		return prefab;
+	}
+
+	protected void BuildMission(string level, int squadSize)
+	{
+		Host.LoadScene(level);
+		Host.SetPrefab("Pickups/Pickup_Antimatter", Pool("Pickup_Antimatter", typeof(Antimatter)));
+		Host.SetPrefab("Pickups/Pickup_GoldCoin", Pool("Pickup_GoldCoin", typeof(GoldCoin)));
+		Host.SetPrefab("HUD/NeedMorePanel", NeedMorePrefab());
+		m_Con = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
+		Camera cam = Make<Camera>("Main Camera");
+		cam.tag = "MainCamera";
+		cam.gameObject.AddComponent<CameraFollow>();
+		cam.gameObject.AddComponent<TerrainInput>();
+		m_HudCamera = new GameObject("HUD Camera");
+		m_HudCamera.tag = "HUDCamera";
+		Child("parentAnchor", m_HudCamera);
+		new GameObject("ObjManager");
+
+		GameObject hud = Inactive("HUD", m_HudCamera);
+		m_Hud = hud.AddComponent<HUDManager>();
+		m_Hud.goldLabel = Child<UILabel>("Gold", hud);
+		m_Hud.dmLabel = Child<UILabel>("DarkMatter", hud);
+		m_Hud.tgLabel = Child<UILabel>("TimeGems", hud);
+		m_Hud.goldLabel.text = m_Hud.dmLabel.text = "0";
+		m_Hud.treasures = Child("Treasures", hud);
+		m_Hud.currencyGO = Child("Currency", hud);
+		hud.SetActive(true);
+
+		for (int slot = 0; slot < squadSize; slot++)
+		{
+			GameObject ninja = new GameObject(slot == 0 ? "Ninja" : "Ninja Companion " + slot);
+			ninja.tag = slot == 0 ? "Player" : "Companions";
+			AstarAI ai = ninja.AddComponent<AstarAI>();
+			ai.enabled = false;
+			ai.target = new GameObject("Target " + slot).transform;
+			ninja.AddComponent<Player>().slotID = slot;
+			m_Squad.Add(ninja);
+		}
+		m_Combat = Make<CombatManager>("Combat Manager");
+		Host.Step(2);
+	}
+}
+
+/// <summary>
+/// D2: the in-mission shop.
+/// </summary>
+public class MissionShopTests : HudSceneTest
+{
+	MissionStoreManager m_Store;
+
+	static MissionStorePanelManager List(string name, GameObject store, MissionStoreManager manager, int slots)
+	{
+		MissionStorePanelManager list = Child<MissionStorePanelManager>(name, store);
+		list.storeSlots = new MissionStoreItem[slots];
+		for (int i = 0; i < slots; i++)
+		{
+			MissionStoreItem item = list.storeSlots[i] = Child<MissionStoreItem>("Slot_" + i, list.gameObject);
+			item.shopManager = manager;
+			Child<UISprite>("itemHighlight", item.gameObject);
+			item.imageSprite = Child<UISprite>("Image", item.gameObject);
+			item.itemLabel = Child<UILabel>("Name", item.gameObject);
+			item.costLabel = Child<UILabel>("Cost", item.gameObject);
+			item.quantity = Child<UILabel>("Quantity", item.gameObject);
+			item.usesCircle = Child<UISprite>("Uses", item.gameObject);
+		}
+		return list;
+	}
+
+	/// <summary>The mission with its side-arm bar; the store prefab the HUD's "Store" button opens.</summary>
+	void Scene()
+	{
+		BuildMission("Level 1-2", 1);
+		GameObject bar = Inactive("SideArms", m_HudCamera);
+		Child("Store", bar);
+		SideArmManager sideArms = bar.AddComponent<SideArmManager>();
+		sideArms.container = Child<UIGrid>("Grid", bar).transform;
+		sideArms.sideArmSlots = new AbilityHandler[3];
+		for (int i = 0; i < 3; i++)
+		{
+			sideArms.sideArmSlots[i] = Child<AbilityHandler>("SideArm" + i, sideArms.container.gameObject);
+			Child<UILabel>("Uses", sideArms.sideArmSlots[i].gameObject);
+		}
+		bar.SetActive(true);
+
+		GameObject prefab = Host.CreatePrefab("MissionStorePanel");
+		prefab.AddComponent<UIPanel>();
+		MissionStoreManager store = prefab.AddComponent<MissionStoreManager>();
+		store.weaponsList = List("Weapons", prefab, store, 3);
+		store.powerupsList = List("Powerups", prefab, store, 2);
+		store.totalDMLabel = Child<UILabel>("TotalDM", prefab);
+		store.totalGoldLabel = Child<UILabel>("TotalGold", prefab);
+		store.infoWindow = Child("Info", prefab);
+		store.itemInfoLabel = Child<UILabel>("InfoLabel", prefab);
+		store.mainNav = new GameObject[0];
+		Host.SetPrefab("HUD/MissionStorePanel", prefab);
+		Host.Step();
+
+		Click(m_Hud, "Store");
+		m_Store = GameObject.Find("MissionStorePanel").GetComponent<MissionStoreManager>();
+	}
+
+	[Fact]
+	public void CartIsChargedAndHandedToTheSquad()
+	{
+		ItemManager.Instance.AddDarkMatter(1000);
+		ItemManager.Instance.AddGold(1000);
+		Scene();
+		Assert.Equal(0f, Time.timeScale);
+		Click(m_Store.weaponsList.storeSlots[0], "Purchase");
+		Click(m_Store.weaponsList.storeSlots[0], "Purchase");
+		Click(m_Store.powerupsList.storeSlots[1], "Purchase");
+		Assert.Equal("600", m_Store.totalDMLabel.text);
+		Assert.Equal("800", m_Store.totalGoldLabel.text);
+		Assert.Equal("2", m_Store.weaponsList.storeSlots[0].quantity.text);
+
+		Click(m_Store, "Buy");
+		Object[] packages = Object.FindObjectsOfType(typeof(Pickup));
+		Host.Step();
+		Assert.Equal(400, PlayerPrefs.GetInt("InvDarkMatter"));
+		Assert.Equal(200, PlayerPrefs.GetInt("InvGold"));
+		Assert.Null(GameObject.Find("MissionStorePanel"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal("400", m_Hud.dmLabel.text);
+
+		// The squad leader walks over the two dropped packages.
+		Assert.Equal(2, packages.Length);
+		foreach (Pickup pickup in packages)
+		{
+			if (pickup != null)
+			{
+				m_Squad[0].transform.position = pickup.transform.position;
+				Host.Step();
+			}
+		}
+		Assert.True(Get<bool>(m_Combat, "doubleRewards"));
+		MissionItem grenade = Assert.Single(m_Con.sideArms);
+		Assert.Equal("Grenade", grenade.itemName);
+		AbilityHandler button = GameObject.Find("SideArm0").GetComponent<AbilityHandler>();
+		Assert.Equal("2", button.GetComponentInChildren<UILabel>().text);
+		button.SendMessage("OnClick");
+		Assert.Equal("1", button.GetComponentInChildren<UILabel>().text);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void NotEnoughCurrencyRefusesTheCart()
+	{
+		ItemManager.Instance.AddGold(300);
+		Scene();
+		Click(m_Store, "Buy");
+		Assert.Null(GameObject.Find("NeedMorePanel"));
+
+		Click(m_Store.weaponsList.storeSlots[1], "Purchase");
+		Click(m_Store, "Buy");
+		NeedMoreManager needMore = GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>();
+		Assert.Equal("Not Enough Dark Matter", needMore.header.text);
+		Assert.Equal(300, ItemManager.Instance.GetGold());
+		Assert.Single(m_Store.purchasedItems);
+		Object.Destroy(needMore.gameObject);
+		Host.Step();
+
+		Click(m_Store.weaponsList.storeSlots[1], "Purchase");
+		Click(m_Store, "Back");
+		Host.Step();
+		ItemManager.Instance.AddDarkMatter(1000);
+		Click(m_Hud, "Store");
+		m_Store = GameObject.Find("MissionStorePanel").GetComponent<MissionStoreManager>();
+		Click(m_Store.powerupsList.storeSlots[0], "Purchase");
+		Click(m_Store, "Buy");
+		Assert.Equal("Not Enough Gold", GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>().header.text);
+		Assert.Equal("0", m_Store.weaponsList.storeSlots[1].quantity.text);
+		Assert.Equal(1000, ItemManager.Instance.GetDarkMatter());
+		Assert.Empty(Host.Errors);
+	}
+}
