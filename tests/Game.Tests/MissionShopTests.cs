@@ -50,44 +50,73 @@ public abstract class HudSceneTest : GameTest
 		return prefab;
 	}
 
-	protected void BuildMission(string level, int squadSize)
+	/// <summary>A banner of the HUD: slides in, then fades.</summary>
+	static GameObject PopoutPrefab()
 	{
-		Host.LoadScene(level);
+		GameObject prefab = Host.CreatePrefab("ObjectivePopout");
+		prefab.AddComponent<PopoutUpdater>();
+		Child<UILabel>("ObjectiveType", prefab);
+		Child<UILabel>("ObjectiveText", prefab).font = Child<UIFont>("Font", prefab);
+		Child<UISprite>("missionSprite", prefab);
+		Child("darkBackground", prefab);
+		return prefab;
+	}
+
+	/// <summary>Loads the mission scene: built (with more, the test's own objects) when Unity loads it.</summary>
+	protected void BuildMission(string level, int squadSize, System.Action more = null)
+	{
 		Host.SetPrefab("Pickups/Pickup_Antimatter", Pool("Pickup_Antimatter", typeof(Antimatter)));
 		Host.SetPrefab("Pickups/Pickup_GoldCoin", Pool("Pickup_GoldCoin", typeof(GoldCoin)));
 		Host.SetPrefab("HUD/NeedMorePanel", NeedMorePrefab());
+		Host.SetPrefab("HUD/ObjectivePopout", PopoutPrefab());
 		m_Con = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
-		Camera cam = Make<Camera>("Main Camera");
-		cam.tag = "MainCamera";
-		cam.gameObject.AddComponent<CameraFollow>();
-		cam.gameObject.AddComponent<TerrainInput>();
-		m_HudCamera = new GameObject("HUD Camera");
-		m_HudCamera.tag = "HUDCamera";
-		Child("parentAnchor", m_HudCamera);
-		new GameObject("ObjManager");
-
-		GameObject hud = Inactive("HUD", m_HudCamera);
-		m_Hud = hud.AddComponent<HUDManager>();
-		m_Hud.goldLabel = Child<UILabel>("Gold", hud);
-		m_Hud.dmLabel = Child<UILabel>("DarkMatter", hud);
-		m_Hud.tgLabel = Child<UILabel>("TimeGems", hud);
-		m_Hud.goldLabel.text = m_Hud.dmLabel.text = "0";
-		m_Hud.treasures = Child("Treasures", hud);
-		m_Hud.currencyGO = Child("Currency", hud);
-		hud.SetActive(true);
-
-		for (int slot = 0; slot < squadSize; slot++)
+		Host.SetScene(level, delegate
 		{
-			GameObject ninja = new GameObject(slot == 0 ? "Ninja" : "Ninja Companion " + slot);
-			ninja.tag = slot == 0 ? "Player" : "Companions";
-			AstarAI ai = ninja.AddComponent<AstarAI>();
-			ai.enabled = false;
-			ai.target = new GameObject("Target " + slot).transform;
-			ninja.AddComponent<Player>().slotID = slot;
-			m_Squad.Add(ninja);
-		}
-		m_Combat = Make<CombatManager>("Combat Manager");
-		Host.Step(2);
+			Camera cam = Make<Camera>("Main Camera");
+			cam.tag = "MainCamera";
+			cam.gameObject.AddComponent<CameraFollow>();
+			cam.gameObject.AddComponent<TerrainInput>();
+			m_HudCamera = new GameObject("HUD Camera");
+			m_HudCamera.tag = "HUDCamera";
+			Child("parentAnchor", m_HudCamera);
+			new GameObject("ObjManager");
+			GameObject bars = Child("AbilityPanel", m_HudCamera);
+			for (int slot = 0; slot < 4; slot++)
+			{
+				Child<UIPanel>("Ability" + slot, bars);
+			}
+			GameObject popout = Inactive("ObjectivePopout", m_HudCamera);
+			popout.AddComponent<ObjectivePopoutManager>().parentAnchor = Child("Anchor", popout).transform;
+			popout.SetActive(true);
+
+			GameObject hud = Inactive("HUD", m_HudCamera);
+			m_Hud = hud.AddComponent<HUDManager>();
+			m_Hud.goldLabel = Child<UILabel>("Gold", hud);
+			m_Hud.dmLabel = Child<UILabel>("DarkMatter", hud);
+			m_Hud.tgLabel = Child<UILabel>("TimeGems", hud);
+			m_Hud.goldLabel.text = m_Hud.dmLabel.text = "0";
+			m_Hud.treasures = Child("Treasures", hud);
+			m_Hud.currencyGO = Child("Currency", hud);
+			hud.SetActive(true);
+
+			for (int slot = 0; slot < squadSize; slot++)
+			{
+				GameObject ninja = new GameObject(slot == 0 ? "Ninja" : "Ninja Companion " + slot);
+				ninja.tag = slot == 0 ? "Player" : "Companions";
+				AstarAI ai = ninja.AddComponent<AstarAI>();
+				ai.enabled = false;
+				ai.target = new GameObject("Target " + slot).transform;
+				ninja.AddComponent<Player>().slotID = slot;
+				m_Squad.Add(ninja);
+			}
+			m_Combat = Make<CombatManager>("Combat Manager");
+			if (more != null)
+			{
+				more();
+			}
+		});
+		Application.LoadLevel(level);
+		Host.Step(3);
 	}
 }
 
@@ -220,6 +249,107 @@ public class MissionShopTests : HudSceneTest
 		Assert.Equal("Not Enough Gold", GameObject.Find("NeedMorePanel").GetComponent<NeedMoreManager>().header.text);
 		Assert.Equal("0", m_Store.weaponsList.storeSlots[1].quantity.text);
 		Assert.Equal(1000, ItemManager.Instance.GetDarkMatter());
+		Assert.Empty(Host.Errors);
+	}
+}
+
+/// <summary>
+/// E10: a fallen squad member revived for 5000 dark matter, or the revive declined.
+/// </summary>
+public class ReviveTests : HudSceneTest
+{
+	ReviveIconHandle m_Icon;
+
+	void Scene(int squadSize)
+	{
+		GameObject prefab = Host.CreatePrefab("RevivePanel");
+		prefab.AddComponent<UIPanel>();
+		prefab.AddComponent<ReviveManager>().costLabel = Child<UILabel>("Cost", prefab);
+		foreach (string button in new[] { "Confirm", "Decline" })
+		{
+			Child<UISprite>("Background", Child<BoxCollider>(button, prefab).gameObject);
+		}
+		Host.SetPrefab("HUD/RevivePanel", prefab);
+		BuildMission("Level 1-3", squadSize, delegate
+		{
+			m_Icon = Child<UIPanel>("ReviveIcon", m_HudCamera).gameObject.AddComponent<ReviveIconHandle>();
+		});
+	}
+
+	ReviveManager Panel()
+	{
+		GameObject panel = GameObject.Find("RevivePanel");
+		return panel != null ? panel.GetComponent<ReviveManager>() : null;
+	}
+
+	[Fact]
+	public void LastMemberDownIsRevivedForDarkMatter()
+	{
+		ItemManager.Instance.AddDarkMatter(5200);
+		Scene(1);
+		GameObject ninja = m_Squad[0];
+		ninja.SendMessage("TakeDamage", 150f);
+		Host.Step();
+		UIPanel abilityBar = m_Con.abilityHandlers[0].GetComponent<UIPanel>();
+		Assert.False(abilityBar.enabled);
+		Assert.True(m_Combat.revivePanelShowing);
+
+		Click(Panel(), "Confirm");
+		Host.Step();
+		Assert.Null(Panel());
+		Assert.Equal(200, PlayerPrefs.GetInt("InvDarkMatter"));
+		Assert.False(ninja.GetComponent<AstarAI>().GetDeathStatus());
+		Assert.Equal(100f, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+		Assert.True(abilityBar.enabled);
+		Assert.False(m_Combat.revivePanelShowing);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void DecliningWithNobodyStandingFailsTheMission()
+	{
+		Scene(1);
+		m_Squad[0].SendMessage("TakeDamage", 150f);
+		Host.Step();
+		Click(Panel(), "Decline");
+		Host.Step();
+		Assert.Null(Panel());
+		Assert.False(m_Con.completedMission);
+		Assert.Empty(m_Con.abilityHandlers);
+		Assert.False(m_Hud.gameObject.activeSelf);
+		Assert.Equal("Mission Failed", GameObject.Find("ObjectivePopout/Anchor/ObjectivePopout(Clone)/ObjectiveText").GetComponent<UILabel>().text);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void FallenCompanionIsRevivedThroughTheNeedMorePopup()
+	{
+		Scene(2);
+		GameObject companion = m_Squad[1];
+		companion.SendMessage("TakeDamage", 150f);
+		Host.Step();
+		Assert.Null(Panel());
+		m_Icon.player = companion;
+		Click(m_Icon, "ReviveIconButton");
+		Host.Step();
+		Click(Panel(), "Decline");
+		Host.Step();
+		Assert.Null(Panel());
+		Assert.True(m_Hud.gameObject.activeSelf);
+		Assert.True(companion.GetComponent<AstarAI>().GetDeathStatus());
+
+		Click(m_Icon, "ReviveIconButton");
+		Host.Step();
+		Click(Panel(), "Confirm");
+		NeedMoreManager needMore = Panel().GetComponentInChildren<NeedMoreManager>();
+		Assert.Equal("Not Enough Dark Matter", needMore.header.text);
+		Assert.Equal("44", needMore.costLabel.text);
+		Click(needMore, "Buy");
+		Host.Step();
+		Assert.Null(Panel());
+		Assert.False(companion.GetComponent<AstarAI>().GetDeathStatus());
+		Assert.Equal(0, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(6, ItemManager.Instance.GetTimeGems());
 		Assert.Empty(Host.Errors);
 	}
 }
