@@ -1,0 +1,89 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// E11: the results panel after a mission.
+/// </summary>
+public class ResultsTests : HudSceneTest
+{
+	Objective m_Bonus;
+
+	/// <summary>The results panel the mission-end banner opens: score rows, the unlock callout, the buttons.</summary>
+	static void PanelPrefab()
+	{
+		GameObject prefab = Host.CreatePrefab("PostMissionPanel");
+		prefab.AddComponent<AudioSource>();
+		PostMissionManager results = prefab.AddComponent<PostMissionManager>();
+		string[] rows = { "0_MainScore", "1_BonusScore", "2_FirstAttempt", "3_NoDeaths", "4_ChronoFacts", "5_TimeScore", "6_Total" };
+		results.scoreLabels = new UILabel[rows.Length];
+		for (int i = 0; i < rows.Length; i++)
+		{
+			results.scoreLabels[i] = Child<UILabel>(rows[i], Child("Row" + i, prefab));
+			results.scoreLabels[i].text = "0";
+		}
+		results.totalScore = results.scoreLabels[6];
+		results.missionStatusSprite = Child<UISprite>("Status", prefab);
+		results.unlockPanel = Child("UnlockPanel", prefab);
+		Child("aka", results.unlockPanel);
+		results.nameLabel = Child<UILabel>("Name", results.unlockPanel);
+		results.nicknameLabel = Child<UILabel>("Nickname", results.unlockPanel);
+		results.itemTypeLabel = Child<UILabel>("ItemType", results.unlockPanel);
+		results.unlockTitleLabel = Child<UISprite>("UnlockTitle", results.unlockPanel);
+		results.unlockLoader = Child("UnlockLoader", results.unlockPanel);
+		results.fireworks = Child("Fireworks", prefab);
+		results.endMissionSound = Child<AudioSource>("EndSound", prefab);
+		Host.SetPrefab("HUD/PostMissionPanel", prefab);
+	}
+
+	/// <summary>The mission, its objectives (the main one, two bonus ones) and the mission's end as the evacuation sends it.</summary>
+	PostMissionManager Finish(string level, bool success)
+	{
+		PanelPrefab();
+		BuildMission(level, 1, delegate
+		{
+			new GameObject("Cutscene").transform.parent = new GameObject("Level Start").transform;
+			GameObject objectives = GameObject.Find("ObjManager");
+			foreach (string name in new[] { "Main", "Bonus", "Bonus2" })
+			{
+				Objective objective = Child<Objective>(name, objectives);
+				objective.objectiveName = name;
+				objective.isOptional = name != "Main";
+			}
+			objectives.AddComponent<ObjectiveManager>().objPopout = GameObject.Find("ObjectivePopout").GetComponent<ObjectivePopoutManager>();
+		});
+		GameObject.Find("ObjManager/Bonus").GetComponent<Objective>().CompleteMission();
+		Host.Step(60);
+		m_Combat.missionSuccess = success;
+		GameObject.Find("ObjectivePopout").SendMessage("DisplayMissionComplete", success);
+		Host.Step(150);
+		return GameObject.Find("PostMissionPanel").GetComponent<PostMissionManager>();
+	}
+
+	[Fact]
+	public void ScoreFromMissionRewardsIsPaidAndNextOpensTheMissionScreen()
+	{
+		MissionController con = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
+		con.SaveMissionInfo("1-4", "1-5");
+		con.collectedFacts = 2;
+		PostMissionManager results = Finish("Level 1-4", true);
+		string[] scores = System.Array.ConvertAll(results.scoreLabels, l => l.text);
+		Assert.Equal(new[] { "600", "150", "200", "50", "100", "0:04", "1100" }, scores);
+		Assert.Equal(1100, PlayerPrefs.GetInt("InvGold"));
+		Assert.Equal("missionSuccess", results.missionStatusSprite.spriteName);
+		Assert.Equal("Paul Revere", results.nameLabel.text);
+		Assert.Equal("The Rider", results.nicknameLabel.text);
+		Assert.Equal("unlockedFree", results.unlockTitleLabel.spriteName);
+		Assert.True(results.unlockPanel.activeSelf);
+		Assert.Equal(1, PlayerPrefs.GetInt("achGuardianUnlock"));
+		Assert.Equal(1, PlayerPrefs.GetInt("Paul Revereach"));
+		Assert.Equal(1, PlayerPrefs.GetInt("achFirstAttempt"));
+
+		Click(results, "Next");
+		Host.Step(3);
+		Assert.Equal("1-4", PlayerPrefs.GetString("FurthestCompleted"));
+		Assert.Equal("1-5", m_Con.currentMission);
+		Assert.Equal("Level 1-5", m_Con.GetNextMission());
+		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+		Assert.Empty(Host.Errors);
+	}
+}
