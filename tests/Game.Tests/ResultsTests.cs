@@ -63,7 +63,7 @@ public class ResultsTests : HudSceneTest
 	public void ScoreFromMissionRewardsIsPaidAndNextOpensTheMissionScreen()
 	{
 		MissionController con = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
-		con.SaveMissionInfo("1-4", "1-5");
+		con.SaveMissionInfo("Level 1-4", "Level 1-5");
 		con.collectedFacts = 2;
 		PostMissionManager results = Finish("Level 1-4", true);
 		string[] scores = System.Array.ConvertAll(results.scoreLabels, l => l.text);
@@ -81,9 +81,46 @@ public class ResultsTests : HudSceneTest
 		Click(results, "Next");
 		Host.Step(3);
 		Assert.Equal("1-4", PlayerPrefs.GetString("FurthestCompleted"));
-		Assert.Equal("1-5", m_Con.currentMission);
+		Assert.Equal("Level 1-5", m_Con.currentMission);
 		Assert.Equal("Level 1-5", m_Con.GetNextMission());
 		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void FailedMissionPaysOnlyTheBonusAndUnlocksNothing()
+	{
+		PostMissionManager results = Finish("Level 1-3", false);
+		Assert.Equal(new[] { "0", "143", "0", "0" }, System.Array.ConvertAll(results.scoreLabels, l => l.text)[0..4]);
+		Assert.False(results.scoreLabels[4].transform.parent.gameObject.activeSelf);
+		Assert.Equal("143", results.totalScore.text);
+		Assert.Equal(143, ItemManager.Instance.GetGold());
+		Assert.False(results.unlockPanel.activeSelf);
+
+		Click(results, "Next");
+		Host.Step(3);
+		Assert.Equal(1, PlayerPrefs.GetInt("Attempts_1-3"));
+		Assert.False(PlayerPrefs.HasKey("FurthestCompleted"));
+		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void RetriedMissionWithAWeaponUnlockGoesOnToItsOutro()
+	{
+		PlayerPrefs.SetInt("Attempts_1-3", 2);
+		PostMissionManager results = Finish("Level 1-3", true);
+		Assert.Equal("0", results.scoreLabels[2].text);
+		Assert.Equal("Machine Gun", results.nameLabel.text);
+		Assert.Equal("Weapon", results.itemTypeLabel.text);
+		Assert.False(results.nicknameLabel.gameObject.activeSelf);
+		Assert.False(PlayerPrefs.HasKey("achFirstAttempt"));
+
+		Click(results, "Next");
+		Click(results, "Next");
+		Host.Step(3);
+		Assert.Equal(3, PlayerPrefs.GetInt("Attempts_1-3"));
+		Assert.Equal("Level 1-3 Outro", LoadManager.Instance.ScenetoLoad);
 		Assert.Empty(Host.Errors);
 	}
 }
