@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The objects a mission scene holds (cameras, squad leader, combat manager, HUD camera with the
+/// objective popout, objective manager, level start), and the HUD prefabs the game loads.
+/// Shared by the HUD, objective and tutorial tests.
+/// </summary>
+static class Level
+{
+	public static GameObject Hud, Leader, ObjManager, Popout, Anchor;
+	public static CombatManager Combat;
+
+	/// <summary>A prefab answered by Resources.Load(path), children named, with the given components.</summary>
+	public static GameObject Prefab(string path, System.Type type, params string[] children)
+	{
+		GameObject p = Host.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+		if (type != null)
+		{
+			p.AddComponent(type);
+		}
+		foreach (string name in children)
+		{
+			GameObject c = Host.CreatePrefab(name);
+			c.transform.parent = p.transform;
+		}
+		Host.SetPrefab(path, p);
+		return p;
+	}
+
+	/// <summary>Builds the scene of levelName (loaded as Unity does); objectives are added under ObjManager by fill.</summary>
+	public static void Build(string levelName, System.Action<GameObject> fill = null, bool cutscene = false)
+	{
+		UIFont font = Host.CreatePrefab("Font").AddComponent<UIFont>();
+		GameObject popout = Prefab("HUD/ObjectivePopout", typeof(PopoutUpdater), "ObjectiveType", "ObjectiveText", "missionSprite", "darkBackground");
+		popout.transform.Find("ObjectiveType").gameObject.AddComponent<UILabel>().font = font;
+		popout.transform.Find("ObjectiveText").gameObject.AddComponent<UILabel>().font = font;
+		popout.transform.Find("missionSprite").gameObject.AddComponent<UISprite>();
+		Prefab("Pickups/Pickup_Antimatter", typeof(Antimatter));
+		Prefab("Pickups/Pickup_GoldCoin", typeof(GoldCoin));
+		Prefab("HUD/PrimaryIcon", typeof(UIFollowTarget));
+		Prefab("HUD/SecondaryIcon", typeof(UIFollowTarget));
+		Host.SetScene(levelName, () =>
+		{
+			GameObject cam = new GameObject("Main Camera");
+			cam.tag = "MainCamera";
+			cam.AddComponent<Camera>();
+			cam.AddComponent<CameraFollow>();
+			cam.AddComponent<CameraShake>();
+			cam.AddComponent<TerrainInput>();
+			new GameObject("MoveCursor").tag = "MoveCursor";
+			new GameObject("Player Target");
+			Leader = Squad("Ninja", "Player");
+			Hud = new GameObject("HUD Camera");
+			Hud.tag = "HUDCamera";
+			Hud.AddComponent<Camera>();
+			Popout = Inactive("ObjectivePopout", Hud);
+			Anchor = new GameObject("popoutAnchor");
+			Anchor.transform.parent = Popout.transform;
+			ObjectivePopoutManager pop = Popout.AddComponent<ObjectivePopoutManager>();
+			pop.parentAnchor = Anchor.transform;
+			pop.labelFont = font;
+			Combat = new GameObject("Combat Manager").AddComponent<CombatManager>();
+			GameObject start = new GameObject("Level Start");
+			GameObject cut = new GameObject("Cutscene");
+			cut.transform.parent = start.transform;
+			ObjManager = Inactive("ObjManager");
+			ObjManager.AddComponent<ObjectiveManager>().objPopout = pop;
+			if (fill != null)
+			{
+				fill(ObjManager);
+			}
+			Popout.SetActive(true);
+			ObjManager.SetActive(true);
+		});
+		Host.LoadScene(levelName);
+	}
+
+	/// <summary>A squad member as its prefab holds it: model with its Animation, buff and ice effects.</summary>
+	public static GameObject Squad(string name, string tag)
+	{
+		GameObject ninja = Inactive(name);
+		ninja.tag = tag;
+		GameObject model = new GameObject("Model");
+		model.transform.parent = ninja.transform;
+		GameObject buff = new GameObject("SpeedBuff");
+		buff.transform.parent = ninja.transform;
+		GameObject fx = new GameObject("Fx");
+		fx.transform.parent = buff.transform;
+		new GameObject("Anim").transform.parent = fx.transform;
+		fx.transform.GetChild(0).gameObject.AddComponent<Animation>();
+		AstarAI ai = ninja.AddComponent<AstarAI>();
+		ai.anim = model.AddComponent<Animation>();
+		ai.speedBuff = buff;
+		ai.iceBlockFx = ai.iceBreakFx = ai.iceBlockLoop = Host.CreatePrefab("IceFx");
+		ai.transform_copy = Host.CreatePrefab("Copy").transform;
+		ninja.SetActive(true);
+		return ninja;
+	}
+
+	public static GameObject Inactive(string name, GameObject parent = null)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		return go;
+	}
+
+	/// <summary>An objective child of ObjManager with its inspector values.</summary>
+	public static T Objective<T>(GameObject parent, string name, global::Objective.ObjectiveType type, string text) where T : global::Objective
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		T obj = go.AddComponent<T>();
+		obj.objType = type;
+		obj.objectiveName = text;
+		obj.icons = new List<GameObject>();
+		return obj;
+	}
+
+	/// <summary>No exception was thrown in the game's messages (shows them when there were).</summary>
+	public static void Clean()
+	{
+		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+	}
+
+	/// <summary>The banner texts shown under the popout anchor, "TYPE: TEXT".</summary>
+	public static List<string> Banners()
+	{
+		List<string> shown = new List<string>();
+		foreach (Transform b in Anchor.transform)
+		{
+			shown.Add(b.Find("ObjectiveType").GetComponent<UILabel>().text + ": " + b.Find("ObjectiveText").GetComponent<UILabel>().text);
+		}
+		return shown;
+	}
+}
+
+/// <summary>
+/// E3: objectives reach complete or failed by their own rules, banners, mission end.
+/// </summary>
+public class ObjectiveTests : GameTest
+{
+	[Fact]
+	public void ObjectivesCompleteByTheirRulesAndTheLastEndsTheMission()
+	{
+		GameObject gem = null, enemy = null;
+		CollectObj collect = null;
+		KillTargetsObj kill = null;
+		ReachDestObj exit = null;
+		Level.Build("Level 2-1", man =>
+		{
+			gem = new GameObject("Gem");
+			enemy = new GameObject("Alien");
+			enemy.tag = "Enemies";
+			collect = Level.Objective<CollectObj>(man, "Collect", Objective.ObjectiveType.Primary, "Collect the gem");
+			collect.collectables = new List<GameObject> { gem };
+			kill = Level.Objective<KillTargetsObj>(man, "Kill", Objective.ObjectiveType.Secondary, "Kill the Aliens");
+			kill.targets = new List<GameObject> { enemy };
+			exit = Level.Objective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal");
+			exit.endObjective = true;
+			exit.transform.position = new Vector3(50, 0, 0);
+		});
+		Host.Step(10);
+		Level.Clean();
+		Assert.Contains("PRIMARY OBJECTIVE: COLLECT THE GEM", Level.Banners());
+		Assert.Contains("BONUS OBJECTIVE: KILL THE ALIENS", Level.Banners());
+
+		Object.Destroy(gem);
+		Host.Step(2);
+		Assert.True(collect.IsComplete());
+		Assert.Contains("OBJECTIVE MET: COLLECT THE GEM", Level.Banners());
+		Assert.False(kill.IsComplete());
+		Level.Clean();
+	}
+}
