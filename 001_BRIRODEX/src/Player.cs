@@ -373,6 +373,16 @@ public class Player : MonoBehaviour
 		return m_bAttackPose;
 	}
 
+	/// <summary>
+	/// Sent by AstarAI with false when the squad is ordered to move: the weapon is lowered.
+	/// </summary>
+	public void setAttackPose(bool state)
+	{
+		if(!state && m_Target != null)
+			StopShooting();
+		m_bAttackPose = state;
+	}
+
 	public void SetMuzzleInactive()
 	{
 		if(weapon != null && weapon.muzzleJoint != null)

@@ -9,7 +9,7 @@ using Xunit;
 /// </summary>
 static class Level
 {
-	public static GameObject Hud, Leader, ObjManager, Popout, Anchor;
+	public static GameObject Evacuation, Hud, Leader, ObjManager, Popout, Anchor;
 	public static CombatManager Combat;
 
 	/// <summary>A prefab answered by Resources.Load(path), children named, with the given components.</summary>
@@ -39,6 +39,7 @@ static class Level
 		popout.transform.Find("missionSprite").gameObject.AddComponent<UISprite>();
 		Prefab("Pickups/Pickup_Antimatter", typeof(Antimatter));
 		Prefab("Pickups/Pickup_GoldCoin", typeof(GoldCoin));
+		Prefab("HUD/PostMissionPanel", typeof(ResultsPanel));
 		Prefab("HUD/PrimaryIcon", typeof(UIFollowTarget));
 		Prefab("HUD/SecondaryIcon", typeof(UIFollowTarget));
 		Host.SetScene(levelName, () =>
@@ -61,7 +62,13 @@ static class Level
 			ObjectivePopoutManager pop = Popout.AddComponent<ObjectivePopoutManager>();
 			pop.parentAnchor = Anchor.transform;
 			pop.labelFont = font;
+			new GameObject("HUD").transform.parent = Hud.transform;
 			Combat = new GameObject("Combat Manager").AddComponent<CombatManager>();
+			Evacuation = new GameObject("Evacuation");
+			Evacuation.transform.position = new Vector3(50, 0, 0);
+			Evacuation.AddComponent<Evacuation>();
+			new GameObject("Skip").transform.parent = Evacuation.transform;
+			Evacuation.transform.Find("Skip").gameObject.AddComponent<SkipScene>();
 			GameObject start = new GameObject("Level Start");
 			GameObject cut = new GameObject("Cutscene");
 			cut.transform.parent = start.transform;
@@ -90,6 +97,8 @@ static class Level
 		fx.transform.parent = buff.transform;
 		new GameObject("Anim").transform.parent = fx.transform;
 		fx.transform.GetChild(0).gameObject.AddComponent<Animation>();
+		ninja.AddComponent<RVOController>();
+		ninja.AddComponent<Player>();
 		AstarAI ai = ninja.AddComponent<AstarAI>();
 		ai.anim = model.AddComponent<Animation>();
 		ai.speedBuff = buff;
@@ -175,6 +184,35 @@ public class ObjectiveTests : GameTest
 		Assert.True(collect.IsComplete());
 		Assert.Contains("OBJECTIVE MET: COLLECT THE GEM", Level.Banners());
 		Assert.False(kill.IsComplete());
+
+		Object.Destroy(enemy);
+		Host.Step(2);
+		Assert.True(kill.IsComplete());
+		Assert.False(exit.IsComplete());
+		Level.Leader.transform.position = new Vector3(48, 0, 0);
+		Host.Step(2);
+		Assert.True(exit.IsComplete());
+		Assert.True(Level.ObjManager.GetComponent<ObjectiveManager>().endStarted);
+		Host.Step(2);
+		Assert.True(Level.Evacuation.GetComponent<Evacuation>().GetInPlace(), Level.Leader.transform.position.ToString());
+		Level.Evacuation.transform.Find("Skip").SendMessage("OnMouseDown");
+		Host.Step(1);
+		Assert.True(Level.Combat.missionSuccess);
+		Assert.Equal(new List<string> { ": Mission Complete" }, Level.Banners());
+		Assert.False(Level.Hud.transform.Find("HUD").gameObject.activeSelf);
+		Host.Step(90);
+		Assert.True(GameObject.Find("PostMissionPanel").GetComponent<ResultsPanel>().shown);
 		Level.Clean();
+	}
+}
+
+/// <summary>Stands for the results panel prefab (E11's PostMissionManager): records what it was shown.</summary>
+class ResultsPanel : MonoBehaviour
+{
+	public bool? shown;
+
+	void ShowPanel(bool success)
+	{
+		shown = success;
 	}
 }
