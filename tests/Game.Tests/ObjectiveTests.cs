@@ -204,6 +204,55 @@ public class ObjectiveTests : GameTest
 		Assert.True(GameObject.Find("PostMissionPanel").GetComponent<ResultsPanel>().shown);
 		Level.Clean();
 	}
+
+	[Fact]
+	public void ObjectivesFailByTheirRulesAndTheTimeOutEndsTheMissionFailed()
+	{
+		GameObject villager = null;
+		SurviveObj survive = null;
+		StealthObj sneak = null;
+		TimerObj timer = null;
+		GameObject clock = Level.Prefab("HUD/Timer", typeof(UIAnchor), "Label");
+		clock.transform.GetChild(0).gameObject.AddComponent<UILabel>();
+		Level.Build("Level 2-3", man =>
+		{
+			villager = new GameObject("Villager");
+			survive = Level.Objective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
+			survive.survivors = new List<GameObject> { villager };
+			sneak = Level.Objective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
+			timer = Level.Objective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
+			timer.TimeSet = 3;
+			timer.timerPrefab = clock;
+			timer.target = timer.transform;
+		});
+		Host.Step(10);
+		Level.Clean();
+		Assert.False(survive.IsFailed() || sneak.IsFailed() || timer.IsFailed());
+
+		Object.Destroy(villager);
+		Host.Step(2);
+		Assert.True(survive.IsFailed());
+		Assert.Contains("OBJECTIVE FAILED: PROTECT THE VILLAGER", Level.Banners());
+		Level.Combat.attackerList.Add(new GameObject("Sniper"));
+		Host.Step(1);
+		Assert.True(sneak.IsFailed());
+		Assert.Contains("OBJECTIVE FAILED: STAY HIDDEN", Level.Banners());
+
+		// The level's start event sets the clock going.
+		timer.SendMessage("SetStart", true);
+		Host.Step(45);
+		Assert.Equal("0:01", Level.Hud.GetComponentInChildren<UIAnchor>().GetComponentInChildren<UILabel>().text);
+		Assert.False(timer.IsFailed());
+		Host.Step(50);
+		Assert.True(timer.IsFailed());
+		Assert.Contains("OBJECTIVE FAILED: ESCAPE IN TIME", Level.Banners());
+		Host.Step(80);
+		Assert.Equal(new List<string> { ": Mission Failed" }, Level.Banners());
+		Assert.False(Level.Combat.missionSuccess);
+		Host.Step(90);
+		Assert.False(GameObject.Find("PostMissionPanel").GetComponent<ResultsPanel>().shown);
+		Level.Clean();
+	}
 }
 
 /// <summary>Stands for the results panel prefab (E11's PostMissionManager): records what it was shown.</summary>
