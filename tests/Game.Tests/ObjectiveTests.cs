@@ -253,6 +253,75 @@ public class ObjectiveTests : GameTest
 		Assert.False(GameObject.Find("PostMissionPanel").GetComponent<ResultsPanel>().shown);
 		Level.Clean();
 	}
+
+	[Fact]
+	public void ChainedPoweredStealthTimedAndSurviveObjectivesComplete()
+	{
+		ProgressiveObj chain = null;
+		PowerUpObj power = null;
+		ReachDestObj portal = null;
+		StealthObj sneak = null;
+		TimerObj timer = null;
+		SurviveObj survive = null;
+		TeslaMachine machine = null;
+		Level.Prefab("HUD/Timer", typeof(UIAnchor), "Label").transform.GetChild(0).gameObject.AddComponent<UILabel>();
+		Level.Build("Level 3-1", man =>
+		{
+			chain = Level.Objective<ProgressiveObj>(man, "Chain", Objective.ObjectiveType.Primary, "");
+			power = Level.Objective<PowerUpObj>(chain.gameObject, "Power", Objective.ObjectiveType.Primary, "Power the machine");
+			power.frozen = false;
+			machine = Level.Inactive("Tesla").AddComponent<TeslaMachine>();
+			machine.transform.position = new Vector3(0, 0, 10);
+			machine.gameObject.AddComponent<BoxCollider>();
+			machine.gameObject.AddComponent<AudioSource>();
+			machine.gameObject.AddComponent<InputManager>();
+			machine.shielded = false;
+			machine.teslaFX = Level.Inactive("TeslaFX");
+			machine.gameObject.SetActive(true);
+			power.machines = new List<GameObject> { machine.gameObject };
+			portal = Level.Objective<ReachDestObj>(chain.gameObject, "Portal", Objective.ObjectiveType.Primary, "Reach the portal");
+			portal.transform.position = new Vector3(-80, 0, 0);
+			sneak = Level.Objective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
+			new GameObject("End").transform.parent = sneak.transform;
+			sneak.transform.Find("End").gameObject.AddComponent<StealthEndTrigger>();
+			timer = Level.Objective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
+			timer.TimeSet = 60;
+			timer.timerPrefab = (GameObject)Resources.Load("HUD/Timer");
+			new GameObject("End").transform.parent = timer.transform;
+			timer.target = timer.transform.Find("End");
+			timer.target.gameObject.AddComponent<EndTimerTrigger>();
+			survive = Level.Objective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
+			survive.survivors = new List<GameObject> { new GameObject("Villager") };
+		});
+		Collider leader = Level.Leader.AddComponent<SphereCollider>();
+		Host.Step(10);
+		Assert.Equal("Power the machine", chain.objectiveName);
+		Assert.False(portal.gameObject.activeSelf);
+
+		// Tap the machine, the squad reaches it: powered, and the chain moves on.
+		machine.SendMessage("OnTriggerEnter", leader);
+		Assert.False(machine.active);
+		Host.SetMouse(new Vector3(480, 320, 0), true);
+		Host.Step(1);
+		Host.SetMouse(new Vector3(480, 320, 0), false);
+		machine.SendMessage("OnTriggerEnter", leader);
+		Host.Step(1);
+		Assert.True(power.IsComplete());
+		Assert.Contains("OBJECTIVE MET: POWER THE MACHINE", Level.Banners());
+		Assert.True(portal.gameObject.activeSelf);
+		Host.Step(2);
+		Assert.Equal("Reach the portal", chain.objectiveName);
+		Assert.False(chain.IsComplete());
+
+		sneak.transform.Find("End").SendMessage("OnTriggerEnter", leader);
+		timer.target.SendMessage("OnTriggerEnter", leader);
+		Level.Leader.transform.position = new Vector3(-78, 0, 0);
+		Host.Step(3);
+		Assert.True(portal.IsComplete() && chain.IsComplete());
+		Assert.True(sneak.IsComplete() && timer.IsComplete() && survive.IsComplete());
+		Assert.False(timer.IsFailed());
+		Level.Clean();
+	}
 }
 
 /// <summary>Stands for the results panel prefab (E11's PostMissionManager): records what it was shown.</summary>
