@@ -11,6 +11,7 @@ static class Level
 {
 	public static GameObject Evacuation, Hud, Leader, ObjManager, Popout, Anchor;
 	public static CombatManager Combat;
+	public static UIFont Font;
 
 	/// <summary>A prefab answered by Resources.Load(path), children named, with the given components.</summary>
 	public static GameObject Prefab(string path, System.Type type, params string[] children)
@@ -32,7 +33,7 @@ static class Level
 	/// <summary>Builds the scene of levelName (loaded as Unity does); objectives are added under ObjManager by fill.</summary>
 	public static void Build(string levelName, System.Action<GameObject> fill = null, bool cutscene = false)
 	{
-		UIFont font = Host.CreatePrefab("Font").AddComponent<UIFont>();
+		UIFont font = Font = Host.CreatePrefab("Font").AddComponent<UIFont>();
 		GameObject popout = Prefab("HUD/ObjectivePopout", typeof(PopoutUpdater), "ObjectiveType", "ObjectiveText", "missionSprite", "darkBackground");
 		popout.transform.Find("ObjectiveType").gameObject.AddComponent<UILabel>().font = font;
 		popout.transform.Find("ObjectiveText").gameObject.AddComponent<UILabel>().font = font;
