@@ -64,14 +64,14 @@ public class FadeHUD : MonoBehaviour {
 				if(widget.transform.parent.collider != null)
 					widget.transform.parent.collider.enabled = true;
 			}
-			yield return new WaitForSeconds(.1f);
-			// Checked after the wait so the last pass runs with timer at or past 1, leaving
+			// Checked after the pass, so the last pass runs with timer at or past 1, leaving
 			// widgets fully opaque.
 			if(widgets.Length == 0 || timer >= 1f)
 			{
 				faded = true;
 				hudFading = false;
 			}
+			yield return new WaitForSeconds(.1f);
 		}
 		
 		GameObject temp = GameObject.Find("SBDPopup");
@@ -124,12 +124,12 @@ public class FadeHUD : MonoBehaviour {
 				if(widget.transform.parent.collider != null)
 					widget.transform.parent.collider.enabled = true;
 			}
-			yield return new WaitForSeconds(.1f);
 			if(widgets.Length == 0 || timer >= 1f)
 			{
 				faded = true;
 				hudFading = false;
 			}
+			yield return new WaitForSeconds(.1f);
 		}
 	}
 }

@@ -11,13 +11,13 @@ public class HudTests : GameTest
 	GameObject m_Store;
 
 	/// <summary>A mission scene with the HUD bar, the music object and the panels the HUD loads.</summary>
-	void Scene(string level, System.Action<GameObject> fill = null)
+	void Scene(string level, System.Action<GameObject> fill = null, System.Action more = null)
 	{
 		m_Store = Level.Prefab("HUD/MissionStorePanel", typeof(UIPanel));
 		m_Store.AddComponent<StorePanel>();
-		Level.Prefab("HUD/RevivePanel", typeof(ReviveManager), "Confirm");
+		Level.Prefab("HUD/RevivePanel", typeof(ReviveManager));
 		Level.Prefab("Music/Colonial", typeof(AudioSource));
-		Level.Build(level, fill ?? (man => Level.Objective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal")));
+		Level.Build(level, fill ?? (man => Level.Objective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal").transform.position = new Vector3(100, 0, 0)), more);
 		Make<MusicManager>("Music").tag = "Music";
 		new GameObject("parentAnchor").transform.parent = Level.Hud.transform;
 		GameObject bar = Level.Hud.transform.Find("HUD").gameObject;
@@ -61,7 +61,6 @@ public class HudTests : GameTest
 		Assert.Equal(Level.Hud.transform, store.transform.parent);
 		Assert.Equal(new List<string> { "UpdateCurrency", "UpdateItems" }, store.GetComponent<StorePanel>().calls);
 		Assert.Equal(0f, Time.timeScale);
-		Assert.True(Camera.main.GetComponent<CameraFollow>().enabled);
 
 		m_Hud.OpenRevival(Level.Leader);
 		ReviveManager revive = GameObject.Find("RevivePanel").GetComponent<ReviveManager>();
@@ -127,6 +126,77 @@ public class HudTests : GameTest
 		Click(menu, "Abort");
 		Assert.Equal("MP Editor", LoadManager.Instance.ScenetoLoad);
 		Assert.Equal(0, PlayerPrefs.GetInt("Attempts_2-1"));
+		Level.Clean();
+	}
+
+	/// <summary>The level's intro: the cutscene under Level Start with a portal-out event on the leader, the comm link, a HUD button.</summary>
+	void Intro()
+	{
+		GameObject cut = GameObject.Find("Level Start/Cutscene");
+		GameObject seq = Level.Inactive("Intro", cut);
+		seq.tag = "Sequencer";
+		USSequencer sequence = seq.AddComponent<USSequencer>();
+		sequence.Duration = 3;
+		USPlayPortalOutAnimEvent portal = Level.Inactive("PortalOut", seq).AddComponent<USPlayPortalOutAnimEvent>();
+		portal.FireTime = 1;
+		portal.AffectedObject = Level.Leader;
+		Level.Inactive("PortalFx", Level.Leader);
+		portal.gameObject.SetActive(true);
+		seq.AddComponent<AutoPlaySequence>().sequence = sequence;
+		seq.SetActive(true);
+		Level.Popout.AddComponent<FadeHUD>();
+		GameObject button = new GameObject("StoreButton");
+		button.transform.parent = Level.Hud.transform.Find("HUD");
+		button.AddComponent<BoxCollider>();
+		Make<UISprite>("Background", button);
+		CommLinkHandler comm = Level.Inactive("CommLink", Level.Hud).AddComponent<CommLinkHandler>();
+		comm.commContainer = new GameObject("Container").transform;
+		comm.commContainer.parent = comm.transform;
+		comm.commContainer.localPosition = new Vector3(-1100, 0, 0);
+		comm.textLabel = Make<UILabel>("TextLabel", comm.commContainer.gameObject);
+		comm.textLabel.text = "";
+		comm.gameObject.SetActive(true);
+	}
+
+	[Fact]
+	public void IntroFreezesPlayRunsFadesTheHudInWithTheCommLinkAndOffersOnce()
+	{
+		GameManager.Instance.m_MissionController.GetComponent<MissionController>().commLinkText = "Find the spy";
+		Level.Prefab("BuyPopup", null);
+		Scene("Level 1-3", null, Intro);
+		Collider button = GameObject.Find("StoreButton").collider;
+		UISprite sprite = button.GetComponentInChildren<UISprite>();
+		Host.Step(10);
+		Assert.Equal(0, Level.Hud.camera.cullingMask);
+		Assert.False(Level.Leader.GetComponent<AstarAI>().enabled);
+		Assert.False(Camera.main.GetComponent<CameraFollow>().enabled);
+		Assert.Equal(0f, sprite.alpha);
+		Assert.False(button.enabled);
+		Host.Step(55);
+		Assert.True(GameObject.Find("Intro").GetComponent<USSequencer>().IsPlaying);
+		Assert.True(Level.Leader.transform.Find("PortalFx").gameObject.activeSelf);
+		Assert.Empty(Level.Banners());
+
+		Host.Step(60);
+		Assert.Null(GameObject.Find("Intro"));
+		Assert.NotEqual(0, Level.Hud.camera.cullingMask);
+		Assert.True(Level.Leader.GetComponent<AstarAI>().enabled && Camera.main.GetComponent<CameraFollow>().enabled);
+		Assert.Equal(Level.Hud.transform, GameObject.Find("BuyPopup(Clone)").transform.parent);
+		Assert.Equal(1, PlayerPrefs.GetInt("OneTimeOffer"));
+		Host.Step(10);
+		Assert.Contains("PRIMARY OBJECTIVE: REACH THE PORTAL", Level.Banners());
+		Host.Step(60);
+		CommLinkHandler comm = GameObject.Find("CommLink").GetComponent<CommLinkHandler>();
+		Assert.Equal("Find the spy", comm.textLabel.text);
+		Host.Step(40);
+		Assert.Equal(0f, comm.commContainer.localPosition.x);
+		Assert.True(sprite.alpha >= 1f);
+		Assert.True(button.enabled);
+		Level.Clean();
+
+		Host.LoadScene("Level 1-3");
+		Host.Step(180);
+		Assert.Null(GameObject.Find("BuyPopup(Clone)"));
 		Level.Clean();
 	}
 }

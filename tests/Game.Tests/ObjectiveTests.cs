@@ -30,8 +30,8 @@ static class Level
 		return p;
 	}
 
-	/// <summary>Builds the scene of levelName (loaded as Unity does); objectives are added under ObjManager by fill.</summary>
-	public static void Build(string levelName, System.Action<GameObject> fill = null, bool cutscene = false)
+	/// <summary>Builds the scene of levelName (loaded as Unity does); objectives are added under ObjManager by fill, other objects by more.</summary>
+	public static void Build(string levelName, System.Action<GameObject> fill = null, System.Action more = null)
 	{
 		UIFont font = Font = Host.CreatePrefab("Font").AddComponent<UIFont>();
 		GameObject popout = Prefab("HUD/ObjectivePopout", typeof(PopoutUpdater), "ObjectiveType", "ObjectiveText", "missionSprite", "darkBackground");
@@ -78,6 +78,10 @@ static class Level
 			if (fill != null)
 			{
 				fill(ObjManager);
+			}
+			if (more != null)
+			{
+				more();
 			}
 			Popout.SetActive(true);
 			ObjManager.SetActive(true);
