@@ -61,6 +61,13 @@ public class LoadManager
 	/// </summary>
 	public void LoadSceneAndMPEditor()
 	{
+		// Once a base has been saved (MPManager sets MPFirstStart), it is loaded from the server
+		// while the loading screen runs, for MPManager to spawn.
+		GameObject server = GameObject.Find("ServerController");
+		if (server != null && PlayerPrefs.GetInt("MPFirstStart") == 1)
+		{
+			server.GetComponent<ServerController>().RetrieveActorsAndBuildings(SystemInfo.deviceUniqueIdentifier);
+		}
 		LoadScene("MP Editor", true);
 	}
 

@@ -67,6 +67,8 @@ public class ProductionCollection : MonoBehaviour {
 	//Happens once
 	public void IsLoaded(bool state) {
 		loaded = state;
+		// Production goes on from the saved worth (whole units).
+		exactAmount = currentProductionValue;
 	}
 	
 	public void IsBoosting(int state) {

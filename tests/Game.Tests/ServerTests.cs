@@ -19,7 +19,9 @@ public class ServerTests : GameTest
 	{
 		BigDB.ResetAll();
 		new GameObject("MissionController").AddComponent<MissionController>();
-		ServerController server = new GameObject("ServerController").AddComponent<ServerController>();
+		GameObject go = Inactive("ServerController");
+		ServerController server = BaseTests.Wire(go.AddComponent<ServerController>());
+		go.SetActive(true);
 		Host.Step(2);
 		return server;
 	}

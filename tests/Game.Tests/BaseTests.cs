@@ -1,0 +1,269 @@
+using System;
+using System.Reflection;
+using PlayerIOClient;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// G2–G6: the multiplayer base ("MP Editor"): saved and loaded on the server, editor, shop,
+/// building actions, HUD.
+/// </summary>
+public class BaseTests : GameTest
+{
+	/// <summary>What the inspector holds that a test does not set: strings empty, and a child for each
+	/// engine/NGUI reference (GameObjects inactive), as a scene's objects have them.</summary>
+	internal static T Wire<T>(T c) where T : Component
+	{
+		for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))
+				{
+					continue;
+				}
+				if (f.FieldType == typeof(string))
+				{
+					f.SetValue(c, string.Empty);
+					continue;
+				}
+				bool engine = f.FieldType.Assembly == typeof(GameObject).Assembly && typeof(Component).IsAssignableFrom(f.FieldType);
+				if (f.FieldType != typeof(GameObject) && !engine)
+				{
+					continue;
+				}
+				GameObject go = new GameObject(f.Name);
+				go.transform.parent = c.transform;
+				if (f.FieldType == typeof(GameObject))
+				{
+					go.SetActive(false);
+					f.SetValue(c, go);
+				}
+				else
+				{
+					f.SetValue(c, f.FieldType == typeof(Transform) ? go.transform : go.AddComponent(f.FieldType));
+				}
+			}
+		}
+		return c;
+	}
+
+	/// <summary>A building prefab under Resources "Destructible Buildings/name": 10x10 collider, grid
+	/// highlight, three levels of stats, a production for collectors.</summary>
+	internal static GameObject Building(string name, string tag, UpgradeStatCollection.BuildingType type)
+	{
+		GameObject p = Host.CreatePrefab(name);
+		p.tag = tag;
+		p.AddComponent<BoxCollider>().size = new Vector3(10, 10, 10);
+		GameObject hl = new GameObject("Highlight");
+		hl.transform.parent = p.transform;
+		hl.AddComponent<MeshRenderer>();
+		MPEObject item;
+		if (tag == "Obstacle")
+		{
+			MPEObstacle o = p.AddComponent<MPEObstacle>();
+			o.removeTime = 60;
+			o.removeCost = 100;
+			o.experienceAwarded = 40;
+			item = o;
+		}
+		else
+		{
+			item = p.AddComponent<MPEStructureItem>();
+			((MPEStructureItem)item).highLight = hl;
+			UpgradeStatCollection s = p.AddComponent<UpgradeStatCollection>();
+			s.bType = type;
+			s.Level = new int[] { 1, 2, 3 };
+			s.Health = new float[] { 100, 200, 300 };
+			s.TimeToUpgrade = new int[] { 2, 4, 8 };
+			s.XP = new int[] { 30, 60, 90 };
+			s.Damage = new int[] { 5, 6, 7 };
+			s.UpgradeCost = new int[] { 0, 100, 200 };
+			s.ProductionRate = new int[] { 3600, 7200, 10800 };
+			s.ProductionCap = new int[] { 500, 1000, 1500 };
+			s.RequiredLevel = new int[] { 1, 1, 1 };
+			s.BoostCost = new int[] { 5, 10, 15 };
+			s.upgradeObj = string.Empty;
+			p.AddComponent<BuildingProduction>().CostToBuild = 150;
+			if (tag.Contains("Collector"))
+			{
+				p.AddComponent<ProductionCollection>().pType = tag.Contains("Gold") ? ProductionCollection.ProductionType.Gold : ProductionCollection.ProductionType.DM;
+			}
+		}
+		item.itemName = name;
+		Host.SetPrefab("Destructible Buildings/" + name, p);
+		return p;
+	}
+
+	static GameObject Hud(string path, params Type[] widgets)
+	{
+		GameObject p = Host.CreatePrefab(path);
+		foreach (Type w in widgets)
+		{
+			GameObject c = new GameObject(w.Name);
+			c.transform.parent = p.transform;
+			c.AddComponent(w);
+		}
+		Host.SetPrefab(path, p);
+		return p;
+	}
+
+	/// <summary>The prefabs of the base and its HUD.</summary>
+	internal static void Prefabs()
+	{
+		Building("TimeMachine_MP", "MP_Base", UpgradeStatCollection.BuildingType.Other);
+		Building("CoveredWoodenTower_MP", "MP_Defense", UpgradeStatCollection.BuildingType.Defense);
+		Building("GoldCollector_MP", "MP_GoldCollector", UpgradeStatCollection.BuildingType.Economy);
+		Building("Rock_MP", "Obstacle", UpgradeStatCollection.BuildingType.Other);
+		foreach (string tg in new string[] { "Ninja_MP", "BlackBeard_MP" })
+		{
+			GameObject p = Host.CreatePrefab(tg);
+			p.tag = "Enemies";
+			p.AddComponent<BoxCollider>().size = new Vector3(5, 5, 5);
+			p.AddComponent<TimeGuardianEnemy>();
+			p.AddComponent<MPEStructureItem>().highLight = new GameObject("Highlight");
+			Host.SetPrefab("Characters/" + tg, p);
+		}
+		Hud("HUD/UpgradePanel", typeof(UIFilledSprite), typeof(UILabel));
+		GameObject collect = Hud("HUD/MPCollect", typeof(buttonHandler));
+		GameObject offset = new GameObject("Offset");
+		offset.transform.parent = collect.transform;
+		new GameObject("collectType").transform.parent = offset.transform;
+		offset.transform.Find("collectType").gameObject.AddComponent<UISprite>();
+		Hud("HUD/MPCollectLabel", typeof(UILabel));
+	}
+
+	static GameObject Place(string prefab, Transform parent, Vector3 at)
+	{
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(prefab));
+		go.name = prefab.Substring(prefab.LastIndexOf('/') + 1);
+		go.transform.parent = parent;
+		go.transform.localPosition = at;
+		return go;
+	}
+
+	/// <summary>The "MP Editor" scene: cameras, ground, the default base, the editor controller, the HUD, MPManager.</summary>
+	internal static void EditorScene()
+	{
+		GameObject root = Inactive("Scene");
+		GameObject hudCam = new GameObject("HUDCamera");
+		hudCam.tag = "HUDCamera";
+		hudCam.AddComponent<Camera>();
+		GameObject cams = new GameObject("CameraContainer");
+		GameObject rot = new GameObject("RotateContainer");
+		rot.transform.parent = cams.transform;
+		new GameObject("CounterBalance").transform.parent = rot.transform;
+		GameObject levelCam = new GameObject("LevelCamera");
+		levelCam.transform.parent = rot.transform;
+		levelCam.transform.position = new Vector3(250, 60, 200);
+		levelCam.transform.rotation = Quaternion.Euler(new Vector3(90, 0, 0));
+		GameObject ground = new GameObject("Ground");
+		ground.layer = 8;
+		BoxCollider gc = ground.AddComponent<BoxCollider>();
+		gc.size = new Vector3(1000, 1, 1000);
+		ground.transform.position = new Vector3(250, -0.5f, 250);
+		foreach (GameObject go in new GameObject[] { hudCam, cams, ground })
+		{
+			go.transform.parent = root.transform;
+		}
+
+		Transform buildings = new GameObject("Buildings").transform;
+		Transform enemies = new GameObject("Enemies").transform;
+		Place("Destructible Buildings/TimeMachine_MP", buildings, new Vector3(250, 0, 250));
+		Place("Destructible Buildings/CoveredWoodenTower_MP", buildings, new Vector3(200, 0, 200));
+		Place("Destructible Buildings/GoldCollector_MP", buildings, new Vector3(300, 0, 300));
+		Place("Destructible Buildings/Rock_MP", buildings, new Vector3(220, 0, 280));
+		Place("Characters/Ninja_MP", enemies, Vector3.zero);
+		Place("Characters/BlackBeard_MP", enemies, new Vector3(262.5f, 0, 212.5f));
+
+		GameObject stats = Inactive("PlayerStats", root);
+		stats.AddComponent<PlayerLevelCollection>().XpPerLevel = new int[] { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000, 1100, 1200, 1300, 1400, 1500, 1600, 1700, 1800, 1900, 2000 };
+
+		GameObject hud = Inactive("MPEditorHUD");
+		MPHUDManager hudMan = hud.AddComponent<MPHUDManager>();
+		GameObject selectBoxes = Inactive("SelectionBoxes", hud);
+		MPESelectedUI select = Set(Wire(selectBoxes.AddComponent<MPESelectedUI>()), "hudMan", hudMan);
+		MPInfoWindowManager info = Wire(Inactive("InfoWindow", hud).AddComponent<MPInfoWindowManager>());
+		MPEItemStore store = Set(Wire(Inactive("Store", hud).AddComponent<MPEItemStore>()), "hudMan", hudMan);
+		hudMan.selectionBoxes = selectBoxes;
+		hudMan.infoWindow = info;
+		Set(hudMan, "store", store);
+		Set(hudMan, "_leaderBoard", Inactive("Leaderboard", hud).AddComponent<LeaderboardManager>());
+		Wire(hudMan);
+
+		GameObject ctrlGo = Inactive("MultiplayerEditorController", root);
+		MPEController ctrl = ctrlGo.AddComponent<MPEController>();
+		ctrl.camContainer = cams.transform;
+		ctrl.levelCam = levelCam.GetComponent<Camera>() ?? levelCam.AddComponent<Camera>();
+		ctrl.hudCam = hudCam.GetComponent<Camera>();
+		ctrl.buildings = buildings;
+		ctrl.enemies = enemies;
+		ctrl.obstacles = buildings;
+		ctrl.gridBL = new GameObject("GridBL").transform;
+		ctrl.gridTR = new GameObject("GridTR").transform;
+		ctrl.gridTR.position = new Vector3(500, 0, 500);
+		ctrl.leftBound = 2;
+		ctrl.rightBound = 97;
+		ctrl.bottomBound = 2;
+		ctrl.topBound = 97;
+		ctrl.selectUI = select;
+		ctrl.store = store;
+		ctrl.placement = ctrlGo.AddComponent<PlacementManager>();
+		Inactive("MPManager", root).AddComponent<MPManager>().isEditor = true;
+
+		ctrlGo.SetActive(true);
+		root.SetActive(true);
+		foreach (Transform t in root.transform)
+		{
+			t.gameObject.SetActive(true);
+		}
+		hud.SetActive(true);
+	}
+
+	/// <summary>Connected, in the player's base (first start: the fresh base saved with a shield).</summary>
+	internal static ServerController EnterBase()
+	{
+		Host.Online = true;
+		ServerController server = ServerTests.Connect();
+		Prefabs();
+		Host.SetScene("MP Editor", EditorScene);
+		Host.SetScene("LoadingScene", delegate { Application.LoadLevel(LoadManager.Instance.ScenetoLoad); });
+		LoadManager.Instance.LoadSceneAndMPEditor();
+		Host.Step(5);
+		PlayerPrefs.SetInt("MPtutorialComplete", 1);
+		return server;
+	}
+
+	static Transform Find(string path)
+	{
+		return GameObject.Find(path).transform;
+	}
+
+	[Fact]
+	public void TheBaseIsSavedWithItsTimersAndLoadedBackIntoTheSameObjects()
+	{
+		ServerController server = EnterBase();
+		DatabaseObject row = ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier);
+		Assert.Equal(3, ((DatabaseArray)row["Buildings"]).Count);
+		Assert.True(row.GetBool("isShielded"));
+
+		GameObject tower = GameObject.Find("CoveredWoodenTower_MP");
+		tower.transform.localPosition = new Vector3(150, 0, 160);
+		tower.GetComponent<UpgradeStatCollection>().Upgrade();
+		GameObject.Find("Rock_MP").GetComponent<MPEObstacle>().Remove();
+		Host.Step(40, 1f);
+		int worth = GameObject.Find("GoldCollector_MP").GetComponent<ProductionCollection>().currentProductionValue;
+		Assert.InRange(worth, 10, 40);
+		Host.SendApplicationPause(true);
+
+		LoadManager.Instance.LoadSceneAndMPEditor();
+		Host.Step(5);
+		tower = GameObject.Find("CoveredWoodenTower_MP(Clone)");
+		Assert.Equal(new Vector3(150, 0, 160), tower.transform.localPosition);
+		Assert.Equal(1, tower.GetComponent<UpgradeStatCollection>().IsUpgrading());
+		Assert.Equal(worth, GameObject.Find("GoldCollector_MP(Clone)").GetComponent<ProductionCollection>().currentProductionValue);
+		Assert.Equal(1, GameObject.Find("Rock_MP(Clone)").GetComponent<MPEObstacle>().IsRemoving());
+		Assert.Null(GameObject.Find("CoveredWoodenTower_MP"));
+		Assert.Empty(Host.Errors);
+	}
+}
