@@ -780,6 +780,7 @@ public class ServerController : MonoBehaviour
 	
 	public void SaveUserName()
 	{
+		userName = PlayerPrefs.GetString("UserName");
 		m_Client.BigDB.LoadOrCreate("PlayerLevel", m_DeviceID, delegate(DatabaseObject result) {
 			if(userName != string.Empty)
 			{

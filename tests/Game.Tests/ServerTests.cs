@@ -50,4 +50,61 @@ public class ServerTests : GameTest
 		Assert.Equal(0, account.GetInt("FreeTimeGem"));
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void AFreeNameIsSavedATakenOrEmptyOneIsRefused()
+	{
+		Connect();
+		DatabaseObject other = new DatabaseObject();
+		other.Set("UserName", "Taken");
+		new BigDB().CreateObject("PlayerLevel", "other", other, delegate(DatabaseObject r) { });
+		GameObject go = Inactive("NameInput");
+		NameInputManager names = BaseTests.Wire(go.AddComponent<NameInputManager>());
+		go.SetActive(true);
+		Host.Step(1);
+
+		Click(names, "Done");
+		Host.FinishKeyboard("Taken", false);
+		Host.Step(1);
+		Click(names, "Done");
+		Assert.False(PlayerPrefs.HasKey("UserName"));
+		Assert.Null(Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier));
+
+		Click(names, "Input");
+		Host.FinishKeyboard("Ace Pilot!", false);
+		Host.Step(1);
+		Click(names, "Done");
+		Host.Step(1);
+		Assert.Equal("AcePilot", PlayerPrefs.GetString("UserName"));
+		Assert.Equal("AcePilot", Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetString("UserName"));
+		Assert.Null(GameObject.Find("NameInput"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ASupportMessageIsStoredOnTheServer()
+	{
+		Connect();
+		GameObject go = Inactive("SupportEmail");
+		SupportEmailManager mail = BaseTests.Wire(go.AddComponent<SupportEmailManager>());
+		go.SetActive(true);
+		Click(mail, "Send");
+		mail.m_EmailFrom.text = "me@mail.example";
+		mail.m_Subject.text = "Base";
+		mail.m_Body.text = "My tower vanished";
+		Click(mail, "Send");
+		Host.Step(1);
+		DatabaseObject[] rows = null;
+		new BigDB().LoadRange("PlayerSupport", "userID", null, null, null, 10, delegate(DatabaseObject[] r) { rows = r; });
+		Assert.Single(rows);
+		Assert.Equal("My tower vanished", rows[0].GetString("emailBody"));
+		Assert.Equal(SystemInfo.deviceUniqueIdentifier, rows[0].GetString("userID"));
+		Assert.True(go.activeSelf);
+		Assert.Contains("Error sending email", Host.Errors[0]);
+
+		Host.Online = true;
+		Click(mail, "Send");
+		Host.Step(1);
+		Assert.False(go.activeSelf);
+	}
 }
