@@ -107,4 +107,58 @@ public class ServerTests : GameTest
 		Host.Step(1);
 		Assert.False(go.activeSelf);
 	}
+
+	[Fact]
+	public void LeaderboardsShowTopPlayersByTrophiesInPagesAndFriends()
+	{
+		Host.Online = true;
+		Connect();
+		for (int i = 0; i < 12; i++)
+		{
+			DatabaseObject p = new DatabaseObject();
+			p.Set("UserName", "P" + i);
+			p.Set("RankedSkill", 10 * i);
+			p.Set("FacebookID", "fb" + i);
+			DatabaseObject stat = new DatabaseObject();
+			stat.Set("xpLevel", i.ToString());
+			p.Set("PlayerStat", stat);
+			new BigDB().CreateObject("PlayerLevel", "k" + i, p, delegate(DatabaseObject r) { });
+		}
+		FacebookAndroid.SignInUser("fb3", "fb7", "fb99");
+		GameObject go = Inactive("Leaderboard");
+		LeaderboardManager board = BaseTests.Wire(go.AddComponent<LeaderboardManager>());
+		TopPlayerInfo[] rows = new TopPlayerInfo[10];
+		FriendInfo[] friends = new FriendInfo[10];
+		for (int i = 0; i < 10; i++)
+		{
+			rows[i] = BaseTests.Wire(Inactive("Top" + i, go).AddComponent<TopPlayerInfo>());
+			GameObject f = Inactive("Friend" + i, go);
+			new GameObject("XP").transform.parent = f.transform;
+			new GameObject("Trophies").transform.parent = f.transform;
+			friends[i] = BaseTests.Wire(f.AddComponent<FriendInfo>());
+			Get<UITexture>(friends[i], "m_ProfilePic").material = f.AddComponent<MeshRenderer>().material;
+		}
+		Set(board, "m_PlayerScripts", rows);
+		Set(board, "m_FriendScripts", friends);
+		go.SetActive(true);
+		Host.Step(1);
+
+		Click(board, "TopPlayersButton");
+		Assert.Equal("P11", Get<UILabel>(rows[0], "m_Username").text);
+		Assert.Equal("110", Get<UILabel>(rows[0], "m_RankedSkill").text);
+		Assert.Equal("12", Get<UILabel>(rows[0], "m_Level").text);
+		Assert.True(Get<GameObject>(board, "m_NextArrow").activeSelf);
+		Click(board, "NextPage");
+		Assert.Equal("11.", Get<UILabel>(rows[0], "m_Counter").text);
+		Assert.Equal("P0", Get<UILabel>(rows[1], "m_Username").text);
+		Assert.False(rows[2].gameObject.activeSelf);
+		Assert.False(Get<GameObject>(board, "m_NextArrow").activeSelf);
+
+		Click(board, "FriendsButton");
+		Assert.Equal("P3", Get<UILabel>(friends[0], "m_UserName").text);
+		Assert.Equal("P7", Get<UILabel>(friends[1], "m_UserName").text);
+		Assert.Equal(string.Empty, Get<UILabel>(friends[2], "m_UserName").text);
+		Host.Step(2);
+		Assert.Empty(Host.Errors);
+	}
 }
