@@ -98,7 +98,7 @@ public class Player : MonoBehaviour
 				m_HealthBar.SetActive(false);
 		}
 
-		if(weapon == null || IsDead())
+		if(weapon == null || IsDead() || (m_AI != null && m_AI.GetFrozen()))
 			return;
 		if(m_Target == null || !TargetAlive(m_Target) || m_bInVehicle)
 		{
@@ -211,7 +211,7 @@ public class Player : MonoBehaviour
 	/// </summary>
 	void TakeDamage(float damage)
 	{
-		if(m_bInvincible || m_bInVehicle || IsDead())
+		if(m_bInvincible || m_bInVehicle || IsDead() || m_Health <= 0)
 			return;
 		m_Health -= damage * m_fDamageModifier;
 		ShowHealth();
