@@ -266,4 +266,35 @@ public class BaseTests : GameTest
 		Assert.Null(GameObject.Find("CoveredWoodenTower_MP"));
 		Assert.Empty(Host.Errors);
 	}
+
+	static string Label(Component c, string field)
+	{
+		return Get<UILabel>(c, field).text;
+	}
+
+	[Fact]
+	public void TheHudShowsCurrenciesLevelTrophiesAndShieldAndExitSavesAndLeaves()
+	{
+		ItemManager.Instance.AddGold(1234);
+		EnterBase();
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		Assert.Equal("1234", Label(hud, "goldLabel"));
+		Assert.Equal("0", Label(hud, "dmLabel"));
+		Assert.Equal("50", Label(hud, "tgLabel"));
+		Assert.Equal("1", Label(hud, "playerLevelLabel"));
+		Assert.Equal("6", Label(hud, "trophiesLabel"));
+		Assert.Equal("2D 23H", Label(hud, "shieldLabel"));
+		GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().AddXP(150);
+		Host.Step(2);
+		Assert.Equal("2", Label(hud, "playerLevelLabel"));
+
+		GameObject.Find("CoveredWoodenTower_MP").transform.localPosition = new Vector3(100, 0, 100);
+		Click(hud, "Exit");
+		DatabaseObject row = ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier);
+		Assert.Equal(new Vector3(100, 0, 100).ToString(), ((DatabaseArray)row["Buildings"]).GetObject(1).GetString("Position"));
+		Assert.Equal("1", ((DatabaseObject)row["PlayerStat"]).GetString("xpLevel"));
+		Host.Step(3);
+		Assert.Equal("MissionScreen", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
 }
