@@ -98,9 +98,9 @@ public class MPEStructureItem : MPEObject
             if (grid.initialized)
             {
                 Vector3 pos = transform.localPosition;
-                // Only instantiated copies free their grid squares; an object whose name lacks
-                // "Clone" skips EmptyGridSquares.
-                if (name.Contains("Clone"))
+                // Only instantiated copies still placed in the base free their grid squares; one
+                // already taken out (unparented, its squares freed) skips EmptyGridSquares.
+                if (name.Contains("Clone") && transform.parent != null)
                     grid.EmptyGridSquares(pos.x, pos.z, this);
             }
         }

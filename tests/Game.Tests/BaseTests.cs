@@ -32,6 +32,7 @@ public class BaseTests : GameTest
 				{
 					continue;
 				}
+				Type type = f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType;
 				GameObject go = new GameObject(f.Name);
 				go.transform.parent = c.transform;
 				if (f.FieldType == typeof(GameObject))
@@ -41,11 +42,26 @@ public class BaseTests : GameTest
 				}
 				else
 				{
-					f.SetValue(c, f.FieldType == typeof(Transform) ? go.transform : go.AddComponent(f.FieldType));
+					f.SetValue(c, type == typeof(Transform) ? go.transform : go.AddComponent(type));
 				}
 			}
 		}
 		return c;
+	}
+
+	/// <summary>Puts the wired child of each field under a container of its own (its parent in the scene), and returns the last container.</summary>
+	static GameObject Nest(Component c, params string[] fields)
+	{
+		GameObject box = null;
+		foreach (string field in fields)
+		{
+			object v = Get<object>(c, field);
+			Transform t = v is GameObject ? ((GameObject)v).transform : ((Component)v).transform;
+			box = new GameObject(field + "Box");
+			box.transform.parent = t.parent;
+			t.parent = box.transform;
+		}
+		return box;
 	}
 
 	/// <summary>A building prefab under Resources "Destructible Buildings/name": 10x10 collider, grid
@@ -115,6 +131,11 @@ public class BaseTests : GameTest
 		Building("CoveredWoodenTower_MP", "MP_Defense", UpgradeStatCollection.BuildingType.Defense);
 		Building("GoldCollector_MP", "MP_GoldCollector", UpgradeStatCollection.BuildingType.Economy);
 		Building("Rock_MP", "Obstacle", UpgradeStatCollection.BuildingType.Other);
+		Building("DMCollector_MP", "MP_DMCollector", UpgradeStatCollection.BuildingType.Economy);
+		Hud("HUD/NamePanel", typeof(UILabel));
+		GameObject needMore = Hud("NeedMorePanel", typeof(UIAnchor));
+		Wire(needMore.AddComponent<NeedMoreManager>());
+		Host.SetPrefab("HUD/NeedMorePanel", needMore);
 		foreach (string tg in new string[] { "Ninja_MP", "BlackBeard_MP" })
 		{
 			GameObject p = Host.CreatePrefab(tg);
@@ -157,6 +178,7 @@ public class BaseTests : GameTest
 		levelCam.transform.parent = rot.transform;
 		levelCam.transform.position = new Vector3(250, 60, 200);
 		levelCam.transform.rotation = Quaternion.Euler(new Vector3(90, 0, 0));
+		levelCam.tag = "MainCamera";
 		GameObject ground = new GameObject("Ground");
 		ground.layer = 8;
 		BoxCollider gc = ground.AddComponent<BoxCollider>();
@@ -183,8 +205,41 @@ public class BaseTests : GameTest
 		MPHUDManager hudMan = hud.AddComponent<MPHUDManager>();
 		GameObject selectBoxes = Inactive("SelectionBoxes", hud);
 		MPESelectedUI select = Set(Wire(selectBoxes.AddComponent<MPESelectedUI>()), "hudMan", hudMan);
-		MPInfoWindowManager info = Wire(Inactive("InfoWindow", hud).AddComponent<MPInfoWindowManager>());
-		MPEItemStore store = Set(Wire(Inactive("Store", hud).AddComponent<MPEItemStore>()), "hudMan", hudMan);
+		foreach (string button in new string[] { "boost", "info", "upgrade", "cancel", "finishNow", "collect", "confirm", "remove" })
+		{
+			Get<GameObject>(select, button).transform.parent = Get<UIGrid>(select, "uiGrid").transform;
+		}
+		MPInfoWindowManager info = Set(Wire(Inactive("InfoWindow", hud).AddComponent<MPInfoWindowManager>()), "SelectionOptions", select);
+		Nest(info, "cantUpgradeLabel", "upgradeTitle");
+		Nest(info, "upgradeCostLabel").AddComponent<BoxCollider>();
+		GameObject bar = new GameObject("StatBar");
+		bar.transform.parent = new GameObject("StatBars").transform;
+		bar.transform.parent.parent = info.transform;
+		foreach (string part in new string[] { "statIcon", "statName", "currentLevel", "nextLevel" })
+		{
+			GameObject g = new GameObject(part);
+			g.transform.parent = bar.transform;
+			g.AddComponent(part == "statIcon" ? typeof(UISprite) : part == "statName" ? typeof(UILabel) : typeof(UISlicedSprite));
+		}
+		Set(info, "statBars", new GameObject[] { bar });
+		GameObject storeGo = Inactive("Store");
+		GameObject itemTemp = new GameObject("ItemTemplate");
+		itemTemp.transform.parent = storeGo.transform;
+		GameObject itemGo = new GameObject("Item");
+		itemGo.transform.parent = itemTemp.transform;
+		itemGo.AddComponent<BoxCollider>();
+		Wire(itemGo.AddComponent<MPStoreItemManager>());
+		GameObject equip = Inactive("TGEquip", storeGo);
+		MPEItemStore store = storeGo.AddComponent<MPEItemStore>();
+		Set(store, "itemTemp", itemTemp);
+		Set(store, "tgEquipPanel", equip.AddComponent<SquadSetupManager>());
+		Set(store, "tgEquipCamera", new GameObject("TGCamera").AddComponent<Camera>());
+		Get<Camera>(store, "tgEquipCamera").transform.parent = new GameObject("TGCameraBox").transform;
+		Set(Wire(store), "hudMan", hudMan);
+		Nest(store, "confirmShieldLabel");
+		hudMan.selectedHandler = select;
+		info.gameObject.SetActive(true);
+		storeGo.SetActive(true);
 		hudMan.selectionBoxes = selectBoxes;
 		hudMan.infoWindow = info;
 		Set(hudMan, "store", store);
@@ -210,6 +265,7 @@ public class BaseTests : GameTest
 		ctrl.store = store;
 		ctrl.placement = ctrlGo.AddComponent<PlacementManager>();
 		Inactive("MPManager", root).AddComponent<MPManager>().isEditor = true;
+		Inactive("MPEStoreObjectRef", root).AddComponent<MPEStoreObjectRef>();
 
 		ctrlGo.SetActive(true);
 		root.SetActive(true);
@@ -295,6 +351,50 @@ public class BaseTests : GameTest
 		Assert.Equal("1", ((DatabaseObject)row["PlayerStat"]).GetString("xpLevel"));
 		Host.Step(3);
 		Assert.Equal("MissionScreen", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ShopBuildingsGoToPlacementWhenAffordableAndShieldsExtendTheProtection()
+	{
+		ItemManager.Instance.AddGold(1000);
+		EnterBase();
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		MPEItemStore store = Get<MPEItemStore>(hud, "store");
+		System.Collections.Generic.List<MPStoreItemManager> items = Get<System.Collections.Generic.List<MPStoreItemManager>>(store, "itemManagers");
+		Click(hud, "Shop");
+		Click(store, "Resources");
+		Assert.Equal("goldcollector_locked", Get<UISprite>(items[0], "itemSprite").spriteName);
+		Assert.Equal("1/1", Get<UILabel>(items[0], "numOwnedLabel").text);
+		Assert.False(items[0].collider.enabled);
+		items[1].SendMessage("OnClick");
+		Assert.NotNull(GameObject.Find("NeedMorePanel"));
+		Assert.Null(GameObject.Find("DMCollector_MP(Clone)"));
+
+		ItemManager.Instance.AddGold(1000);
+		items[1].SendMessage("OnClick");
+		Host.Step(1);
+		GameObject bought = GameObject.Find("DMCollector_MP(Clone)");
+		Assert.Equal(GameObject.Find("Buildings").transform, bought.transform.parent);
+		Assert.True(MPEController.instance.isPlacingStoreItem);
+		Assert.True(Get<GameObject>(hud.selectedHandler, "confirm").activeSelf);
+		Assert.True(hud.gameObject.activeSelf);
+		Click(hud, "ShopShields");
+		Assert.False(store.gameObject.transform.Find("storeContainer").gameObject.activeSelf);
+		Click(hud.selectedHandler, "01_Cancel");
+		Host.Step(1);
+		Assert.Null(GameObject.Find("DMCollector_MP(Clone)"));
+		Assert.Equal(2000, ItemManager.Instance.GetGold());
+
+		ServerController server = GameObject.Find("ServerController").GetComponent<ServerController>();
+		System.DateTime end = server.shieldEndTime;
+		Click(hud, "ShopShields");
+		items[0].SendMessage("OnClick");
+		Assert.Equal(end, server.shieldEndTime);
+		ItemManager.Instance.AddTimeGems(100);
+		items[0].SendMessage("OnClick");
+		Assert.Equal(50, ItemManager.Instance.GetTimeGems());
+		Assert.Equal(end.AddDays(1), ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetDateTime("ShieldEndTime"));
 		Assert.Empty(Host.Errors);
 	}
 }
