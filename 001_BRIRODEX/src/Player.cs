@@ -374,12 +374,10 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Sent by AstarAI with false when the squad is ordered to move: the weapon is lowered.
+	/// The "setAttackPose" message the formation sends when it orders the squad to move.
 	/// </summary>
-	public void setAttackPose(bool state)
+	void setAttackPose(bool state)
 	{
-		if(!state && m_Target != null)
-			StopShooting();
 		m_bAttackPose = state;
 	}
 
