@@ -123,6 +123,7 @@ public abstract class MissionTest : GameTest
 		T enemy = go.AddComponent<T>();
 		GameObject touch = Inactive("Touch", go);
 		touch.layer = 15;
+		touch.tag = "Enemies";
 		touch.transform.localPosition = new Vector3(0, 0.5f, 0);
 		touch.AddComponent<BoxCollider>().size = new Vector3(3, 7, 3);
 		touch.AddComponent<EnemyInput>();
