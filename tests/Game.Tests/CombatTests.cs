@@ -70,6 +70,7 @@ public abstract class MissionTest : GameTest
 		gun.fireRate = 4;
 		gun.range = 14;
 		gun.accuracy = 1;
+		gun.projectileSpeed = 25;
 		go.SetActive(true);
 		return gun;
 	}
@@ -99,6 +100,7 @@ public abstract class MissionTest : GameTest
 		GameObject hit = Inactive("HitProxy", squad);
 		hit.layer = 16;
 		hit.tag = go.tag;
+		hit.transform.position = pos;
 		hit.AddComponent<BoxCollider>().size = new Vector3(2, 4, 2);
 		hit.AddComponent<InputManager>();
 		Set(hit.AddComponent<TriggerHelper>(), "toAttach", go);
