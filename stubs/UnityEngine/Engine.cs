@@ -684,12 +684,18 @@ namespace UnityEngine
 		{
 			Time.BeginFrame(dt);
 			Input.BeginFrame();
-			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+			// Objects made by a Start are started too before any Update of the frame.
+			for (bool started = true; started; )
 			{
-				if (!mb.m_Started && Runs(mb))
+				started = false;
+				foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 				{
-					mb.m_Started = true;
-					Call(mb, "Start");
+					if (!mb.m_Started && Runs(mb))
+					{
+						mb.m_Started = true;
+						started = true;
+						Call(mb, "Start");
+					}
 				}
 			}
 			s_FixedAccumulator += Time.s_DeltaTime;

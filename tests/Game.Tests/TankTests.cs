@@ -1,0 +1,98 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// E8: tanks.
+/// </summary>
+public class TankTests : MissionTest
+{
+	static void HudBar(string path)
+	{
+		GameObject bar = Host.CreatePrefab(path);
+		bar.AddComponent<UIFollowTarget>();
+		Host.CreatePrefab("Progress Bar").AddComponent<UISlider>().transform.parent = bar.transform;
+		Host.SetPrefab(path, bar);
+	}
+
+	/// <summary>The drivable tank as the level holds it, with its trigger prefab and HUD bar.</summary>
+	VehicleControl Tank(Vector3 pos)
+	{
+		cam.gameObject.AddComponent<CameraFollow>();
+		GameObject hudCam = GameObject.FindGameObjectWithTag("HUDCamera");
+		new GameObject("AbilityPanel").transform.parent = hudCam.transform;
+		new GameObject("SideArmPanel").transform.parent = hudCam.transform;
+		HudBar("HUD/VehicleHUD");
+		GameObject trigger = Host.CreatePrefab("TriggerHelper_Tank");
+		trigger.layer = 20;
+		trigger.AddComponent<BoxCollider>().isTrigger = true;
+		trigger.GetComponent<BoxCollider>().size = new Vector3(6, 4, 8);
+		trigger.AddComponent<Rigidbody>();
+		trigger.AddComponent<InputManager>();
+		trigger.AddComponent<TriggerHelper_Tank>();
+		GameObject blocker = Host.CreatePrefab("Blocker");
+		blocker.AddComponent<BoxCollider>().size = new Vector3(4, 1, 7);
+		blocker.transform.parent = trigger.transform;
+		Host.SetPrefab("Triggers/TriggerHelper_Tank", trigger);
+
+		GameObject go = Inactive("Vehicle");
+		go.tag = "Vehicle_Control";
+		go.transform.position = pos;
+		go.AddComponent<Seeker>();
+		go.AddComponent<RVOController>();
+		go.AddComponent<InputManager>();
+		go.AddComponent<AudioSource>();
+		VehiclePathing path = go.AddComponent<VehiclePathing>();
+		path.turret = new GameObject("Turret");
+		path.turret.transform.parent = go.transform;
+		path.transform_copy = Host.CreatePrefab("Copy").transform;
+		VehicleControl tank = go.AddComponent<VehicleControl>();
+		new GameObject("Tank").transform.parent = go.transform;
+		new GameObject("HealthPivot").transform.parent = go.transform;
+		tank.explosion = Host.CreatePrefab("Fusion");
+		GameObject mod = Host.CreatePrefab("MODifyer");
+		mod.transform.parent = tank.explosion.transform;
+		Host.CreatePrefab("Animator").AddComponent<Animation>().transform.parent = mod.transform;
+		tank.m_ExplosionSound = Make<AudioSource>("Boom", go);
+		tank.occupantsPos = new List<Transform>();
+		tank.m_MaxHealth = 300;
+		Gun(path.turret, 40);
+		return tank;
+	}
+
+	[Fact]
+	public void SquadBoardsTheTankDrivesOverAnEnemyGetsOutAndTheTankExplodes()
+	{
+		PlayerPrefs.SetInt("EnteredTank", 1);
+		BuildScene();
+		GameObject ninja = Ninja(0, new Vector3(0, 0, -4));
+		VehicleControl tank = Tank(new Vector3(0, 0, 6));
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 20), false);
+		soldier.transform.rotation = Quaternion.LookRotation(Vector3.forward);
+		soldier.m_MaxHealth = 100;
+		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		soldier.gameObject.SetActive(true);
+		tank.gameObject.SetActive(true);
+		CombatManager combat = StartCombat();
+
+		Tap(tank.m_TriggerObject);
+		Host.Step(90);
+		Assert.True(tank.InVehicle());
+		Assert.False(ninja.activeSelf);
+		Assert.Same(tank.gameObject, combat.getCurrentTank());
+
+		ninja.GetComponent<AstarAI>().DetermineTargetFormation(new Vector3(0, 0, 22));
+		Host.Step(180);
+		Assert.True(tank.transform.position.z > 15);
+		Assert.True(soldier.CheckHealth() <= 50);
+
+		Tap(tank.m_TriggerObject);
+		Tap(tank.m_TriggerObject);
+		Assert.False(tank.InVehicle());
+		Assert.True(ninja.activeSelf);
+		tank.SendMessage("TakeDamage", 400);
+		Host.Step(2);
+		Assert.True(tank == null);
+		Assert.Empty(Host.Errors);
+	}
+}
