@@ -16,9 +16,10 @@ public class TankTests : MissionTest
 	}
 
 	/// <summary>The drivable tank as the level holds it, with its trigger prefab and HUD bar.</summary>
-	VehicleControl Tank(Vector3 pos)
+	VehicleControl Tank(Vector3 pos, bool inScene = true)
 	{
-		cam.gameObject.AddComponent<CameraFollow>();
+		if (cam.GetComponent<CameraFollow>() == null)
+			cam.gameObject.AddComponent<CameraFollow>();
 		GameObject hudCam = GameObject.FindGameObjectWithTag("HUDCamera");
 		new GameObject("AbilityPanel").transform.parent = hudCam.transform;
 		new GameObject("SideArmPanel").transform.parent = hudCam.transform;
@@ -35,7 +36,7 @@ public class TankTests : MissionTest
 		blocker.transform.parent = trigger.transform;
 		Host.SetPrefab("Triggers/TriggerHelper_Tank", trigger);
 
-		GameObject go = Inactive("Vehicle");
+		GameObject go = Inactive(inScene ? "Vehicle" : "Vehicle_Controllable");
 		go.tag = "Vehicle_Control";
 		go.transform.position = pos;
 		go.AddComponent<Seeker>();
@@ -57,6 +58,11 @@ public class TankTests : MissionTest
 		tank.occupantsPos = new List<Transform>();
 		tank.m_MaxHealth = 300;
 		Gun(path.turret, 40);
+		if (!inScene)
+		{
+			Host.SetPrefab("Vehicle_Controllable", go);
+			go.SetActive(true);
+		}
 		return tank;
 	}
 
@@ -93,6 +99,60 @@ public class TankTests : MissionTest
 		tank.SendMessage("TakeDamage", 400);
 		Host.Step(2);
 		Assert.True(tank == null);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void EnemyTankPatrolsAggroesFiresAndLeavesADrivableWreck()
+	{
+		BuildScene();
+		EnemyHud();
+		GameObject ninja = Ninja(0, new Vector3(0, 0, 80));
+		Tank(Vector3.zero, false);
+		GameObject go = Inactive("Enemy Tank");
+		go.layer = 22;
+		go.AddComponent<InputManager>();
+		go.AddComponent<RVOController>();
+		VehiclePatrol patrol = go.AddComponent<VehiclePatrol>();
+		patrol.patrolPathParent = new GameObject("Route");
+		new GameObject("Node A").transform.parent = patrol.patrolPathParent.transform;
+		new GameObject("Node B").transform.parent = patrol.patrolPathParent.transform;
+		patrol.patrolPathParent.transform.GetChild(0).position = new Vector3(0, 0, 10);
+		patrol.patrolPathParent.transform.GetChild(1).position = new Vector3(0, 0, 20);
+		VehicleEnemy tank = go.AddComponent<VehicleEnemy>();
+		tank.m_MaxHealth = 200;
+		tank.darkMatterDropRate = 1;
+		tank.darkMatterValue = 7;
+		new GameObject("Tank").transform.parent = go.transform;
+		new GameObject("HealthPivot").transform.parent = go.transform;
+		GameObject turret = new GameObject("Turret");
+		turret.transform.parent = go.transform;
+		turret.AddComponent<TagScript>();
+		Gun(turret, 20);
+		tank.explosion = ((GameObject)Resources.Load("Vehicle_Controllable")).GetComponent<VehicleControl>().explosion;
+		tank.m_TankExplosion = Make<AudioSource>("Boom", go);
+		go.SetActive(true);
+		CombatManager combat = StartCombat();
+		combat.AddEnemy(go);
+		Host.Step(30);
+		Assert.Equal(Vector3.zero, go.transform.position);
+
+		go.SendMessage("startPatrol", true);
+		Host.Step(60);
+		Assert.True(go.transform.position.z > 5);
+		Assert.False(tank.IsAttacking());
+
+		ninja.transform.position = new Vector3(0, 0, 40);
+		Host.Step(150);
+		Assert.True(tank.IsAttacking());
+		Assert.Contains(go, combat.attackerList);
+		Assert.True(Get<float>(ninja.GetComponent<Player>(), "m_Health") < 100);
+
+		go.SendMessage("TakeDamage", 250);
+		Host.Step(2);
+		Assert.True(tank == null);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(VehicleControl)));
+		Assert.Empty(combat.lvlEnemyContainer);
 		Assert.Empty(Host.Errors);
 	}
 }
