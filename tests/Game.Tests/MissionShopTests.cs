@@ -228,6 +228,10 @@ public class MissionShopTests : HudSceneTest
 		Scene();
 		Click(m_Store, "Buy");
 		Assert.Null(GameObject.Find("NeedMorePanel"));
+		Click(m_Store.weaponsList.storeSlots[1], "Info");
+		Assert.Equal("Freezes the enemies near it.", m_Store.itemInfoLabel.text);
+		Click(m_Store, "Close");
+		Assert.False(m_Store.infoWindow.activeSelf);
 
 		Click(m_Store.weaponsList.storeSlots[1], "Purchase");
 		Click(m_Store, "Buy");
