@@ -148,6 +148,10 @@ public class SquadSetupTests : GameTest
 		Assert.True(m_Slots[2].collider.enabled);
 		Assert.False(squad.purchaseSquadSlots[1].activeSelf);
 		Assert.Equal("activePlatform", GameObject.Find("platform_2").GetComponent<UISprite>().spriteName);
+		GameObject hudCamera = new GameObject("HUD Camera");
+		hudCamera.tag = "HUDCamera";
+		Click(squad, "Options");
+		Assert.Equal(Vector3.one, hudCamera.transform.Find("SettingsPanel(Clone)").localScale);
 
 		Click(squad, "Next");
 		Host.Step(40);
