@@ -1,0 +1,341 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The objects a mission scene holds (cameras, squad leader, combat manager, HUD camera with the
+/// objective popout, objective manager, level start), and the HUD prefabs the game loads.
+/// Shared by the HUD, objective and tutorial tests.
+/// </summary>
+static class Level
+{
+	public static GameObject Evacuation, Hud, Leader, ObjManager, Popout, Anchor;
+	public static CombatManager Combat;
+	public static UIFont Font;
+
+	/// <summary>A prefab answered by Resources.Load(path), children named, with the given components.</summary>
+	public static GameObject Prefab(string path, System.Type type, params string[] children)
+	{
+		GameObject p = Host.CreatePrefab(path.Substring(path.LastIndexOf('/') + 1));
+		if (type != null)
+		{
+			p.AddComponent(type);
+		}
+		foreach (string name in children)
+		{
+			GameObject c = Host.CreatePrefab(name);
+			c.transform.parent = p.transform;
+		}
+		Host.SetPrefab(path, p);
+		return p;
+	}
+
+	/// <summary>Builds the scene of levelName (loaded as Unity does); objectives are added under ObjManager by fill, other objects by more.</summary>
+	public static void Build(string levelName, System.Action<GameObject> fill = null, System.Action more = null)
+	{
+		UIFont font = Font = Host.CreatePrefab("Font").AddComponent<UIFont>();
+		GameObject popout = Prefab("HUD/ObjectivePopout", typeof(PopoutUpdater), "ObjectiveType", "ObjectiveText", "missionSprite", "darkBackground");
+		popout.transform.Find("ObjectiveType").gameObject.AddComponent<UILabel>().font = font;
+		popout.transform.Find("ObjectiveText").gameObject.AddComponent<UILabel>().font = font;
+		popout.transform.Find("missionSprite").gameObject.AddComponent<UISprite>();
+		Prefab("Pickups/Pickup_Antimatter", typeof(Antimatter));
+		Prefab("Pickups/Pickup_GoldCoin", typeof(GoldCoin));
+		Prefab("HUD/PostMissionPanel", typeof(ResultsPanel));
+		Prefab("HUD/PrimaryIcon", typeof(UIFollowTarget));
+		Prefab("HUD/SecondaryIcon", typeof(UIFollowTarget));
+		Host.SetScene(levelName, () =>
+		{
+			GameObject cam = new GameObject("Main Camera");
+			cam.tag = "MainCamera";
+			cam.AddComponent<Camera>();
+			cam.AddComponent<CameraFollow>();
+			cam.AddComponent<CameraShake>();
+			cam.AddComponent<TerrainInput>();
+			new GameObject("MoveCursor").tag = "MoveCursor";
+			new GameObject("Player Target");
+			Leader = Squad("Ninja", "Player");
+			Hud = new GameObject("HUD Camera");
+			Hud.tag = "HUDCamera";
+			Hud.AddComponent<Camera>();
+			Popout = Inactive("ObjectivePopout", Hud);
+			Anchor = new GameObject("popoutAnchor");
+			Anchor.transform.parent = Popout.transform;
+			ObjectivePopoutManager pop = Popout.AddComponent<ObjectivePopoutManager>();
+			pop.parentAnchor = Anchor.transform;
+			pop.labelFont = font;
+			new GameObject("HUD").transform.parent = Hud.transform;
+			Combat = new GameObject("Combat Manager").AddComponent<CombatManager>();
+			Evacuation = new GameObject("Evacuation");
+			Evacuation.transform.position = new Vector3(50, 0, 0);
+			Evacuation.AddComponent<Evacuation>();
+			new GameObject("Skip").transform.parent = Evacuation.transform;
+			Evacuation.transform.Find("Skip").gameObject.AddComponent<SkipScene>();
+			GameObject start = new GameObject("Level Start");
+			GameObject cut = new GameObject("Cutscene");
+			cut.transform.parent = start.transform;
+			ObjManager = Inactive("ObjManager");
+			ObjManager.AddComponent<ObjectiveManager>().objPopout = pop;
+			if (fill != null)
+			{
+				fill(ObjManager);
+			}
+			if (more != null)
+			{
+				more();
+			}
+			Popout.SetActive(true);
+			ObjManager.SetActive(true);
+		});
+		Host.LoadScene(levelName);
+	}
+
+	/// <summary>A squad member as its prefab holds it: model with its Animation, buff and ice effects.</summary>
+	public static GameObject Squad(string name, string tag)
+	{
+		GameObject ninja = Inactive(name);
+		ninja.tag = tag;
+		GameObject model = new GameObject("Model");
+		model.transform.parent = ninja.transform;
+		GameObject buff = new GameObject("SpeedBuff");
+		buff.transform.parent = ninja.transform;
+		GameObject fx = new GameObject("Fx");
+		fx.transform.parent = buff.transform;
+		new GameObject("Anim").transform.parent = fx.transform;
+		fx.transform.GetChild(0).gameObject.AddComponent<Animation>();
+		ninja.AddComponent<RVOController>();
+		ninja.AddComponent<Player>();
+		AstarAI ai = ninja.AddComponent<AstarAI>();
+		ai.anim = model.AddComponent<Animation>();
+		ai.speedBuff = buff;
+		ai.iceBlockFx = ai.iceBreakFx = ai.iceBlockLoop = Host.CreatePrefab("IceFx");
+		ai.transform_copy = Host.CreatePrefab("Copy").transform;
+		ninja.SetActive(true);
+		return ninja;
+	}
+
+	public static GameObject Inactive(string name, GameObject parent = null)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+		}
+		return go;
+	}
+
+	/// <summary>An objective child of ObjManager with its inspector values.</summary>
+	public static T Objective<T>(GameObject parent, string name, global::Objective.ObjectiveType type, string text) where T : global::Objective
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		T obj = go.AddComponent<T>();
+		obj.objType = type;
+		obj.objectiveName = text;
+		obj.icons = new List<GameObject>();
+		return obj;
+	}
+
+	/// <summary>No exception was thrown in the game's messages (shows them when there were).</summary>
+	public static void Clean()
+	{
+		Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
+	}
+
+	/// <summary>The banner texts shown under the popout anchor, "TYPE: TEXT".</summary>
+	public static List<string> Banners()
+	{
+		List<string> shown = new List<string>();
+		foreach (Transform b in Anchor.transform)
+		{
+			shown.Add(b.Find("ObjectiveType").GetComponent<UILabel>().text + ": " + b.Find("ObjectiveText").GetComponent<UILabel>().text);
+		}
+		return shown;
+	}
+}
+
+/// <summary>
+/// E3: objectives reach complete or failed by their own rules, banners, mission end.
+/// </summary>
+public class ObjectiveTests : GameTest
+{
+	[Fact]
+	public void ObjectivesCompleteByTheirRulesAndTheLastEndsTheMission()
+	{
+		GameObject gem = null, enemy = null;
+		CollectObj collect = null;
+		KillTargetsObj kill = null;
+		ReachDestObj exit = null;
+		Level.Build("Level 2-1", man =>
+		{
+			gem = new GameObject("Gem");
+			enemy = new GameObject("Alien");
+			enemy.tag = "Enemies";
+			collect = Level.Objective<CollectObj>(man, "Collect", Objective.ObjectiveType.Primary, "Collect the gem");
+			collect.collectables = new List<GameObject> { gem };
+			kill = Level.Objective<KillTargetsObj>(man, "Kill", Objective.ObjectiveType.Secondary, "Kill the Aliens");
+			kill.targets = new List<GameObject> { enemy };
+			exit = Level.Objective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal");
+			exit.endObjective = true;
+			exit.transform.position = new Vector3(50, 0, 0);
+		});
+		Host.Step(10);
+		Level.Clean();
+		Assert.Contains("PRIMARY OBJECTIVE: COLLECT THE GEM", Level.Banners());
+		Assert.Contains("BONUS OBJECTIVE: KILL THE ALIENS", Level.Banners());
+
+		Object.Destroy(gem);
+		Host.Step(2);
+		Assert.True(collect.IsComplete());
+		Assert.Contains("OBJECTIVE MET: COLLECT THE GEM", Level.Banners());
+		Assert.False(kill.IsComplete());
+
+		Object.Destroy(enemy);
+		Host.Step(2);
+		Assert.True(kill.IsComplete());
+		Assert.False(exit.IsComplete());
+		Level.Leader.transform.position = new Vector3(48, 0, 0);
+		Host.Step(2);
+		Assert.True(exit.IsComplete());
+		Assert.True(Level.ObjManager.GetComponent<ObjectiveManager>().endStarted);
+		Host.Step(2);
+		Assert.True(Level.Evacuation.GetComponent<Evacuation>().GetInPlace(), Level.Leader.transform.position.ToString());
+		Level.Evacuation.transform.Find("Skip").SendMessage("OnMouseDown");
+		Host.Step(1);
+		Assert.True(Level.Combat.missionSuccess);
+		Assert.Equal(new List<string> { ": Mission Complete" }, Level.Banners());
+		Assert.False(Level.Hud.transform.Find("HUD").gameObject.activeSelf);
+		Host.Step(90);
+		Assert.True(GameObject.Find("PostMissionPanel").GetComponent<ResultsPanel>().shown);
+		Level.Clean();
+	}
+
+	[Fact]
+	public void ObjectivesFailByTheirRulesAndTheTimeOutEndsTheMissionFailed()
+	{
+		GameObject villager = null;
+		SurviveObj survive = null;
+		StealthObj sneak = null;
+		TimerObj timer = null;
+		GameObject clock = Level.Prefab("HUD/Timer", typeof(UIAnchor), "Label");
+		clock.transform.GetChild(0).gameObject.AddComponent<UILabel>();
+		Level.Build("Level 2-3", man =>
+		{
+			villager = new GameObject("Villager");
+			survive = Level.Objective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
+			survive.survivors = new List<GameObject> { villager };
+			sneak = Level.Objective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
+			timer = Level.Objective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
+			timer.TimeSet = 3;
+			timer.timerPrefab = clock;
+			timer.target = timer.transform;
+		});
+		Host.Step(10);
+		Level.Clean();
+		Assert.False(survive.IsFailed() || sneak.IsFailed() || timer.IsFailed());
+
+		Object.Destroy(villager);
+		Host.Step(2);
+		Assert.True(survive.IsFailed());
+		Assert.Contains("OBJECTIVE FAILED: PROTECT THE VILLAGER", Level.Banners());
+		Level.Combat.attackerList.Add(new GameObject("Sniper"));
+		Host.Step(1);
+		Assert.True(sneak.IsFailed());
+		Assert.Contains("OBJECTIVE FAILED: STAY HIDDEN", Level.Banners());
+
+		// The level's start event sets the clock going.
+		timer.SendMessage("SetStart", true);
+		Host.Step(45);
+		Assert.Equal("0:01", Level.Hud.GetComponentInChildren<UIAnchor>().GetComponentInChildren<UILabel>().text);
+		Assert.False(timer.IsFailed());
+		Host.Step(50);
+		Assert.True(timer.IsFailed());
+		Assert.Contains("OBJECTIVE FAILED: ESCAPE IN TIME", Level.Banners());
+		Host.Step(80);
+		Assert.Equal(new List<string> { ": Mission Failed" }, Level.Banners());
+		Assert.False(Level.Combat.missionSuccess);
+		Host.Step(90);
+		Assert.False(GameObject.Find("PostMissionPanel").GetComponent<ResultsPanel>().shown);
+		Level.Clean();
+	}
+
+	[Fact]
+	public void ChainedPoweredStealthTimedAndSurviveObjectivesComplete()
+	{
+		ProgressiveObj chain = null;
+		PowerUpObj power = null;
+		ReachDestObj portal = null;
+		StealthObj sneak = null;
+		TimerObj timer = null;
+		SurviveObj survive = null;
+		TeslaMachine machine = null;
+		Level.Prefab("HUD/Timer", typeof(UIAnchor), "Label").transform.GetChild(0).gameObject.AddComponent<UILabel>();
+		Level.Build("Level 3-1", man =>
+		{
+			chain = Level.Objective<ProgressiveObj>(man, "Chain", Objective.ObjectiveType.Primary, "");
+			power = Level.Objective<PowerUpObj>(chain.gameObject, "Power", Objective.ObjectiveType.Primary, "Power the machine");
+			power.frozen = false;
+			machine = Level.Inactive("Tesla").AddComponent<TeslaMachine>();
+			machine.transform.position = new Vector3(0, 0, 10);
+			machine.gameObject.AddComponent<BoxCollider>();
+			machine.gameObject.AddComponent<AudioSource>();
+			machine.gameObject.AddComponent<InputManager>();
+			machine.shielded = false;
+			machine.teslaFX = Level.Inactive("TeslaFX");
+			machine.gameObject.SetActive(true);
+			power.machines = new List<GameObject> { machine.gameObject };
+			portal = Level.Objective<ReachDestObj>(chain.gameObject, "Portal", Objective.ObjectiveType.Primary, "Reach the portal");
+			portal.transform.position = new Vector3(-80, 0, 0);
+			sneak = Level.Objective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
+			new GameObject("End").transform.parent = sneak.transform;
+			sneak.transform.Find("End").gameObject.AddComponent<StealthEndTrigger>();
+			timer = Level.Objective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
+			timer.TimeSet = 60;
+			timer.timerPrefab = (GameObject)Resources.Load("HUD/Timer");
+			new GameObject("End").transform.parent = timer.transform;
+			timer.target = timer.transform.Find("End");
+			timer.target.gameObject.AddComponent<EndTimerTrigger>();
+			survive = Level.Objective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
+			survive.survivors = new List<GameObject> { new GameObject("Villager") };
+		});
+		Collider leader = Level.Leader.AddComponent<SphereCollider>();
+		Host.Step(10);
+		Assert.Equal("Power the machine", chain.objectiveName);
+		Assert.False(portal.gameObject.activeSelf);
+
+		// Tap the machine, the squad reaches it: powered, and the chain moves on.
+		machine.SendMessage("OnTriggerEnter", leader);
+		Assert.False(machine.active);
+		Host.SetMouse(new Vector3(480, 320, 0), true);
+		Host.Step(1);
+		Host.SetMouse(new Vector3(480, 320, 0), false);
+		machine.SendMessage("OnTriggerEnter", leader);
+		Host.Step(1);
+		Assert.True(power.IsComplete());
+		Assert.Contains("OBJECTIVE MET: POWER THE MACHINE", Level.Banners());
+		Assert.True(portal.gameObject.activeSelf);
+		Host.Step(2);
+		Assert.Equal("Reach the portal", chain.objectiveName);
+		Assert.False(chain.IsComplete());
+
+		sneak.transform.Find("End").SendMessage("OnTriggerEnter", leader);
+		timer.target.SendMessage("OnTriggerEnter", leader);
+		Level.Leader.transform.position = new Vector3(-78, 0, 0);
+		Host.Step(3);
+		Assert.True(portal.IsComplete() && chain.IsComplete());
+		Assert.True(sneak.IsComplete() && timer.IsComplete() && survive.IsComplete());
+		Assert.False(timer.IsFailed());
+		Level.Clean();
+	}
+}
+
+/// <summary>Stands for the results panel prefab (E11's PostMissionManager): records what it was shown.</summary>
+class ResultsPanel : MonoBehaviour
+{
+	public bool? shown;
+
+	void ShowPanel(bool success)
+	{
+		shown = success;
+	}
+}
