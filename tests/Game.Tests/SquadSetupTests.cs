@@ -46,8 +46,9 @@ public class SquadSetupTests : GameTest
 		return panel;
 	}
 
-	/// <summary>Unity's part of the squad setup scene: platforms, character slots, the three panels and the squad panel.</summary>
-	SquadSetupManager Scene(int squadSize)
+	/// <summary>Unity's part of the squad setup scene: platforms, character slots, the three panels and the squad
+	/// panel (in the base editor, inactive under its store).</summary>
+	SquadSetupManager Scene(int squadSize, GameObject store = null)
 	{
 		m_Con = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
 		m_Con.squadSize = squadSize;
@@ -83,7 +84,8 @@ public class SquadSetupTests : GameTest
 		m_Store = Child("StorePanel", root);
 		m_Store.AddComponent<StoreNav>();
 
-		SquadSetupManager squad = Child("SquadPanel", root).AddComponent<SquadSetupManager>();
+		SquadSetupManager squad = Inactive("SquadPanel", store ?? root).AddComponent<SquadSetupManager>();
+		squad.isMultiplayerEditor = store != null;
 		abilities.squadSetup = squad;
 		squad.charPanel = chars;
 		squad.weaponsPanel = weapons;
@@ -102,6 +104,7 @@ public class SquadSetupTests : GameTest
 		squad.orbText = Child("DarkMatter", root).AddComponent<UILabel>();
 		squad.timeGemText = Child("TimeGems", root).AddComponent<UILabel>();
 		root.SetActive(true);
+		squad.gameObject.SetActive(store == null);
 		Host.Step(2);
 		return squad;
 	}
@@ -197,6 +200,43 @@ public class SquadSetupTests : GameTest
 		Assert.False(server.isRaiding);
 		Assert.True(server.showAd);
 		Assert.Equal("MP Editor", LoadManager.Instance.ScenetoLoad);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void TimeGuardiansChosenInTheBaseEditorArePlacedOnTheMap()
+	{
+		PlayerPrefs.SetInt("TG002", 1);
+		PlayerPrefs.SetInt("W001", 1);
+		PlayerPrefs.SetInt("W002", 1);
+		BaseTests.EnterBase();
+		MPEItemStore store = GameObject.Find("Store").GetComponent<MPEItemStore>();
+		SquadSetupManager squad = Scene(1, store.gameObject);
+		Set(store, "tgEquipPanel", squad);
+		GameObject blackbeard = GameObject.Find("Enemies/BlackBeard_MP");
+
+		// Blackbeard is left out of the squad: he leaves the map.
+		Click(store, "TimeGuardians");
+		Host.Step(40);
+		Click(squad, "Next");
+		Host.Step(40);
+		Assert.True(squad.titleLabels[2].activeSelf);
+		Click(squad, "Next");
+		Host.Step();
+		Assert.Equal(Vector3.zero, blackbeard.transform.position);
+		Assert.False(squad.gameObject.activeSelf);
+
+		// Taken into the squad, he is placed again, with his weapon's stats.
+		Click(store, "TimeGuardians");
+		Host.Step(40);
+		squad.charPanel.EquipItem(squad.charPanel.GetIndexByName("Blackbeard"), m_Slots[1].transform);
+		Click(squad, "Next");
+		Host.Step(40);
+		Click(squad, "Next");
+		Host.Step();
+		Assert.NotEqual(0f, blackbeard.transform.position.x);
+		Assert.Equal(ItemManager.Instance.GetWeaponByName("Pistol").damage, blackbeard.GetComponent<TimeGuardianEnemy>().damage_MP);
+		Assert.Equal("MP Editor", Application.loadedLevelName);
 		Assert.Empty(Host.Errors);
 	}
 }
