@@ -123,4 +123,30 @@ public class ResultsTests : HudSceneTest
 		Assert.Equal("Level 1-3 Outro", LoadManager.Instance.ScenetoLoad);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void ScoreIsSharedOnFacebookAndTwitterOnceSignedIn()
+	{
+		FacebookAndroid.SignOutUser();
+		TwitterAndroid.SignOutUser();
+		Host.Online = true;
+		Make<ServerController>("ServerController");
+		Host.Step();
+		PostMissionManager results = Finish("Level 1-4", true);
+		int views = Kamcord.ViewsShown;
+
+		Click(results, "Facebook");
+		Assert.Empty(Facebook.Posts);
+		FacebookAndroid.SignInUser();
+		Click(results, "Facebook");
+		Click(results, "Twitter");
+		TwitterAndroid.SignInUser("squad");
+		Click(results, "Twitter");
+		Click(results, "Kamcord");
+
+		Assert.StartsWith("I just scored 1000, and a time of 0:04 in Ninja Time Pirates: World 1, Mission 4!", Assert.Single(Facebook.Posts));
+		Assert.StartsWith("I just scored 1000, in 0:04 in @ExampleGameStudio World 1, Mission 4!", Assert.Single(TwitterAndroid.Posts));
+		Assert.Equal(views + 1, Kamcord.ViewsShown);
+		Assert.Empty(Host.Errors);
+	}
 }
