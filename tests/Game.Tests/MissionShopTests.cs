@@ -277,6 +277,7 @@ public class ReviveTests : HudSceneTest
 		BuildMission("Level 1-3", squadSize, delegate
 		{
 			m_Icon = Child<UIPanel>("ReviveIcon", m_HudCamera).gameObject.AddComponent<ReviveIconHandle>();
+			m_Icon.player = m_Squad[squadSize - 1];
 		});
 	}
 
@@ -333,7 +334,6 @@ public class ReviveTests : HudSceneTest
 		companion.SendMessage("TakeDamage", 150f);
 		Host.Step();
 		Assert.Null(Panel());
-		m_Icon.player = companion;
 		Click(m_Icon, "ReviveIconButton");
 		Host.Step();
 		Click(Panel(), "Decline");
