@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// Base of every test: a fresh engine (no objects, empty PlayerPrefs, time 0) and the game's
-/// singletons dropped, so each test starts as a first run of the game; and the host's part of a
+/// static state back to its start (singletons dropped), so each test starts as a first run of the game; and the host's part of a
 /// scene: objects built inactive, given their inspector values, then woken as a scene load does.
 /// </summary>
 public abstract class GameTest
@@ -18,12 +18,20 @@ public abstract class GameTest
 		Host.Quiet = true;
 		foreach (Type type in typeof(ItemManager).Assembly.GetTypes())
 		{
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			if (type.IsGenericTypeDefinition)
 			{
-				if (field.FieldType == type && !field.IsLiteral && !field.IsInitOnly)
+				continue;
+			}
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly)
 				{
-					field.SetValue(null, null);
+					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
 				}
+			}
+			if (type.TypeInitializer != null)
+			{
+				type.TypeInitializer.Invoke(null, null);
 			}
 		}
 	}
