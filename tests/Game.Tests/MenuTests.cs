@@ -329,4 +329,85 @@ public class MenuTests : GameTest
 		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>The scene camera's quality script: it tells the debug menu the quality in use and takes the changes.</summary>
+	class QualityCamera : MonoBehaviour
+	{
+		public List<int> changes = new List<int>();
+
+		void GetQuality()
+		{
+			foreach (Object menu in Object.FindObjectsOfType(typeof(DebugMenu)))
+			{
+				((DebugMenu)menu).SendMessage("DebugQuality", 3);
+			}
+		}
+
+		void ChangeQuality(int quality)
+		{
+			changes.Add(quality);
+		}
+	}
+
+	[Fact]
+	public void DebugMenuChangesQualityCameraWeaponsAndSpawnsEnemies()
+	{
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		QualityCamera quality = cam.AddComponent<QualityCamera>();
+		Make<Landscape>("Terrain").tag = "Landscape";
+		foreach (string pickup in new[] { "Antimatter", "GoldCoin" })
+		{
+			GameObject prefab = Host.CreatePrefab("Pickup_" + pickup);
+			prefab.AddComponent(pickup == "Antimatter" ? typeof(Antimatter) : typeof(GoldCoin));
+			Host.SetPrefab("Pickups/Pickup_" + pickup, prefab);
+		}
+		Make<CombatManager>("Combat Manager");
+		// The player is dropped in once the level runs (a bare one: its pathing is job E4's).
+		Host.Step();
+		new GameObject("UFO").transform.position = new Vector3(50, 0, 50);
+		Make<UILabel>("CameraLabel");
+		new GameObject("Weapons");
+		GameObject player = new GameObject("Player");
+		player.tag = "Player";
+		Player ninja = Set(player.AddComponent<Player>(), "weapon", Make<Weapon>("Katana", player));
+
+		GameObject go = Inactive("DebugMenu");
+		DebugMenu debug = go.AddComponent<DebugMenu>();
+		debug.shadows = true;
+		debug.bloom = true;
+		debug.enemiesLabel = Make<UILabel>("Enemies", go);
+		debug.weaponLabel = Make<UILabel>("Weapon", go);
+		debug.flash = new GameObject("Flash");
+		debug.flash.AddComponent<ParticleSystem>();
+		debug.en = Host.CreatePrefab("Grunt");
+		debug.m_Cameras = new[] { new GameObject("Top"), new GameObject("Side") };
+		debug.weapons = new[] { Make<Weapon>("Laser"), Make<Weapon>("Shotgun"), Make<Weapon>("Cannon") };
+		go.SetActive(true);
+		Host.Step();
+
+		Click(debug, "Shadows");
+		Click(debug, "Bloom");
+		Click(debug, "Shadows");
+		Assert.Equal(new[] { 2, 4, 1 }, quality.changes);
+		Click(debug, "Change Camera");
+		Assert.Equal("Side", GameObject.Find("CameraLabel").GetComponent<UILabel>().text);
+		Click(debug, "Change Camera");
+		Assert.Equal("Top", GameObject.Find("CameraLabel").GetComponent<UILabel>().text);
+		Click(debug, "Add Enemy");
+		Assert.Equal("Enemies: 1", debug.enemiesLabel.text);
+		GameObject grunt = GameObject.Find("Grunt(Clone)");
+		Assert.Equal(15f, grunt.transform.position.y);
+		Assert.InRange(grunt.transform.position.x, 45f, 55f);
+		Click(debug, "Toggle Weapon");
+		Assert.Equal("Shotgun", debug.weaponLabel.text);
+		Assert.Same(player.transform, ninja.weapon.transform.parent);
+		Assert.Equal("Weapons", GameObject.Find("Katana").transform.parent.name);
+		Click(debug, "Toggle Weapon");
+		Click(debug, "Toggle Weapon");
+		Assert.Equal("Shotgun", debug.weaponLabel.text);
+		Click(debug, "KillAllEnemies");
+		Assert.Empty(Host.Errors);
+	}
 }

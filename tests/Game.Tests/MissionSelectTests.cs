@@ -195,7 +195,10 @@ public class MissionSelectTests : GameTest
 		Assert.Empty(Host.Errors);
 
 		Host.Reset();
+		PlayerPrefs.SetInt("GameEnded", 1);
 		MissionScreen("1-7");
+		Assert.NotNull(GameObject.Find("EndOfGamePopup(Clone)"));
+		Assert.Equal(1, PlayerPrefs.GetInt("PopupDisplayed"));
 		Assert.True(Chapter(2, "Unlocked_2").activeSelf);
 		Assert.False(Chapter(3, "Unlocked_3").activeSelf);
 		Assert.Equal("Level 2-1", Mission().currentMission);
