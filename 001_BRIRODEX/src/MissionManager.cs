@@ -346,6 +346,7 @@ public class MissionManager : MonoBehaviour
 				currentSelectedMarker = GameObject.Find("Mission_1_Marker").GetComponent<UISlicedSprite>();
 				
 				missionCon.goToMissionSelect = false;
+				missionCon.completedMission = false;
 				
 				gameObject.SetActive(false);
 				levelSelect.gameObject.SetActive(true);

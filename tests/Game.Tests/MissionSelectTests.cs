@@ -205,4 +205,26 @@ public class MissionSelectTests : GameTest
 		Assert.Equal("Sands of Time", m_Missions.missionTitle.text);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void AfterAWonMissionTheNextOneIsSelectedAndBackStillReachesTheChapters()
+	{
+		Host.LoadScene("Level 1-2");
+		// The mission screen was visited before the mission.
+		Mission().m_bInit = true;
+		Mission().SaveMissionInfo("Level 1-2", "Level 1-3");
+		Mission().levelToLoad = "Level 1-2";
+		Mission().PostMissionUpdate(true);
+		Host.LoadScene("MissionScreen");
+		MissionScreen(null);
+		Assert.True(m_Missions.gameObject.activeSelf);
+		Assert.Equal("Crossing the Delaware", m_Missions.missionTitle.text);
+		Assert.True(Open(m_Missions.missions[2]));
+		Assert.False(Open(m_Missions.missions[3]));
+
+		Click(m_Missions, "Back");
+		Assert.True(m_Chapters.gameObject.activeSelf);
+		Assert.False(m_Missions.gameObject.activeSelf);
+		Assert.Empty(Host.Errors);
+	}
 }
