@@ -195,13 +195,11 @@ public class MenuTests : GameTest
 		Assert.Empty(Host.Errors);
 	}
 
-	[Fact]
-	public void SettingsTogglesAreSavedAndLinksAndSupportMailGoOut()
+	/// <summary>The settings panel (opened over the menu), its On/Off label pairs and fonts.</summary>
+	static SettingsPanelManager Settings(UIFont large)
 	{
-		MusicManager music = Music();
 		GameObject go = Inactive("SettingsPanel");
 		SettingsPanelManager settings = go.AddComponent<SettingsPanelManager>();
-		UIFont large = Make<UIFont>("Large");
 		Set(settings, "large", large);
 		Set(settings, "normal", Make<UIFont>("Normal"));
 		foreach (string f in new[] { "music", "sfx", "record", "aim" })
@@ -213,6 +211,15 @@ public class MenuTests : GameTest
 		Set(settings, "legalButtons", Inactive("LegalButtons"));
 		go.SetActive(true);
 		Host.Step();
+		return settings;
+	}
+
+	[Fact]
+	public void SettingsTogglesAreSavedAndLinksAndSupportMailGoOut()
+	{
+		MusicManager music = Music();
+		UIFont large = Make<UIFont>("Large");
+		SettingsPanelManager settings = Settings(large);
 		Assert.Same(large, settings.musicOnLabel.font);
 		Assert.Equal(1, PlayerPrefs.GetInt("RecordVideo"));
 		Assert.Equal(0, PlayerPrefs.GetInt("AimAssist"));
@@ -245,6 +252,13 @@ public class MenuTests : GameTest
 		Click(settings, "Close");
 		Host.Step();
 		Assert.True(settings == null);
+
+		// Opened again, the panel shows the saved choices.
+		settings = Settings(large);
+		Assert.Same(large, settings.musicOnLabel.font);
+		Assert.Same(large, settings.aimOnLabel.font);
+		Assert.Same(large, settings.recordOffLabel.font);
+		Assert.Equal(0, PlayerPrefs.GetInt("RecordVideo"));
 		Assert.Empty(Host.Errors);
 	}
 
