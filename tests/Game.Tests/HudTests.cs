@@ -8,39 +8,10 @@ using Xunit;
 public class HudTests : GameTest
 {
 	HUDManager m_Hud;
-	GameObject m_Store;
 
-	/// <summary>A mission scene with the HUD bar, the music object and the panels the HUD loads.</summary>
 	void Scene(string level, System.Action<GameObject> fill = null, System.Action more = null)
 	{
-		m_Store = Level.Prefab("HUD/MissionStorePanel", typeof(UIPanel));
-		m_Store.AddComponent<StorePanel>();
-		Level.Prefab("HUD/RevivePanel", typeof(ReviveManager));
-		Level.Prefab("Music/Colonial", typeof(AudioSource));
-		Level.Build(level, fill ?? (man => Level.Objective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal").transform.position = new Vector3(100, 0, 0)), more);
-		Make<MusicManager>("Music").tag = "Music";
-		new GameObject("parentAnchor").transform.parent = Level.Hud.transform;
-		GameObject bar = Level.Hud.transform.Find("HUD").gameObject;
-		m_Hud = bar.AddComponent<HUDManager>();
-		m_Hud.goldLabel = Make<UILabel>("Gold", bar);
-		m_Hud.dmLabel = Make<UILabel>("DarkMatter", bar);
-		m_Hud.tgLabel = Make<UILabel>("TimeGems", bar);
-		m_Hud.goldLabel.text = m_Hud.dmLabel.text = m_Hud.tgLabel.text = "0";
-		m_Hud.currencyGO = new GameObject("Currency");
-		m_Hud.treasures = new GameObject("TreasuresButton");
-		m_Hud.treasures.SetActive(false);
-
-		UIFont font = Level.Font;
-		GameObject card = Level.Prefab("HUD/ObjectiveCard", null, "Header", "Info");
-		card.transform.Find("Header").gameObject.AddComponent<UILabel>().font = font;
-		card.transform.Find("Info").gameObject.AddComponent<UILabel>().font = font;
-		GameObject pause = Level.Prefab("HUD/ObjectivePanel", null, "MissionLabel", "Map", "Missions", "AbortWindow");
-		ObjectivePanelManager menu = pause.AddComponent<ObjectivePanelManager>();
-		menu.missionLabel = pause.transform.Find("MissionLabel").gameObject.AddComponent<UILabel>();
-		menu.missionMap = pause.transform.Find("Map");
-		menu.missionTemp = card;
-		menu.missionContainer = pause.transform.Find("Missions").gameObject;
-		Set(menu, "abortWindow", pause.transform.Find("AbortWindow").gameObject).abortWindow().SetActive(false);
+		m_Hud = Level.Mission(level, fill, more);
 	}
 
 	[Fact]
@@ -129,41 +100,12 @@ public class HudTests : GameTest
 		Level.Clean();
 	}
 
-	/// <summary>The level's intro: the cutscene under Level Start with a portal-out event on the leader, the comm link, a HUD button.</summary>
-	void Intro()
-	{
-		GameObject cut = GameObject.Find("Level Start/Cutscene");
-		GameObject seq = Level.Inactive("Intro", cut);
-		seq.tag = "Sequencer";
-		USSequencer sequence = seq.AddComponent<USSequencer>();
-		sequence.Duration = 3;
-		USPlayPortalOutAnimEvent portal = Level.Inactive("PortalOut", seq).AddComponent<USPlayPortalOutAnimEvent>();
-		portal.FireTime = 1;
-		portal.AffectedObject = Level.Leader;
-		Level.Inactive("PortalFx", Level.Leader);
-		portal.gameObject.SetActive(true);
-		seq.AddComponent<AutoPlaySequence>().sequence = sequence;
-		seq.SetActive(true);
-		Level.Popout.AddComponent<FadeHUD>();
-		GameObject button = new GameObject("StoreButton");
-		button.transform.parent = Level.Hud.transform.Find("HUD");
-		button.AddComponent<BoxCollider>();
-		Make<UISprite>("Background", button);
-		CommLinkHandler comm = Level.Inactive("CommLink", Level.Hud).AddComponent<CommLinkHandler>();
-		comm.commContainer = new GameObject("Container").transform;
-		comm.commContainer.parent = comm.transform;
-		comm.commContainer.localPosition = new Vector3(-1100, 0, 0);
-		comm.textLabel = Make<UILabel>("TextLabel", comm.commContainer.gameObject);
-		comm.textLabel.text = "";
-		comm.gameObject.SetActive(true);
-	}
-
 	[Fact]
 	public void IntroFreezesPlayRunsFadesTheHudInWithTheCommLinkAndOffersOnce()
 	{
 		GameManager.Instance.m_MissionController.GetComponent<MissionController>().commLinkText = "Find the spy";
 		Level.Prefab("BuyPopup", null);
-		Scene("Level 1-3", null, Intro);
+		Scene("Level 1-3", null, Level.Intro);
 		Collider button = GameObject.Find("StoreButton").collider;
 		UISprite sprite = button.GetComponentInChildren<UISprite>();
 		Host.Step(10);

@@ -89,6 +89,78 @@ static class Level
 		Host.LoadScene(levelName);
 	}
 
+	/// <summary>The level's intro: the cutscene under Level Start with a portal-out event on the leader, the comm link, a HUD button.</summary>
+	public static void Intro()
+	{
+		GameObject cut = GameObject.Find("Level Start/Cutscene");
+		GameObject seq = Level.Inactive("Intro", cut);
+		seq.tag = "Sequencer";
+		USSequencer sequence = seq.AddComponent<USSequencer>();
+		sequence.Duration = 3;
+		USPlayPortalOutAnimEvent portal = Level.Inactive("PortalOut", seq).AddComponent<USPlayPortalOutAnimEvent>();
+		portal.FireTime = 1;
+		portal.AffectedObject = Level.Leader;
+		Level.Inactive("PortalFx", Level.Leader);
+		portal.gameObject.SetActive(true);
+		seq.AddComponent<AutoPlaySequence>().sequence = sequence;
+		seq.SetActive(true);
+		Level.Popout.AddComponent<FadeHUD>();
+		GameObject button = new GameObject("StoreButton");
+		button.transform.parent = Level.Hud.transform.Find("HUD");
+		button.AddComponent<BoxCollider>();
+		new GameObject("Background").transform.parent = button.transform;
+		button.transform.Find("Background").gameObject.AddComponent<UISprite>();
+		CommLinkHandler comm = Level.Inactive("CommLink", Level.Hud).AddComponent<CommLinkHandler>();
+		comm.commContainer = new GameObject("Container").transform;
+		comm.commContainer.parent = comm.transform;
+		comm.commContainer.localPosition = new Vector3(-1100, 0, 0);
+		comm.textLabel = new GameObject("TextLabel").AddComponent<UILabel>();
+		comm.textLabel.transform.parent = comm.commContainer;
+		comm.textLabel.text = "";
+		comm.gameObject.SetActive(true);
+	}
+
+	/// <summary>A mission scene with the HUD bar, the music object and the panels the HUD loads.</summary>
+	public static HUDManager Mission(string level, System.Action<GameObject> fill = null, System.Action more = null)
+	{
+		Prefab("HUD/MissionStorePanel", typeof(UIPanel)).AddComponent<StorePanel>();
+		Prefab("HUD/RevivePanel", typeof(ReviveManager));
+		Prefab("Music/Colonial", typeof(AudioSource));
+		Build(level, fill ?? (System.Action<GameObject>)(man => Objective<ReachDestObj>(man, "Exit", global::Objective.ObjectiveType.Primary, "Reach the portal").transform.position = new Vector3(100, 0, 0)), more);
+		new GameObject("Music").AddComponent<MusicManager>().tag = "Music";
+		new GameObject("parentAnchor").transform.parent = Hud.transform;
+		GameObject bar = Hud.transform.Find("HUD").gameObject;
+		HUDManager hud = bar.AddComponent<HUDManager>();
+		hud.goldLabel = Widget<UILabel>("Gold", bar);
+		hud.dmLabel = Widget<UILabel>("DarkMatter", bar);
+		hud.tgLabel = Widget<UILabel>("TimeGems", bar);
+		hud.goldLabel.text = hud.dmLabel.text = hud.tgLabel.text = "0";
+		hud.currencyGO = new GameObject("Currency");
+		hud.treasures = new GameObject("TreasuresButton");
+		hud.treasures.SetActive(false);
+
+		UIFont font = Font;
+		GameObject card = Prefab("HUD/ObjectiveCard", null, "Header", "Info");
+		card.transform.Find("Header").gameObject.AddComponent<UILabel>().font = font;
+		card.transform.Find("Info").gameObject.AddComponent<UILabel>().font = font;
+		GameObject pause = Prefab("HUD/ObjectivePanel", null, "MissionLabel", "Map", "Missions", "AbortWindow");
+		ObjectivePanelManager menu = pause.AddComponent<ObjectivePanelManager>();
+		menu.missionLabel = pause.transform.Find("MissionLabel").gameObject.AddComponent<UILabel>();
+		menu.missionMap = pause.transform.Find("Map");
+		menu.missionTemp = card;
+		menu.missionContainer = pause.transform.Find("Missions").gameObject;
+		typeof(ObjectivePanelManager).GetField("abortWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(menu, pause.transform.Find("AbortWindow").gameObject);
+		menu.abortWindow().SetActive(false);
+		return hud;
+	}
+
+	public static T Widget<T>(string name, GameObject parent) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go.AddComponent<T>();
+	}
+
 	/// <summary>A squad member as its prefab holds it: model with its Animation, buff and ice effects.</summary>
 	public static GameObject Squad(string name, string tag)
 	{
