@@ -121,4 +121,35 @@ public class TutorialTests : GameTest
 		Assert.Null(GameObject.Find("Tutorial UI(Clone)"));
 		Level.Clean();
 	}
+
+	[Fact]
+	public void OwningTheShotgunEndsTheTutorialAndItDoesNotRunAgain()
+	{
+		WeaponItem sbd = ItemManager.Instance.GetWeaponByName("Silent But Deadly");
+		PlayerPrefs.SetInt(sbd.itemID, 1);
+		sbd.UpdateIsOwned();
+		FirstMission();
+		Host.Step(140);
+		TutorialManager tutorial = GameObject.Find("TutorialManager").GetComponent<TutorialManager>();
+		while (tutorial.m_nIndex < 27)
+		{
+			tutorial.NextPage();
+		}
+		Assert.True(tutorial.BuyingShotGun());
+		tutorial.NextPage();
+		Assert.Equal(27, tutorial.m_nIndex);
+		Assert.False(PlayerPrefs.HasKey("tutorialComplete"));
+		Host.Step(50);
+		Assert.Equal(1, PlayerPrefs.GetInt("tutorialComplete"));
+		Assert.Null(GameObject.FindGameObjectWithTag("Tutorial"));
+		Level.Clean();
+
+		int darkMatter = ItemManager.Instance.GetDarkMatter();
+		Host.LoadScene("Level 1-1");
+		Host.Step(200);
+		Assert.Null(GameObject.FindGameObjectWithTag("Tutorial"));
+		Assert.Null(GameObject.Find("Tutorial UI(Clone)"));
+		Assert.Equal(darkMatter, ItemManager.Instance.GetDarkMatter());
+		Level.Clean();
+	}
 }
