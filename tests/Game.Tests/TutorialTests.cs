@@ -1,3 +1,4 @@
+using PlayerIOClient;
 using UnityEngine;
 using Xunit;
 
@@ -9,9 +10,9 @@ public class TutorialTests : GameTest
 	HUDManager m_Hud;
 
 	/// <summary>The tutorial's comm link prefab (Resources "Tutorial/Tutorial UI") with its panel, arrows and pointer.</summary>
-	static void CommLinkPrefab()
+	static void CommLinkPrefab(string path = "Tutorial/Tutorial UI")
 	{
-		GameObject ui = Level.Prefab("Tutorial/Tutorial UI", null, "Panel", "Arrow", "Arrow2", "Arrow3", "Arrow4", "Arrow5", "Pointer",
+		GameObject ui = Level.Prefab(path, null, "Panel", "Arrow", "Arrow2", "Arrow3", "Arrow4", "Arrow5", "Pointer",
 			"BlackHoleArrow", "GrenadeArrow", "AGArrow", "BlackHoleOffset", "GrenadeOffset", "ShotgunOffset");
 		TutorialCommLink link = ui.AddComponent<TutorialCommLink>();
 		Transform t = ui.transform;
@@ -151,5 +152,107 @@ public class TutorialTests : GameTest
 		Assert.Null(GameObject.Find("Tutorial UI(Clone)"));
 		Assert.Equal(darkMatter, ItemManager.Instance.GetDarkMatter());
 		Level.Clean();
+	}
+
+	/// <summary>The player's base in the multiplayer editor, with the MP tutorial and the server controller.</summary>
+	static MPTutorialManager BaseEditor()
+	{
+		MPTutorialManager.hasStarted = false;
+		CommLinkPrefab("Tutorial/MPTutorial UI");
+		Host.SetScene("MP Editor", () =>
+		{
+			GameObject hud = new GameObject("HUD Camera");
+			hud.AddComponent<Camera>().tag = "HUDCamera";
+			Level.Widget<UISprite>("TutorialArrow", hud);
+			new GameObject("Bottom_Right").transform.parent = hud.transform;
+			new GameObject("Bottom_Left").transform.parent = hud.transform;
+			new GameObject("ServerController").AddComponent<ServerController>();
+			new GameObject("MPEditorHUD").AddComponent<EditorHud>();
+			new GameObject("TimeMachine").tag = "MP_Base";
+			new GameObject("MPTutorialManager").AddComponent<MPTutorialManager>();
+		});
+		Host.LoadScene("MP Editor");
+		return GameObject.Find("MPTutorialManager").GetComponent<MPTutorialManager>();
+	}
+
+	[Fact]
+	public void MultiplayerTutorialGrantsTheStarterCurrencyRunsItsStepsAndEndsWithAFreeShield()
+	{
+		BigDB.ResetAll();
+		MPTutorialManager tutorial = BaseEditor();
+		Host.Step(10);
+		Assert.Equal(24, tutorial.m_Steps.Count);
+		Assert.True(MPEController.isTutorial);
+		Assert.Equal(new[] { 1500, 500, 60 }, new[] { ItemManager.Instance.GetGold(), ItemManager.Instance.GetDarkMatter(), ItemManager.Instance.GetTimeGems() });
+		Assert.Equal(1, GameObject.Find("MPEditorHUD").GetComponent<EditorHud>().updates);
+		TutorialCommLink link = GameObject.Find("MPTutorialUI").GetComponent<TutorialCommLink>();
+		Assert.Equal("Welcome to your new Time Base soldier!", link.m_text.text);
+
+		Tap();
+		Assert.Equal(MPTutorialStep.TutorialAction.OpenStore, tutorial.GetCurrentStep().m_Action);
+		Assert.StartsWith("The Multiverse is threatening!", link.m_text.text);
+		Tap();
+		Assert.Equal(1, tutorial.m_nIndex);
+		while (tutorial.m_nIndex < 18)
+		{
+			tutorial.NextPage();
+		}
+		Assert.Equal("Time to make a name for yourself! Pick a user name.", link.m_text.text);
+		Assert.Equal(Level.Hud = GameObject.FindGameObjectWithTag("HUDCamera"), GameObject.Find("MPTutorialInput").transform.parent.gameObject);
+		tutorial.NextPage();
+		Assert.Same(GameObject.Find("TimeMachine").transform, link.m_Pointer.target);
+		while (tutorial.m_nIndex < 23)
+		{
+			tutorial.NextPage();
+		}
+		Assert.False(PlayerPrefs.HasKey("MPtutorialComplete"));
+		Host.Step(160);
+		Assert.Equal(1, PlayerPrefs.GetInt("MPtutorialComplete"));
+		Assert.False(MPEController.isTutorial);
+		DatabaseObject row = null;
+		new BigDB().Load("PlayerLevel", SystemInfo.deviceUniqueIdentifier, r => row = r);
+		Assert.True(row.GetBool("isShielded"));
+		Assert.InRange((row.GetDateTime("ShieldEndTime") - System.DateTime.UtcNow).TotalHours, 71.9, 72);
+		Host.Step(50);
+		Assert.Null(GameObject.Find("MPTutorialManager"));
+		Assert.Null(GameObject.Find("MPTutorialUI"));
+		Level.Clean();
+	}
+
+	[Fact]
+	public void StarterCurrencyIsGrantedOnceAndAFinishedMultiplayerTutorialDoesNotRun()
+	{
+		// A player who finished it has the shield row on the server.
+		BigDB.ResetAll();
+		new BigDB().LoadOrCreate("PlayerLevel", SystemInfo.deviceUniqueIdentifier, row =>
+		{
+			row.Set("isShielded", false);
+			row.Save();
+		});
+		PlayerPrefs.SetInt("MPtutorialComplete", 1);
+		BaseEditor();
+		Host.Step(10);
+		Assert.Null(GameObject.Find("MPTutorialManager"));
+		Assert.Equal(0, ItemManager.Instance.GetGold());
+
+		PlayerPrefs.DeleteKey("MPtutorialComplete");
+		PlayerPrefs.SetInt("hasAwardedTutorial", 1);
+		MPTutorialManager tutorial = BaseEditor();
+		Host.Step(10);
+		Assert.Equal("Welcome to your new Time Base soldier!", tutorial.m_CommLink.GetComponent<TutorialCommLink>().m_text.text);
+		Assert.Equal(0, ItemManager.Instance.GetGold());
+		Assert.Equal(0, ItemManager.Instance.GetDarkMatter());
+		Level.Clean();
+	}
+}
+
+/// <summary>Stands for the base editor's HUD (its own job): counts the currency refreshes it is sent.</summary>
+class EditorHud : MonoBehaviour
+{
+	public int updates;
+
+	void UpdateCurrency()
+	{
+		updates++;
 	}
 }
