@@ -198,7 +198,7 @@ public class TutorialTests : GameTest
 			tutorial.NextPage();
 		}
 		Assert.Equal("Time to make a name for yourself! Pick a user name.", link.m_text.text);
-		Assert.Equal(Level.Hud = GameObject.FindGameObjectWithTag("HUDCamera"), GameObject.Find("MPTutorialInput").transform.parent.gameObject);
+		Assert.Equal("HUD Camera", GameObject.Find("MPTutorialInput").transform.parent.name);
 		tutorial.NextPage();
 		Assert.Same(GameObject.Find("TimeMachine").transform, link.m_Pointer.target);
 		while (tutorial.m_nIndex < 23)
