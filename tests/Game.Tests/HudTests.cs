@@ -141,6 +141,30 @@ public class HudTests : GameTest
 		Assert.Null(GameObject.Find("BuyPopup(Clone)"));
 		Level.Clean();
 	}
+
+	[Fact]
+	public void IntroOffersLeaveOutWhatThePlayerOwns()
+	{
+		Level.Prefab("BuyPopup", null);
+		Level.Prefab("BuyRemoveAdsPopup", null);
+		PlayerPrefs.SetInt("Magnet", 1);
+		Scene("Level 1-3", null, Level.Intro);
+		Host.Step(140);
+		Assert.Null(GameObject.Find("BuyPopup(Clone)"));
+		Assert.Equal(1, PlayerPrefs.GetInt("OneTimeOffer"));
+
+		PlayerPrefs.SetInt("BoughtNoAds", 1);
+		Scene("Level 1-4", null, Level.Intro);
+		Host.Step(140);
+		Assert.Null(GameObject.Find("BuyRemoveAdsPopup(Clone)"));
+		Assert.Equal(0, PlayerPrefs.GetInt("OfferedNoAds"));
+		PlayerPrefs.DeleteKey("BoughtNoAds");
+		Host.LoadScene("Level 1-4");
+		Host.Step(140);
+		Assert.NotNull(GameObject.Find("BuyRemoveAdsPopup(Clone)"));
+		Assert.Equal(1, PlayerPrefs.GetInt("OfferedNoAds"));
+		Level.Clean();
+	}
 }
 
 /// <summary>Stands for the mission store panel prefab (its own job): records the messages the HUD sends it.</summary>

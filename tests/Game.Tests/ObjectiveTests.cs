@@ -399,6 +399,34 @@ public class ObjectiveTests : GameTest
 		Assert.False(timer.IsFailed());
 		Level.Clean();
 	}
+
+	[Fact]
+	public void OnlyAnEndObjectiveEndsAStoryMissionWhileARaidEndsWhenTheRequiredOnesAreDone()
+	{
+		foreach (bool raid in new[] { false, true })
+		{
+			GameObject gem = null;
+			CollectObj bonus = null;
+			Level.Build("Level 2-2", man =>
+			{
+				man.GetComponent<ObjectiveManager>().UseMultiplayerBehavior = raid;
+				gem = new GameObject("Gem");
+				Level.Objective<CollectObj>(man, "Collect", Objective.ObjectiveType.Primary, "Collect the gem").collectables = new List<GameObject> { gem };
+				bonus = Level.Objective<CollectObj>(man, "Bonus", Objective.ObjectiveType.Secondary, "Collect the coin");
+				bonus.collectables = new List<GameObject> { new GameObject("Coin") };
+			});
+			Host.Step(5);
+			Assert.Equal(raid ? 0 : 2, Level.Banners().Count);
+			Object.Destroy(gem);
+			Host.Step(3);
+			ObjectiveManager objectives = Level.ObjManager.GetComponent<ObjectiveManager>();
+			Assert.True(objectives.MissionsComplete());
+			Assert.False(bonus.IsComplete());
+			Assert.Equal(raid, objectives.endStarted);
+			Assert.Equal(raid, bonus.EndTriggered());
+		}
+		Level.Clean();
+	}
 }
 
 /// <summary>Stands for the results panel prefab (E11's PostMissionManager): records what it was shown.</summary>
