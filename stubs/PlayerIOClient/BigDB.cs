@@ -8,7 +8,8 @@ namespace PlayerIOClient
 	/// <summary>
 	/// The database. Tables live in static memory, so they survive reconnects. Loads answer copies; Save writes a copy
 	/// back. An index orders by the object property of the same name, except "Matchmaking" (RankedSkill, highest first);
-	/// objects without the property are not in the index. All callbacks run at once.
+	/// objects without the property are not in the index. Each request is done, and answered, in order through
+	/// PlayerIO.Post (on the next frame once PlayerIO.UnityInit was called).
 	/// </summary>
 	public class BigDB
 	{
@@ -43,8 +44,38 @@ namespace PlayerIOClient
 			Load(table, key, successCallback, null);
 		}
 
-		/// <summary>Answers the object, or a PlayerIOError to the error callback when the key is missing (null to the success callback when none is given).</summary>
 		public void Load(string table, string key, Action<DatabaseObject> successCallback, Action<PlayerIOError> errorCallback)
+		{
+			PlayerIO.Post(delegate { LoadNow(table, key, successCallback, errorCallback); });
+		}
+
+		public void LoadOrCreate(string table, string key, Action<DatabaseObject> successCallback)
+		{
+			PlayerIO.Post(delegate { LoadOrCreateNow(table, key, successCallback); });
+		}
+
+		public void CreateObject(string table, string key, DatabaseObject obj, Action<DatabaseObject> successCallback)
+		{
+			PlayerIO.Post(delegate { CreateObjectNow(table, key, obj, successCallback); });
+		}
+
+		public void LoadRange(string table, string index, object[] path, object start, object stop, int limit, Action<DatabaseObject[]> successCallback)
+		{
+			PlayerIO.Post(delegate { LoadRangeNow(table, index, path, start, stop, limit, successCallback); });
+		}
+
+		public void LoadSingle(string table, string index, object[] path, Action<DatabaseObject> successCallback, Action<PlayerIOError> errorCallback)
+		{
+			PlayerIO.Post(delegate { LoadSingleNow(table, index, path, successCallback, errorCallback); });
+		}
+
+		public void DeleteRange(string table, string index, object[] path, object start, object stop, Action successCallback)
+		{
+			PlayerIO.Post(delegate { DeleteRangeNow(table, index, path, start, stop, successCallback); });
+		}
+
+		/// <summary>Answers the object, or a PlayerIOError to the error callback when the key is missing (null to the success callback when none is given).</summary>
+		private static void LoadNow(string table, string key, Action<DatabaseObject> successCallback, Action<PlayerIOError> errorCallback)
 		{
 			DatabaseObject row;
 			if (key != null && Table(table).TryGetValue(key, out row))
@@ -62,17 +93,17 @@ namespace PlayerIOClient
 		}
 
 		/// <summary>Answers the object, creating (and storing) an empty one when the key is missing.</summary>
-		public void LoadOrCreate(string table, string key, Action<DatabaseObject> successCallback)
+		private static void LoadOrCreateNow(string table, string key, Action<DatabaseObject> successCallback)
 		{
 			if (!Table(table).ContainsKey(key))
 			{
 				Store(new DatabaseObject().Copy(table, key));
 			}
-			Load(table, key, successCallback);
+			LoadNow(table, key, successCallback, null);
 		}
 
 		/// <summary>Stores obj under key (a new key when null) and answers the stored object.</summary>
-		public void CreateObject(string table, string key, DatabaseObject obj, Action<DatabaseObject> successCallback)
+		private static void CreateObjectNow(string table, string key, DatabaseObject obj, Action<DatabaseObject> successCallback)
 		{
 			if (key == null)
 			{
@@ -85,11 +116,11 @@ namespace PlayerIOClient
 				return;
 			}
 			Store((obj ?? new DatabaseObject()).Copy(table, key));
-			Load(table, key, successCallback);
+			LoadNow(table, key, successCallback, null);
 		}
 
 		/// <summary>The objects of the index range, ordered by the index, at most limit of them.</summary>
-		public void LoadRange(string table, string index, object[] path, object start, object stop, int limit, Action<DatabaseObject[]> successCallback)
+		private static void LoadRangeNow(string table, string index, object[] path, object start, object stop, int limit, Action<DatabaseObject[]> successCallback)
 		{
 			List<DatabaseObject> rows = Select(table, index, path, start, stop);
 			if (rows.Count > limit)
@@ -100,13 +131,13 @@ namespace PlayerIOClient
 		}
 
 		/// <summary>The first object of the index whose value is path[0], or null.</summary>
-		public void LoadSingle(string table, string index, object[] path, Action<DatabaseObject> successCallback, Action<PlayerIOError> errorCallback)
+		private static void LoadSingleNow(string table, string index, object[] path, Action<DatabaseObject> successCallback, Action<PlayerIOError> errorCallback)
 		{
 			List<DatabaseObject> rows = Select(table, index, path, null, null);
 			successCallback(rows.Count > 0 ? rows[0] : null);
 		}
 
-		public void DeleteRange(string table, string index, object[] path, object start, object stop, Action successCallback)
+		private static void DeleteRangeNow(string table, string index, object[] path, object start, object stop, Action successCallback)
 		{
 			foreach (DatabaseObject row in Select(table, index, path, start, stop))
 			{

@@ -1,15 +1,59 @@
 // Stand-in for the Player.IO client (PlayerIO, Client, Multiplayer, Connection, Message, PlayerIOError); the game's server is not rebuilt, nothing is sent.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace PlayerIOClient
 {
-	/// <summary>Entry point: connecting answers at once with a client for the user id given.</summary>
+	/// <summary>
+	/// Entry point: connecting answers at once with a client for the user id given. After UnityInit, the answers of
+	/// BigDB and the rooms' messages arrive on a later frame (the frame after the request) through that behaviour, as
+	/// Player.IO's Unity client delivers them; without it (or once it is destroyed) they arrive at once.
+	/// </summary>
 	public static class PlayerIO
 	{
+		private static MonoBehaviour s_Dispatcher;
+		private static readonly List<KeyValuePair<int, Action>> s_Pending = new List<KeyValuePair<int, Action>>();
+
 		public static void UnityInit(MonoBehaviour behaviour)
 		{
+			s_Pending.Clear();
+			s_Dispatcher = behaviour;
+			behaviour.StartCoroutine(Dispatch());
+		}
+
+		internal static void Post(Action callback)
+		{
+			if (s_Dispatcher == null)
+			{
+				callback();
+			}
+			else
+			{
+				s_Pending.Add(new KeyValuePair<int, Action>(Time.s_FrameCount, callback));
+			}
+		}
+
+		private static IEnumerator Dispatch()
+		{
+			while (true)
+			{
+				yield return null;
+				while (s_Pending.Count > 0 && s_Pending[0].Key < Time.s_FrameCount)
+				{
+					Action callback = s_Pending[0].Value;
+					s_Pending.RemoveAt(0);
+					try
+					{
+						callback();
+					}
+					catch (Exception e)
+					{
+						Engine.LogException(e);
+					}
+				}
+			}
 		}
 
 		public static void Connect(string gameId, string connectionId, string userId, object auth, object partnerId, Action<Client> successCallback, Action<PlayerIOError> errorCallback)

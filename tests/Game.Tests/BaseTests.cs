@@ -136,6 +136,7 @@ public class BaseTests : GameTest
 		GameObject needMore = Hud("NeedMorePanel", typeof(UIAnchor));
 		Wire(needMore.AddComponent<NeedMoreManager>());
 		Host.SetPrefab("HUD/NeedMorePanel", needMore);
+		EditorUI();
 		foreach (string tg in new string[] { "Ninja_MP", "BlackBeard_MP" })
 		{
 			GameObject p = Host.CreatePrefab(tg);
@@ -161,6 +162,59 @@ public class BaseTests : GameTest
 		go.transform.parent = parent;
 		go.transform.localPosition = at;
 		return go;
+	}
+
+	/// <summary>The base's UI prefab that MPManager puts under the HUD camera: HUD, selection buttons, info window, shop.</summary>
+	static void EditorUI()
+	{
+		GameObject ui = Host.CreatePrefab("MPEditorUI");
+		GameObject hud = Inactive("MPEditorHUD", ui);
+		MPHUDManager hudMan = hud.AddComponent<MPHUDManager>();
+		GameObject selectBoxes = Inactive("SelectionBoxes", hud);
+		MPESelectedUI select = Set(Wire(selectBoxes.AddComponent<MPESelectedUI>()), "hudMan", hudMan);
+		foreach (string button in new string[] { "boost", "info", "upgrade", "cancel", "finishNow", "collect", "confirm", "remove" })
+		{
+			Get<GameObject>(select, button).transform.parent = Get<UIGrid>(select, "uiGrid").transform;
+		}
+		MPInfoWindowManager info = Set(Wire(Inactive("InfoWindow", hud).AddComponent<MPInfoWindowManager>()), "SelectionOptions", select);
+		Nest(info, "cantUpgradeLabel", "upgradeTitle");
+		Nest(info, "upgradeCostLabel").AddComponent<BoxCollider>();
+		GameObject bar = new GameObject("StatBar");
+		bar.transform.parent = new GameObject("StatBars").transform;
+		bar.transform.parent.parent = info.transform;
+		foreach (string part in new string[] { "statIcon", "statName", "currentLevel", "nextLevel" })
+		{
+			GameObject g = new GameObject(part);
+			g.transform.parent = bar.transform;
+			g.AddComponent(part == "statIcon" ? typeof(UISprite) : part == "statName" ? typeof(UILabel) : typeof(UISlicedSprite));
+		}
+		Set(info, "statBars", new GameObject[] { bar });
+		GameObject storeGo = Inactive("Store", ui);
+		GameObject itemTemp = new GameObject("ItemTemplate");
+		itemTemp.transform.parent = storeGo.transform;
+		GameObject itemGo = new GameObject("Item");
+		itemGo.transform.parent = itemTemp.transform;
+		itemGo.AddComponent<BoxCollider>();
+		Wire(itemGo.AddComponent<MPStoreItemManager>());
+		GameObject equip = Inactive("TGEquip", storeGo);
+		MPEItemStore store = storeGo.AddComponent<MPEItemStore>();
+		Set(store, "itemTemp", itemTemp);
+		Set(store, "tgEquipPanel", equip.AddComponent<SquadSetupManager>());
+		Set(store, "tgEquipCamera", new GameObject("TGCamera").AddComponent<Camera>());
+		Get<Camera>(store, "tgEquipCamera").transform.parent = Inactive("TGCameraBox", ui).transform;
+		Set(Wire(store), "hudMan", hudMan);
+		Nest(store, "confirmShieldLabel");
+		hudMan.selectedHandler = select;
+		info.gameObject.SetActive(true);
+		storeGo.SetActive(true);
+		hudMan.selectionBoxes = selectBoxes;
+		hudMan.infoWindow = info;
+		Set(hudMan, "store", store);
+		Set(hudMan, "_leaderBoard", Inactive("Leaderboard", hud).AddComponent<LeaderboardManager>());
+		Wire(hudMan);
+		hud.SetActive(true);
+		Host.SetPrefab("UI/MPEditorUI", ui);
+
 	}
 
 	/// <summary>The "MP Editor" scene: cameras, ground, the default base, the editor controller, the HUD, MPManager.</summary>
@@ -201,51 +255,6 @@ public class BaseTests : GameTest
 		GameObject stats = Inactive("PlayerStats", root);
 		stats.AddComponent<PlayerLevelCollection>().XpPerLevel = new int[] { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000, 1100, 1200, 1300, 1400, 1500, 1600, 1700, 1800, 1900, 2000 };
 
-		GameObject hud = Inactive("MPEditorHUD");
-		MPHUDManager hudMan = hud.AddComponent<MPHUDManager>();
-		GameObject selectBoxes = Inactive("SelectionBoxes", hud);
-		MPESelectedUI select = Set(Wire(selectBoxes.AddComponent<MPESelectedUI>()), "hudMan", hudMan);
-		foreach (string button in new string[] { "boost", "info", "upgrade", "cancel", "finishNow", "collect", "confirm", "remove" })
-		{
-			Get<GameObject>(select, button).transform.parent = Get<UIGrid>(select, "uiGrid").transform;
-		}
-		MPInfoWindowManager info = Set(Wire(Inactive("InfoWindow", hud).AddComponent<MPInfoWindowManager>()), "SelectionOptions", select);
-		Nest(info, "cantUpgradeLabel", "upgradeTitle");
-		Nest(info, "upgradeCostLabel").AddComponent<BoxCollider>();
-		GameObject bar = new GameObject("StatBar");
-		bar.transform.parent = new GameObject("StatBars").transform;
-		bar.transform.parent.parent = info.transform;
-		foreach (string part in new string[] { "statIcon", "statName", "currentLevel", "nextLevel" })
-		{
-			GameObject g = new GameObject(part);
-			g.transform.parent = bar.transform;
-			g.AddComponent(part == "statIcon" ? typeof(UISprite) : part == "statName" ? typeof(UILabel) : typeof(UISlicedSprite));
-		}
-		Set(info, "statBars", new GameObject[] { bar });
-		GameObject storeGo = Inactive("Store");
-		GameObject itemTemp = new GameObject("ItemTemplate");
-		itemTemp.transform.parent = storeGo.transform;
-		GameObject itemGo = new GameObject("Item");
-		itemGo.transform.parent = itemTemp.transform;
-		itemGo.AddComponent<BoxCollider>();
-		Wire(itemGo.AddComponent<MPStoreItemManager>());
-		GameObject equip = Inactive("TGEquip", storeGo);
-		MPEItemStore store = storeGo.AddComponent<MPEItemStore>();
-		Set(store, "itemTemp", itemTemp);
-		Set(store, "tgEquipPanel", equip.AddComponent<SquadSetupManager>());
-		Set(store, "tgEquipCamera", new GameObject("TGCamera").AddComponent<Camera>());
-		Get<Camera>(store, "tgEquipCamera").transform.parent = new GameObject("TGCameraBox").transform;
-		Set(Wire(store), "hudMan", hudMan);
-		Nest(store, "confirmShieldLabel");
-		hudMan.selectedHandler = select;
-		info.gameObject.SetActive(true);
-		storeGo.SetActive(true);
-		hudMan.selectionBoxes = selectBoxes;
-		hudMan.infoWindow = info;
-		Set(hudMan, "store", store);
-		Set(hudMan, "_leaderBoard", Inactive("Leaderboard", hud).AddComponent<LeaderboardManager>());
-		Wire(hudMan);
-
 		GameObject ctrlGo = Inactive("MultiplayerEditorController", root);
 		MPEController ctrl = ctrlGo.AddComponent<MPEController>();
 		ctrl.camContainer = cams.transform;
@@ -261,8 +270,6 @@ public class BaseTests : GameTest
 		ctrl.rightBound = 97;
 		ctrl.bottomBound = 2;
 		ctrl.topBound = 97;
-		ctrl.selectUI = select;
-		ctrl.store = store;
 		ctrl.placement = ctrlGo.AddComponent<PlacementManager>();
 		Inactive("MPManager", root).AddComponent<MPManager>().isEditor = true;
 		Inactive("MPEStoreObjectRef", root).AddComponent<MPEStoreObjectRef>();
@@ -273,7 +280,6 @@ public class BaseTests : GameTest
 		{
 			t.gameObject.SetActive(true);
 		}
-		hud.SetActive(true);
 	}
 
 	/// <summary>Connected, in the player's base (first start: the fresh base saved with a shield).</summary>

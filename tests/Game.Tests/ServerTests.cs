@@ -10,7 +10,12 @@ public class ServerTests : GameTest
 	internal static DatabaseObject Row(string table, string key)
 	{
 		DatabaseObject row = null;
-		new BigDB().Load(table, key, delegate(DatabaseObject r) { row = r; });
+		bool answered = false;
+		new BigDB().Load(table, key, delegate(DatabaseObject r) { row = r; answered = true; });
+		if (!answered)
+		{
+			Host.Step(1);
+		}
 		return row;
 	}
 
@@ -96,6 +101,7 @@ public class ServerTests : GameTest
 		Host.Step(1);
 		DatabaseObject[] rows = null;
 		new BigDB().LoadRange("PlayerSupport", "userID", null, null, null, 10, delegate(DatabaseObject[] r) { rows = r; });
+		Host.Step(1);
 		Assert.Single(rows);
 		Assert.Equal("My tower vanished", rows[0].GetString("emailBody"));
 		Assert.Equal(SystemInfo.deviceUniqueIdentifier, rows[0].GetString("userID"));
@@ -141,7 +147,7 @@ public class ServerTests : GameTest
 		Set(board, "m_PlayerScripts", rows);
 		Set(board, "m_FriendScripts", friends);
 		go.SetActive(true);
-		Host.Step(1);
+		Host.Step(3);
 
 		Click(board, "TopPlayersButton");
 		Assert.Equal("P11", Get<UILabel>(rows[0], "m_Username").text);
