@@ -1,0 +1,443 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The mission scene's part that every combat job needs: the camera, HUD camera, cursors, the
+/// squad (AstarAI, Player, a gatling gun, a hit proxy), the "Enemies" container, the pickup
+/// prefabs and the Combat Manager, built as the scene holds them.
+/// </summary>
+public abstract class MissionTest : GameTest
+{
+	protected Camera cam;
+	protected GameObject squad;
+	protected GameObject enemies;
+
+	protected void BuildScene()
+	{
+		Host.SetPrefab("Pickups/Pickup_Antimatter", PickupPrefab("Pickup_Antimatter", typeof(Antimatter), typeof(ResourcePickup)));
+		Host.SetPrefab("Pickups/Pickup_GoldCoin", PickupPrefab("Pickup_GoldCoin", typeof(GoldCoin)));
+		GameManager.Instance.ToString();
+		cam = Make<Camera>("Main Camera");
+		cam.gameObject.tag = "MainCamera";
+		new GameObject("HUD Camera").tag = "HUDCamera";
+		new GameObject("Attack Cursor").tag = "AttackCursor";
+		new GameObject("Move Cursor").tag = "MoveCursor";
+		new GameObject("Player Target");
+		new GameObject("ObjManager");
+		squad = new GameObject("Squad");
+		enemies = new GameObject("Enemies");
+	}
+
+	static GameObject PickupPrefab(string name, params System.Type[] kinds)
+	{
+		GameObject prefab = Host.CreatePrefab(name);
+		foreach (System.Type kind in kinds)
+		{
+			prefab.AddComponent(kind);
+		}
+		prefab.AddComponent<Pickup>();
+		prefab.AddComponent<SphereCollider>().isTrigger = true;
+		return prefab;
+	}
+
+	/// <summary>The Combat Manager, woken once the scene around it stands.</summary>
+	protected CombatManager StartCombat()
+	{
+		CombatManager combat = Make<CombatManager>("Combat Manager");
+		Host.Step(2);
+		return combat;
+	}
+
+	/// <summary>A gun with its projectile prefab (laser with its animator) and muzzle.</summary>
+	protected static GatlingGun Gun(GameObject holder, float damage)
+	{
+		GameObject proj = Host.CreatePrefab("Laser");
+		GameObject mod = Host.CreatePrefab("MODifyer");
+		mod.transform.parent = proj.transform;
+		Host.CreatePrefab("Animator").AddComponent<Animation>().transform.parent = mod.transform;
+		GameObject go = Inactive("Gun", holder);
+		go.transform.localPosition = new Vector3(0, 1, 0);
+		GatlingGun gun = go.AddComponent<GatlingGun>();
+		gun.weaponProjectile = proj;
+		gun.muzzleJoint = new GameObject("Muzzle");
+		gun.muzzleJoint.transform.parent = go.transform;
+		gun.muzzleJoint.transform.localPosition = Vector3.zero;
+		gun.gunShotAudio = go.AddComponent<AudioSource>();
+		gun.hitEffect = Host.CreatePrefab("Hit");
+		gun.hitEffect.AddComponent<Animation>();
+		gun.damage = damage;
+		gun.fireRate = 4;
+		gun.range = 14;
+		gun.accuracy = 1;
+		go.SetActive(true);
+		return gun;
+	}
+
+	/// <summary>A squad member: tagged Player for slot 0, else named "Ninja Companion N".</summary>
+	protected GameObject Ninja(int slot, Vector3 pos, float damage = 10)
+	{
+		GameObject go = Inactive(slot == 0 ? "Ninja" : "Ninja Companion " + slot, squad);
+		go.tag = slot == 0 ? "Player" : "Companions";
+		go.transform.position = pos;
+		go.AddComponent<Seeker>();
+		go.AddComponent<RVOController>();
+		AstarAI ai = go.AddComponent<AstarAI>();
+		GameObject model = new GameObject("Ninja Model");
+		model.transform.parent = go.transform;
+		ai.anim = Make<Animation>("Mesh", model);
+		ai.speedBuff = new GameObject("SpeedBuff");
+		ai.speedBuff.transform.parent = go.transform;
+		Make<Animation>("Anim", new GameObject("Fx")).transform.parent.parent = ai.speedBuff.transform;
+		ai.iceBlockFx = Host.CreatePrefab("Ice");
+		ai.iceBreakFx = Host.CreatePrefab("IceBreak");
+		ai.iceBlockLoop = Host.CreatePrefab("IceLoop");
+		ai.transform_copy = Host.CreatePrefab("Copy").transform;
+		Player player = go.AddComponent<Player>();
+		player.slotID = slot;
+		Gun(go, damage);
+		GameObject hit = Inactive("HitProxy", squad);
+		hit.layer = 16;
+		hit.tag = go.tag;
+		hit.AddComponent<BoxCollider>().size = new Vector3(2, 4, 2);
+		hit.AddComponent<InputManager>();
+		Set(hit.AddComponent<TriggerHelper>(), "toAttach", go);
+		go.SetActive(true);
+		hit.SetActive(true);
+		return go;
+	}
+
+	/// <summary>
+	/// An enemy of kind T under "Enemies": pathing P, a touch and hit collider (EnemyInput) and,
+	/// when given, a gun.
+	/// </summary>
+	protected T Enemy<T, P>(Vector3 pos, bool gun = true, bool inScene = true) where T : Component where P : Component
+	{
+		GameObject go = Inactive(typeof(T).Name, inScene ? enemies : null);
+		go.tag = "Enemies";
+		go.transform.position = pos;
+		go.AddComponent<Seeker>();
+		go.AddComponent<RVOController>();
+		go.AddComponent<P>();
+		go.AddComponent<InputManager>();
+		T enemy = go.AddComponent<T>();
+		GameObject touch = Inactive("Touch", go);
+		touch.layer = 15;
+		touch.transform.localPosition = new Vector3(0, 0.5f, 0);
+		touch.AddComponent<BoxCollider>().size = new Vector3(3, 7, 3);
+		touch.AddComponent<EnemyInput>();
+		touch.SetActive(true);
+		if (gun)
+		{
+			Gun(go, 10);
+		}
+		return enemy;
+	}
+
+	/// <summary>
+	/// The body the enemy kinds' prefabs carry: model (AR_Walk with its rig and mesh), shadow,
+	/// health pivot, weapon mesh, effects, the HUD health bar prefab.
+	/// </summary>
+	protected static void Body(Enemy enemy)
+	{
+		EnemyHud();
+		GameObject go = enemy.gameObject;
+		GameObject model = new GameObject("AR_Walk");
+		model.transform.parent = go.transform;
+		model.AddComponent<TagScript>();
+		model.AddComponent<Animation>();
+		Make<SkinnedMeshRenderer>("Mesh", model);
+		new GameObject("root_jt").transform.parent = new GameObject("rig_gp").transform;
+		GameObject.Find("rig_gp").transform.parent = model.transform;
+		new GameObject("Shadow").transform.parent = go.transform;
+		new GameObject("c_head_ct").transform.parent = go.transform;
+		enemy.m_HealthPivot = new GameObject("HealthPivot");
+		enemy.m_HealthPivot.transform.parent = go.transform;
+		enemy.weaponMesh = new GameObject("WeaponMesh").transform;
+		enemy.weaponMesh.parent = go.transform;
+		enemy.slowEffect = Host.CreatePrefab("Slow");
+		enemy.minimizerEffect = Host.CreatePrefab("Min");
+		enemy.coilFX = Host.CreatePrefab("Coil");
+		enemy.stunFX = new GameObject("Stun");
+		enemy.stunFX.transform.parent = go.transform;
+	}
+
+	protected static void EnemyHud()
+	{
+		GameObject bar = Host.CreatePrefab("EnemyHUD");
+		bar.AddComponent<UIFollowTarget>();
+		Host.CreatePrefab("Progress Bar").AddComponent<UISlider>().transform.parent = bar.transform;
+		Host.SetPrefab("HUD/EnemyHUD", bar);
+	}
+
+	/// <summary>An enemy prefab that Resources.Load(path) answers.</summary>
+	protected T EnemyPrefab<T, P>(string path) where T : Component where P : Component
+	{
+		T enemy = Enemy<T, P>(Vector3.zero, true, false);
+		Host.SetPrefab(path, enemy.gameObject);
+		enemy.gameObject.SetActive(true);
+		return enemy;
+	}
+
+	/// <summary>The player taps the object on screen: a click through the main camera.</summary>
+	protected void Tap(GameObject target)
+	{
+		Vector3 aim = target.transform.position + new Vector3(0, 2, 0);
+		cam.transform.position = aim + new Vector3(0, 30, -30);
+		cam.transform.rotation = Quaternion.LookRotation(aim - cam.transform.position);
+		Host.SetMouse(new Vector3(Screen.width / 2, Screen.height / 2, 0), true);
+		Host.Step();
+		Host.SetMouse(Vector3.zero, false);
+		Host.Step();
+	}
+}
+
+/// <summary>
+/// E4: squad combat.
+/// </summary>
+public class CombatTests : MissionTest
+{
+	[Fact]
+	public void TappedEnemyIsShotDeadAndDropsLootTheSquadPicksUp()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, new Vector3(0, 0, 0), 25);
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 10), false);
+		soldier.darkMatterDropRate = 2;
+		soldier.darkMatterValue = 5;
+		soldier.goldDropRate = 1;
+		soldier.goldValue = 10;
+		soldier.gameObject.SetActive(true);
+		PlayerPrefs.SetInt("Magnet", 1);
+		CombatManager combat = StartCombat();
+		combat.EnableDoubleRewards();
+
+		Tap(soldier.gameObject);
+		Assert.Contains(soldier.gameObject, combat.targetArray);
+		Host.Step(60);
+		Assert.Empty(Host.Errors);
+		Assert.True(soldier.GetComponent<EnemyPathing>().GetDeathStatus());
+		Host.Step(300);
+		Assert.True(soldier == null);
+		Assert.Empty(combat.lvlEnemyContainer);
+		Host.Step(450);
+		Assert.Equal(20, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(20, ItemManager.Instance.GetGold());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void HardEnemyShootsASquadMemberDownUnlessPaused()
+	{
+		PlayerPrefs.SetInt("Difficulty", 2);
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 12));
+		soldier.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		soldier.gameObject.SetActive(true);
+		CombatManager combat = StartCombat();
+		Assert.Equal(200, soldier.CheckHealth());
+		Assert.Equal(20, soldier.damage);
+
+		combat.ToggleEnemies(false);
+		Host.Step(150);
+		Assert.Equal(100, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+
+		combat.ToggleEnemies(true);
+		Host.Step(600);
+		Assert.True(ninja.GetComponent<AstarAI>().GetDeathStatus());
+		Assert.Empty(combat.GetPlayerArray());
+		Assert.Contains(soldier.gameObject, combat.attackerList);
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>E13: the HUD starts recording unless the setting is off; the results' replay button stops it and opens the view.</summary>
+	[Fact]
+	public void RecordingFollowsTheSettingAndTheReplayViewOpensFromResults()
+	{
+		Kamcord.Reset();
+		PlayerPrefs.SetInt("RecordVideo", 0);
+		Hud();
+		Host.Step();
+		Assert.False(Kamcord.IsRecording());
+		PlayerPrefs.SetInt("RecordVideo", 1);
+		Hud();
+		Host.Step();
+		Assert.True(Kamcord.IsRecording());
+
+		GameObject panel = Inactive("PostBattlePanel");
+		PostBattleManager results = panel.AddComponent<PostBattleManager>();
+		results.m_GameCenter = new GameObject("GameCenter");
+		results._WavesCompleted = Make<UILabel>("Waves", panel);
+		results._TotalTime = Make<UILabel>("Time", panel);
+		panel.SetActive(true);
+		Host.Step();
+		Click(results, "Kamcord");
+		Assert.False(Kamcord.IsRecording());
+		Assert.Equal(1, Kamcord.VideosRecorded);
+		Assert.Equal(1, Kamcord.ViewsShown);
+		Assert.Empty(Host.Errors);
+	}
+
+	static HUDManager Hud()
+	{
+		new GameObject("parentAnchor");
+		GameObject go = Inactive("HUD");
+		HUDManager hud = go.AddComponent<HUDManager>();
+		hud.dmLabel = Make<UILabel>("DM", go);
+		hud.goldLabel = Make<UILabel>("Gold", go);
+		hud.tgLabel = Make<UILabel>("TG", go);
+		hud.dmLabel.text = hud.goldLabel.text = hud.tgLabel.text = "0";
+		go.SetActive(true);
+		return hud;
+	}
+
+}
+
+/// <summary>
+/// E5: the enemy kinds.
+/// </summary>
+public class EnemyTests : MissionTest
+{
+	[Fact]
+	public void GrenadierAggroesThrowsAGrenadeThatBlowsASquadMemberUp()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyGrenader grenadier = Enemy<EnemyGrenader, EnemyPathing>(new Vector3(0, 0, 12), false);
+		Body(grenadier);
+		grenadier.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		grenadier.m_GrenadeAttach = new GameObject("Hand");
+		grenadier.m_GrenadeAttach.transform.parent = grenadier.transform;
+		grenadier.m_GrenadePrefab = Host.CreatePrefab("Grenade");
+		grenadier.m_GrenadePrefab.AddComponent<Grenade>();
+		grenadier.damage = 30;
+		grenadier.gameObject.SetActive(true);
+		StartCombat();
+
+		Host.Step(240);
+		Assert.True(grenadier.IsAttacking());
+		Assert.Equal(70, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+		Assert.True(ninja.GetComponent<AstarAI>().GetBlownStatus());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void TappedLaserMonkeyIsTargetedAndBurnsASquadMemberWithItsEyes()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyMonkey monkey = Enemy<EnemyMonkey, MonkeyPathing>(new Vector3(0, 0, 12), false);
+		GameObject go = monkey.gameObject;
+		GameObject model = new GameObject("RB_Idle");
+		model.transform.parent = go.transform;
+		model.AddComponent<TagScript>();
+		model.AddComponent<Animation>();
+		Make<SkinnedMeshRenderer>("Mesh", model);
+		new GameObject("root_jt").transform.parent = new GameObject("jionts_gp").transform;
+		GameObject.Find("jionts_gp").transform.parent = model.transform;
+		new GameObject("Shadow").transform.parent = go.transform;
+		new GameObject("c_jaw_jt").transform.parent = go.transform;
+		monkey.m_HealthPivot = new GameObject("HealthPivot");
+		monkey.m_HealthPivot.transform.parent = go.transform;
+		monkey.m_AttackPoint = new GameObject("Eyes").transform;
+		monkey.m_AttackPoint.parent = go.transform;
+		monkey.m_AttackPoint.localPosition = new Vector3(0, 2, 0);
+		monkey.slowEffect = Host.CreatePrefab("Slow");
+		monkey.minimizerEffect = Host.CreatePrefab("Min");
+		monkey.coilFX = Host.CreatePrefab("Coil");
+		monkey.stunFX = new GameObject("Stun");
+		monkey.m_GrenadePrefab = Host.CreatePrefab("Grenade");
+		monkey.m_GrenadePrefab.AddComponent<Grenade>();
+		monkey.laserEyeEffect = Host.CreatePrefab("LaserEyes");
+		EyeLaser laser = monkey.laserEyeEffect.AddComponent<EyeLaser>();
+		Host.CreatePrefab("Muzzle").AddComponent<Animation>().transform.parent = laser.transform;
+		laser.hitEffect = Host.CreatePrefab("LaserHit");
+		laser.hitEffect.AddComponent<Animation>();
+		monkey.gunAudio = go.AddComponent<AudioSource>();
+		monkey.monkeyType = EnemyMonkey.MonkeyType.LaserEyes;
+		monkey.m_MaxHealth = 100;
+		monkey.laserDamage = 2;
+		EnemyHud();
+		go.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		go.SetActive(true);
+		CombatManager combat = StartCombat();
+
+		Tap(go);
+		Assert.Contains(go, combat.targetArray);
+		Host.Step(120);
+		Assert.True(monkey.IsAttacking());
+		float health = Get<float>(ninja.GetComponent<Player>(), "m_Health");
+		Assert.InRange(health, 1, 99);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void CommanderRoarsAtTheSquadAndTakesHitsOnlyWhileIdle()
+	{
+		BuildScene();
+		cam.gameObject.AddComponent<CameraShake>();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyCommander boss = Enemy<EnemyCommander, CommanderPathing>(new Vector3(0, 0, 8), false);
+		Body(boss);
+		Host.SetPrefab("HUD/CommanderHUD", Resources.Load("HUD/EnemyHUD") as GameObject);
+		boss.transform.FindChild("Shadow").gameObject.AddComponent<AudioSource>();
+		boss.hitFX = Host.CreatePrefab("BossHit");
+		boss.sweepFX = Host.CreatePrefab("Sweep");
+		boss.sweepFX.AddComponent<AudioSource>();
+		boss.roarFX = Host.CreatePrefab("Roar");
+		boss.roarFX.AddComponent<AudioSource>();
+		boss.bossMarker = new GameObject("Marker");
+		boss.glow = new GameObject("Glow");
+		boss.gunAudio = boss.gameObject.AddComponent<AudioSource>();
+		boss.m_MaxHealth = 500;
+		boss.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		boss.gameObject.SetActive(true);
+		StartCombat();
+
+		boss.SendMessage("TakeDamage", 50);
+		Assert.Equal(500, boss.CheckHealth());
+		Host.Step(60);
+		Assert.Equal(10, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+		Assert.True(ninja.GetComponent<AstarAI>().GetBlownStatus());
+		Host.Step(120);
+		Assert.False(boss.invicible);
+		boss.SendMessage("TakeDamage", 50);
+		Assert.Equal(450, boss.CheckHealth());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void FrostGiantBreathFreezesASquadMemberWhoseIceATapBreaks()
+	{
+		PlayerPrefs.SetInt("FrostGiantTutorial", 1);
+		BuildScene();
+		cam.gameObject.AddComponent<CameraShake>();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		ninja.GetComponent<Player>().m_MaxHealth = 400;
+		EnemyGiant giant = Enemy<EnemyGiant, GiantPathing>(new Vector3(0, 0, 4), false);
+		Body(giant);
+		Transform model = giant.transform.FindChild("AR_Walk");
+		new GameObject("frstG_01_finalRig_root_jt").transform.parent = new GameObject("frstG_01_finalRig_joints_gp").transform;
+		GameObject.Find("frstG_01_finalRig_joints_gp").transform.parent = model;
+		new GameObject("frstG_01_finalRig_c_head_ct_gp1").transform.parent = model;
+		giant.hitFX = Host.CreatePrefab("SwipeHit");
+		giant.sweepFX = Host.CreatePrefab("Sweep");
+		giant.sweepFX.AddComponent<AudioSource>();
+		giant.roarFX = Host.CreatePrefab("Breath");
+		giant.roarFX.AddComponent<AudioSource>();
+		giant.gunAudio = giant.gameObject.AddComponent<AudioSource>();
+		giant.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
+		giant.gameObject.SetActive(true);
+		StartCombat();
+		ninja.GetComponent<AstarAI>().DetermineTargetFormation(new Vector3(0, 0, -1));
+
+		Host.Step(150);
+		Assert.Equal(100, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
+		Assert.True(ninja.GetComponent<AstarAI>().GetFrozen());
+		Tap(GameObject.Find("HitProxy"));
+		Host.Step();
+		Assert.False(ninja.GetComponent<AstarAI>().GetFrozen());
+		Assert.Empty(Host.Errors);
+	}
+}
