@@ -80,6 +80,7 @@ public class BaseTests : GameTest
 			MPEObstacle o = p.AddComponent<MPEObstacle>();
 			o.removeTime = 60;
 			o.removeCost = 100;
+			o.currencyType = UpgradeStatCollection.CurrencyCost.Gold;
 			o.experienceAwarded = 40;
 			item = o;
 		}
@@ -89,7 +90,7 @@ public class BaseTests : GameTest
 			((MPEStructureItem)item).highLight = hl;
 			UpgradeStatCollection s = p.AddComponent<UpgradeStatCollection>();
 			s.bType = type;
-			s.Level = new int[] { 1, 2, 3 };
+			s.Level = type == UpgradeStatCollection.BuildingType.Economy ? new int[] { 4, 5, 6 } : new int[] { 1, 2, 3 };
 			s.Health = new float[] { 100, 200, 300 };
 			s.TimeToUpgrade = new int[] { 2, 4, 8 };
 			s.XP = new int[] { 30, 60, 90 };
@@ -152,7 +153,9 @@ public class BaseTests : GameTest
 		offset.transform.parent = collect.transform;
 		new GameObject("collectType").transform.parent = offset.transform;
 		offset.transform.Find("collectType").gameObject.AddComponent<UISprite>();
-		Hud("HUD/MPCollectLabel", typeof(UILabel));
+		GameObject label = Host.CreatePrefab("MPCollectLabel");
+		new GameObject("Offset").AddComponent<UILabel>().transform.parent = label.transform;
+		Host.SetPrefab("HUD/MPCollectLabel", label);
 	}
 
 	static GameObject Place(string prefab, Transform parent, Vector3 at)
@@ -401,6 +404,95 @@ public class BaseTests : GameTest
 		items[0].SendMessage("OnClick");
 		Assert.Equal(50, ItemManager.Instance.GetTimeGems());
 		Assert.Equal(end.AddDays(1), ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetDateTime("ShieldEndTime"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ConfirmChargesAndBuildsFinishNowAndUpgradeChargeCancelRefundsAndTheUpgradeFinishes()
+	{
+		ItemManager.Instance.AddGold(1550);
+		EnterBase();
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		MPESelectedUI select = hud.selectedHandler;
+		MPEItemStore store = Get<MPEItemStore>(hud, "store");
+		Click(hud, "Shop");
+		Click(store, "Resources");
+		Get<System.Collections.Generic.List<MPStoreItemManager>>(store, "itemManagers")[1].SendMessage("OnClick");
+		Host.Step(1);
+		Click(select, "00_Confirm");
+		Host.Step(2);
+		GameObject built = GameObject.Find("DMCollector_MP(Clone)");
+		Assert.Equal(50, ItemManager.Instance.GetGold());
+		Assert.Equal(1, built.GetComponent<BuildingProduction>().IsBuilding());
+		Assert.Equal(4, ((DatabaseArray)ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier)["Buildings"]).Count);
+
+		MPEController.instance.SelectObject(built.GetComponent<MPEStructureItem>());
+		Assert.Equal("1", Get<UILabel>(select, "finishCostLabel").text);
+		Click(select, "06_FinishNow");
+		Assert.Equal(49, ItemManager.Instance.GetTimeGems());
+		Assert.Equal(0, built.GetComponent<BuildingProduction>().IsBuilding());
+
+		UpgradeStatCollection tower = GameObject.Find("CoveredWoodenTower_MP").GetComponent<UpgradeStatCollection>();
+		MPEController.instance.SelectObject(tower.GetComponent<MPEStructureItem>());
+		Click(select, "03_Upgrade");
+		Click(hud.infoWindow, "Upgrade");
+		Assert.Equal(0, tower.IsUpgrading());
+		Assert.NotNull(GameObject.Find("NeedMorePanel"));
+		ItemManager.Instance.AddGold(100);
+		Click(hud.infoWindow, "Upgrade");
+		Assert.Equal(1, tower.IsUpgrading());
+		Assert.Equal(50, ItemManager.Instance.GetGold());
+		Click(select, "01_Cancel");
+		Assert.Equal("Cancel Upgrade", Get<UILabel>(select, "cancelHeader").text);
+		Click(select, "02_CancelYes");
+		Assert.Equal(0, tower.IsUpgrading());
+		Assert.Equal(100, ItemManager.Instance.GetGold());
+
+		Click(hud.infoWindow, "Upgrade");
+		Host.Step(125, 1f);
+		Assert.Equal(0, tower.IsUpgrading());
+		Assert.Equal(1, tower.currentIndex);
+		Assert.Equal(30, GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerCurrentXP);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void CollectAddsTheProductionBoostChargesGemsAndAnObstacleIsRemovedForXP()
+	{
+		EnterBase();
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		MPESelectedUI select = hud.selectedHandler;
+		ProductionCollection mine = GameObject.Find("GoldCollector_MP").GetComponent<ProductionCollection>();
+		Host.Step(20, 1f);
+		int worth = mine.currentProductionValue;
+		Assert.InRange(worth, 5, 20);
+		MPEController.instance.SelectObject(mine.GetComponent<MPEStructureItem>());
+		Click(select, "05_Collect");
+		Assert.Equal(worth, ItemManager.Instance.GetGold());
+		Assert.Equal(0, mine.currentProductionValue);
+		Click(select, "04_Boost");
+		Assert.Equal("5", Get<UILabel>(select, "boostConfirmCost").text);
+		Click(select, "07_BoostConfirmYes");
+		Assert.Equal(45, ItemManager.Instance.GetTimeGems());
+		Assert.Equal(1, mine.GetBoosting());
+
+		MPEObstacle rock = GameObject.Find("Rock_MP").GetComponent<MPEObstacle>();
+		MPEController.instance.SelectObstacle(rock);
+		ItemManager.Instance.SpendGold(worth);
+		Click(select, "08_Remove");
+		Assert.Equal(0, rock.IsRemoving());
+		ItemManager.Instance.AddGold(100);
+		Click(select, "08_Remove");
+		Assert.Equal(1, rock.IsRemoving());
+		Assert.Equal(0, ItemManager.Instance.GetGold());
+		Click(select, "01_Cancel");
+		Click(select, "02_CancelYes");
+		Assert.Equal(0, rock.IsRemoving());
+		Assert.Equal(100, ItemManager.Instance.GetGold());
+		Click(select, "08_Remove");
+		Host.Step(62, 1f);
+		Assert.Null(GameObject.Find("Rock_MP"));
+		Assert.Equal(40, GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerCurrentXP);
 		Assert.Empty(Host.Errors);
 	}
 }
