@@ -80,6 +80,7 @@ public class BaseTests : GameTest
 			MPEObstacle o = p.AddComponent<MPEObstacle>();
 			o.removeTime = 60;
 			o.removeCost = 100;
+			o.currencyType = UpgradeStatCollection.CurrencyCost.Gold;
 			o.experienceAwarded = 40;
 			item = o;
 		}
@@ -89,7 +90,7 @@ public class BaseTests : GameTest
 			((MPEStructureItem)item).highLight = hl;
 			UpgradeStatCollection s = p.AddComponent<UpgradeStatCollection>();
 			s.bType = type;
-			s.Level = new int[] { 1, 2, 3 };
+			s.Level = type == UpgradeStatCollection.BuildingType.Economy ? new int[] { 4, 5, 6 } : new int[] { 1, 2, 3 };
 			s.Health = new float[] { 100, 200, 300 };
 			s.TimeToUpgrade = new int[] { 2, 4, 8 };
 			s.XP = new int[] { 30, 60, 90 };
@@ -136,6 +137,7 @@ public class BaseTests : GameTest
 		GameObject needMore = Hud("NeedMorePanel", typeof(UIAnchor));
 		Wire(needMore.AddComponent<NeedMoreManager>());
 		Host.SetPrefab("HUD/NeedMorePanel", needMore);
+		EditorUI();
 		foreach (string tg in new string[] { "Ninja_MP", "BlackBeard_MP" })
 		{
 			GameObject p = Host.CreatePrefab(tg);
@@ -151,7 +153,9 @@ public class BaseTests : GameTest
 		offset.transform.parent = collect.transform;
 		new GameObject("collectType").transform.parent = offset.transform;
 		offset.transform.Find("collectType").gameObject.AddComponent<UISprite>();
-		Hud("HUD/MPCollectLabel", typeof(UILabel));
+		GameObject label = Host.CreatePrefab("MPCollectLabel");
+		new GameObject("Offset").AddComponent<UILabel>().transform.parent = label.transform;
+		Host.SetPrefab("HUD/MPCollectLabel", label);
 	}
 
 	static GameObject Place(string prefab, Transform parent, Vector3 at)
@@ -161,6 +165,59 @@ public class BaseTests : GameTest
 		go.transform.parent = parent;
 		go.transform.localPosition = at;
 		return go;
+	}
+
+	/// <summary>The base's UI prefab that MPManager puts under the HUD camera: HUD, selection buttons, info window, shop.</summary>
+	static void EditorUI()
+	{
+		GameObject ui = Host.CreatePrefab("MPEditorUI");
+		GameObject hud = Inactive("MPEditorHUD", ui);
+		MPHUDManager hudMan = hud.AddComponent<MPHUDManager>();
+		GameObject selectBoxes = Inactive("SelectionBoxes", hud);
+		MPESelectedUI select = Set(Wire(selectBoxes.AddComponent<MPESelectedUI>()), "hudMan", hudMan);
+		foreach (string button in new string[] { "boost", "info", "upgrade", "cancel", "finishNow", "collect", "confirm", "remove" })
+		{
+			Get<GameObject>(select, button).transform.parent = Get<UIGrid>(select, "uiGrid").transform;
+		}
+		MPInfoWindowManager info = Set(Wire(Inactive("InfoWindow", hud).AddComponent<MPInfoWindowManager>()), "SelectionOptions", select);
+		Nest(info, "cantUpgradeLabel", "upgradeTitle");
+		Nest(info, "upgradeCostLabel").AddComponent<BoxCollider>();
+		GameObject bar = new GameObject("StatBar");
+		bar.transform.parent = new GameObject("StatBars").transform;
+		bar.transform.parent.parent = info.transform;
+		foreach (string part in new string[] { "statIcon", "statName", "currentLevel", "nextLevel" })
+		{
+			GameObject g = new GameObject(part);
+			g.transform.parent = bar.transform;
+			g.AddComponent(part == "statIcon" ? typeof(UISprite) : part == "statName" ? typeof(UILabel) : typeof(UISlicedSprite));
+		}
+		Set(info, "statBars", new GameObject[] { bar });
+		GameObject storeGo = Inactive("Store", ui);
+		GameObject itemTemp = new GameObject("ItemTemplate");
+		itemTemp.transform.parent = storeGo.transform;
+		GameObject itemGo = new GameObject("Item");
+		itemGo.transform.parent = itemTemp.transform;
+		itemGo.AddComponent<BoxCollider>();
+		Wire(itemGo.AddComponent<MPStoreItemManager>());
+		GameObject equip = Inactive("TGEquip", storeGo);
+		MPEItemStore store = storeGo.AddComponent<MPEItemStore>();
+		Set(store, "itemTemp", itemTemp);
+		Set(store, "tgEquipPanel", equip.AddComponent<SquadSetupManager>());
+		Set(store, "tgEquipCamera", new GameObject("TGCamera").AddComponent<Camera>());
+		Get<Camera>(store, "tgEquipCamera").transform.parent = Inactive("TGCameraBox", ui).transform;
+		Set(Wire(store), "hudMan", hudMan);
+		Nest(store, "confirmShieldLabel");
+		hudMan.selectedHandler = select;
+		info.gameObject.SetActive(true);
+		storeGo.SetActive(true);
+		hudMan.selectionBoxes = selectBoxes;
+		hudMan.infoWindow = info;
+		Set(hudMan, "store", store);
+		Set(hudMan, "_leaderBoard", Inactive("Leaderboard", hud).AddComponent<LeaderboardManager>());
+		Wire(hudMan);
+		hud.SetActive(true);
+		Host.SetPrefab("UI/MPEditorUI", ui);
+
 	}
 
 	/// <summary>The "MP Editor" scene: cameras, ground, the default base, the editor controller, the HUD, MPManager.</summary>
@@ -201,51 +258,6 @@ public class BaseTests : GameTest
 		GameObject stats = Inactive("PlayerStats", root);
 		stats.AddComponent<PlayerLevelCollection>().XpPerLevel = new int[] { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000, 1100, 1200, 1300, 1400, 1500, 1600, 1700, 1800, 1900, 2000 };
 
-		GameObject hud = Inactive("MPEditorHUD");
-		MPHUDManager hudMan = hud.AddComponent<MPHUDManager>();
-		GameObject selectBoxes = Inactive("SelectionBoxes", hud);
-		MPESelectedUI select = Set(Wire(selectBoxes.AddComponent<MPESelectedUI>()), "hudMan", hudMan);
-		foreach (string button in new string[] { "boost", "info", "upgrade", "cancel", "finishNow", "collect", "confirm", "remove" })
-		{
-			Get<GameObject>(select, button).transform.parent = Get<UIGrid>(select, "uiGrid").transform;
-		}
-		MPInfoWindowManager info = Set(Wire(Inactive("InfoWindow", hud).AddComponent<MPInfoWindowManager>()), "SelectionOptions", select);
-		Nest(info, "cantUpgradeLabel", "upgradeTitle");
-		Nest(info, "upgradeCostLabel").AddComponent<BoxCollider>();
-		GameObject bar = new GameObject("StatBar");
-		bar.transform.parent = new GameObject("StatBars").transform;
-		bar.transform.parent.parent = info.transform;
-		foreach (string part in new string[] { "statIcon", "statName", "currentLevel", "nextLevel" })
-		{
-			GameObject g = new GameObject(part);
-			g.transform.parent = bar.transform;
-			g.AddComponent(part == "statIcon" ? typeof(UISprite) : part == "statName" ? typeof(UILabel) : typeof(UISlicedSprite));
-		}
-		Set(info, "statBars", new GameObject[] { bar });
-		GameObject storeGo = Inactive("Store");
-		GameObject itemTemp = new GameObject("ItemTemplate");
-		itemTemp.transform.parent = storeGo.transform;
-		GameObject itemGo = new GameObject("Item");
-		itemGo.transform.parent = itemTemp.transform;
-		itemGo.AddComponent<BoxCollider>();
-		Wire(itemGo.AddComponent<MPStoreItemManager>());
-		GameObject equip = Inactive("TGEquip", storeGo);
-		MPEItemStore store = storeGo.AddComponent<MPEItemStore>();
-		Set(store, "itemTemp", itemTemp);
-		Set(store, "tgEquipPanel", equip.AddComponent<SquadSetupManager>());
-		Set(store, "tgEquipCamera", new GameObject("TGCamera").AddComponent<Camera>());
-		Get<Camera>(store, "tgEquipCamera").transform.parent = new GameObject("TGCameraBox").transform;
-		Set(Wire(store), "hudMan", hudMan);
-		Nest(store, "confirmShieldLabel");
-		hudMan.selectedHandler = select;
-		info.gameObject.SetActive(true);
-		storeGo.SetActive(true);
-		hudMan.selectionBoxes = selectBoxes;
-		hudMan.infoWindow = info;
-		Set(hudMan, "store", store);
-		Set(hudMan, "_leaderBoard", Inactive("Leaderboard", hud).AddComponent<LeaderboardManager>());
-		Wire(hudMan);
-
 		GameObject ctrlGo = Inactive("MultiplayerEditorController", root);
 		MPEController ctrl = ctrlGo.AddComponent<MPEController>();
 		ctrl.camContainer = cams.transform;
@@ -261,8 +273,6 @@ public class BaseTests : GameTest
 		ctrl.rightBound = 97;
 		ctrl.bottomBound = 2;
 		ctrl.topBound = 97;
-		ctrl.selectUI = select;
-		ctrl.store = store;
 		ctrl.placement = ctrlGo.AddComponent<PlacementManager>();
 		Inactive("MPManager", root).AddComponent<MPManager>().isEditor = true;
 		Inactive("MPEStoreObjectRef", root).AddComponent<MPEStoreObjectRef>();
@@ -273,7 +283,6 @@ public class BaseTests : GameTest
 		{
 			t.gameObject.SetActive(true);
 		}
-		hud.SetActive(true);
 	}
 
 	/// <summary>Connected, in the player's base (first start: the fresh base saved with a shield).</summary>
@@ -395,6 +404,95 @@ public class BaseTests : GameTest
 		items[0].SendMessage("OnClick");
 		Assert.Equal(50, ItemManager.Instance.GetTimeGems());
 		Assert.Equal(end.AddDays(1), ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetDateTime("ShieldEndTime"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void ConfirmChargesAndBuildsFinishNowAndUpgradeChargeCancelRefundsAndTheUpgradeFinishes()
+	{
+		ItemManager.Instance.AddGold(1550);
+		EnterBase();
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		MPESelectedUI select = hud.selectedHandler;
+		MPEItemStore store = Get<MPEItemStore>(hud, "store");
+		Click(hud, "Shop");
+		Click(store, "Resources");
+		Get<System.Collections.Generic.List<MPStoreItemManager>>(store, "itemManagers")[1].SendMessage("OnClick");
+		Host.Step(1);
+		Click(select, "00_Confirm");
+		Host.Step(2);
+		GameObject built = GameObject.Find("DMCollector_MP(Clone)");
+		Assert.Equal(50, ItemManager.Instance.GetGold());
+		Assert.Equal(1, built.GetComponent<BuildingProduction>().IsBuilding());
+		Assert.Equal(4, ((DatabaseArray)ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier)["Buildings"]).Count);
+
+		MPEController.instance.SelectObject(built.GetComponent<MPEStructureItem>());
+		Assert.Equal("1", Get<UILabel>(select, "finishCostLabel").text);
+		Click(select, "06_FinishNow");
+		Assert.Equal(49, ItemManager.Instance.GetTimeGems());
+		Assert.Equal(0, built.GetComponent<BuildingProduction>().IsBuilding());
+
+		UpgradeStatCollection tower = GameObject.Find("CoveredWoodenTower_MP").GetComponent<UpgradeStatCollection>();
+		MPEController.instance.SelectObject(tower.GetComponent<MPEStructureItem>());
+		Click(select, "03_Upgrade");
+		Click(hud.infoWindow, "Upgrade");
+		Assert.Equal(0, tower.IsUpgrading());
+		Assert.NotNull(GameObject.Find("NeedMorePanel"));
+		ItemManager.Instance.AddGold(100);
+		Click(hud.infoWindow, "Upgrade");
+		Assert.Equal(1, tower.IsUpgrading());
+		Assert.Equal(50, ItemManager.Instance.GetGold());
+		Click(select, "01_Cancel");
+		Assert.Equal("Cancel Upgrade", Get<UILabel>(select, "cancelHeader").text);
+		Click(select, "02_CancelYes");
+		Assert.Equal(0, tower.IsUpgrading());
+		Assert.Equal(100, ItemManager.Instance.GetGold());
+
+		Click(hud.infoWindow, "Upgrade");
+		Host.Step(125, 1f);
+		Assert.Equal(0, tower.IsUpgrading());
+		Assert.Equal(1, tower.currentIndex);
+		Assert.Equal(30, GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerCurrentXP);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void CollectAddsTheProductionBoostChargesGemsAndAnObstacleIsRemovedForXP()
+	{
+		EnterBase();
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		MPESelectedUI select = hud.selectedHandler;
+		ProductionCollection mine = GameObject.Find("GoldCollector_MP").GetComponent<ProductionCollection>();
+		Host.Step(20, 1f);
+		int worth = mine.currentProductionValue;
+		Assert.InRange(worth, 5, 20);
+		MPEController.instance.SelectObject(mine.GetComponent<MPEStructureItem>());
+		Click(select, "05_Collect");
+		Assert.Equal(worth, ItemManager.Instance.GetGold());
+		Assert.Equal(0, mine.currentProductionValue);
+		Click(select, "04_Boost");
+		Assert.Equal("5", Get<UILabel>(select, "boostConfirmCost").text);
+		Click(select, "07_BoostConfirmYes");
+		Assert.Equal(45, ItemManager.Instance.GetTimeGems());
+		Assert.Equal(1, mine.GetBoosting());
+
+		MPEObstacle rock = GameObject.Find("Rock_MP").GetComponent<MPEObstacle>();
+		MPEController.instance.SelectObstacle(rock);
+		ItemManager.Instance.SpendGold(worth);
+		Click(select, "08_Remove");
+		Assert.Equal(0, rock.IsRemoving());
+		ItemManager.Instance.AddGold(100);
+		Click(select, "08_Remove");
+		Assert.Equal(1, rock.IsRemoving());
+		Assert.Equal(0, ItemManager.Instance.GetGold());
+		Click(select, "01_Cancel");
+		Click(select, "02_CancelYes");
+		Assert.Equal(0, rock.IsRemoving());
+		Assert.Equal(100, ItemManager.Instance.GetGold());
+		Click(select, "08_Remove");
+		Host.Step(62, 1f);
+		Assert.Null(GameObject.Find("Rock_MP"));
+		Assert.Equal(40, GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerCurrentXP);
 		Assert.Empty(Host.Errors);
 	}
 }
