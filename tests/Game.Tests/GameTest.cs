@@ -1,4 +1,7 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -6,17 +9,58 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of every test: a fresh engine (no objects, empty PlayerPrefs, time 0) and the game's
-/// static state back to its start (singletons dropped), so each test starts as a first run of the game; and the host's part of a
-/// scene: objects built inactive, given their inspector values, then woken as a scene load does.
+/// Base of every test: a fresh engine (no objects, empty PlayerPrefs, time 0) and the static state
+/// of the game and the stand-ins as a new process has it (singletons dropped), so each test starts
+/// as a first run of the game; and the host's part of a scene: objects built inactive, given their
+/// inspector values, then woken as a scene load does.
 /// </summary>
 public abstract class GameTest
 {
+	static Dictionary<FieldInfo, object> s_Start;
+
 	protected GameTest()
 	{
 		Host.Reset();
+		if (s_Start == null)
+		{
+			s_Start = new Dictionary<FieldInfo, object>();
+			foreach (FieldInfo field in StaticFields())
+			{
+				object value = field.GetValue(null);
+				s_Start[field] = value is ICollection ? new ArrayList((ICollection)value) : value;
+			}
+		}
+		foreach (KeyValuePair<FieldInfo, object> start in s_Start)
+		{
+			object value = start.Key.GetValue(null);
+			if (value is IList && !(value is Array))
+			{
+				((IList)value).Clear();
+				foreach (object item in (ArrayList)start.Value)
+				{
+					((IList)value).Add(item);
+				}
+			}
+			else if (value is IDictionary)
+			{
+				((IDictionary)value).Clear();
+				foreach (DictionaryEntry entry in (ArrayList)start.Value)
+				{
+					((IDictionary)value).Add(entry.Key, entry.Value);
+				}
+			}
+			else if (!start.Key.IsInitOnly)
+			{
+				start.Key.SetValue(null, start.Value is ArrayList ? value : start.Value);
+			}
+		}
 		Host.Quiet = true;
-		foreach (Type type in typeof(ItemManager).Assembly.GetTypes())
+	}
+
+	/// <summary>The static fields of the game and the stand-ins, whose values a new process starts with.</summary>
+	static IEnumerable<FieldInfo> StaticFields()
+	{
+		foreach (Type type in typeof(ItemManager).Assembly.GetTypes().Concat(typeof(Host).Assembly.GetTypes()))
 		{
 			if (type.IsGenericTypeDefinition)
 			{
@@ -24,14 +68,10 @@ public abstract class GameTest
 			}
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if (!field.IsLiteral && !field.IsInitOnly)
+				if (!field.IsLiteral)
 				{
-					field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+					yield return field;
 				}
-			}
-			if (type.TypeInitializer != null)
-			{
-				type.TypeInitializer.Invoke(null, null);
 			}
 		}
 	}
