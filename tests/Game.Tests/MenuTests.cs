@@ -195,13 +195,11 @@ public class MenuTests : GameTest
 		Assert.Empty(Host.Errors);
 	}
 
-	[Fact]
-	public void SettingsTogglesAreSavedAndLinksAndSupportMailGoOut()
+	/// <summary>The settings panel (opened over the menu), its On/Off label pairs and fonts.</summary>
+	static SettingsPanelManager Settings(UIFont large)
 	{
-		MusicManager music = Music();
 		GameObject go = Inactive("SettingsPanel");
 		SettingsPanelManager settings = go.AddComponent<SettingsPanelManager>();
-		UIFont large = Make<UIFont>("Large");
 		Set(settings, "large", large);
 		Set(settings, "normal", Make<UIFont>("Normal"));
 		foreach (string f in new[] { "music", "sfx", "record", "aim" })
@@ -213,6 +211,15 @@ public class MenuTests : GameTest
 		Set(settings, "legalButtons", Inactive("LegalButtons"));
 		go.SetActive(true);
 		Host.Step();
+		return settings;
+	}
+
+	[Fact]
+	public void SettingsTogglesAreSavedAndLinksAndSupportMailGoOut()
+	{
+		MusicManager music = Music();
+		UIFont large = Make<UIFont>("Large");
+		SettingsPanelManager settings = Settings(large);
 		Assert.Same(large, settings.musicOnLabel.font);
 		Assert.Equal(1, PlayerPrefs.GetInt("RecordVideo"));
 		Assert.Equal(0, PlayerPrefs.GetInt("AimAssist"));
@@ -245,6 +252,13 @@ public class MenuTests : GameTest
 		Click(settings, "Close");
 		Host.Step();
 		Assert.True(settings == null);
+
+		// Opened again, the panel shows the saved choices.
+		settings = Settings(large);
+		Assert.Same(large, settings.musicOnLabel.font);
+		Assert.Same(large, settings.aimOnLabel.font);
+		Assert.Same(large, settings.recordOffLabel.font);
+		Assert.Equal(0, PlayerPrefs.GetInt("RecordVideo"));
 		Assert.Empty(Host.Errors);
 	}
 
@@ -327,6 +341,87 @@ public class MenuTests : GameTest
 		Host.Step();
 		Assert.Equal("LoadingScene", Application.loadedLevelName);
 		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>The scene camera's quality script: it tells the debug menu the quality in use and takes the changes.</summary>
+	class QualityCamera : MonoBehaviour
+	{
+		public List<int> changes = new List<int>();
+
+		void GetQuality()
+		{
+			foreach (Object menu in Object.FindObjectsOfType(typeof(DebugMenu)))
+			{
+				((DebugMenu)menu).SendMessage("DebugQuality", 3);
+			}
+		}
+
+		void ChangeQuality(int quality)
+		{
+			changes.Add(quality);
+		}
+	}
+
+	[Fact]
+	public void DebugMenuChangesQualityCameraWeaponsAndSpawnsEnemies()
+	{
+		GameObject cam = new GameObject("Main Camera");
+		cam.tag = "MainCamera";
+		cam.AddComponent<Camera>();
+		QualityCamera quality = cam.AddComponent<QualityCamera>();
+		Make<Landscape>("Terrain").tag = "Landscape";
+		foreach (string pickup in new[] { "Antimatter", "GoldCoin" })
+		{
+			GameObject prefab = Host.CreatePrefab("Pickup_" + pickup);
+			prefab.AddComponent(pickup == "Antimatter" ? typeof(Antimatter) : typeof(GoldCoin));
+			Host.SetPrefab("Pickups/Pickup_" + pickup, prefab);
+		}
+		Make<CombatManager>("Combat Manager");
+		// The player is dropped in once the level runs (a bare one: its pathing is job E4's).
+		Host.Step();
+		new GameObject("UFO").transform.position = new Vector3(50, 0, 50);
+		Make<UILabel>("CameraLabel");
+		new GameObject("Weapons");
+		GameObject player = new GameObject("Player");
+		player.tag = "Player";
+		Player ninja = Set(player.AddComponent<Player>(), "weapon", Make<Weapon>("Katana", player));
+
+		GameObject go = Inactive("DebugMenu");
+		DebugMenu debug = go.AddComponent<DebugMenu>();
+		debug.shadows = true;
+		debug.bloom = true;
+		debug.enemiesLabel = Make<UILabel>("Enemies", go);
+		debug.weaponLabel = Make<UILabel>("Weapon", go);
+		debug.flash = new GameObject("Flash");
+		debug.flash.AddComponent<ParticleSystem>();
+		debug.en = Host.CreatePrefab("Grunt");
+		debug.m_Cameras = new[] { new GameObject("Top"), new GameObject("Side") };
+		debug.weapons = new[] { Make<Weapon>("Laser"), Make<Weapon>("Shotgun"), Make<Weapon>("Cannon") };
+		go.SetActive(true);
+		Host.Step();
+
+		Click(debug, "Shadows");
+		Click(debug, "Bloom");
+		Click(debug, "Shadows");
+		Assert.Equal(new[] { 2, 4, 1 }, quality.changes);
+		Click(debug, "Change Camera");
+		Assert.Equal("Side", GameObject.Find("CameraLabel").GetComponent<UILabel>().text);
+		Click(debug, "Change Camera");
+		Assert.Equal("Top", GameObject.Find("CameraLabel").GetComponent<UILabel>().text);
+		Click(debug, "Add Enemy");
+		Assert.Equal("Enemies: 1", debug.enemiesLabel.text);
+		GameObject grunt = GameObject.Find("Grunt(Clone)");
+		Assert.Equal(15f, grunt.transform.position.y);
+		Assert.InRange(grunt.transform.position.x, 45f, 55f);
+		Click(debug, "Toggle Weapon");
+		Assert.Equal("Shotgun", debug.weaponLabel.text);
+		Assert.Same(player.transform, ninja.weapon.transform.parent);
+		Assert.Equal("Weapons", GameObject.Find("Katana").transform.parent.name);
+		Click(debug, "Toggle Weapon");
+		Click(debug, "Toggle Weapon");
+		Assert.Equal("Shotgun", debug.weaponLabel.text);
+		Click(debug, "KillAllEnemies");
 		Assert.Empty(Host.Errors);
 	}
 }
