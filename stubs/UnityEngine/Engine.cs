@@ -684,18 +684,12 @@ namespace UnityEngine
 		{
 			Time.BeginFrame(dt);
 			Input.BeginFrame();
-			// Objects made by a Start are started too before any Update of the frame.
-			for (bool started = true; started; )
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 			{
-				started = false;
-				foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+				if (!mb.m_Started && Runs(mb))
 				{
-					if (!mb.m_Started && Runs(mb))
-					{
-						mb.m_Started = true;
-						started = true;
-						Call(mb, "Start");
-					}
+					mb.m_Started = true;
+					Call(mb, "Start");
 				}
 			}
 			s_FixedAccumulator += Time.s_DeltaTime;

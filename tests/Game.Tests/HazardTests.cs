@@ -87,3 +87,101 @@ public class HazardTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 }
+
+/// <summary>
+/// E9: villager, the squad's tap proxy, the guardian marker.
+/// </summary>
+public class VillagerTests : MissionTest
+{
+	[Fact]
+	public void VillagerPatrolsFleesAnEnemyAndDiesAfterHerHits()
+	{
+		BuildScene();
+		Ninja(0, new Vector3(-40, 0, 0));
+		GameObject go = Inactive("Viking Villager");
+		go.layer = 27;
+		go.AddComponent<BoxCollider>().size = new Vector3(1, 3, 1);
+		go.AddComponent<Seeker>();
+		go.AddComponent<RVOController>();
+		go.AddComponent<InputManager>();
+		VikingFemale villager = go.AddComponent<VikingFemale>();
+		villager.model = new GameObject("Model");
+		villager.model.transform.parent = go.transform;
+		villager.model.AddComponent<Animation>();
+		villager.NPCMesh = Make<SkinnedMeshRenderer>("Mesh", villager.model);
+		villager.transform_copy = Host.CreatePrefab("Copy").transform;
+		villager.iceBlockFx = Host.CreatePrefab("Ice");
+		villager.iceBreakFx = Host.CreatePrefab("IceBreak");
+		villager.iceBlockLoop = Host.CreatePrefab("IceLoop");
+		villager.patrolPathParent = new GameObject("Route");
+		new GameObject("Node A").transform.parent = villager.patrolPathParent.transform;
+		new GameObject("Node B").transform.parent = villager.patrolPathParent.transform;
+		villager.patrolPathParent.transform.GetChild(0).position = new Vector3(0, 0, 10);
+		villager.patrolPathParent.transform.GetChild(1).position = new Vector3(0, 0, 20);
+		villager.HitsAllowed_Health = 2;
+		go.SetActive(true);
+		StartCombat();
+
+		Host.Step(450);
+		Assert.True(go.transform.position.z > 3);
+		Vector3 before = go.transform.position;
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(before + new Vector3(0, 0, 6), false);
+		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		soldier.gameObject.SetActive(true);
+		Host.Step(150);
+		Assert.True(go.transform.position.z < before.z - 2);
+
+		villager.TakeDamage(go.transform.position + Vector3.forward);
+		Host.Step();
+		Assert.True(go.activeSelf);
+		villager.TakeDamage(go.transform.position + Vector3.forward);
+		Host.Step(90);
+		Assert.True(villager == null);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void FallenMembersProxyOpensTheRevivePanelAndTheGuardianMarkerEndsOnce()
+	{
+		BuildScene();
+		cam.gameObject.AddComponent<CameraFollow>();
+		cam.gameObject.AddComponent<TerrainInput>();
+		GameObject hudCam = GameObject.FindGameObjectWithTag("HUDCamera");
+		new GameObject("parentAnchor").transform.parent = hudCam.transform;
+		GameObject hud = Inactive("HUD", hudCam);
+		HUDManager manager = hud.AddComponent<HUDManager>();
+		manager.dmLabel = Make<UILabel>("DM", hud);
+		manager.goldLabel = Make<UILabel>("Gold", hud);
+		manager.tgLabel = Make<UILabel>("TG", hud);
+		manager.dmLabel.text = manager.goldLabel.text = manager.tgLabel.text = "0";
+		hud.SetActive(true);
+		GameObject panel = Host.CreatePrefab("RevivePanel");
+		panel.AddComponent<UIPanel>();
+		panel.AddComponent<ReviveManager>();
+		Host.SetPrefab("HUD/RevivePanel", panel);
+		GameObject ninja = Ninja(0, Vector3.zero);
+		GameObject marker = Inactive("Guardian Marker");
+		marker.transform.position = new Vector3(0, 0, 20);
+		marker.AddComponent<BoxCollider>().isTrigger = true;
+		marker.AddComponent<Rigidbody>();
+		GuardianTrigger guardian = marker.AddComponent<GuardianTrigger>();
+		guardian.m_Animation = Make<Animation>("Marker", marker);
+		marker.SetActive(true);
+		CombatManager combat = StartCombat();
+
+		ninja.transform.position = marker.transform.position;
+		Host.Step(2);
+		Assert.True(guardian.m_Animation.IsPlaying("ANM_MarkerTGEnd01"));
+		Assert.False(marker.collider.enabled);
+
+		ninja.SendMessage("TakeDamage", 150f);
+		GameObject revive = GameObject.Find("RevivePanel");
+		Assert.Same(ninja, revive.GetComponent<ReviveManager>().objectToRevive);
+		Assert.True(combat.revivePanelShowing);
+		Object.Destroy(revive);
+		Host.Step(2);
+		Tap(GameObject.Find("HitProxy"));
+		Assert.Same(ninja, GameObject.Find("RevivePanel").GetComponent<ReviveManager>().objectToRevive);
+		Assert.Empty(Host.Errors);
+	}
+}

@@ -30,10 +30,10 @@ public class TankTests : MissionTest
 		trigger.GetComponent<BoxCollider>().size = new Vector3(6, 4, 8);
 		trigger.AddComponent<Rigidbody>();
 		trigger.AddComponent<InputManager>();
-		trigger.AddComponent<TriggerHelper_Tank>();
-		GameObject blocker = Host.CreatePrefab("Blocker");
-		blocker.AddComponent<BoxCollider>().size = new Vector3(4, 1, 7);
-		blocker.transform.parent = trigger.transform;
+		TriggerHelper_Tank helper = trigger.AddComponent<TriggerHelper_Tank>();
+		helper.blocker = Host.CreatePrefab("Blocker");
+		helper.blocker.AddComponent<BoxCollider>().size = new Vector3(4, 1, 7);
+		helper.blocker.transform.parent = trigger.transform;
 		Host.SetPrefab("Triggers/TriggerHelper_Tank", trigger);
 
 		GameObject go = Inactive(inScene ? "Vehicle" : "Vehicle_Controllable");
