@@ -41,6 +41,29 @@ public abstract class MissionTest : GameTest
 		return prefab;
 	}
 
+	/// <summary>
+	/// The mission HUD as the scene holds it (currency labels, popout anchor), the camera's follow
+	/// and ground input, and the revive panel prefab.
+	/// </summary>
+	protected void HudScene()
+	{
+		cam.gameObject.AddComponent<CameraFollow>();
+		cam.gameObject.AddComponent<TerrainInput>();
+		GameObject hudCam = GameObject.FindGameObjectWithTag("HUDCamera");
+		new GameObject("parentAnchor").transform.parent = hudCam.transform;
+		GameObject hud = Inactive("HUD", hudCam);
+		HUDManager manager = hud.AddComponent<HUDManager>();
+		manager.dmLabel = Make<UILabel>("DM", hud);
+		manager.goldLabel = Make<UILabel>("Gold", hud);
+		manager.tgLabel = Make<UILabel>("TG", hud);
+		manager.dmLabel.text = manager.goldLabel.text = manager.tgLabel.text = "0";
+		hud.SetActive(true);
+		GameObject panel = Host.CreatePrefab("RevivePanel");
+		panel.AddComponent<UIPanel>();
+		panel.AddComponent<ReviveManager>();
+		Host.SetPrefab("HUD/RevivePanel", panel);
+	}
+
 	/// <summary>The Combat Manager, woken once the scene around it stands.</summary>
 	protected CombatManager StartCombat()
 	{

@@ -144,21 +144,7 @@ public class VillagerTests : MissionTest
 	public void FallenMembersProxyOpensTheRevivePanelAndTheGuardianMarkerEndsOnce()
 	{
 		BuildScene();
-		cam.gameObject.AddComponent<CameraFollow>();
-		cam.gameObject.AddComponent<TerrainInput>();
-		GameObject hudCam = GameObject.FindGameObjectWithTag("HUDCamera");
-		new GameObject("parentAnchor").transform.parent = hudCam.transform;
-		GameObject hud = Inactive("HUD", hudCam);
-		HUDManager manager = hud.AddComponent<HUDManager>();
-		manager.dmLabel = Make<UILabel>("DM", hud);
-		manager.goldLabel = Make<UILabel>("Gold", hud);
-		manager.tgLabel = Make<UILabel>("TG", hud);
-		manager.dmLabel.text = manager.goldLabel.text = manager.tgLabel.text = "0";
-		hud.SetActive(true);
-		GameObject panel = Host.CreatePrefab("RevivePanel");
-		panel.AddComponent<UIPanel>();
-		panel.AddComponent<ReviveManager>();
-		Host.SetPrefab("HUD/RevivePanel", panel);
+		HudScene();
 		GameObject ninja = Ninja(0, Vector3.zero);
 		GameObject marker = Inactive("Guardian Marker");
 		marker.transform.position = new Vector3(0, 0, 20);

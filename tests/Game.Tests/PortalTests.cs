@@ -11,7 +11,19 @@ public class PortalTests : MissionTest
 	public void BattleWaveComesThroughAPortalAndKillsScore()
 	{
 		BuildScene();
+		HudScene();
 		GameManager.Instance.m_MissionController.GetComponent<MissionController>().m_bBattleMode = true;
+		GameObject panel = Host.CreatePrefab("PostBattlePanel");
+		PostBattleManager results = panel.AddComponent<PostBattleManager>();
+		results.m_GameCenter = Host.CreatePrefab("GameCenter");
+		results.m_GameCenter.transform.parent = panel.transform;
+		foreach (string label in new[] { "_EnemiesKilled", "_Score", "_WavesCompleted", "_TotalTime", "_Deaths", "_DarkMatterGained", "_GoldGained" })
+		{
+			UILabel l = Host.CreatePrefab(label).AddComponent<UILabel>();
+			l.transform.parent = panel.transform;
+			Set(results, label, l);
+		}
+		Host.SetPrefab("HUD/PostBattlePanel", panel);
 		Enemy prefab = EnemyPrefab<Enemy, EnemyPathing>("Characters/Alien Viking Enemy");
 		GameObject ninja = Ninja(0, new Vector3(0, 0, -6), 50);
 		GameObject portal = Inactive("Portal 1");
@@ -45,6 +57,21 @@ public class PortalTests : MissionTest
 		Assert.Equal(1, mode.totalKills);
 		Assert.Equal(5, mode.toRewardDarkMatter);
 		Assert.Equal(2, mode.toRewardGold);
+
+		ninja.SendMessage("TakeDamage", 500f);
+		Host.Step();
+		Assert.True(mode.m_bPaused);
+		Click(GameObject.Find("RevivePanel").GetComponent<ReviveManager>(), "Decline");
+		Host.Step();
+		results = GameObject.Find("PostBattlePanel(Clone)").GetComponent<PostBattleManager>();
+		Assert.Equal("10", results._Score.text);
+		Assert.Equal("1", results._EnemiesKilled.text);
+		Assert.Equal("1", results._WavesCompleted.text);
+		Assert.Equal("1", results._Deaths.text);
+		Assert.Equal("5", results._DarkMatterGained.text);
+		Assert.Equal(5, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(2, ItemManager.Instance.GetGold());
+		Assert.Equal(0, mode.toRewardDarkMatter);
 		Assert.Empty(Host.Errors);
 	}
 
