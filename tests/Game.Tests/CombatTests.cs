@@ -277,6 +277,49 @@ public class CombatTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
+	[Fact]
+	public void EquippedPlasmaBeamBurnsTheTappedEnemyDown()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		GameObject slot = new GameObject("WeaponSlot");
+		slot.tag = "WeaponSlot";
+		slot.transform.parent = ninja.transform;
+		slot.transform.localPosition = new Vector3(0, 1, 0);
+		GameObject go = Inactive("PlasmaBeam");
+		PlasmaBeam beam = go.AddComponent<PlasmaBeam>();
+		beam.muzzleJoint = new GameObject("Muzzle");
+		beam.muzzleJoint.transform.parent = go.transform;
+		beam.muzzleFlashAnim = Make<Animation>("Flash", go);
+		beam.hitEffect = Host.CreatePrefab("PlasmaHit");
+		Animation hitAnim = Host.CreatePrefab("Anim").AddComponent<Animation>();
+		hitAnim.transform.parent = beam.hitEffect.transform;
+		foreach (string clip in new[] { "Start", "Loop", "End" })
+		{
+			beam.muzzleFlashAnim.AddClip(new AnimationClip(), "Muzzle" + clip);
+			hitAnim.AddClip(new AnimationClip(), "Hit" + clip);
+		}
+		beam.lineRenderGroup = new[] { Make<LineRenderer>("Line 1", go), Make<LineRenderer>("Line 2", go), Make<LineRenderer>("Line 3", go) };
+		beam.m_PlasmaBeamEffect = go.AddComponent<AudioSource>();
+		beam.weaponInfo = ItemManager.Instance.GetWeaponByName("Plasma Beam");
+		go.SetActive(true);
+		ninja.GetComponent<Player>().AttachWeapon(beam);
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 7), false);
+		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		soldier.gameObject.SetActive(true);
+		StartCombat();
+		Assert.Equal(beam.weaponInfo.damage, beam.damage);
+
+		Tap(soldier.gameObject);
+		Host.Step(15);
+		Assert.True(beam.IsFiring());
+		Assert.True(beam.lineRenderGroup[0].enabled);
+		Assert.Equal(100 - beam.weaponInfo.damage, soldier.CheckHealth());
+		Host.Step(300);
+		Assert.True(soldier == null);
+		Assert.Empty(Host.Errors);
+	}
+
 	/// <summary>E13: the HUD starts recording unless the setting is off; the results' replay button stops it and opens the view.</summary>
 	[Fact]
 	public void RecordingFollowsTheSettingAndTheReplayViewOpensFromResults()

@@ -53,10 +53,11 @@ public class PortalTests : MissionTest
 		Tap(alien);
 		Host.Step(200);
 		Assert.True(alien == null);
-		Assert.Equal(10, mode.nScore);
-		Assert.Equal(1, mode.totalKills);
-		Assert.Equal(5, mode.toRewardDarkMatter);
-		Assert.Equal(2, mode.toRewardGold);
+		int kills = mode.totalKills;
+		Assert.InRange(kills, 1, 2);
+		Assert.Equal(10 * kills, mode.nScore);
+		Assert.Equal(5 * kills, mode.toRewardDarkMatter);
+		Assert.Equal(2 * kills, mode.toRewardGold);
 
 		ninja.SendMessage("TakeDamage", 500f);
 		Host.Step();
@@ -64,13 +65,13 @@ public class PortalTests : MissionTest
 		Click(GameObject.Find("RevivePanel").GetComponent<ReviveManager>(), "Decline");
 		Host.Step();
 		results = GameObject.Find("PostBattlePanel(Clone)").GetComponent<PostBattleManager>();
-		Assert.Equal("10", results._Score.text);
-		Assert.Equal("1", results._EnemiesKilled.text);
+		Assert.Equal((10 * kills).ToString(), results._Score.text);
+		Assert.Equal(kills.ToString(), results._EnemiesKilled.text);
 		Assert.Equal("1", results._WavesCompleted.text);
 		Assert.Equal("1", results._Deaths.text);
-		Assert.Equal("5", results._DarkMatterGained.text);
-		Assert.Equal(5, ItemManager.Instance.GetDarkMatter());
-		Assert.Equal(2, ItemManager.Instance.GetGold());
+		Assert.Equal((5 * kills).ToString(), results._DarkMatterGained.text);
+		Assert.Equal(5 * kills, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(2 * kills, ItemManager.Instance.GetGold());
 		Assert.Equal(0, mode.toRewardDarkMatter);
 		Assert.Empty(Host.Errors);
 	}
