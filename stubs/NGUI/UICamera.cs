@@ -16,7 +16,7 @@ public class UICamera : MonoBehaviour
 	static GameObject s_Pressed;
 	static Vector3 s_PressPos;
 
-	/// <summary>The camera whose ray last hit a collider.</summary>
+	/// <summary>The event camera that last cast its ray (hit or not), as NGUI's Raycast leaves it.</summary>
 	public static Camera currentCamera
 	{
 		get { return s_Current; }
@@ -28,7 +28,7 @@ public class UICamera : MonoBehaviour
 		get { return s_LastHit; }
 	}
 
-	/// <summary>True while the mouse button is held and has moved past the drag threshold since the press.</summary>
+	/// <summary>True while the mouse button is held on a pressed object (NGUI drags the object pressed) and has moved past the drag threshold since the press.</summary>
 	public bool getIsDragging()
 	{
 		return s_Dragging;
@@ -48,10 +48,10 @@ public class UICamera : MonoBehaviour
 			return;
 		}
 		RaycastHit hit;
+		s_Current = cam;
 		if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit, 10000f, cam.cullingMask))
 		{
 			s_LastHit = hit;
-			s_Current = cam;
 			s_HitThisFrame = true;
 		}
 	}
@@ -82,7 +82,7 @@ public class UICamera : MonoBehaviour
 		}
 		else if (s_Down && Input.GetMouseButton(0))
 		{
-			if (!s_Dragging && (mouse - s_PressPos).magnitude > DragThreshold)
+			if (!s_Dragging && s_Pressed != null && (mouse - s_PressPos).magnitude > DragThreshold)
 			{
 				s_Dragging = true;
 			}

@@ -226,14 +226,15 @@ public class BaseTests : GameTest
 		GameObject root = Inactive("Scene");
 		GameObject hudCam = new GameObject("HUDCamera");
 		hudCam.tag = "HUDCamera";
-		hudCam.AddComponent<Camera>();
+		hudCam.AddComponent<Camera>().cullingMask = 1 << 11;
+		hudCam.AddComponent<UICamera>();
 		GameObject cams = new GameObject("CameraContainer");
 		GameObject rot = new GameObject("RotateContainer");
 		rot.transform.parent = cams.transform;
 		new GameObject("CounterBalance").transform.parent = rot.transform;
 		GameObject levelCam = new GameObject("LevelCamera");
 		levelCam.transform.parent = rot.transform;
-		levelCam.transform.position = new Vector3(250, 60, 200);
+		cams.transform.position = new Vector3(250, 50, 200);
 		levelCam.transform.rotation = Quaternion.Euler(new Vector3(90, 0, 0));
 		levelCam.tag = "MainCamera";
 		GameObject ground = new GameObject("Ground");
@@ -258,6 +259,7 @@ public class BaseTests : GameTest
 		GameObject stats = Inactive("PlayerStats", root);
 		stats.AddComponent<PlayerLevelCollection>().XpPerLevel = new int[] { 100, 200, 300, 400, 500, 600, 700, 800, 900, 1000, 1100, 1200, 1300, 1400, 1500, 1600, 1700, 1800, 1900, 2000 };
 
+		Inactive("MPManager", root).AddComponent<MPManager>().isEditor = true;
 		GameObject ctrlGo = Inactive("MultiplayerEditorController", root);
 		MPEController ctrl = ctrlGo.AddComponent<MPEController>();
 		ctrl.camContainer = cams.transform;
@@ -274,7 +276,6 @@ public class BaseTests : GameTest
 		ctrl.bottomBound = 2;
 		ctrl.topBound = 97;
 		ctrl.placement = ctrlGo.AddComponent<PlacementManager>();
-		Inactive("MPManager", root).AddComponent<MPManager>().isEditor = true;
 		Inactive("MPEStoreObjectRef", root).AddComponent<MPEStoreObjectRef>();
 
 		ctrlGo.SetActive(true);
@@ -493,6 +494,59 @@ public class BaseTests : GameTest
 		Host.Step(62, 1f);
 		Assert.Null(GameObject.Find("Rock_MP"));
 		Assert.Equal(40, GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerCurrentXP);
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>Where a ground point shows on the screen, seen by the level camera looking straight down.</summary>
+	static Vector3 OnScreen(float x, float z)
+	{
+		Vector3 cam = GameObject.Find("LevelCamera").transform.position;
+		float half = cam.y * (float)System.Math.Tan(System.Math.PI / 6);
+		return new Vector3(((x - cam.x) / (half * 1.5f) + 1f) * 480f, ((z - cam.z) / half + 1f) * 320f, 0f);
+	}
+
+	static void Touch(Vector3 from, Vector3 to)
+	{
+		Host.SetMouse(from, true);
+		Host.Step(1);
+		for (int i = 1; i <= 4; i++)
+		{
+			Host.SetMouse(Vector3.Lerp(from, to, i / 4f), true);
+			Host.Step(1);
+		}
+		Host.SetMouse(to, false);
+		Host.Step(1);
+	}
+
+	[Fact]
+	public void TheEditorSelectsByTapMovesOnTheGridRefusesOccupiedSquaresPansAndZooms()
+	{
+		EnterBase();
+		LoadManager.Instance.LoadSceneAndMPEditor();
+		Host.Step(5);
+		MPEStructureItem tower = GameObject.Find("CoveredWoodenTower_MP(Clone)").GetComponent<MPEStructureItem>();
+		Touch(OnScreen(200, 200), OnScreen(200, 200));
+		Assert.Same(tower, MPEController.instance.GetSelectedObject());
+		Assert.True(tower.highLight.activeSelf);
+
+		Touch(OnScreen(200, 200), OnScreen(231, 186));
+		Assert.Equal(new Vector3(230, 0, 185), tower.transform.localPosition);
+		Assert.True(MPEController.instance.grid.IsOverlapping(230f, 185f, tower));
+		Assert.False(MPEController.instance.grid.IsOverlapping(200f, 200f, tower));
+		Touch(OnScreen(230, 185), OnScreen(251, 251));
+		Assert.Equal(new Vector3(230, 0, 185), tower.transform.localPosition);
+
+		Touch(OnScreen(270, 180), OnScreen(270, 180));
+		Assert.Null(MPEController.instance.GetSelectedObject());
+		Touch(OnScreen(260, 170), OnScreen(270, 180));
+		Vector3 pan = GameObject.Find("CameraContainer").transform.position;
+		Assert.Equal(240f, pan.x, 2);
+		Assert.Equal(190f, pan.z, 2);
+
+		EasyTouch.Pinch(-40);
+		Assert.Equal(60f, GameObject.Find("LevelCamera").transform.position.y, 3);
+		EasyTouch.Pinch(200);
+		Assert.Equal(60f, GameObject.Find("LevelCamera").transform.position.y, 3);
 		Assert.Empty(Host.Errors);
 	}
 }
