@@ -1,9 +1,11 @@
+using System.Collections;
+using PlayerIOClient;
 using UnityEngine;
 
 /// <summary>
 /// The mission's exit point ("Evacuation"). When the objectives are done the squad heads here and,
 /// once in place, is evacuated after a few seconds (a tap on the SkipScene child ends it at once):
-/// the mission is won. In a raid it shows the raid results instead.
+/// the mission is won. In a raid it settles the raid and shows the results instead.
 /// </summary>
 public class Evacuation : MonoBehaviour
 {
@@ -16,6 +18,22 @@ public class Evacuation : MonoBehaviour
 	private bool m_bFinished;
 	private float m_fTimer;
 	private CombatManager m_Combat;
+	private int m_GoldAtStake;
+	private int m_DMAtStake;
+
+	/// <summary>
+	/// In a raid, the loot at stake is read once the raid HUD has worked it out (its Start).
+	/// </summary>
+	IEnumerator Start()
+	{
+		yield return null;
+		GameObject raidHud = GameObject.Find("MPRaid");
+		if (raidHud != null)
+		{
+			m_GoldAtStake = raidHud.GetComponent<MPRaidHUDManager>().GoldCurrencyChange;
+			m_DMAtStake = raidHud.GetComponent<MPRaidHUDManager>().DMCurrencyChange;
+		}
+	}
 
 	/// <summary>
 	/// Sent every frame by ObjectiveManager once the mission's objectives are done.
@@ -108,7 +126,58 @@ public class Evacuation : MonoBehaviour
 		PostMPPanelManager results = panel.GetComponent<PostMPPanelManager>();
 		if (results != null)
 		{
+			SettleRaid(stars, results);
 			results.DisplayEndResults(stars);
 		}
+	}
+
+	/// <summary>
+	/// The raider gets the loot taken (what was at stake less what the raid HUD has left) and the trophy change;
+	/// on the server the raider's row keeps the trophies and the raided player's row the loss (GoldCurrencyLost,
+	/// DMCurrencyLost, only from their collectors' share), and a "Raids" row tells them who raided.
+	/// </summary>
+	private void SettleRaid(int stars, PostMPPanelManager results)
+	{
+		ServerController server = GameObject.Find("ServerController").GetComponent<ServerController>();
+		MPRaidHUDManager raid = GameObject.Find("MPRaid").GetComponent<MPRaidHUDManager>();
+		bool won = stars > 0;
+		int gold = System.Math.Max(0, m_GoldAtStake - raid.GoldCurrencyChange);
+		int dm = System.Math.Max(0, m_DMAtStake - raid.DMCurrencyChange);
+		int trophies = server.GetTrophyChange(server.rankedSkill, server.RaidingSkill, won);
+		int goldLost = System.Math.Min(gold, server.GoldCanWin);
+		int dmLost = System.Math.Min(dm, server.DMCanWin);
+		ItemManager.Instance.AddGold(gold);
+		ItemManager.Instance.AddDarkMatter(dm);
+		results.SetLootValues(gold, m_GoldAtStake, dm, m_DMAtStake, trophies);
+		results.SetLootRemainingValues(raid.GoldCurrencyChange, raid.DMCurrencyChange);
+		if (server.m_Client == null)
+		{
+			return;
+		}
+		BigDB db = server.m_Client.BigDB;
+		db.Load("PlayerLevel", server.m_Client.ConnectUserId, delegate(DatabaseObject row)
+		{
+			row.Set("RankedSkill", row.GetInt("RankedSkill") + trophies);
+			row.Set("RaidingVictory", row.GetInt("RaidingVictory") + (won ? 1 : 0));
+			row.Save();
+		});
+		db.Load("PlayerLevel", server.RaidingKey, delegate(DatabaseObject row)
+		{
+			row.Set("GoldCurrencyLost", row.GetInt("GoldCurrencyLost") + goldLost);
+			row.Set("DMCurrencyLost", row.GetInt("DMCurrencyLost") + dmLost);
+			row.Set("DefenseVictory", row.GetInt("DefenseVictory") + (won ? 0 : 1));
+			row.Save();
+		});
+		DatabaseObject record = new DatabaseObject();
+		record.Set("SystemKey", server.RaidingKey);
+		record.Set("RaiderKey", server.m_Client.ConnectUserId);
+		record.Set("RaiderName", PlayerPrefs.GetString("UserName"));
+		record.Set("RaiderLevel", GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerLevel);
+		record.Set("RaiderWon", won);
+		record.Set("Performance", stars);
+		record.Set("GoldCurrencyChange", goldLost);
+		record.Set("DMCurrencyChange", dmLost);
+		record.Set("RaidTime", System.DateTime.UtcNow.ToString("o"));
+		db.CreateObject("Raids", null, record, delegate(DatabaseObject saved) { });
 	}
 }

@@ -146,6 +146,34 @@ namespace PlayerIOClient
 			successCallback();
 		}
 
+		/// <summary>
+		/// The matchmaking of the game's server: among the "PlayerLevel" rows of other players that hold a base
+		/// (Buildings), are not shielded (isShielded with a ShieldEndTime still to come) and not under attack
+		/// (isBeingAttacked within the last 3 minutes), the key of the one closest in RankedSkill; null when none.
+		/// </summary>
+		internal static string FindOpponent(string userId, int rankedSkill)
+		{
+			string best = null;
+			int bestGap = int.MaxValue;
+			foreach (KeyValuePair<string, DatabaseObject> pair in Table("PlayerLevel"))
+			{
+				DatabaseObject row = pair.Value;
+				bool shielded = row.GetBool("isShielded") && row.GetDateTime("ShieldEndTime") > DateTime.UtcNow;
+				bool attacked = row.GetBool("isBeingAttacked") && row.GetDateTime("AttackTimeStart") > DateTime.UtcNow.AddMinutes(-3);
+				if (pair.Key == userId || !(row.GetValue("Buildings") is DatabaseArray) || shielded || attacked)
+				{
+					continue;
+				}
+				int gap = Math.Abs(row.GetInt("RankedSkill") - rankedSkill);
+				if (gap < bestGap || (gap == bestGap && string.CompareOrdinal(pair.Key, best) < 0))
+				{
+					best = pair.Key;
+					bestGap = gap;
+				}
+			}
+			return best;
+		}
+
 		private static List<DatabaseObject> Select(string table, string index, object[] path, object start, object stop)
 		{
 			string property = index;

@@ -98,7 +98,7 @@ namespace PlayerIOClient
 		}
 	}
 
-	/// <summary>Multiplayer service: joining a room answers with a connection to a room that never sends anything.</summary>
+	/// <summary>Multiplayer service: joining a room answers with a connection to it.</summary>
 	public class Multiplayer
 	{
 		public void CreateJoinRoom(string roomId, string roomType, bool visible, object roomData, object joinData, Action<Connection> successCallback, Action<PlayerIOError> errorCallback)
@@ -107,7 +107,11 @@ namespace PlayerIOClient
 		}
 	}
 
-	/// <summary>A room connection: Send records the message (in Sent); no message ever arrives.</summary>
+	/// <summary>
+	/// A room connection: Send records the message (in Sent). The room plays the game's server for "MatchMaking"
+	/// (user id, ranked skill): it answers "FoundMatch" with the key of another player's stored base (see
+	/// BigDB.FindOpponent), else "NoFoundMatch", delivered to the message handlers through PlayerIO.Post.
+	/// </summary>
 	public class Connection
 	{
 		public readonly List<Message> Sent = new List<Message>();
@@ -126,6 +130,18 @@ namespace PlayerIOClient
 		public void Send(string type, string arg0, int arg1)
 		{
 			Sent.Add(new Message(type, arg0, arg1));
+			if (type == "MatchMaking")
+			{
+				string key = BigDB.FindOpponent(arg0, arg1);
+				Message answer = key != null ? new Message("FoundMatch", key) : new Message("NoFoundMatch");
+				PlayerIO.Post(delegate
+				{
+					foreach (Action<object, Message> handler in m_Handlers.ToArray())
+					{
+						handler(this, answer);
+					}
+				});
+			}
 		}
 	}
 

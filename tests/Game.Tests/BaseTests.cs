@@ -86,6 +86,8 @@ public class BaseTests : GameTest
 		}
 		else
 		{
+			new GameObject("Live").transform.parent = p.transform;
+			p.AddComponent<TowerObject>().liveObjects = p.transform.Find("Live").gameObject;
 			item = p.AddComponent<MPEStructureItem>();
 			((MPEStructureItem)item).highLight = hl;
 			UpgradeStatCollection s = p.AddComponent<UpgradeStatCollection>();
@@ -112,7 +114,7 @@ public class BaseTests : GameTest
 		return p;
 	}
 
-	static GameObject Hud(string path, params Type[] widgets)
+	internal static GameObject Hud(string path, params Type[] widgets)
 	{
 		GameObject p = Host.CreatePrefab(path);
 		foreach (Type w in widgets)

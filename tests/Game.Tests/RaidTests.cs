@@ -1,0 +1,128 @@
+using PlayerIOClient;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// G7–G8: raids on another stored player's base, the raided-by list and revenge.
+/// </summary>
+public class RaidTests : GameTest
+{
+	/// <summary>The "MP Level 1" scene: the opponent's base spawned by MPManager, the raid HUD, the objective, the exit.</summary>
+	static void RaidScene()
+	{
+		GameObject hudCam = new GameObject("HUDCamera");
+		hudCam.tag = "HUDCamera";
+		hudCam.AddComponent<Camera>();
+		new GameObject("Buildings").tag = "MP_BuildingHolder";
+		new GameObject("Enemies");
+		new GameObject("Cutscene").transform.parent = new GameObject("Level Start").transform;
+		GameObject root = Inactive("Scene");
+		Inactive("Combat Manager", root).AddComponent<CombatManager>();
+		Inactive("MPManager", root).AddComponent<MPManager>();
+		Inactive("PlayerStats", root).AddComponent<PlayerLevelCollection>().XpPerLevel = new int[] { 100, 200, 300 };
+		MPRaidHUDManager raid = Inactive("MPRaid", root).AddComponent<MPRaidHUDManager>();
+		Set(BaseTests.Wire(raid), "raidCosts", new int[] { 10, 50, 75 });
+		ObjectivePopoutManager popout = BaseTests.Wire(Inactive("ObjectivePopout", root).AddComponent<ObjectivePopoutManager>());
+		ObjectiveManager objectives = Inactive("ObjManager", root).AddComponent<ObjectiveManager>();
+		objectives.UseMultiplayerBehavior = true;
+		objectives.objPopout = popout;
+		BaseTests.Wire(Inactive("MultiplayerObj", objectives.gameObject).AddComponent<MultiplayerObj>());
+		Inactive("Evacuation", root).AddComponent<Evacuation>();
+		foreach (Transform t in root.transform)
+		{
+			t.gameObject.SetActive(true);
+		}
+		objectives.transform.Find("MultiplayerObj").gameObject.SetActive(true);
+		root.SetActive(true);
+	}
+
+	static void ResultsPrefab()
+	{
+		foreach (System.Type pickup in new System.Type[] { typeof(Antimatter), typeof(GoldCoin) })
+		{
+			GameObject p = Host.CreatePrefab(pickup.Name);
+			p.AddComponent(pickup);
+			Host.SetPrefab(pickup == typeof(GoldCoin) ? "Pickups/Pickup_GoldCoin" : "Pickups/Pickup_Antimatter", p);
+		}
+		GameObject panel = Host.CreatePrefab("PostMPPanel");
+		PostMPPanelManager results = BaseTests.Wire(panel.AddComponent<PostMPPanelManager>());
+		Get<GameObject>(results, "nextBtn").AddComponent<BoxCollider>();
+		UISprite[] medallions = new UISprite[3];
+		for (int i = 0; i < 3; i++)
+		{
+			medallions[i] = new GameObject("Medallion" + i).AddComponent<UISprite>();
+			medallions[i].transform.parent = panel.transform;
+		}
+		Set(results, "medallions", medallions);
+		Host.SetPrefab("HUD/PostMPPanel", panel);
+	}
+
+	/// <summary>Another player's base stored on the server: a copy of this player's, with loot in its gold collector.</summary>
+	internal static void Rival(string key, string name, int skill, bool shielded)
+	{
+		DatabaseObject row = ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier);
+		row.Set("UserName", name);
+		row.Set("RankedSkill", skill);
+		row.Set("isShielded", shielded);
+		row.Set("ShieldEndTime", System.DateTime.UtcNow.AddDays(1));
+		((DatabaseArray)row["Buildings"]).GetObject(2).Set("CurrentWorth", "400");
+		new BigDB().CreateObject("PlayerLevel", key, row, delegate(DatabaseObject r) { });
+		Host.Step(1);
+	}
+
+	[Fact]
+	public void ARaidIsPaidMatchedFoughtSettledAndTheRaidedBaseRecordsTheLoss()
+	{
+		ServerController server = BaseTests.EnterBase();
+		Rival("guarded", "Guard", 7, true);
+		Rival("rival", "Rival", 30, false);
+		ResultsPrefab();
+		Host.SetScene("MP Level 1", RaidScene);
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		ItemManager.Instance.AddDarkMatter(5);
+		Click(hud, "Attack");
+		Assert.Equal("10", Get<UILabel>(hud, "raidCostLabel").text);
+		Click(hud, "RaidContinue");
+		Assert.True(Get<GameObject>(hud, "activeShield").activeSelf);
+		Click(hud, "RaidContinue");
+		Host.Step(3);
+		Assert.Equal("MP Editor", Application.loadedLevelName);
+		Assert.NotNull(GameObject.Find("NeedMorePanel"));
+
+		ItemManager.Instance.AddDarkMatter(95);
+		Click(hud, "Attack");
+		Click(hud, "RaidContinue");
+		Click(hud, "RaidContinue");
+		Host.Step(8);
+		Assert.Equal("MP Level 1", Application.loadedLevelName);
+		Assert.Equal("rival", server.RaidingKey);
+		Assert.Equal(90, ItemManager.Instance.GetDarkMatter());
+		Assert.False(ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetBool("isShielded"));
+		MPRaidHUDManager raid = GameObject.Find("MPRaid").GetComponent<MPRaidHUDManager>();
+		Assert.Equal("Rival", Get<UILabel>(raid, "playerLabel").text);
+		Assert.Equal("1125", Get<UILabel>(raid, "availableGold").text);
+		Assert.Equal("5", Get<UILabel>(raid, "availableTrophies").text);
+
+		PlayerLevelCollection stats = GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>();
+		int xp = stats.PlayerCurrentXP;
+		foreach (TowerObject tower in GameObject.Find("Buildings").GetComponentsInChildren<TowerObject>())
+		{
+			tower.SendMessage("TakeDamage", 1000f);
+			Host.Step(1);
+		}
+		Host.Step(3);
+		Assert.Equal(2, GameObject.Find("MultiplayerObj").GetComponent<MultiplayerObj>().ReturnStarCount());
+		Assert.Equal(xp + 1, stats.PlayerCurrentXP);
+		PostMPPanelManager results = GameObject.Find("PostMPPanel(Clone)").GetComponent<PostMPPanelManager>();
+		Assert.Equal("1125", Get<UILabel>(results, "v_coinsCollected").text);
+		Assert.Equal("5", Get<UILabel>(results, "v_score").text);
+		Assert.Equal(1125, ItemManager.Instance.GetGold());
+		DatabaseObject rival = ServerTests.Row("PlayerLevel", "rival");
+		Assert.Equal(125, rival.GetInt("GoldCurrencyLost"));
+		Assert.Equal(11, ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetInt("RankedSkill"));
+		Click(results, "Next");
+		Host.Step(5);
+		Assert.Equal("MP Editor", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
+}
