@@ -22,6 +22,8 @@ public class RaidPanelPlayerInfoManager : MonoBehaviour
     {
     }
     
+    string raiderKey;
+
     // Update is called once per frame
     void Update ()
     {        
@@ -38,7 +40,17 @@ public class RaidPanelPlayerInfoManager : MonoBehaviour
                 break;
             case "Revenge":
                 Debug.Log("Click Revenge");
-                raidPanel.OpenPlayerShielded();
+                // A shielded raider shows the notice; otherwise the raid starts on their base.
+                ServerController server = GameObject.Find("ServerController").GetComponent<ServerController>();
+                server.m_Client.BigDB.Load("PlayerLevel", raiderKey, delegate(PlayerIOClient.DatabaseObject raider) {
+                    if (raider.GetBool("isShielded") && raider.GetDateTime("ShieldEndTime") > System.DateTime.UtcNow)
+                        raidPanel.OpenPlayerShielded();
+                    else
+                    {
+                        server.RaidingKey = raiderKey;
+                        server.StartRaiding(false);
+                    }
+                });
                 break;
         }
     }
@@ -49,6 +61,7 @@ public class RaidPanelPlayerInfoManager : MonoBehaviour
     /// </summary>
     public void UpdateRaidInfo(RaidPanelManager.RaidInfo raidInfo, string timeSinceLastRaid )
     {        
+        raiderKey = raidInfo.RaiderKey;
         playerLevelLabel.text = raidInfo.RaiderLevel.ToString();
         playerNameLabel.text = raidInfo.RaiderUserName;
         timeSinceLastRaidLabel.text = timeSinceLastRaid;

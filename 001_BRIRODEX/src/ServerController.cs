@@ -1054,7 +1054,7 @@ public class ServerController : MonoBehaviour
         }
     }
 
-    private void StartRaiding(bool repeat)
+    public void StartRaiding(bool repeat)
     {
         if (RaidingKey == "NoFoundMatch")
         {

@@ -125,4 +125,77 @@ public class RaidTests : GameTest
 		Assert.Equal("MP Editor", Application.loadedLevelName);
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>The raided-by window the HUD opens: a row template holding the raider's info and its Revenge button.</summary>
+	static void RaidedPrefab()
+	{
+		GameObject window = Host.CreatePrefab("BeenRaided");
+		new GameObject("Anchor").AddComponent<UIAnchor>().transform.parent = window.transform;
+		RaidPanelManager panel = window.AddComponent<RaidPanelManager>();
+		GameObject row = new GameObject("RaidRow");
+		row.transform.parent = window.transform;
+		Set(BaseTests.Wire(row.AddComponent<RaidPanelPlayerInfoManager>()), "raidPanel", panel);
+		Set(panel, "raidTemp", row);
+		GameObject list = new GameObject("List");
+		list.transform.parent = window.transform;
+		Set(panel, "raidPanel", new GameObject("Rows"));
+		Get<GameObject>(panel, "raidPanel").transform.parent = list.transform;
+		BaseTests.Wire(panel);
+		Host.SetPrefab("HUD/BeenRaided", window);
+	}
+
+	static void Raid(string raider, string name, int gold)
+	{
+		DatabaseObject record = new DatabaseObject();
+		record.Set("SystemKey", SystemInfo.deviceUniqueIdentifier);
+		record.Set("RaiderKey", raider);
+		record.Set("RaiderName", name);
+		record.Set("RaiderLevel", 2);
+		record.Set("RaiderWon", true);
+		record.Set("Performance", 3);
+		record.Set("GoldCurrencyChange", gold);
+		record.Set("DMCurrencyChange", 0);
+		record.Set("RaidTime", System.DateTime.UtcNow.AddHours(-5).ToString("o"));
+		new BigDB().CreateObject("Raids", null, record, delegate(DatabaseObject r) { });
+	}
+
+	[Fact]
+	public void TheRaidedByListShowsRaidersAndRevengeRaidsThemUnlessShielded()
+	{
+		ServerController server = BaseTests.EnterBase();
+		Rival("guarded", "Guard", 7, true);
+		Rival("rival", "Rival", 30, false);
+		Raid("guarded", "Guard", 40);
+		Raid("rival", "Rival", 125);
+		ResultsPrefab();
+		RaidedPrefab();
+		Host.SetScene("MP Level 1", RaidScene);
+		LoadManager.Instance.LoadSceneAndMPEditor();
+		Host.Step(6);
+		RaidPanelPlayerInfoManager[] rows = GameObject.Find("Rows").GetComponentsInChildren<RaidPanelPlayerInfoManager>();
+		Assert.Equal(2, rows.Length);
+		Assert.Equal("Guard", Get<UILabel>(rows[0], "playerNameLabel").text);
+		Assert.Equal("3", Get<UILabel>(rows[0], "playerLevelLabel").text);
+		Assert.Equal("125", Get<UILabel>(rows[1], "goldLost").text);
+		Assert.Equal("5 Hours ago", Get<UILabel>(rows[1], "timeSinceLastRaidLabel").text);
+		DatabaseObject[] left = null;
+		new BigDB().LoadRange("Raids", "SystemKey", new object[] { SystemInfo.deviceUniqueIdentifier }, null, null, 10, delegate(DatabaseObject[] r) { left = r; });
+		Host.Step(1);
+		Assert.Empty(left);
+
+		Click(rows[0], "Revenge");
+		Host.Step(2);
+		RaidPanelManager panel = GameObject.Find("BeenRaided(Clone)").GetComponent<RaidPanelManager>();
+		Assert.True(Get<GameObject>(panel, "playerShielded").activeSelf);
+		Assert.False(panel.transform.Find("List").gameObject.activeSelf);
+		Click(panel, "CloseShielded");
+		Click(rows[1], "Revenge");
+		Host.Step(8);
+		Assert.Equal("MP Level 1", Application.loadedLevelName);
+		Assert.Equal("rival", server.RaidingKey);
+		Click(GameObject.Find("MPRaid").GetComponent<MPRaidHUDManager>(), "EndRaid");
+		Host.Step(6);
+		Assert.Equal("MP Editor", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
 }
