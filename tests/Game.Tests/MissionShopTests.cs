@@ -228,6 +228,10 @@ public class MissionShopTests : HudSceneTest
 		Scene();
 		Click(m_Store, "Buy");
 		Assert.Null(GameObject.Find("NeedMorePanel"));
+		Click(m_Store.weaponsList.storeSlots[1], "Info");
+		Assert.Equal("Freezes the enemies near it.", m_Store.itemInfoLabel.text);
+		Click(m_Store, "Close");
+		Assert.False(m_Store.infoWindow.activeSelf);
 
 		Click(m_Store.weaponsList.storeSlots[1], "Purchase");
 		Click(m_Store, "Buy");
@@ -273,6 +277,7 @@ public class ReviveTests : HudSceneTest
 		BuildMission("Level 1-3", squadSize, delegate
 		{
 			m_Icon = Child<UIPanel>("ReviveIcon", m_HudCamera).gameObject.AddComponent<ReviveIconHandle>();
+			m_Icon.player = m_Squad[squadSize - 1];
 		});
 	}
 
@@ -329,7 +334,6 @@ public class ReviveTests : HudSceneTest
 		companion.SendMessage("TakeDamage", 150f);
 		Host.Step();
 		Assert.Null(Panel());
-		m_Icon.player = companion;
 		Click(m_Icon, "ReviveIconButton");
 		Host.Step();
 		Click(Panel(), "Decline");
