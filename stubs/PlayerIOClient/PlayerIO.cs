@@ -9,7 +9,8 @@ namespace PlayerIOClient
 	/// <summary>
 	/// Entry point: connecting answers at once with a client for the user id given. After UnityInit, the answers of
 	/// BigDB and the rooms' messages arrive on a later frame (the frame after the request) through that behaviour, as
-	/// Player.IO's Unity client delivers them; without it (or once it is destroyed) they arrive at once.
+	/// Player.IO's Unity client delivers them; without it (or once it is destroyed), and for requests made between
+	/// frames (the host's own calls), they arrive at once.
 	/// </summary>
 	public static class PlayerIO
 	{
@@ -25,7 +26,7 @@ namespace PlayerIOClient
 
 		internal static void Post(Action callback)
 		{
-			if (s_Dispatcher == null)
+			if (s_Dispatcher == null || !Engine.s_InFrame)
 			{
 				callback();
 			}

@@ -29,6 +29,8 @@ namespace UnityEngine
 		internal static int s_EndPass;
 		internal static float s_FixedAccumulator;
 		internal static bool s_InFixedUpdate;
+		/// <summary>True while a frame runs (false for the host's own calls between frames).</summary>
+		internal static bool s_InFrame;
 
 		const BindingFlags kFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 		static Dictionary<(Type, string), MethodInfo[]> s_MethodCache = new Dictionary<(Type, string), MethodInfo[]>();
@@ -681,6 +683,19 @@ namespace UnityEngine
 		// ---- the frame loop ----
 
 		internal static void Frame(float dt)
+		{
+			s_InFrame = true;
+			try
+			{
+				RunFrame(dt);
+			}
+			finally
+			{
+				s_InFrame = false;
+			}
+		}
+
+		static void RunFrame(float dt)
 		{
 			Time.BeginFrame(dt);
 			Input.BeginFrame();
