@@ -332,6 +332,14 @@ public class BaseTests : GameTest
 		Assert.Equal(worth, GameObject.Find("GoldCollector_MP(Clone)").GetComponent<ProductionCollection>().currentProductionValue);
 		Assert.Equal(1, GameObject.Find("Rock_MP(Clone)").GetComponent<MPEObstacle>().IsRemoving());
 		Assert.Null(GameObject.Find("CoveredWoodenTower_MP"));
+
+		tower.transform.localPosition = new Vector3(120, 0, 130);
+		Host.PressKey(KeyCode.Escape);
+		Host.Step(2, 1f);
+		Assert.True(Host.QuitRequested);
+		DatabaseObject saved = ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier);
+		Assert.Equal(new Vector3(120, 0, 130).ToString(), ((DatabaseArray)saved["Buildings"]).GetObject(1).GetString("Position"));
+		Assert.False(saved.GetBool("isOnline"));
 		Assert.Empty(Host.Errors);
 	}
 

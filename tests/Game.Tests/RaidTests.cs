@@ -198,4 +198,21 @@ public class RaidTests : GameTest
 		Assert.Equal("MP Editor", Application.loadedLevelName);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void WithNoBaseToRaidTheRaidIsUnavailableAndNothingIsCharged()
+	{
+		BaseTests.EnterBase();
+		Rival("guarded", "Guard", 7, true);
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		ItemManager.Instance.AddDarkMatter(100);
+		Click(hud, "Attack");
+		Click(hud, "RaidContinue");
+		Click(hud, "RaidContinue");
+		Host.Step(5);
+		Assert.True(Get<GameObject>(hud, "raidUnavailable").activeSelf);
+		Assert.Equal(100, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal("MP Editor", Application.loadedLevelName);
+		Assert.Empty(Host.Errors);
+	}
 }
