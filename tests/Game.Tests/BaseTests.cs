@@ -528,19 +528,9 @@ public class BaseTests : GameTest
 		Host.Step(1);
 	}
 
-	/// <summary>Controllers of earlier tests were dropped without OnDestroy, so their gesture handlers are let go here.</summary>
-	static void ForgetOldGestures()
-	{
-		foreach (string e in new string[] { "On_PinchIn", "On_PinchOut", "On_Twist" })
-		{
-			typeof(EasyTouch).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		}
-	}
-
 	[Fact]
 	public void TheEditorSelectsByTapMovesOnTheGridRefusesOccupiedSquaresPansAndZooms()
 	{
-		ForgetOldGestures();
 		EnterBase();
 		LoadManager.Instance.LoadSceneAndMPEditor();
 		Host.Step(5);
