@@ -559,4 +559,50 @@ public class BaseTests : GameTest
 		Assert.Equal(60f, GameObject.Find("LevelCamera").transform.position.y, 3);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void TimeGuardiansEquippedInTheShopDefendTheBaseWithTheirWeapons()
+	{
+		PlayerPrefs.SetInt("W001", 1);
+		PlayerPrefs.SetInt("W002", 1);
+		EnterBase();
+		MissionController mission = GameObject.Find("MissionController").GetComponent<MissionController>();
+		mission.squadSize = 4;
+		mission.m_bTimeRaid = true;
+		GameObject[] slots = new GameObject[4];
+		for (int i = 0; i < 4; i++)
+		{
+			slots[i] = new GameObject("CharacterSlot_" + i);
+			slots[i].AddComponent<BoxCollider>();
+			new GameObject("MO_SquadSetupPlatformLightV02").transform.parent = new GameObject("platform_" + i).transform;
+			GameObject.Find("platform_" + i).AddComponent<MeshRenderer>();
+		}
+		SquadStoreTests.Guardian("Characters/Retro");
+		SquadStoreTests.Guardian("Characters/BlackBeard");
+		MPEItemStore store = Get<MPEItemStore>(GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>(), "store");
+		SquadSetupManager squad = Get<SquadSetupManager>(store, "tgEquipPanel");
+		Wire(squad).isMultiplayerEditor = true;
+		squad.charSlots = slots;
+		squad.nextBtn.AddComponent<BoxCollider>();
+		squad.charPanel = Inactive("CharactersPanel", squad.gameObject).AddComponent<CharacterPanelManager>();
+		squad.weaponsPanel = Inactive("WeaponsPanel", squad.gameObject).AddComponent<WeaponPanelManager>();
+		squad.customizePanel = Inactive("CustomizePanel", squad.gameObject).AddComponent<CustomizePanelManager>();
+		foreach (SquadPanelManager panel in new SquadPanelManager[] { squad.charPanel, squad.weaponsPanel, squad.customizePanel })
+		{
+			panel.storeItems = new SquadItemManager[0];
+			panel.gameObject.SetActive(true);
+		}
+
+		Click(GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>(), "Shop");
+		Click(store, "TimeGuardians");
+		Host.Step(2);
+		Click(squad, "Back");
+		TimeGuardianEnemy blackbeard = GameObject.Find("BlackBeard_MP").GetComponent<TimeGuardianEnemy>();
+		Assert.Equal(ItemManager.Instance.GetCharacterByID("TG002").maxHealth, blackbeard.m_MaxHealth);
+		WeaponItem gun = squad.weaponsPanel.weapons[squad.weaponsPanel.equippedIndex[1]];
+		Assert.Equal(gun.damage, blackbeard.damage_MP);
+		Assert.Equal(gun.range, blackbeard.range_MP);
+		Assert.True(Get<GameObject>(store, "mainNavButtons").activeSelf);
+		Assert.Empty(Host.Errors);
+	}
 }
