@@ -331,6 +331,7 @@ public class BaseTests : GameTest
 		Assert.Equal(1, tower.GetComponent<UpgradeStatCollection>().IsUpgrading());
 		Assert.Equal(worth, GameObject.Find("GoldCollector_MP(Clone)").GetComponent<ProductionCollection>().currentProductionValue);
 		Assert.Equal(1, GameObject.Find("Rock_MP(Clone)").GetComponent<MPEObstacle>().IsRemoving());
+		Assert.Equal(new Vector3(262.5f, 0, 212.5f), GameObject.Find("BlackBeard_MP(Clone)").transform.localPosition);
 		Assert.Null(GameObject.Find("CoveredWoodenTower_MP"));
 
 		tower.transform.localPosition = new Vector3(120, 0, 130);
