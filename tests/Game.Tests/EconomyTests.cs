@@ -49,6 +49,7 @@ public class EconomyTests : GameTest
 		Assert.Equal(100000000, items.GetGold());
 
 		Host.PersistentDataPath = Host.PersistentDataPath;
+		System.GC.SuppressFinalize(items);
 		typeof(ItemManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Assert.Equal(100000000, ItemManager.Instance.GetGold());
 		CharacterItem saved = ItemManager.Instance.GetCharacterByName("Cleopatra");

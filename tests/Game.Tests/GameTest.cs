@@ -51,6 +51,12 @@ public abstract class GameTest
 			}
 			else if (!start.Key.IsInitOnly)
 			{
+				// A dropped singleton's finalizer (ItemManager saves its currencies there) must not
+				// write into a later test.
+				if (value != null && value != start.Value)
+				{
+					GC.SuppressFinalize(value);
+				}
 				start.Key.SetValue(null, start.Value is ArrayList ? value : start.Value);
 			}
 		}
