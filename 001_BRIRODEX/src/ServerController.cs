@@ -1958,7 +1958,7 @@ public class ServerController : MonoBehaviour
 			
 			if(!PlayerPrefs.HasKey("Companion 1"))
 			{
-				PlayerPrefs.SetString("Companion 1", "TG002");
+				PlayerPrefs.SetString("Companion 1", "TG_002");
 				PlayerPrefs.SetString("Weapon 1", "LaserRifle 1");
 			}
 			StartCoroutine(SwapTGsForActive());

@@ -578,7 +578,7 @@ public class BaseTests : GameTest
 			new GameObject("MO_SquadSetupPlatformLightV02").transform.parent = new GameObject("platform_" + i).transform;
 			GameObject.Find("platform_" + i).AddComponent<MeshRenderer>();
 		}
-		SquadStoreTests.Guardian("Characters/Retro");
+		SquadStoreTests.Guardian("Characters/Ninja");
 		SquadStoreTests.Guardian("Characters/BlackBeard");
 		MPEItemStore store = Get<MPEItemStore>(GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>(), "store");
 		SquadSetupManager squad = Get<SquadSetupManager>(store, "tgEquipPanel");
@@ -599,7 +599,7 @@ public class BaseTests : GameTest
 		Host.Step(2);
 		Click(squad, "Back");
 		TimeGuardianEnemy blackbeard = GameObject.Find("BlackBeard_MP").GetComponent<TimeGuardianEnemy>();
-		Assert.Equal(ItemManager.Instance.GetCharacterByID("TG002").maxHealth, blackbeard.m_MaxHealth);
+		Assert.Equal(ItemManager.Instance.GetCharacterByID("TG_002").maxHealth, blackbeard.m_MaxHealth);
 		WeaponItem gun = squad.weaponsPanel.weapons[squad.weaponsPanel.equippedIndex[1]];
 		Assert.Equal(gun.damage, blackbeard.damage_MP);
 		Assert.Equal(gun.range, blackbeard.range_MP);

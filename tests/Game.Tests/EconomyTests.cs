@@ -29,7 +29,7 @@ public class EconomyTests : GameTest
 		Assert.True(items.GetCharacterByName("Retro").isOwned);
 		Assert.False(items.GetCharacterByName("Cleopatra").isOwned);
 		Assert.Equal("Shotgun", items.GetWeaponByName("Shotgun").prefabName);
-		Assert.Equal("Cleopatra", items.GetStoreItemByID("TG006").itemName);
+		Assert.Equal("Cleopatra", items.GetStoreItemByID("TG_006").itemName);
 		Assert.Equal("Speed Boost", items.GetAbilityByID("TG104").itemName);
 		Assert.Equal(2, items.GetAbilityUpgrade("TG104").abilityLevel);
 	}

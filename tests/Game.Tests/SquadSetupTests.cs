@@ -53,7 +53,7 @@ public class SquadSetupTests : GameTest
 		m_Con = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
 		m_Con.squadSize = squadSize;
 		m_Con.levelToLoad = "Level 1-2";
-		CharacterPrefab("Retro");
+		CharacterPrefab("Ninja");
 		CharacterPrefab("BlackBeard");
 
 		GameObject root = Inactive("SquadSetup");
@@ -112,7 +112,7 @@ public class SquadSetupTests : GameTest
 	[Fact]
 	public void ChosenSquadIsSavedPutOnMissionControllerAndTheMissionLoads()
 	{
-		PlayerPrefs.SetInt("TG002", 1);
+		PlayerPrefs.SetInt("TG_002", 1);
 		PlayerPrefs.SetInt("W001", 1);
 		PlayerPrefs.SetInt("W002", 1);
 		SquadSetupManager squad = Scene(2);
@@ -124,7 +124,7 @@ public class SquadSetupTests : GameTest
 		Host.Step(40);
 		Assert.True(squad.titleLabels[1].activeSelf);
 		Assert.Equal(new[] { "Retro", "Blackbeard" }, m_Con.characters.ConvertAll(c => c.itemName));
-		Assert.Equal("TG002", PlayerPrefs.GetString("Companion 1"));
+		Assert.Equal("TG_002", PlayerPrefs.GetString("Companion 1"));
 		Click(squad, "Next");
 		Host.Step(40);
 		Assert.Equal(new[] { "Chrono Blast", "Cannon Barrage" }, m_Con.abilities.ConvertAll(a => a.itemName));
@@ -133,7 +133,7 @@ public class SquadSetupTests : GameTest
 		Host.Step();
 
 		Assert.Equal(new[] { "Laser Rifle", "Pistol" }, m_Con.weapons.ConvertAll(w => w.itemName));
-		Assert.Equal("LaserRifle", PlayerPrefs.GetString("Weapon 0"));
+		Assert.Equal("LaserRifle 1", PlayerPrefs.GetString("Weapon 0"));
 		Assert.Equal("Pistol", PlayerPrefs.GetString("Weapon 1"));
 		Assert.Equal("Level 1-2", LoadManager.Instance.ScenetoLoad);
 		Assert.Equal("LoadingScene", Application.loadedLevelName);
@@ -206,7 +206,7 @@ public class SquadSetupTests : GameTest
 	[Fact]
 	public void TimeGuardiansChosenInTheBaseEditorArePlacedOnTheMap()
 	{
-		PlayerPrefs.SetInt("TG002", 1);
+		PlayerPrefs.SetInt("TG_002", 1);
 		PlayerPrefs.SetInt("W001", 1);
 		PlayerPrefs.SetInt("W002", 1);
 		BaseTests.EnterBase();

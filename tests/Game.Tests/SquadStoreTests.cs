@@ -70,7 +70,7 @@ public class SquadStoreTests : GameTest
 	{
 		GameObject p = Host.CreatePrefab(path);
 		p.AddComponent<Animation>();
-		p.tag = path.EndsWith("Retro") ? "Player" : "Companions";
+		p.tag = path.EndsWith("Ninja") ? "Player" : "Companions";
 		GameObject slot = Host.CreatePrefab("WeaponSlot");
 		slot.tag = "WeaponSlot";
 		slot.transform.parent = p.transform;
@@ -149,7 +149,7 @@ public class SquadStoreTests : GameTest
 		m_Upgrade = Fill(Child("UpgradeRedux", m_Root).AddComponent<UpgradeReduxWindowManager>());
 		m_Upgrade.popupDarkener = darkener;
 
-		Guardian("Characters/Retro");
+		Guardian("Characters/Ninja");
 		Guardian("Characters/GeorgeWashington");
 		NeedMorePrefab();
 		GameManager.Instance.m_MissionController.GetComponent<MissionController>().levelToLoad = level;
@@ -188,7 +188,7 @@ public class SquadStoreTests : GameTest
 		Assert.Equal("George Washington", m_Purchase.nameLabel.text);
 		Click(m_Purchase, "Purchase");
 		Assert.Equal(500, ItemManager.Instance.GetGold());
-		Assert.Equal(1, PlayerPrefs.GetInt("TG003"));
+		Assert.Equal(1, PlayerPrefs.GetInt("TG_003"));
 		Assert.Equal("500", m_Squad.goldText.text);
 		Assert.Equal("UPGRADE", george.itemStatusLabel.text);
 
@@ -205,7 +205,7 @@ public class SquadStoreTests : GameTest
 		Click(george, "Buy_soft");
 		Click(m_Upgrade, "Purchase");
 		Assert.Equal(500, ItemManager.Instance.GetGold());
-		Assert.Equal(2, PlayerPrefs.GetInt("TG003"));
+		Assert.Equal(2, PlayerPrefs.GetInt("TG_003"));
 		Assert.Equal("L2", george.levelLabel.text);
 
 		Drag(george.charDrag, george.transform.position, m_Slots[1].transform.position);
@@ -244,7 +244,7 @@ public class SquadStoreTests : GameTest
 
 		Drag(tiles[2].charDrag, tiles[2].transform.position, m_Slots[0].transform.position);
 		Assert.True(m_Weapons.weapons[2].isEquipped);
-		Assert.Equal("Shotgun", m_Slots[0].transform.Find("Retro/WeaponSlot").GetChild(0).name);
+		Assert.Equal("Shotgun", m_Slots[0].transform.Find("Ninja/WeaponSlot").GetChild(0).name);
 
 		// Paging sorts the equipped shotgun first; pages of four stop at the last weapon.
 		Click(m_Weapons, "Next");
@@ -384,7 +384,7 @@ public class SquadStoreTests : GameTest
 		Assert.Null(GameObject.Find("NeedMorePanel"));
 		Assert.Equal(1000, ItemManager.Instance.GetGold());
 		Assert.Equal(50, ItemManager.Instance.GetTimeGems());
-		Assert.False(PlayerPrefs.HasKey("TG003"));
+		Assert.False(PlayerPrefs.HasKey("TG_003"));
 
 		// 1500 gold short costs 14 time gems; the purchase then goes through.
 		Click(george, "Buy_soft");
@@ -394,7 +394,7 @@ public class SquadStoreTests : GameTest
 		Assert.Null(GameObject.Find("NeedMorePanel"));
 		Assert.Equal(0, ItemManager.Instance.GetGold());
 		Assert.Equal(36, ItemManager.Instance.GetTimeGems());
-		Assert.Equal(1, PlayerPrefs.GetInt("TG003"));
+		Assert.Equal(1, PlayerPrefs.GetInt("TG_003"));
 		Assert.Equal("UPGRADE", george.itemStatusLabel.text);
 
 		// Too few time gems for the shortfall: the popup can only send the player to the shop.
