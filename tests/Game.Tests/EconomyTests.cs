@@ -29,7 +29,7 @@ public class EconomyTests : GameTest
 		Assert.True(items.GetCharacterByName("Retro").isOwned);
 		Assert.False(items.GetCharacterByName("Cleopatra").isOwned);
 		Assert.Equal("Shotgun", items.GetWeaponByName("Shotgun").prefabName);
-		Assert.Equal("Cleopatra", items.GetStoreItemByID("TG006").itemName);
+		Assert.Equal("Cleopatra", items.GetStoreItemByID("TG_006").itemName);
 		Assert.Equal("Speed Boost", items.GetAbilityByID("TG104").itemName);
 		Assert.Equal(2, items.GetAbilityUpgrade("TG104").abilityLevel);
 	}
@@ -49,6 +49,7 @@ public class EconomyTests : GameTest
 		Assert.Equal(100000000, items.GetGold());
 
 		Host.PersistentDataPath = Host.PersistentDataPath;
+		System.GC.SuppressFinalize(items);
 		typeof(ItemManager).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
 		Assert.Equal(100000000, ItemManager.Instance.GetGold());
 		CharacterItem saved = ItemManager.Instance.GetCharacterByName("Cleopatra");
