@@ -320,6 +320,50 @@ public class CombatTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
+	[Fact]
+	public void TapsAreIgnoredWhilePausedAndOnDeadOrFarEnemies()
+	{
+		BuildScene();
+		Ninja(0, Vector3.zero);
+		Enemy near = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 12), false);
+		near.gameObject.SetActive(true);
+		Enemy far = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 120), false);
+		far.gameObject.SetActive(true);
+		CombatManager combat = StartCombat();
+
+		combat.m_bPaused = true;
+		Tap(near.gameObject);
+		Assert.Empty(combat.targetArray);
+		combat.m_bPaused = false;
+		Tap(far.gameObject);
+		Assert.Empty(combat.targetArray);
+		near.SendMessage("TakeDamage", 500);
+		Tap(near.gameObject);
+		Assert.Empty(combat.targetArray);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void EasyDifficultyScalesByHalfAgainAndBattleModeNotAtAll()
+	{
+		PlayerPrefs.SetInt("Difficulty", 1);
+		BuildScene();
+		Ninja(0, Vector3.zero);
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 60), false);
+		soldier.gameObject.SetActive(true);
+		StartCombat();
+		Assert.Equal(150, soldier.CheckHealth());
+		Assert.Equal(15, soldier.damage);
+
+		GameObject arena = Inactive("Arena");
+		arena.AddComponent<BattleModeManager>();
+		CombatManager battle = arena.AddComponent<CombatManager>();
+		arena.SetActive(true);
+		Host.Step();
+		Assert.Contains(soldier.gameObject, battle.lvlEnemyContainer);
+		Assert.Equal(150, soldier.CheckHealth());
+	}
+
 	/// <summary>E13: the HUD starts recording unless the setting is off; the results' replay button stops it and opens the view.</summary>
 	[Fact]
 	public void RecordingFollowsTheSettingAndTheReplayViewOpensFromResults()
