@@ -66,6 +66,34 @@ public class TankTests : MissionTest
 		return tank;
 	}
 
+	/// <summary>An enemy tank (VehicleEnemy, VehiclePatrol, a turret gun), in the scene or as the "Characters/Vehicle" prefab.</summary>
+	VehicleEnemy EnemyTank(bool inScene)
+	{
+		GameObject go = Inactive(inScene ? "Enemy Tank" : "Vehicle");
+		go.layer = 22;
+		go.AddComponent<InputManager>();
+		go.AddComponent<RVOController>();
+		go.AddComponent<VehiclePatrol>();
+		VehicleEnemy tank = go.AddComponent<VehicleEnemy>();
+		tank.m_MaxHealth = 200;
+		tank.darkMatterDropRate = 1;
+		tank.darkMatterValue = 7;
+		new GameObject("Tank").transform.parent = go.transform;
+		new GameObject("HealthPivot").transform.parent = go.transform;
+		GameObject turret = new GameObject("Turret");
+		turret.transform.parent = go.transform;
+		turret.AddComponent<TagScript>();
+		Gun(turret, 20);
+		tank.explosion = ((GameObject)Resources.Load("Vehicle_Controllable")).GetComponent<VehicleControl>().explosion;
+		tank.m_TankExplosion = Make<AudioSource>("Boom", go);
+		if (!inScene)
+		{
+			Host.SetPrefab("Characters/Vehicle", go);
+			go.SetActive(true);
+		}
+		return tank;
+	}
+
 	[Fact]
 	public void SquadBoardsTheTankDrivesOverAnEnemyGetsOutAndTheTankExplodes()
 	{
@@ -109,28 +137,14 @@ public class TankTests : MissionTest
 		EnemyHud();
 		GameObject ninja = Ninja(0, new Vector3(0, 0, 80));
 		Tank(Vector3.zero, false);
-		GameObject go = Inactive("Enemy Tank");
-		go.layer = 22;
-		go.AddComponent<InputManager>();
-		go.AddComponent<RVOController>();
-		VehiclePatrol patrol = go.AddComponent<VehiclePatrol>();
+		VehicleEnemy tank = EnemyTank(true);
+		GameObject go = tank.gameObject;
+		VehiclePatrol patrol = go.GetComponent<VehiclePatrol>();
 		patrol.patrolPathParent = new GameObject("Route");
 		new GameObject("Node A").transform.parent = patrol.patrolPathParent.transform;
 		new GameObject("Node B").transform.parent = patrol.patrolPathParent.transform;
 		patrol.patrolPathParent.transform.GetChild(0).position = new Vector3(0, 0, 10);
 		patrol.patrolPathParent.transform.GetChild(1).position = new Vector3(0, 0, 20);
-		VehicleEnemy tank = go.AddComponent<VehicleEnemy>();
-		tank.m_MaxHealth = 200;
-		tank.darkMatterDropRate = 1;
-		tank.darkMatterValue = 7;
-		new GameObject("Tank").transform.parent = go.transform;
-		new GameObject("HealthPivot").transform.parent = go.transform;
-		GameObject turret = new GameObject("Turret");
-		turret.transform.parent = go.transform;
-		turret.AddComponent<TagScript>();
-		Gun(turret, 20);
-		tank.explosion = ((GameObject)Resources.Load("Vehicle_Controllable")).GetComponent<VehicleControl>().explosion;
-		tank.m_TankExplosion = Make<AudioSource>("Boom", go);
 		go.SetActive(true);
 		CombatManager combat = StartCombat();
 		combat.AddEnemy(go);
@@ -153,6 +167,55 @@ public class TankTests : MissionTest
 		Assert.True(tank == null);
 		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(VehicleControl)));
 		Assert.Empty(combat.lvlEnemyContainer);
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>E6: a fallen prison opens its linked tank portal; the tank drops in and the portal closes.</summary>
+	[Fact]
+	public void FallenPrisonDropsATankThroughItsPortal()
+	{
+		BuildScene();
+		EnemyHud();
+		Ninja(0, new Vector3(0, 0, -60));
+		Tank(Vector3.zero, false);
+		EnemyTank(false);
+		GameObject portalGo = new GameObject("Tank Portal");
+		portalGo.transform.position = new Vector3(20, 0, 20);
+		new GameObject("EnterPoint").transform.parent = portalGo.transform;
+		portalGo.transform.GetChild(0).localPosition = new Vector3(0, 0, -8);
+		portalGo.SetActive(false);
+		PortalTank drop = portalGo.AddComponent<PortalTank>();
+		drop.m_Portal = new GameObject("Portal FX");
+		drop.m_PortalSpawn = Make<Animation>("Spawn", portalGo);
+		drop.portalAnimObject = new GameObject("Portal Anim");
+		drop.portalAnim = drop.portalAnimObject.AddComponent<Animation>();
+		drop.enterSFX = portalGo.AddComponent<AudioSource>();
+		drop.spawnedEnemyHealth = 300;
+		portalGo.SetActive(true);
+		GameObject prisonGo = Inactive("Prison");
+		TowerObject prison = prisonGo.AddComponent<TowerObject>();
+		prison.isPrison = true;
+		PrisonEvents events = prisonGo.AddComponent<PrisonEvents>();
+		events.generators = new List<GameObject>();
+		events.pilons = new List<GameObject>();
+		events.blocker = new List<GameObject>();
+		events.m_Explosions = new GameObject[0];
+		events.additionalEvent = portalGo;
+		prisonGo.SetActive(true);
+		CombatManager combat = StartCombat();
+		Assert.False(portalGo.activeSelf);
+
+		prison.SendMessage("TakeDamage", 1000f);
+		Host.Step(45);
+		Assert.True(prisonGo == null);
+		Assert.True(portalGo.activeSelf);
+		VehicleEnemy tank = (VehicleEnemy)UnityEngine.Object.FindObjectsOfType(typeof(VehicleEnemy))[0];
+		Assert.Equal(300, Get<float>(tank, "m_Health"));
+		Assert.True(tank.portal);
+		Host.Step(150);
+		Assert.False(tank.portal);
+		Assert.Equal(new Vector3(20, 0, 12), new Vector3(tank.transform.position.x, 0, tank.transform.position.z));
+		Assert.True(drop.m_Portal == null);
 		Assert.Empty(Host.Errors);
 	}
 }
