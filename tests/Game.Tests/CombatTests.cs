@@ -485,13 +485,10 @@ public class EnemyTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
-	[Fact]
-	public void CommanderRoarsAtTheSquadAndTakesHitsOnlyWhileIdle()
+	/// <summary>The commander as its prefab holds it: body, boss HUD bar, effects and audio.</summary>
+	protected EnemyCommander Commander(Vector3 pos, bool inScene = true)
 	{
-		BuildScene();
-		cam.gameObject.AddComponent<CameraShake>();
-		GameObject ninja = Ninja(0, Vector3.zero);
-		EnemyCommander boss = Enemy<EnemyCommander, CommanderPathing>(new Vector3(0, 0, 8), false);
+		EnemyCommander boss = Enemy<EnemyCommander, CommanderPathing>(pos, false, inScene);
 		Body(boss);
 		Host.SetPrefab("HUD/CommanderHUD", Resources.Load("HUD/EnemyHUD") as GameObject);
 		boss.transform.FindChild("Shadow").gameObject.AddComponent<AudioSource>();
@@ -504,6 +501,16 @@ public class EnemyTests : MissionTest
 		boss.glow = new GameObject("Glow");
 		boss.gunAudio = boss.gameObject.AddComponent<AudioSource>();
 		boss.m_MaxHealth = 500;
+		return boss;
+	}
+
+	[Fact]
+	public void CommanderRoarsAtTheSquadAndTakesHitsOnlyWhileIdle()
+	{
+		BuildScene();
+		cam.gameObject.AddComponent<CameraShake>();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyCommander boss = Commander(new Vector3(0, 0, 8));
 		boss.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
 		boss.gameObject.SetActive(true);
 		StartCombat();
@@ -551,6 +558,49 @@ public class EnemyTests : MissionTest
 		Tap(GameObject.Find("HitProxy"));
 		Host.Step();
 		Assert.False(ninja.GetComponent<AstarAI>().GetFrozen());
+		Assert.Empty(Host.Errors);
+	}
+
+	/// <summary>E6: the commander drop.</summary>
+	[Fact]
+	public void CommanderPortalDropsTheBossWhoLandsAndCanBeFought()
+	{
+		BuildScene();
+		cam.gameObject.AddComponent<CameraShake>();
+		Ninja(0, new Vector3(0, 0, -30));
+		EnemyCommander prefab = Commander(Vector3.zero, false);
+		Host.SetPrefab("Characters/Ninja Enemy Commander", prefab.gameObject);
+		prefab.gameObject.SetActive(true);
+		GameObject portalGo = Inactive("Commander Portal");
+		portalGo.transform.position = new Vector3(0, 0, 20);
+		new GameObject("EnterPoint").transform.parent = portalGo.transform;
+		portalGo.transform.GetChild(0).localPosition = new Vector3(0, 0, -6);
+		PortalCommander drop = portalGo.AddComponent<PortalCommander>();
+		drop.m_Portal = new GameObject("Portal FX");
+		drop.m_PortalSpawn = Make<Animation>("Spawn", portalGo);
+		drop.portalAnimObject = new GameObject("Portal Anim");
+		drop.portalAnim = drop.portalAnimObject.AddComponent<Animation>();
+		drop.enterSFX = portalGo.AddComponent<AudioSource>();
+		drop.landSFX = portalGo.AddComponent<AudioSource>();
+		drop.HitAxeFX = Host.CreatePrefab("Axe");
+		drop.attachArtifact = new GameObject("Artifact");
+		portalGo.SetActive(true);
+		CombatManager combat = StartCombat();
+		Assert.False(portalGo.activeSelf);
+
+		portalGo.SetActive(true);
+		drop.OpenPortal();
+		Host.Step(35);
+		EnemyCommander boss = combat.lvlBoss.GetComponent<EnemyCommander>();
+		Assert.True(boss.portal);
+		boss.SendMessage("TakeDamage", 50);
+		Assert.Equal(500, boss.CheckHealth());
+		Host.Step(30);
+		Assert.False(boss.portal);
+		Assert.Equal(new Vector3(0, 0, 14), new Vector3(boss.transform.position.x, 0, boss.transform.position.z));
+		Assert.Same(drop.attachArtifact, boss.attachmentDrop);
+		Host.Step(70);
+		Assert.True(drop.m_Portal == null);
 		Assert.Empty(Host.Errors);
 	}
 }
