@@ -246,4 +246,65 @@ public class PortalTests : MissionTest
 		Assert.True(machine.teslaFX.activeSelf);
 		Assert.Empty(Host.Errors);
 	}
+
+	/// <summary>E6: the boss portal and the boss-intro camera (the level's camera sits on a rig).</summary>
+	[Fact]
+	public void BossIntroFlysTheCameraToThePortalTheBossSwipesTheSquadAndPlayResumes()
+	{
+		BuildScene();
+		GameObject rig = new GameObject("Camera Rig");
+		rig.transform.position = new Vector3(0, 0, 300);
+		cam.transform.parent = rig.transform;
+		cam.transform.localPosition = new Vector3(434.5193f, 39.90018f, 121.6803f);
+		cam.gameObject.AddComponent<CameraFollow>();
+		cam.gameObject.AddComponent<CameraShake>();
+		cam.gameObject.AddComponent<TerrainInput>();
+		GameObject.FindGameObjectWithTag("HUDCamera").AddComponent<Camera>();
+		GameObject ui = new GameObject("CutsceneUI");
+		GameObject letterbox = new GameObject("LetterBoxPanel");
+		letterbox.transform.parent = new GameObject("Camera").transform;
+		letterbox.transform.parent.parent = ui.transform;
+		Make<UIFilledSprite>("Top", letterbox);
+		Make<UIFilledSprite>("Bottom", letterbox);
+		GameplayCutsceneCamera cutscene = cam.gameObject.AddComponent<GameplayCutsceneCamera>();
+		cutscene.CutsceneUI = ui;
+		GameObject ninja = Ninja(0, new Vector3(414, 0, 166));
+		GameObject pirate = Ninja(3, new Vector3(411, 0, 166));
+		GameObject boss = Host.CreatePrefab("Ninja Enemy Commander 2X");
+		Host.CreatePrefab("AR_Walk").AddComponent<Animation>().transform.parent = boss.transform;
+		Host.SetPrefab("Characters/Ninja Enemy Commander 2X", boss);
+		GameObject portalGo = Inactive("Portal Boss");
+		PortalBoss portal = portalGo.AddComponent<PortalBoss>();
+		portal.m_Portal = new GameObject("Portal FX");
+		portal.m_Portal.transform.position = new Vector3(180, 6, 195);
+		portal.m_PortalSpawn = Make<Animation>("Spawn", portalGo);
+		portal.m_SwipeFX = new GameObject("Swipe FX");
+		portal.m_SwipeFX.SetActive(false);
+		portal.portalAnimObject = new GameObject("Portal Anim");
+		portal.portalAnimObject.AddComponent<AudioSource>();
+		portal.portalAnim = portal.portalAnimObject.AddComponent<Animation>();
+		portal.enterSFX = portalGo.AddComponent<AudioSource>();
+		portal.closeSFX = portalGo.AddComponent<AudioSource>();
+		portal.bossSFX = portalGo.AddComponent<AudioSource>();
+		portal.bossSFX2 = portalGo.AddComponent<AudioSource>();
+		portalGo.SetActive(true);
+		CombatManager combat = StartCombat();
+
+		cutscene.PlayBossCutscene();
+		Host.Step(60);
+		Assert.False(cam.GetComponent<CameraFollow>().enabled);
+		Assert.False(GameObject.FindGameObjectWithTag("HUDCamera").GetComponent<Camera>().enabled);
+		Assert.True(portal.portalAnimObject.activeSelf);
+		Host.Step(180);
+		GameObject landed = GameObject.Find("Ninja Enemy Commander 2X(Clone)");
+		Assert.Equal(0, landed.transform.position.y);
+		Assert.True(portal.m_SwipeFX.activeSelf);
+		Assert.True(ninja.GetComponent<AstarAI>().GetBlownStatus());
+		Assert.True(pirate.GetComponent<AstarAI>().GetBlownStatus());
+		Host.Step(300);
+		Assert.True(cam.GetComponent<CameraFollow>().enabled);
+		Assert.True(GameObject.FindGameObjectWithTag("HUDCamera").GetComponent<Camera>().enabled);
+		Assert.NotNull(GameObject.Find("Pickup_AstralGiant(Clone)"));
+		Assert.Empty(Host.Errors);
+	}
 }
