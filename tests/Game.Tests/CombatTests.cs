@@ -389,6 +389,14 @@ public class CombatTests : MissionTest
 		Assert.False(Kamcord.IsRecording());
 		Assert.Equal(1, Kamcord.VideosRecorded);
 		Assert.Equal(1, Kamcord.ViewsShown);
+
+		Kamcord.StartRecording();
+		GameManager.Instance.m_MissionController.GetComponent<MissionController>().m_bBattleMode = true;
+		Click(results, "Next");
+		Assert.False(Kamcord.IsRecording());
+		Assert.Equal(2, Kamcord.VideosRecorded);
+		Assert.False(GameManager.Instance.m_MissionController.GetComponent<MissionController>().m_bBattleMode);
+		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
 		Assert.Empty(Host.Errors);
 	}
 
