@@ -321,6 +321,40 @@ public class CombatTests : MissionTest
 	}
 
 	[Fact]
+	public void CompanionsLaserRifleFromTheStoreHitsTheSameTarget()
+	{
+		BuildScene();
+		GameObject leader = Ninja(0, Vector3.zero, 0);
+		GameObject companion = Ninja(1, new Vector3(3, 0, 0));
+		GameObject go = Inactive("LaserRifle");
+		LaserRifle rifle = go.AddComponent<LaserRifle>();
+		GatlingGun old = companion.GetComponentInChildren<GatlingGun>();
+		rifle.weaponProjectile = old.weaponProjectile;
+		rifle.hitEffect = old.hitEffect;
+		rifle.muzzleJoint = new GameObject("Muzzle");
+		rifle.muzzleJoint.transform.parent = go.transform;
+		rifle.weaponInfo = ItemManager.Instance.GetWeaponByName("Laser Rifle");
+		go.SetActive(true);
+		companion.GetComponent<Player>().AttachWeapon(rifle);
+		go.transform.parent = companion.transform;
+		go.transform.localPosition = new Vector3(0, 1, 0);
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(2, 0, 6), false);
+		soldier.m_MaxHealth = 1000;
+		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		soldier.gameObject.SetActive(true);
+		StartCombat();
+		Assert.Equal(rifle.weaponInfo.damage, rifle.damage);
+
+		Tap(soldier.gameObject);
+		Assert.Same(soldier.gameObject, Get<GameObject>(companion.GetComponent<Player>(), "m_Target"));
+		Assert.Same(soldier.gameObject, Get<GameObject>(leader.GetComponent<Player>(), "m_Target"));
+		Host.Step(150);
+		float lost = 1000 - soldier.CheckHealth();
+		Assert.True(lost > 0 && lost % rifle.weaponInfo.damage == 0);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void TapsAreIgnoredWhilePausedAndOnDeadOrFarEnemies()
 	{
 		BuildScene();
