@@ -454,18 +454,25 @@ public class CombatTests : MissionTest
 /// </summary>
 public class EnemyTests : MissionTest
 {
+	/// <summary>A grenadier as its prefab holds it, with its grenade.</summary>
+	protected EnemyGrenader Grenadier(Vector3 pos)
+	{
+		EnemyGrenader grenadier = Enemy<EnemyGrenader, EnemyPathing>(pos, false);
+		Body(grenadier);
+		grenadier.m_GrenadeAttach = new GameObject("Hand");
+		grenadier.m_GrenadeAttach.transform.parent = grenadier.transform;
+		grenadier.m_GrenadePrefab = Host.CreatePrefab("Grenade");
+		grenadier.m_GrenadePrefab.AddComponent<Grenade>();
+		return grenadier;
+	}
+
 	[Fact]
 	public void GrenadierAggroesThrowsAGrenadeThatBlowsASquadMemberUp()
 	{
 		BuildScene();
 		GameObject ninja = Ninja(0, Vector3.zero);
-		EnemyGrenader grenadier = Enemy<EnemyGrenader, EnemyPathing>(new Vector3(0, 0, 12), false);
-		Body(grenadier);
+		EnemyGrenader grenadier = Grenadier(new Vector3(0, 0, 12));
 		grenadier.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
-		grenadier.m_GrenadeAttach = new GameObject("Hand");
-		grenadier.m_GrenadeAttach.transform.parent = grenadier.transform;
-		grenadier.m_GrenadePrefab = Host.CreatePrefab("Grenade");
-		grenadier.m_GrenadePrefab.AddComponent<Grenade>();
 		grenadier.damage = 30;
 		grenadier.gameObject.SetActive(true);
 		StartCombat();
@@ -477,12 +484,10 @@ public class EnemyTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
-	[Fact]
-	public void TappedLaserMonkeyIsTargetedAndBurnsASquadMemberWithItsEyes()
+	/// <summary>A robot monkey as its prefab holds it (laser eyes unless told otherwise).</summary>
+	protected EnemyMonkey Monkey(Vector3 pos)
 	{
-		BuildScene();
-		GameObject ninja = Ninja(0, Vector3.zero);
-		EnemyMonkey monkey = Enemy<EnemyMonkey, MonkeyPathing>(new Vector3(0, 0, 12), false);
+		EnemyMonkey monkey = Enemy<EnemyMonkey, MonkeyPathing>(pos, false);
 		GameObject go = monkey.gameObject;
 		GameObject model = new GameObject("RB_Idle");
 		model.transform.parent = go.transform;
@@ -514,6 +519,16 @@ public class EnemyTests : MissionTest
 		monkey.m_MaxHealth = 100;
 		monkey.laserDamage = 2;
 		EnemyHud();
+		return monkey;
+	}
+
+	[Fact]
+	public void TappedLaserMonkeyIsTargetedAndBurnsASquadMemberWithItsEyes()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, Vector3.zero);
+		EnemyMonkey monkey = Monkey(new Vector3(0, 0, 12));
+		GameObject go = monkey.gameObject;
 		go.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
 		go.SetActive(true);
 		CombatManager combat = StartCombat();
@@ -643,6 +658,30 @@ public class EnemyTests : MissionTest
 		Assert.Same(drop.attachArtifact, boss.attachmentDrop);
 		Host.Step(70);
 		Assert.True(drop.m_Portal == null);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void GrenadierAndMonkeyDieDropTheirLootAndLeaveTheLevel()
+	{
+		BuildScene();
+		Ninja(0, new Vector3(0, 0, -80));
+		EnemyGrenader grenadier = Grenadier(new Vector3(-5, 0, 0));
+		grenadier.darkMatterDropRate = 2;
+		grenadier.gameObject.SetActive(true);
+		EnemyMonkey monkey = Monkey(new Vector3(5, 0, 0));
+		monkey.darkMatterDropRate = 1;
+		monkey.gameObject.SetActive(true);
+		CombatManager combat = StartCombat();
+
+		grenadier.SendMessage("TakeDamage", 150);
+		monkey.SendMessage("TakeDamage", 150);
+		Host.Step(45);
+		Assert.True(monkey.GetComponent<MonkeyPathing>().GetDeathStatus());
+		Assert.Equal(3, UnityEngine.Object.FindObjectsOfType(typeof(Antimatter)).Length);
+		Host.Step(90);
+		Assert.True(grenadier == null && monkey == null);
+		Assert.Empty(combat.lvlEnemyContainer);
 		Assert.Empty(Host.Errors);
 	}
 }
