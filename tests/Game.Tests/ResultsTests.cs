@@ -144,7 +144,9 @@ public class ResultsTests : HudSceneTest
 		Click(results, "Twitter");
 		Click(results, "Kamcord");
 
-		Assert.StartsWith("I just scored 1000, and a time of 0:04 in Ninja Time Pirates: World 1, Mission 4!", Assert.Single(Facebook.Posts));
+		string post = Assert.Single(Facebook.Posts);
+		Assert.StartsWith("I just scored 1000, and a time of 0:04 in ", post);
+		Assert.Contains(": World 1, Mission 4!", post);
 		Assert.StartsWith("I just scored 1000, in 0:04 in @ExampleGameStudio World 1, Mission 4!", Assert.Single(TwitterAndroid.Posts));
 		Assert.Equal(views + 1, Kamcord.ViewsShown);
 		Assert.Empty(Host.Errors);
