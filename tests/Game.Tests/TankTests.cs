@@ -57,7 +57,7 @@ public class TankTests : MissionTest
 		tank.m_ExplosionSound = Make<AudioSource>("Boom", go);
 		tank.occupantsPos = new List<Transform>();
 		tank.m_MaxHealth = 300;
-		Gun(path.turret, 40);
+		Gun(path.turret, 40).muzzleJoint.transform.localPosition = new Vector3(0, 0, 4.5f);
 		if (!inScene)
 		{
 			Host.SetPrefab("Vehicle_Controllable", go);
@@ -106,6 +106,9 @@ public class TankTests : MissionTest
 		soldier.m_MaxHealth = 100;
 		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
 		soldier.gameObject.SetActive(true);
+		Enemy gunner = Enemy<Enemy, EnemyPathing>(new Vector3(10, 0, 8), false);
+		gunner.StoppingDistance = global::Enemy.Distance.Unlimited;
+		gunner.gameObject.SetActive(true);
 		tank.gameObject.SetActive(true);
 		CombatManager combat = StartCombat();
 
@@ -114,6 +117,10 @@ public class TankTests : MissionTest
 		Assert.True(tank.InVehicle());
 		Assert.False(ninja.activeSelf);
 		Assert.Same(tank.gameObject, combat.getCurrentTank());
+		Tap(gunner.gameObject);
+		Host.Step(45);
+		Assert.Same(gunner.gameObject, tank.currentTarget);
+		Assert.True(gunner.CheckHealth() < 100);
 
 		ninja.GetComponent<AstarAI>().DetermineTargetFormation(new Vector3(0, 0, 22));
 		Host.Step(180);
