@@ -253,6 +253,33 @@ public class CombatTests : MissionTest
 	}
 
 	[Fact]
+	public void LootWithoutTheMagnetWaitsToBeWalkedToOrExpires()
+	{
+		BuildScene();
+		GameObject ninja = Ninja(0, new Vector3(0, 0, -40));
+		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 10), false);
+		soldier.darkMatterDropRate = 2;
+		soldier.darkMatterValue = 5;
+		soldier.gameObject.SetActive(true);
+		StartCombat();
+		soldier.SendMessage("TakeDamage", 500);
+		Host.Step(150);
+		Assert.Equal(0, ItemManager.Instance.GetDarkMatter());
+		Antimatter matter = (Antimatter)UnityEngine.Object.FindObjectsOfType(typeof(Antimatter))[0];
+
+		ninja.transform.position = matter.transform.position;
+		Host.Step();
+		int got = ItemManager.Instance.GetDarkMatter();
+		Assert.True(got == 5 || got == 10);
+		Assert.False(matter.gameObject.activeSelf);
+		ninja.transform.position = new Vector3(0, 0, -40);
+		Host.Step(240);
+		Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(Antimatter)));
+		Assert.Equal(got, ItemManager.Instance.GetDarkMatter());
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void HardEnemyShootsASquadMemberDownUnlessPaused()
 	{
 		PlayerPrefs.SetInt("Difficulty", 2);
