@@ -485,7 +485,7 @@ namespace UnityEngine
 			{
 				foreach (Transform child in go.m_Transform.m_Children.ToArray())
 					DestroyNow(child.m_GameObject);
-				// Unlinked before its Transform is marked destroyed (a destroyed object no longer equals itself).
+				// Leaves its parent's children before its components are destroyed.
 				if (go.m_Transform.m_Parent != null)
 					go.m_Transform.m_Parent.m_Children.Remove(go.m_Transform);
 				foreach (Component c in go.m_Components.ToArray())
