@@ -105,6 +105,21 @@ public abstract class GameTest
 		return go.AddComponent<T>();
 	}
 
+	/// <summary>An active object under parent, at position in its parent's space.</summary>
+	protected static GameObject Child(string name, GameObject parent, Vector3 position = default(Vector3))
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = position;
+		return go;
+	}
+
+	/// <summary>An active object under parent holding one component.</summary>
+	protected static T Child<T>(string name, GameObject parent) where T : Component
+	{
+		return Child(name, parent).AddComponent<T>();
+	}
+
 	/// <summary>Sets a field as the inspector does, private ones too.</summary>
 	protected static T Set<T>(T target, string field, object value)
 	{

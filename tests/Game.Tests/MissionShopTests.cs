@@ -14,18 +14,6 @@ public abstract class HudSceneTest : GameTest
 	protected GameObject m_HudCamera;
 	protected List<GameObject> m_Squad = new List<GameObject>();
 
-	protected static GameObject Child(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	protected static T Child<T>(string name, GameObject parent) where T : Component
-	{
-		return Child(name, parent).AddComponent<T>();
-	}
-
 	static GameObject Pool(string name, System.Type kind)
 	{
 		GameObject prefab = Host.CreatePrefab(name);

@@ -32,13 +32,6 @@ public class SquadSetupTests : GameTest
 		Host.SetPrefab("Characters/" + prefabName, prefab);
 	}
 
-	static GameObject Child(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
 	static T Panel<T>(string name, GameObject parent) where T : SquadPanelManager
 	{
 		T panel = Child(name, parent).AddComponent<T>();

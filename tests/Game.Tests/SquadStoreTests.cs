@@ -57,14 +57,6 @@ public class SquadStoreTests : GameTest
 		return c;
 	}
 
-	internal static GameObject Child(string name, GameObject parent, Vector3 position = default(Vector3))
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = position;
-		return go;
-	}
-
 	/// <summary>A prefab under Resources/path: a guardian with its animation and weapon slot.</summary>
 	internal static void Guardian(string path)
 	{

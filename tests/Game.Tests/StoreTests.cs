@@ -11,11 +11,6 @@ public class StoreTests : GameTest
 	StoreManager m_Store;
 	MainStorePurchaseWindow m_Window;
 
-	static GameObject Child(string name, GameObject parent)
-	{
-		return SquadStoreTests.Child(name, parent);
-	}
-
 	/// <summary>A store section: a panel under the store, closed until its button opens it.</summary>
 	GameObject Section(string name)
 	{

@@ -17,9 +17,9 @@ public class TutorialTests : GameTest
 		TutorialCommLink link = ui.AddComponent<TutorialCommLink>();
 		Transform t = ui.transform;
 		link.CommLink = t.Find("Panel").gameObject;
-		link.m_text = Child<UILabel>(link.CommLink, "Text");
-		link.m_button = Child<UIButton>(link.CommLink, "Button");
-		link.m_buttontext = Child<UILabel>(link.m_button.gameObject, "Label");
+		link.m_text = Child<UILabel>("Text", link.CommLink);
+		link.m_button = Child<UIButton>("Button", link.CommLink);
+		link.m_buttontext = Child<UILabel>("Label", link.m_button.gameObject);
 		link.m_arrow = t.Find("Arrow").gameObject.AddComponent<UISprite>();
 		link.m_arrow2 = t.Find("Arrow2").gameObject.AddComponent<UISprite>();
 		link.m_arrow3 = t.Find("Arrow3").gameObject.AddComponent<UISprite>();
@@ -36,13 +36,6 @@ public class TutorialTests : GameTest
 		link._blackHoleOffset = t.Find("BlackHoleOffset").gameObject;
 		link._GrenadeOffset = t.Find("GrenadeOffset").gameObject;
 		link._ShotgunOffset = t.Find("ShotgunOffset").gameObject;
-	}
-
-	static T Child<T>(GameObject parent, string name) where T : Component
-	{
-		GameObject go = Host.CreatePrefab(name);
-		go.transform.parent = parent.transform;
-		return go.AddComponent<T>();
 	}
 
 	/// <summary>Level 1-1 with its intro and the tutorial object.</summary>
