@@ -83,7 +83,7 @@ public abstract class GameTest
 	}
 
 	/// <summary>An inactive object (under parent when given): its components wait for SetActive(true) to wake.</summary>
-	protected static GameObject Inactive(string name, GameObject parent = null)
+	protected internal static GameObject Inactive(string name, GameObject parent = null)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);

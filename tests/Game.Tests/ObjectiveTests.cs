@@ -57,7 +57,7 @@ static class Level
 			Hud = new GameObject("HUD Camera");
 			Hud.tag = "HUDCamera";
 			Hud.AddComponent<Camera>();
-			Popout = Inactive("ObjectivePopout", Hud);
+			Popout = GameTest.Inactive("ObjectivePopout", Hud);
 			Anchor = new GameObject("popoutAnchor");
 			Anchor.transform.parent = Popout.transform;
 			ObjectivePopoutManager pop = Popout.AddComponent<ObjectivePopoutManager>();
@@ -73,7 +73,7 @@ static class Level
 			GameObject start = new GameObject("Level Start");
 			GameObject cut = new GameObject("Cutscene");
 			cut.transform.parent = start.transform;
-			ObjManager = Inactive("ObjManager");
+			ObjManager = GameTest.Inactive("ObjManager");
 			ObjManager.AddComponent<ObjectiveManager>().objPopout = pop;
 			if (fill != null)
 			{
@@ -93,14 +93,14 @@ static class Level
 	public static void Intro()
 	{
 		GameObject cut = GameObject.Find("Level Start/Cutscene");
-		GameObject seq = Level.Inactive("Intro", cut);
+		GameObject seq = GameTest.Inactive("Intro", cut);
 		seq.tag = "Sequencer";
 		USSequencer sequence = seq.AddComponent<USSequencer>();
 		sequence.Duration = 3;
-		USPlayPortalOutAnimEvent portal = Level.Inactive("PortalOut", seq).AddComponent<USPlayPortalOutAnimEvent>();
+		USPlayPortalOutAnimEvent portal = GameTest.Inactive("PortalOut", seq).AddComponent<USPlayPortalOutAnimEvent>();
 		portal.FireTime = 1;
 		portal.AffectedObject = Level.Leader;
-		Level.Inactive("PortalFx", Level.Leader);
+		GameTest.Inactive("PortalFx", Level.Leader);
 		portal.gameObject.SetActive(true);
 		seq.AddComponent<AutoPlaySequence>().sequence = sequence;
 		seq.SetActive(true);
@@ -110,7 +110,7 @@ static class Level
 		button.AddComponent<BoxCollider>();
 		new GameObject("Background").transform.parent = button.transform;
 		button.transform.Find("Background").gameObject.AddComponent<UISprite>();
-		CommLinkHandler comm = Level.Inactive("CommLink", Level.Hud).AddComponent<CommLinkHandler>();
+		CommLinkHandler comm = GameTest.Inactive("CommLink", Level.Hud).AddComponent<CommLinkHandler>();
 		comm.commContainer = new GameObject("Container").transform;
 		comm.commContainer.parent = comm.transform;
 		comm.commContainer.localPosition = new Vector3(-1100, 0, 0);
@@ -164,7 +164,7 @@ static class Level
 	/// <summary>A squad member as its prefab holds it: model with its Animation, buff and ice effects.</summary>
 	public static GameObject Squad(string name, string tag)
 	{
-		GameObject ninja = Inactive(name);
+		GameObject ninja = GameTest.Inactive(name);
 		ninja.tag = tag;
 		GameObject model = new GameObject("Model");
 		model.transform.parent = ninja.transform;
@@ -183,17 +183,6 @@ static class Level
 		ai.transform_copy = Host.CreatePrefab("Copy").transform;
 		ninja.SetActive(true);
 		return ninja;
-	}
-
-	public static GameObject Inactive(string name, GameObject parent = null)
-	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		if (parent != null)
-		{
-			go.transform.parent = parent.transform;
-		}
-		return go;
 	}
 
 	/// <summary>An objective child of ObjManager with its inspector values.</summary>
@@ -347,13 +336,13 @@ public class ObjectiveTests : GameTest
 			chain = Level.Objective<ProgressiveObj>(man, "Chain", Objective.ObjectiveType.Primary, "");
 			power = Level.Objective<PowerUpObj>(chain.gameObject, "Power", Objective.ObjectiveType.Primary, "Power the machine");
 			power.frozen = false;
-			machine = Level.Inactive("Tesla").AddComponent<TeslaMachine>();
+			machine = Inactive("Tesla").AddComponent<TeslaMachine>();
 			machine.transform.position = new Vector3(0, 0, 10);
 			machine.gameObject.AddComponent<BoxCollider>();
 			machine.gameObject.AddComponent<AudioSource>();
 			machine.gameObject.AddComponent<InputManager>();
 			machine.shielded = false;
-			machine.teslaFX = Level.Inactive("TeslaFX");
+			machine.teslaFX = Inactive("TeslaFX");
 			machine.gameObject.SetActive(true);
 			power.machines = new List<GameObject> { machine.gameObject };
 			portal = Level.Objective<ReachDestObj>(chain.gameObject, "Portal", Objective.ObjectiveType.Primary, "Reach the portal");
