@@ -120,6 +120,12 @@ public abstract class GameTest
 		return Child(name, parent).AddComponent<T>();
 	}
 
+	/// <summary>The game's mission controller (the GameManager's, made with it on first use).</summary>
+	protected static MissionController Mission()
+	{
+		return GameManager.Instance.m_MissionController.GetComponent<MissionController>();
+	}
+
 	/// <summary>Sets a field as the inspector does, private ones too.</summary>
 	protected static T Set<T>(T target, string field, object value)
 	{

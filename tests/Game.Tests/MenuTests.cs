@@ -81,11 +81,6 @@ public class MenuTests : GameTest
 		return menu;
 	}
 
-	static MissionController Mission()
-	{
-		return GameObject.Find("MissionController").GetComponent<MissionController>();
-	}
-
 	[Fact]
 	public void MainMenuShowsCurrenciesAndStartsTheStoryForANewPlayer()
 	{

@@ -92,11 +92,6 @@ public class MissionSelectTests : GameTest
 		Host.Step(2);
 	}
 
-	static MissionController Mission()
-	{
-		return GameManager.Instance.m_MissionController.GetComponent<MissionController>();
-	}
-
 	GameObject Chapter(int n, string child)
 	{
 		return m_Chapters.chapterHolders[n - 1].transform.Find(child).gameObject;
