@@ -22,22 +22,6 @@ public abstract class HudSceneTest : GameTest
 		return prefab;
 	}
 
-	static GameObject NeedMorePrefab()
-	{
-		GameObject prefab = Host.CreatePrefab("NeedMorePanel");
-		NeedMoreManager needMore = prefab.AddComponent<NeedMoreManager>();
-		needMore.header = Child<UILabel>("Header", prefab);
-		needMore.header.text = "Not Enough ?Currency";
-		needMore.missingLabel = Child<UILabel>("Missing", prefab);
-		needMore.missingLabel.text = "Buy the Missing \n ?Amount \n?Currency";
-		needMore.costLabel = Child<UILabel>("Cost", prefab);
-		needMore.costSprite = Child<UISprite>("CostSprite", prefab);
-		needMore.currencyImage = Child<UISprite>("Currency", prefab);
-		needMore.container = Child("Container", prefab);
-		needMore.popupDarkener = Child<BoxCollider>("Darkener", prefab);
-		return prefab;
-	}
-
 	/// <summary>A banner of the HUD: slides in, then fades.</summary>
 	static GameObject PopoutPrefab()
 	{
@@ -55,7 +39,7 @@ public abstract class HudSceneTest : GameTest
 	{
 		Host.SetPrefab("Pickups/Pickup_Antimatter", Pool("Pickup_Antimatter", typeof(Antimatter)));
 		Host.SetPrefab("Pickups/Pickup_GoldCoin", Pool("Pickup_GoldCoin", typeof(GoldCoin)));
-		Host.SetPrefab("HUD/NeedMorePanel", NeedMorePrefab());
+		SquadStoreTests.NeedMorePrefab();
 		Host.SetPrefab("HUD/ObjectivePopout", PopoutPrefab());
 		m_Con = GameManager.Instance.m_MissionController.GetComponent<MissionController>();
 		Host.SetScene(level, delegate
