@@ -10,45 +10,6 @@ using Xunit;
 /// </summary>
 public class BaseTests : GameTest
 {
-	/// <summary>What the inspector holds that a test does not set: strings empty, and a child for each
-	/// engine/NGUI reference (GameObjects inactive), as a scene's objects have them.</summary>
-	internal static T Wire<T>(T c) where T : Component
-	{
-		for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))
-				{
-					continue;
-				}
-				if (f.FieldType == typeof(string))
-				{
-					f.SetValue(c, string.Empty);
-					continue;
-				}
-				bool engine = f.FieldType.Assembly == typeof(GameObject).Assembly && typeof(Component).IsAssignableFrom(f.FieldType);
-				if (f.FieldType != typeof(GameObject) && !engine)
-				{
-					continue;
-				}
-				Type type = f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType;
-				GameObject go = new GameObject(f.Name);
-				go.transform.parent = c.transform;
-				if (f.FieldType == typeof(GameObject))
-				{
-					go.SetActive(false);
-					f.SetValue(c, go);
-				}
-				else
-				{
-					f.SetValue(c, type == typeof(Transform) ? go.transform : go.AddComponent(type));
-				}
-			}
-		}
-		return c;
-	}
-
 	/// <summary>Puts the wired child of each field under a container of its own (its parent in the scene), and returns the last container.</summary>
 	static GameObject Nest(Component c, params string[] fields)
 	{

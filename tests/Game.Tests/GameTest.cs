@@ -126,6 +126,53 @@ public abstract class GameTest
 		return GameManager.Instance.m_MissionController.GetComponent<MissionController>();
 	}
 
+	/// <summary>What the inspector holds that a test does not set: strings empty, and a child for each
+	/// engine/NGUI reference (labels with a font, three atlases for a UIAtlas[]; GameObjects inactive unless active).</summary>
+	protected static T Wire<T>(T c, bool active = false) where T : Component
+	{
+		for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))
+				{
+					continue;
+				}
+				if (f.FieldType == typeof(string))
+				{
+					f.SetValue(c, string.Empty);
+					continue;
+				}
+				bool engine = f.FieldType.Assembly == typeof(GameObject).Assembly && typeof(Component).IsAssignableFrom(f.FieldType);
+				if (f.FieldType != typeof(GameObject) && f.FieldType != typeof(UIAtlas[]) && !engine)
+				{
+					continue;
+				}
+				GameObject go = new GameObject(f.Name);
+				go.transform.parent = c.transform;
+				if (f.FieldType == typeof(GameObject))
+				{
+					go.SetActive(active);
+					f.SetValue(c, go);
+				}
+				else if (f.FieldType == typeof(UIAtlas[]))
+				{
+					f.SetValue(c, new UIAtlas[] { go.AddComponent<UIAtlas>(), go.AddComponent<UIAtlas>(), go.AddComponent<UIAtlas>() });
+				}
+				else
+				{
+					Component w = f.FieldType == typeof(Transform) ? go.transform : go.AddComponent(f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType);
+					f.SetValue(c, w);
+					if (w is UILabel)
+					{
+						((UILabel)w).font = go.AddComponent<UIFont>();
+					}
+				}
+			}
+		}
+		return c;
+	}
+
 	/// <summary>Sets a field as the inspector does, private ones too.</summary>
 	protected static T Set<T>(T target, string field, object value)
 	{

@@ -21,12 +21,12 @@ public class RaidTests : GameTest
 		Inactive("MPManager", root).AddComponent<MPManager>();
 		Inactive("PlayerStats", root).AddComponent<PlayerLevelCollection>().XpPerLevel = new int[] { 100, 200, 300 };
 		MPRaidHUDManager raid = Inactive("MPRaid", root).AddComponent<MPRaidHUDManager>();
-		Set(BaseTests.Wire(raid), "raidCosts", new int[] { 10, 50, 75 });
-		ObjectivePopoutManager popout = BaseTests.Wire(Inactive("ObjectivePopout", root).AddComponent<ObjectivePopoutManager>());
+		Set(Wire(raid), "raidCosts", new int[] { 10, 50, 75 });
+		ObjectivePopoutManager popout = Wire(Inactive("ObjectivePopout", root).AddComponent<ObjectivePopoutManager>());
 		ObjectiveManager objectives = Inactive("ObjManager", root).AddComponent<ObjectiveManager>();
 		objectives.UseMultiplayerBehavior = true;
 		objectives.objPopout = popout;
-		BaseTests.Wire(Inactive("MultiplayerObj", objectives.gameObject).AddComponent<MultiplayerObj>());
+		Wire(Inactive("MultiplayerObj", objectives.gameObject).AddComponent<MultiplayerObj>());
 		Inactive("Evacuation", root).AddComponent<Evacuation>();
 		foreach (Transform t in root.transform)
 		{
@@ -45,7 +45,7 @@ public class RaidTests : GameTest
 			Host.SetPrefab(pickup == typeof(GoldCoin) ? "Pickups/Pickup_GoldCoin" : "Pickups/Pickup_Antimatter", p);
 		}
 		GameObject panel = Host.CreatePrefab("PostMPPanel");
-		PostMPPanelManager results = BaseTests.Wire(panel.AddComponent<PostMPPanelManager>());
+		PostMPPanelManager results = Wire(panel.AddComponent<PostMPPanelManager>());
 		Get<GameObject>(results, "nextBtn").AddComponent<BoxCollider>();
 		UISprite[] medallions = new UISprite[3];
 		for (int i = 0; i < 3; i++)
@@ -134,13 +134,13 @@ public class RaidTests : GameTest
 		RaidPanelManager panel = window.AddComponent<RaidPanelManager>();
 		GameObject row = new GameObject("RaidRow");
 		row.transform.parent = window.transform;
-		Set(BaseTests.Wire(row.AddComponent<RaidPanelPlayerInfoManager>()), "raidPanel", panel);
+		Set(Wire(row.AddComponent<RaidPanelPlayerInfoManager>()), "raidPanel", panel);
 		Set(panel, "raidTemp", row);
 		GameObject list = new GameObject("List");
 		list.transform.parent = window.transform;
 		Set(panel, "raidPanel", new GameObject("Rows"));
 		Get<GameObject>(panel, "raidPanel").transform.parent = list.transform;
-		BaseTests.Wire(panel);
+		Wire(panel);
 		Host.SetPrefab("HUD/BeenRaided", window);
 	}
 

@@ -25,7 +25,7 @@ public class ServerTests : GameTest
 		BigDB.ResetAll();
 		new GameObject("MissionController").AddComponent<MissionController>();
 		GameObject go = Inactive("ServerController");
-		ServerController server = BaseTests.Wire(go.AddComponent<ServerController>());
+		ServerController server = Wire(go.AddComponent<ServerController>());
 		go.SetActive(true);
 		Host.Step(2);
 		return server;
@@ -64,7 +64,7 @@ public class ServerTests : GameTest
 		other.Set("UserName", "Taken");
 		new BigDB().CreateObject("PlayerLevel", "other", other, delegate(DatabaseObject r) { });
 		GameObject go = Inactive("NameInput");
-		NameInputManager names = BaseTests.Wire(go.AddComponent<NameInputManager>());
+		NameInputManager names = Wire(go.AddComponent<NameInputManager>());
 		go.SetActive(true);
 		Host.Step(1);
 
@@ -91,7 +91,7 @@ public class ServerTests : GameTest
 	{
 		Connect();
 		GameObject go = Inactive("SupportEmail");
-		SupportEmailManager mail = BaseTests.Wire(go.AddComponent<SupportEmailManager>());
+		SupportEmailManager mail = Wire(go.AddComponent<SupportEmailManager>());
 		go.SetActive(true);
 		Click(mail, "Send");
 		mail.m_EmailFrom.text = "me@mail.example";
@@ -132,16 +132,16 @@ public class ServerTests : GameTest
 		}
 		FacebookAndroid.SignInUser("fb3", "fb7", "fb99");
 		GameObject go = Inactive("Leaderboard");
-		LeaderboardManager board = BaseTests.Wire(go.AddComponent<LeaderboardManager>());
+		LeaderboardManager board = Wire(go.AddComponent<LeaderboardManager>());
 		TopPlayerInfo[] rows = new TopPlayerInfo[10];
 		FriendInfo[] friends = new FriendInfo[10];
 		for (int i = 0; i < 10; i++)
 		{
-			rows[i] = BaseTests.Wire(Inactive("Top" + i, go).AddComponent<TopPlayerInfo>());
+			rows[i] = Wire(Inactive("Top" + i, go).AddComponent<TopPlayerInfo>());
 			GameObject f = Inactive("Friend" + i, go);
 			new GameObject("XP").transform.parent = f.transform;
 			new GameObject("Trophies").transform.parent = f.transform;
-			friends[i] = BaseTests.Wire(f.AddComponent<FriendInfo>());
+			friends[i] = Wire(f.AddComponent<FriendInfo>());
 			Get<UITexture>(friends[i], "m_ProfilePic").material = f.AddComponent<MeshRenderer>().material;
 		}
 		Set(board, "m_PlayerScripts", rows);

@@ -16,47 +16,6 @@ public class SquadStoreTests : GameTest
 	PurchaseWindowManager m_Purchase;
 	UpgradeReduxWindowManager m_Upgrade;
 
-	/// <summary>What the inspector holds: every empty widget, GameObject or Transform field of c gets a child of its own.</summary>
-	internal static T Fill<T>(T c) where T : Component
-	{
-		for (System.Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				bool widget = typeof(UIWidget).IsAssignableFrom(f.FieldType);
-				if (f.GetValue(c) != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) ||
-					!(widget || f.FieldType == typeof(GameObject) || f.FieldType == typeof(Transform) || f.FieldType == typeof(UIAtlas[])))
-				{
-					continue;
-				}
-				GameObject child = new GameObject(f.Name);
-				child.transform.parent = c.transform;
-				if (f.FieldType == typeof(GameObject))
-				{
-					f.SetValue(c, child);
-				}
-				else if (f.FieldType == typeof(Transform))
-				{
-					f.SetValue(c, child.transform);
-				}
-				else if (widget)
-				{
-					Component w = child.AddComponent(f.FieldType);
-					f.SetValue(c, w);
-					if (w is UILabel)
-					{
-						((UILabel)w).font = child.AddComponent<UIFont>();
-					}
-				}
-				else
-				{
-					f.SetValue(c, new UIAtlas[] { child.AddComponent<UIAtlas>(), child.AddComponent<UIAtlas>(), child.AddComponent<UIAtlas>() });
-				}
-			}
-		}
-		return c;
-	}
-
 	/// <summary>A prefab under Resources/path: a guardian with its animation and weapon slot.</summary>
 	internal static void Guardian(string path)
 	{
@@ -75,7 +34,7 @@ public class SquadStoreTests : GameTest
 		GameObject p = Host.CreatePrefab("NeedMorePanel");
 		Host.CreatePrefab("Anchor").AddComponent<UIAnchor>().transform.parent = p.transform;
 		NeedMoreManager m = p.AddComponent<NeedMoreManager>();
-		Fill(m).popupDarkener = Host.CreatePrefab("Darkener").AddComponent<BoxCollider>();
+		Wire(m, true).popupDarkener = Host.CreatePrefab("Darkener").AddComponent<BoxCollider>();
 		m.header.text = "Not Enough ?Currency";
 		m.missingLabel.text = "Buy the Missing \n ?Amount \n?Currency";
 		Host.SetPrefab("HUD/NeedMorePanel", p);
@@ -95,7 +54,7 @@ public class SquadStoreTests : GameTest
 		tile.charDrag = Child("Drag", go).AddComponent<UISprite>().transform;
 		tile.squadPanelMan = panel;
 		tile.itemType = itemType;
-		return Fill(tile);
+		return Wire(tile, true);
 	}
 
 	/// <summary>The squad screen as the scene holds it, asleep until Wake.</summary>
@@ -118,7 +77,7 @@ public class SquadStoreTests : GameTest
 			Child("MO_SquadSetupPlatformLightV02", Child("platform_" + i, m_Root));
 		}
 		GameObject squad = Child("SquadPanel", m_Root);
-		m_Squad = Fill(squad.AddComponent<SquadSetupManager>());
+		m_Squad = Wire(squad.AddComponent<SquadSetupManager>(), true);
 		m_Squad.charSlots = m_Slots;
 
 		GameObject chars = Child("CharactersPanel", squad);
@@ -136,9 +95,9 @@ public class SquadStoreTests : GameTest
 			m_Weapons.storeItems[i] = Tile("WeaponStoreItem_" + i, weapons, "Weapons", new Vector3(-300 + 150 * i, -250, 10));
 		}
 
-		m_Purchase = Fill(Child("PurchaseWindow", m_Root).AddComponent<PurchaseWindowManager>());
+		m_Purchase = Wire(Child("PurchaseWindow", m_Root).AddComponent<PurchaseWindowManager>(), true);
 		m_Purchase.popupDarkener = darkener;
-		m_Upgrade = Fill(Child("UpgradeRedux", m_Root).AddComponent<UpgradeReduxWindowManager>());
+		m_Upgrade = Wire(Child("UpgradeRedux", m_Root).AddComponent<UpgradeReduxWindowManager>(), true);
 		m_Upgrade.popupDarkener = darkener;
 
 		Guardian("Characters/Ninja");
@@ -268,7 +227,7 @@ public class SquadStoreTests : GameTest
 	public void AbilityIsUpgradedForGoldOnceItsGuardianHasTheLevel()
 	{
 		BuildSquadScreen("Level 1-4");
-		SquadSetupAbilityManager abilities = Fill(Child("AbilitiesPanel", m_Squad.gameObject).AddComponent<SquadSetupAbilityManager>());
+		SquadSetupAbilityManager abilities = Wire(Child("AbilitiesPanel", m_Squad.gameObject).AddComponent<SquadSetupAbilityManager>(), true);
 		abilities.squadSetup = m_Squad;
 		abilities.abilitySlots = new GameObject[4];
 		for (int i = 0; i < 4; i++)
@@ -280,7 +239,7 @@ public class SquadStoreTests : GameTest
 			Child("CharSprite", slot).AddComponent<UISprite>();
 			Child("Lock", slot);
 		}
-		UpgradeWindowManager window = Fill(Child("UpgradeWindow", m_Root).AddComponent<UpgradeWindowManager>());
+		UpgradeWindowManager window = Wire(Child("UpgradeWindow", m_Root).AddComponent<UpgradeWindowManager>(), true);
 		m_Squad.abilityPanel = abilities.transform;
 		Wake();
 		MissionController mc = GameManager.Instance.m_MissionController.GetComponent<MissionController>();

@@ -32,14 +32,14 @@ public class StoreTests : GameTest
 		SquadStoreTests.NeedMorePrefab();
 		GameObject store = Child("StorePanel", m_Root);
 		store.tag = "Store";
-		m_Store = SquadStoreTests.Fill(store.AddComponent<StoreManager>());
+		m_Store = Wire(store.AddComponent<StoreManager>(), true);
 		m_Store.guardiansPanel = Section("GuardiansPanel").GetComponent<UIPanel>();
 		m_Store.treasurePanel = Section("TreasurePanel").GetComponent<UIPanel>();
 		m_Store.boostsPanel = Section("BoostsPanel").GetComponent<UIPanel>();
 		m_Store.specialsPanel = Section("SpecialsPanel").GetComponent<UIPanel>();
 		m_Store.weaponsPanel = Section("WeaponsPanel").GetComponent<UIPanel>();
 
-		m_Window = SquadStoreTests.Fill(Child("MainStorePurchaseWindow", m_Root).AddComponent<MainStorePurchaseWindow>());
+		m_Window = Wire(Child("MainStorePurchaseWindow", m_Root).AddComponent<MainStorePurchaseWindow>(), true);
 		foreach (GameObject con in new GameObject[] { m_Window.itemCon, m_Window.treasureCon })
 		{
 			Child("itemSprite", con).AddComponent<UISprite>();
@@ -50,19 +50,19 @@ public class StoreTests : GameTest
 			Child("timeGem", purchase);
 			con.SetActive(false);
 		}
-		SquadStoreTests.Fill(Child("MainStoreUpgradeWindow", m_Root).AddComponent<UpgradeWindowManager>());
+		Wire(Child("MainStoreUpgradeWindow", m_Root).AddComponent<UpgradeWindowManager>(), true);
 	}
 
 	SpecialsStore Specials()
 	{
 		GameObject panel = m_Store.specialsPanel.gameObject;
-		SpecialsStore specials = SquadStoreTests.Fill(panel.AddComponent<SpecialsStore>());
+		SpecialsStore specials = Wire(panel.AddComponent<SpecialsStore>(), true);
 		for (int i = 0; i < 2; i++)
 		{
 			SpecialsStoreItem item = Child("Item_" + i, panel).AddComponent<SpecialsStoreItem>();
 			item.specialsPanel = specials;
 			item.costLabel = Child("Cost", Child("Buy", item.gameObject)).AddComponent<UILabel>();
-			SquadStoreTests.Fill(item).ownedGO.SetActive(false);
+			Wire(item, true).ownedGO.SetActive(false);
 		}
 		return specials;
 	}
@@ -72,11 +72,11 @@ public class StoreTests : GameTest
 	{
 		Child("ServerController", m_Root).AddComponent<IAPManager>();
 		GameObject panel = m_Store.treasurePanel.gameObject;
-		TreasuresStore treasures = SquadStoreTests.Fill(panel.AddComponent<TreasuresStore>());
+		TreasuresStore treasures = Wire(panel.AddComponent<TreasuresStore>(), true);
 		Child("Scroll", panel).AddComponent<UIDraggablePanel>();
 		for (int i = 0; i < 12; i++)
 		{
-			SquadStoreTests.Fill(Child(i > 0 && i < 5 ? "Item_0" + i : "Item_" + i, panel).AddComponent<TreasureStoreItem>());
+			Wire(Child(i > 0 && i < 5 ? "Item_0" + i : "Item_" + i, panel).AddComponent<TreasureStoreItem>(), true);
 		}
 		return treasures;
 	}
@@ -92,7 +92,7 @@ public class StoreTests : GameTest
 	{
 		BuildStore("Level 1-4");
 		GameObject panel = m_Store.guardiansPanel.gameObject;
-		GuardiansStore guardians = SquadStoreTests.Fill(panel.AddComponent<GuardiansStore>());
+		GuardiansStore guardians = Wire(panel.AddComponent<GuardiansStore>(), true);
 		guardians.panel = Child("Scroll", panel).AddComponent<UIDraggablePanel>();
 		GameObject grid = Child("Grid", panel);
 		for (int i = 0; i < 7; i++)
@@ -101,7 +101,7 @@ public class StoreTests : GameTest
 			Child("Buy", go).AddComponent<BoxCollider>();
 			GuardiansStoreItem item = go.AddComponent<GuardiansStoreItem>();
 			item.guardianPanel = guardians;
-			SquadStoreTests.Fill(item);
+			Wire(item, true);
 			item.ownedSprite.gameObject.SetActive(false);
 			item.lockedSprite.gameObject.SetActive(false);
 			item.selectBG.gameObject.SetActive(false);
@@ -295,7 +295,7 @@ public class StoreTests : GameTest
 		Child("parentAnchor", root);
 		HUDManager hud = Child("HUD", root).AddComponent<HUDManager>();
 		hud.kamcordButton = Child("Background", Child("Kamcord", hud.gameObject)).AddComponent<UISprite>();
-		SquadStoreTests.Fill(hud);
+		Wire(hud, true);
 		hud.goldLabel.text = hud.dmLabel.text = hud.tgLabel.text = "0";
 		GameObject leader = Child("Retro", root);
 		leader.tag = "Player";
