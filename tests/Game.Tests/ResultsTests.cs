@@ -6,8 +6,6 @@ using Xunit;
 /// </summary>
 public class ResultsTests : HudSceneTest
 {
-	Objective m_Bonus;
-
 	/// <summary>The results panel the mission-end banner opens: score rows, the unlock callout, the buttons.</summary>
 	static void PanelPrefab()
 	{
