@@ -136,7 +136,7 @@ public abstract class MissionTest : GameTest
 	/// An enemy of kind T under "Enemies": pathing P, a touch and hit collider (EnemyInput) and,
 	/// when given, a gun.
 	/// </summary>
-	protected T Enemy<T, P>(Vector3 pos, bool gun = true, bool inScene = true) where T : Component where P : Component
+	protected T SpawnEnemy<T, P>(Vector3 pos, bool gun = true, bool inScene = true) where T : Component where P : Component
 	{
 		GameObject go = Inactive(typeof(T).Name, inScene ? enemies : null);
 		go.tag = "Enemies";
@@ -199,7 +199,7 @@ public abstract class MissionTest : GameTest
 	/// <summary>An enemy prefab that Resources.Load(path) answers.</summary>
 	protected T EnemyPrefab<T, P>(string path) where T : Component where P : Component
 	{
-		T enemy = Enemy<T, P>(Vector3.zero, true, false);
+		T enemy = SpawnEnemy<T, P>(Vector3.zero, true, false);
 		Host.SetPrefab(path, enemy.gameObject);
 		enemy.gameObject.SetActive(true);
 		return enemy;
@@ -228,7 +228,7 @@ public class CombatTests : MissionTest
 	{
 		BuildScene();
 		GameObject ninja = Ninja(0, new Vector3(0, 0, 0), 25);
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 10), false);
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 10), false);
 		soldier.darkMatterDropRate = 2;
 		soldier.darkMatterValue = 5;
 		soldier.goldDropRate = 1;
@@ -257,7 +257,7 @@ public class CombatTests : MissionTest
 	{
 		BuildScene();
 		GameObject ninja = Ninja(0, new Vector3(0, 0, -40));
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 10), false);
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 10), false);
 		soldier.darkMatterDropRate = 2;
 		soldier.darkMatterValue = 5;
 		soldier.gameObject.SetActive(true);
@@ -285,7 +285,7 @@ public class CombatTests : MissionTest
 		PlayerPrefs.SetInt("Difficulty", 2);
 		BuildScene();
 		GameObject ninja = Ninja(0, Vector3.zero);
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 12));
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 12));
 		soldier.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
 		soldier.gameObject.SetActive(true);
 		CombatManager combat = StartCombat();
@@ -331,8 +331,8 @@ public class CombatTests : MissionTest
 		beam.weaponInfo = ItemManager.Instance.GetWeaponByName("Plasma Beam");
 		go.SetActive(true);
 		ninja.GetComponent<Player>().AttachWeapon(beam);
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 7), false);
-		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 7), false);
+		soldier.StoppingDistance = Enemy.Distance.Unlimited;
 		soldier.gameObject.SetActive(true);
 		StartCombat();
 		Assert.Equal(beam.weaponInfo.damage, beam.damage);
@@ -365,9 +365,9 @@ public class CombatTests : MissionTest
 		companion.GetComponent<Player>().AttachWeapon(rifle);
 		go.transform.parent = companion.transform;
 		go.transform.localPosition = new Vector3(0, 1, 0);
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(2, 0, 6), false);
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(2, 0, 6), false);
 		soldier.m_MaxHealth = 1000;
-		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		soldier.StoppingDistance = Enemy.Distance.Unlimited;
 		soldier.gameObject.SetActive(true);
 		StartCombat();
 		Assert.Equal(rifle.weaponInfo.damage, rifle.damage);
@@ -386,9 +386,9 @@ public class CombatTests : MissionTest
 	{
 		BuildScene();
 		Ninja(0, Vector3.zero);
-		Enemy near = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 12), false);
+		Enemy near = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 12), false);
 		near.gameObject.SetActive(true);
-		Enemy far = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 120), false);
+		Enemy far = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 120), false);
 		far.gameObject.SetActive(true);
 		CombatManager combat = StartCombat();
 
@@ -410,7 +410,7 @@ public class CombatTests : MissionTest
 		PlayerPrefs.SetInt("Difficulty", 1);
 		BuildScene();
 		Ninja(0, Vector3.zero);
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 60), false);
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 60), false);
 		soldier.gameObject.SetActive(true);
 		StartCombat();
 		Assert.Equal(150, soldier.CheckHealth());
@@ -484,7 +484,7 @@ public class EnemyTests : MissionTest
 	/// <summary>A grenadier as its prefab holds it, with its grenade.</summary>
 	protected EnemyGrenader Grenadier(Vector3 pos)
 	{
-		EnemyGrenader grenadier = Enemy<EnemyGrenader, EnemyPathing>(pos, false);
+		EnemyGrenader grenadier = SpawnEnemy<EnemyGrenader, EnemyPathing>(pos, false);
 		Body(grenadier);
 		grenadier.m_GrenadeAttach = new GameObject("Hand");
 		grenadier.m_GrenadeAttach.transform.parent = grenadier.transform;
@@ -514,7 +514,7 @@ public class EnemyTests : MissionTest
 	/// <summary>A robot monkey as its prefab holds it (laser eyes unless told otherwise).</summary>
 	protected EnemyMonkey Monkey(Vector3 pos)
 	{
-		EnemyMonkey monkey = Enemy<EnemyMonkey, MonkeyPathing>(pos, false);
+		EnemyMonkey monkey = SpawnEnemy<EnemyMonkey, MonkeyPathing>(pos, false);
 		GameObject go = monkey.gameObject;
 		GameObject model = new GameObject("RB_Idle");
 		model.transform.parent = go.transform;
@@ -572,7 +572,7 @@ public class EnemyTests : MissionTest
 	/// <summary>The commander as its prefab holds it: body, boss HUD bar, effects and audio.</summary>
 	protected EnemyCommander Commander(Vector3 pos, bool inScene = true)
 	{
-		EnemyCommander boss = Enemy<EnemyCommander, CommanderPathing>(pos, false, inScene);
+		EnemyCommander boss = SpawnEnemy<EnemyCommander, CommanderPathing>(pos, false, inScene);
 		Body(boss);
 		Host.SetPrefab("HUD/CommanderHUD", Resources.Load("HUD/EnemyHUD") as GameObject);
 		boss.transform.FindChild("Shadow").gameObject.AddComponent<AudioSource>();
@@ -619,7 +619,7 @@ public class EnemyTests : MissionTest
 		cam.gameObject.AddComponent<CameraShake>();
 		GameObject ninja = Ninja(0, Vector3.zero);
 		ninja.GetComponent<Player>().m_MaxHealth = 400;
-		EnemyGiant giant = Enemy<EnemyGiant, GiantPathing>(new Vector3(0, 0, 4), false);
+		EnemyGiant giant = SpawnEnemy<EnemyGiant, GiantPathing>(new Vector3(0, 0, 4), false);
 		Body(giant);
 		Transform model = giant.transform.FindChild("AR_Walk");
 		new GameObject("frstG_01_finalRig_root_jt").transform.parent = new GameObject("frstG_01_finalRig_joints_gp").transform;

@@ -11,9 +11,9 @@ public class HazardTests : MissionTest
 	{
 		BuildScene();
 		GameObject ninja = Ninja(0, Vector3.zero);
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(3, 0, 12), false);
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(3, 0, 12), false);
 		soldier.m_MaxHealth = 200;
-		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		soldier.StoppingDistance = Enemy.Distance.Unlimited;
 		soldier.gameObject.SetActive(true);
 		GameObject coilGo = Inactive("Tesla Coil");
 		coilGo.transform.position = new Vector3(0, 0, 12);
@@ -125,8 +125,8 @@ public class VillagerTests : MissionTest
 		Host.Step(450);
 		Assert.True(go.transform.position.z > 3);
 		Vector3 before = go.transform.position;
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(before + new Vector3(0, 0, 6), false);
-		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(before + new Vector3(0, 0, 6), false);
+		soldier.StoppingDistance = Enemy.Distance.Unlimited;
 		soldier.gameObject.SetActive(true);
 		Host.Step(150);
 		Assert.True(go.transform.position.z < before.z - 2);

@@ -45,8 +45,8 @@ public class HudTests : GameTest
 	{
 		Scene("Level 2-1", man =>
 		{
-			Level.Objective<CollectObj>(man, "Collect", Objective.ObjectiveType.Secondary, "Collect the gem").collectables = new List<GameObject> { new GameObject("Gem") };
-			Level.Objective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal");
+			Level.AddObjective<CollectObj>(man, "Collect", Objective.ObjectiveType.Secondary, "Collect the gem").collectables = new List<GameObject> { new GameObject("Gem") };
+			Level.AddObjective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal");
 		});
 		Host.Step(5);
 		Click(m_Hud, "Compass");

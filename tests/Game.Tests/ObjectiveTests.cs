@@ -126,7 +126,7 @@ static class Level
 		Prefab("HUD/MissionStorePanel", typeof(UIPanel)).AddComponent<StorePanel>();
 		Prefab("HUD/RevivePanel", typeof(ReviveManager));
 		Prefab("Music/Colonial", typeof(AudioSource));
-		Build(level, fill ?? (System.Action<GameObject>)(man => Objective<ReachDestObj>(man, "Exit", global::Objective.ObjectiveType.Primary, "Reach the portal").transform.position = new Vector3(100, 0, 0)), more);
+		Build(level, fill ?? (System.Action<GameObject>)(man => AddObjective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal").transform.position = new Vector3(100, 0, 0)), more);
 		new GameObject("Music").AddComponent<MusicManager>().tag = "Music";
 		new GameObject("parentAnchor").transform.parent = Hud.transform;
 		GameObject bar = Hud.transform.Find("HUD").gameObject;
@@ -186,7 +186,7 @@ static class Level
 	}
 
 	/// <summary>An objective child of ObjManager with its inspector values.</summary>
-	public static T Objective<T>(GameObject parent, string name, global::Objective.ObjectiveType type, string text) where T : global::Objective
+	public static T AddObjective<T>(GameObject parent, string name, Objective.ObjectiveType type, string text) where T : Objective
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
@@ -232,11 +232,11 @@ public class ObjectiveTests : GameTest
 			gem = new GameObject("Gem");
 			enemy = new GameObject("Alien");
 			enemy.tag = "Enemies";
-			collect = Level.Objective<CollectObj>(man, "Collect", Objective.ObjectiveType.Primary, "Collect the gem");
+			collect = Level.AddObjective<CollectObj>(man, "Collect", Objective.ObjectiveType.Primary, "Collect the gem");
 			collect.collectables = new List<GameObject> { gem };
-			kill = Level.Objective<KillTargetsObj>(man, "Kill", Objective.ObjectiveType.Secondary, "Kill the Aliens");
+			kill = Level.AddObjective<KillTargetsObj>(man, "Kill", Objective.ObjectiveType.Secondary, "Kill the Aliens");
 			kill.targets = new List<GameObject> { enemy };
-			exit = Level.Objective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal");
+			exit = Level.AddObjective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal");
 			exit.endObjective = true;
 			exit.transform.position = new Vector3(50, 0, 0);
 		});
@@ -283,10 +283,10 @@ public class ObjectiveTests : GameTest
 		Level.Build("Level 2-3", man =>
 		{
 			villager = new GameObject("Villager");
-			survive = Level.Objective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
+			survive = Level.AddObjective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
 			survive.survivors = new List<GameObject> { villager };
-			sneak = Level.Objective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
-			timer = Level.Objective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
+			sneak = Level.AddObjective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
+			timer = Level.AddObjective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
 			timer.TimeSet = 3;
 			timer.timerPrefab = clock;
 			timer.target = timer.transform;
@@ -333,8 +333,8 @@ public class ObjectiveTests : GameTest
 		Level.Prefab("HUD/Timer", typeof(UIAnchor), "Label").transform.GetChild(0).gameObject.AddComponent<UILabel>();
 		Level.Build("Level 3-1", man =>
 		{
-			chain = Level.Objective<ProgressiveObj>(man, "Chain", Objective.ObjectiveType.Primary, "");
-			power = Level.Objective<PowerUpObj>(chain.gameObject, "Power", Objective.ObjectiveType.Primary, "Power the machine");
+			chain = Level.AddObjective<ProgressiveObj>(man, "Chain", Objective.ObjectiveType.Primary, "");
+			power = Level.AddObjective<PowerUpObj>(chain.gameObject, "Power", Objective.ObjectiveType.Primary, "Power the machine");
 			power.frozen = false;
 			machine = Inactive("Tesla").AddComponent<TeslaMachine>();
 			machine.transform.position = new Vector3(0, 0, 10);
@@ -345,18 +345,18 @@ public class ObjectiveTests : GameTest
 			machine.teslaFX = Inactive("TeslaFX");
 			machine.gameObject.SetActive(true);
 			power.machines = new List<GameObject> { machine.gameObject };
-			portal = Level.Objective<ReachDestObj>(chain.gameObject, "Portal", Objective.ObjectiveType.Primary, "Reach the portal");
+			portal = Level.AddObjective<ReachDestObj>(chain.gameObject, "Portal", Objective.ObjectiveType.Primary, "Reach the portal");
 			portal.transform.position = new Vector3(-80, 0, 0);
-			sneak = Level.Objective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
+			sneak = Level.AddObjective<StealthObj>(man, "Sneak", Objective.ObjectiveType.Secondary, "Stay hidden");
 			new GameObject("End").transform.parent = sneak.transform;
 			sneak.transform.Find("End").gameObject.AddComponent<StealthEndTrigger>();
-			timer = Level.Objective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
+			timer = Level.AddObjective<TimerObj>(man, "Timer", Objective.ObjectiveType.Primary, "Escape in time");
 			timer.TimeSet = 60;
 			timer.timerPrefab = (GameObject)Resources.Load("HUD/Timer");
 			new GameObject("End").transform.parent = timer.transform;
 			timer.target = timer.transform.Find("End");
 			timer.target.gameObject.AddComponent<EndTimerTrigger>();
-			survive = Level.Objective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
+			survive = Level.AddObjective<SurviveObj>(man, "Survive", Objective.ObjectiveType.Secondary, "Protect the villager");
 			survive.survivors = new List<GameObject> { new GameObject("Villager") };
 		});
 		Collider leader = Level.Leader.AddComponent<SphereCollider>();
@@ -400,8 +400,8 @@ public class ObjectiveTests : GameTest
 			{
 				man.GetComponent<ObjectiveManager>().UseMultiplayerBehavior = raid;
 				gem = new GameObject("Gem");
-				Level.Objective<CollectObj>(man, "Collect", Objective.ObjectiveType.Primary, "Collect the gem").collectables = new List<GameObject> { gem };
-				bonus = Level.Objective<CollectObj>(man, "Bonus", Objective.ObjectiveType.Secondary, "Collect the coin");
+				Level.AddObjective<CollectObj>(man, "Collect", Objective.ObjectiveType.Primary, "Collect the gem").collectables = new List<GameObject> { gem };
+				bonus = Level.AddObjective<CollectObj>(man, "Bonus", Objective.ObjectiveType.Secondary, "Collect the coin");
 				bonus.collectables = new List<GameObject> { new GameObject("Coin") };
 			});
 			Host.Step(5);

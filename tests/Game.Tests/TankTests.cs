@@ -101,13 +101,13 @@ public class TankTests : MissionTest
 		BuildScene();
 		GameObject ninja = Ninja(0, new Vector3(0, 0, -4));
 		VehicleControl tank = Tank(new Vector3(0, 0, 6));
-		Enemy soldier = Enemy<Enemy, EnemyPathing>(new Vector3(0, 0, 20), false);
+		Enemy soldier = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(0, 0, 20), false);
 		soldier.transform.rotation = Quaternion.LookRotation(Vector3.forward);
 		soldier.m_MaxHealth = 100;
-		soldier.StoppingDistance = global::Enemy.Distance.Unlimited;
+		soldier.StoppingDistance = Enemy.Distance.Unlimited;
 		soldier.gameObject.SetActive(true);
-		Enemy gunner = Enemy<Enemy, EnemyPathing>(new Vector3(10, 0, 8), false);
-		gunner.StoppingDistance = global::Enemy.Distance.Unlimited;
+		Enemy gunner = SpawnEnemy<Enemy, EnemyPathing>(new Vector3(10, 0, 8), false);
+		gunner.StoppingDistance = Enemy.Distance.Unlimited;
 		gunner.gameObject.SetActive(true);
 		tank.gameObject.SetActive(true);
 		CombatManager combat = StartCombat();
