@@ -81,7 +81,8 @@ public class LoadManager
 
 	/// <summary>
 	/// Called by the loading screen just before the async load: keeps the loading UI up until the
-	/// new scene arrives (it then removes itself) and frees what the old scene left behind.
+	/// new scene arrives (it then removes itself). MusicManager has already unloaded the old scene's
+	/// assets on the way to the loading screen.
 	/// </summary>
 	public void Cleanup()
 	{
@@ -91,7 +92,5 @@ public class LoadManager
 			ui.m_bMarkForDeletion = true;
 			Object.DontDestroyOnLoad(ui.gameObject);
 		}
-		Resources.UnloadUnusedAssets();
-		System.GC.Collect();
 	}
 }
