@@ -1,8 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// One button of the side-arm bar: shows the side arm's icon and uses left, and a tap uses one.
-/// Heal side arms restore the squad's health; the others blast the enemies around the squad leader.
+/// One button of the side-arm bar (SideArmManager hands it its side arm) or of the squad slots'
+/// ability bars (MissionController.abilityHandlers; the slot's ability from
+/// MissionController.abilities). Pressed, held and dragged, it shows the AbilityUseHandler's marker
+/// under the finger; released over the ground, the power lands at the marker and a side arm spends
+/// one use, an ability its turn (its cooldown). Heal side arms restore the squad's health, or the
+/// tank's while the squad drives one; the others blast the enemies around the marker.
 /// </summary>
 public class AbilityHandler : MonoBehaviour
 {
@@ -10,6 +14,10 @@ public class AbilityHandler : MonoBehaviour
 	private const float BlastDamage = 150f;
 
 	private MissionItem m_Item;
+	private AbilityItem m_Ability;
+	private float m_fReadyTime;
+	private bool m_bPressed;
+	private AbilityUseHandler m_UseHandler;
 
 	/// <summary>
 	/// Called by SideArmManager whenever the bar is rebuilt.
@@ -29,43 +37,171 @@ public class AbilityHandler : MonoBehaviour
 		}
 	}
 
-	void OnClick()
+	void OnPress(bool isPressed)
 	{
-		if (m_Item == null || m_Item.numUses <= 0)
+		m_bPressed = isPressed && CanUse();
+		if (isPressed || m_UseHandler == null || !m_UseHandler.isUsingAbility)
 		{
 			return;
 		}
-		GameObject combatObj = GameObject.Find("Combat Manager");
-		CombatManager combat = combatObj.GetComponent<CombatManager>();
-		GameObject leader = combat.getNextPlayer();
-		if (combat.m_bPaused || leader == null)
+		m_UseHandler.isUsingAbility = false;
+		RaycastHit hit;
+		if (CanUse() && Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out hit, 1000, m_UseHandler.myLayerMask.value))
 		{
-			return;
+			Land(hit.point);
 		}
+	}
 
-		if (m_Item.itemType == "Heal")
+	void OnDrag(Vector2 delta)
+	{
+		if (!m_bPressed || (m_UseHandler != null && m_UseHandler.isUsingAbility))
 		{
-			foreach (GameObject player in combat.GetPlayerArray())
-			{
-				player.GetComponent<Player>().ResetHealth();
-			}
+			return;
+		}
+		m_UseHandler = (AbilityUseHandler)FindObjectsOfType(typeof(AbilityUseHandler))[0];
+		if (m_Item != null)
+		{
+			m_UseHandler.SetSize(m_Item.itemType == "Heal" ? 2 : 0, BlastRadius);
 		}
 		else
 		{
-			foreach (Collider hit in Physics.OverlapSphere(leader.transform.position, BlastRadius))
+			m_UseHandler.SetSize(0, m_Ability.radius);
+		}
+		m_UseHandler.isUsingAbility = true;
+	}
+
+	/// <summary>
+	/// A side arm with uses left while someone stands, or a slot's ability whose member stands and
+	/// whose turn has come.
+	/// </summary>
+	private bool CanUse()
+	{
+		CombatManager combat = GameObject.Find("Combat Manager").GetComponent<CombatManager>();
+		if (m_Item != null)
+		{
+			return m_Item.numUses > 0 && combat.getNextPlayer() != null;
+		}
+		MissionController missionCon = GameObject.Find("MissionController").GetComponent<MissionController>();
+		int slot = System.Array.IndexOf(missionCon.abilityHandlers, gameObject);
+		if (slot < 0 || slot >= missionCon.abilities.Count || Time.time < m_fReadyTime)
+		{
+			return false;
+		}
+		m_Ability = missionCon.abilities[slot] as AbilityItem;
+		foreach (GameObject player in combat.GetPlayerArray())
+		{
+			if (player != null && player.GetComponent<Player>().slotID == slot)
 			{
-				EnemyInput enemy = hit.GetComponent<EnemyInput>();
-				if (enemy != null && enemy.rootObject != null)
-				{
-					enemy.rootObject.SendMessage("TakeGrenadeDamage", BlastDamage, SendMessageOptions.DontRequireReceiver);
-				}
+				return m_Ability != null && !player.GetComponent<AstarAI>().GetDeathStatus();
+			}
+		}
+		return false;
+	}
+
+	private void Land(Vector3 point)
+	{
+		CombatManager combat = GameObject.Find("Combat Manager").GetComponent<CombatManager>();
+		GameObject tutorialObj = GameObject.FindGameObjectWithTag("Tutorial");
+		TutorialManager tutorial = tutorialObj != null ? tutorialObj.GetComponent<TutorialManager>() : null;
+		if (m_Item == null && m_Ability.itemName == "Black Hole" && tutorial != null && tutorial.CheckBlackHole())
+		{
+			return;
+		}
+		// The tutorial's use steps move on before the power lands, so a bunker it destroys finds
+		// the step that waits for it.
+		if (tutorial != null && tutorial.hasStarted)
+		{
+			TutorialStep.TutorialAction action = tutorial.GetCurrentStep().m_Action;
+			if (m_Item != null && action == TutorialStep.TutorialAction.UseAbility3)
+			{
+				GameObject.Find("Portal Boss").GetComponent<PortalBoss>().SendBossBack();
+			}
+			if (m_Item == null ? action == TutorialStep.TutorialAction.UseAbility : (action == TutorialStep.TutorialAction.UseAbility2 || action == TutorialStep.TutorialAction.UseAbility3))
+			{
+				tutorial.NextPage();
 			}
 		}
 
-		m_Item.numUses--;
-		foreach (Object found in FindObjectsOfType(typeof(SideArmManager)))
+		if (m_Item != null)
 		{
-			((SideArmManager)found).UpdateSideArms();
+			if (m_Item.itemType == "Heal")
+			{
+				Heal(combat);
+			}
+			else
+			{
+				Blast(point, BlastRadius, BlastDamage);
+			}
+			m_Item.numUses--;
+			foreach (Object found in FindObjectsOfType(typeof(SideArmManager)))
+			{
+				((SideArmManager)found).UpdateSideArms();
+			}
+			return;
+		}
+
+		switch (m_Ability.itemName)
+		{
+			case "Black Hole":
+				// Named as the enemies look the hole up when it has swallowed them.
+				GameObject hole = (GameObject)Instantiate(Resources.Load("Abilities/" + m_Ability.prefabName), point, Quaternion.identity);
+				hole.name = m_Ability.prefabName;
+				foreach (Collider hit in Physics.OverlapSphere(point, m_Ability.radius))
+				{
+					EnemyInput enemy = hit.GetComponent<EnemyInput>();
+					if (enemy != null && enemy.rootObject != null)
+					{
+						enemy.rootObject.SendMessage("BlackHole", point, SendMessageOptions.DontRequireReceiver);
+					}
+				}
+				AchievementManager.Instance.ReportBlackHoleUnlock();
+				break;
+			case "Speed Boost":
+				combat.SpeedBoost();
+				break;
+			case "Rally Cry":
+				combat.AddArmor();
+				break;
+			case "Berserker":
+				combat.MakeWeaponsAccurate();
+				break;
+			case "Royal Heal":
+				Heal(combat);
+				break;
+			default:
+				Blast(point, m_Ability.radius, m_Ability.damage);
+				break;
+		}
+		m_fReadyTime = Time.time + m_Ability.cooldown;
+	}
+
+	private void Heal(CombatManager combat)
+	{
+		GameObject tank = combat.getCurrentTank();
+		if (tank != null && tank.GetComponent<VehicleControl>().InVehicle())
+		{
+			tank.GetComponent<VehicleControl>().AddHealth(100, null);
+			return;
+		}
+		foreach (GameObject player in combat.GetPlayerArray())
+		{
+			player.GetComponent<Player>().ResetHealth();
+		}
+	}
+
+	private void Blast(Vector3 point, float radius, float damage)
+	{
+		foreach (Collider hit in Physics.OverlapSphere(point, radius))
+		{
+			EnemyInput enemy = hit.GetComponent<EnemyInput>();
+			if (enemy != null && enemy.rootObject != null)
+			{
+				enemy.rootObject.SendMessage("TakeGrenadeDamage", damage, SendMessageOptions.DontRequireReceiver);
+			}
+			else if (hit.GetComponent<TowerObject>() != null)
+			{
+				hit.SendMessage("TakeGrenadeDamage", damage);
+			}
 		}
 	}
 }

@@ -458,6 +458,11 @@ public class Enemy : Actor
 			m_isAttacking = false;
 			if(weapon != null)
 				weapon.CeaseFire();
+			// The first mission's tutorial moves on with each kill while it asks for them.
+			GameObject tutorialObj = GameObject.FindGameObjectWithTag("Tutorial");
+			TutorialManager tutorial = tutorialObj != null ? tutorialObj.GetComponent<TutorialManager>() : null;
+			if(tutorial != null && tutorial.hasStarted && tutorial.GetCurrentStep().m_Action == TutorialStep.TutorialAction.KillEnemy)
+				tutorial.NextPage();
 		}
 	}
 

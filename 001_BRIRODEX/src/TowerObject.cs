@@ -23,9 +23,12 @@ public class TowerObject : MonoBehaviour
 	/// </summary>
 	public Enemy[] m_Enemies = new Enemy[0];
 
+	private const float SpotDistance = 20f;
+
 	private float m_Health;
 	private bool m_bDestroyed;
 	private bool m_bUnderConstruction;
+	private TutorialManager m_Tutorial;
 
 	void Start()
 	{
@@ -38,6 +41,22 @@ public class TowerObject : MonoBehaviour
 			if(m_Enemies[i] != null)
 				m_Enemies[i].inTower = true;
 		}
+		GameObject tutorial = GameObject.FindGameObjectWithTag("Tutorial");
+		if(tutorial != null)
+			m_Tutorial = tutorial.GetComponent<TutorialManager>();
+	}
+
+	/// <summary>
+	/// In the first mission's tutorial the bunker is spotted once the squad comes within
+	/// SpotDistance of it.
+	/// </summary>
+	void Update()
+	{
+		if(m_Tutorial == null || !m_Tutorial.hasStarted || m_Tutorial.GetCurrentStep().m_Action != TutorialStep.TutorialAction.BunkerSpotted)
+			return;
+		GameObject leader = GameObject.Find("Combat Manager").GetComponent<CombatManager>().getNextPlayer();
+		if(leader != null && Vector3.Distance(leader.transform.position, transform.position) < SpotDistance)
+			m_Tutorial.NextPage();
 	}
 
 	/// <summary>
@@ -88,6 +107,8 @@ public class TowerObject : MonoBehaviour
 	{
 		m_Health = 0;
 		m_bDestroyed = true;
+		if(m_Tutorial != null)
+			m_Tutorial.ReportBunkerKilled();
 		if(destroyedObjects != null)
 			destroyedObjects.SetActive(true);
 		if(liveObjects != null)

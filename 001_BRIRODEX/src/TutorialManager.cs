@@ -277,7 +277,12 @@ public class TutorialManager  : MonoBehaviour
 
 	public void ReportBunkerKilled()
 	{
-
+		// The bunker's fall brings the boss in; the end of its cutscene moves the tutorial on and
+		// drops the Astral Giant.
+		if( hasStarted && GetCurrentStep().m_Action == TutorialStep.TutorialAction.DestroyBunker )
+		{
+			Camera.main.GetComponent<GameplayCutsceneCamera>().PlayBossCutscene();
+		}
 	}
 
 	public void ReportLevelDone()

@@ -1,7 +1,7 @@
-// Stand-in for NGUI's UICamera (NGUI is not rebuilt here): turns the mouse into UI events: raycasts from each event camera, sends OnPress/OnClick to the collider hit; getIsDragging() is this game's own addition.
+// Stand-in for NGUI's UICamera (NGUI is not rebuilt here): turns the mouse into UI events: raycasts from each event camera, sends OnPress/OnDrag/OnClick to the collider hit; getIsDragging() is this game's own addition.
 using UnityEngine;
 
-/// <summary>Put on a camera: the mouse over its colliders sends OnPress(bool) and OnClick to their objects.</summary>
+/// <summary>Put on a camera: the mouse over its colliders sends OnPress(bool), OnDrag(Vector2) and OnClick to their objects.</summary>
 public class UICamera : MonoBehaviour
 {
 	const float DragThreshold = 4f;
@@ -15,6 +15,7 @@ public class UICamera : MonoBehaviour
 	static bool s_Dragging;
 	static GameObject s_Pressed;
 	static Vector3 s_PressPos;
+	static Vector3 s_LastPos;
 
 	/// <summary>The event camera that last cast its ray (hit or not), as NGUI's Raycast leaves it.</summary>
 	public static Camera currentCamera
@@ -86,6 +87,10 @@ public class UICamera : MonoBehaviour
 			{
 				s_Dragging = true;
 			}
+			if (s_Dragging && mouse != s_LastPos)
+			{
+				s_Pressed.SendMessage("OnDrag", new Vector2(mouse.x - s_LastPos.x, mouse.y - s_LastPos.y), SendMessageOptions.DontRequireReceiver);
+			}
 		}
 		else if (s_Down)
 		{
@@ -103,5 +108,6 @@ public class UICamera : MonoBehaviour
 				}
 			}
 		}
+		s_LastPos = mouse;
 	}
 }

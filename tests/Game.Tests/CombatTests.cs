@@ -205,6 +205,107 @@ public abstract class MissionTest : GameTest
 		return enemy;
 	}
 
+	/// <summary>A grenadier as its prefab holds it, with its grenade.</summary>
+	protected EnemyGrenader Grenadier(Vector3 pos)
+	{
+		EnemyGrenader grenadier = SpawnEnemy<EnemyGrenader, EnemyPathing>(pos, false);
+		Body(grenadier);
+		grenadier.m_GrenadeAttach = new GameObject("Hand");
+		grenadier.m_GrenadeAttach.transform.parent = grenadier.transform;
+		grenadier.m_GrenadePrefab = Host.CreatePrefab("Grenade");
+		grenadier.m_GrenadePrefab.AddComponent<Grenade>();
+		return grenadier;
+	}
+
+	/// <summary>A robot monkey as its prefab holds it (laser eyes unless told otherwise).</summary>
+	protected EnemyMonkey Monkey(Vector3 pos)
+	{
+		EnemyMonkey monkey = SpawnEnemy<EnemyMonkey, MonkeyPathing>(pos, false);
+		GameObject go = monkey.gameObject;
+		GameObject model = new GameObject("RB_Idle");
+		model.transform.parent = go.transform;
+		model.AddComponent<TagScript>();
+		model.AddComponent<Animation>();
+		Make<SkinnedMeshRenderer>("Mesh", model);
+		new GameObject("root_jt").transform.parent = new GameObject("jionts_gp").transform;
+		GameObject.Find("jionts_gp").transform.parent = model.transform;
+		new GameObject("Shadow").transform.parent = go.transform;
+		new GameObject("c_jaw_jt").transform.parent = go.transform;
+		monkey.m_HealthPivot = new GameObject("HealthPivot");
+		monkey.m_HealthPivot.transform.parent = go.transform;
+		monkey.m_AttackPoint = new GameObject("Eyes").transform;
+		monkey.m_AttackPoint.parent = go.transform;
+		monkey.m_AttackPoint.localPosition = new Vector3(0, 2, 0);
+		monkey.slowEffect = Host.CreatePrefab("Slow");
+		monkey.minimizerEffect = Host.CreatePrefab("Min");
+		monkey.coilFX = Host.CreatePrefab("Coil");
+		monkey.stunFX = new GameObject("Stun");
+		monkey.m_GrenadePrefab = Host.CreatePrefab("Grenade");
+		monkey.m_GrenadePrefab.AddComponent<Grenade>();
+		monkey.laserEyeEffect = Host.CreatePrefab("LaserEyes");
+		EyeLaser laser = monkey.laserEyeEffect.AddComponent<EyeLaser>();
+		Host.CreatePrefab("Muzzle").AddComponent<Animation>().transform.parent = laser.transform;
+		laser.hitEffect = Host.CreatePrefab("LaserHit");
+		laser.hitEffect.AddComponent<Animation>();
+		monkey.gunAudio = go.AddComponent<AudioSource>();
+		monkey.monkeyType = EnemyMonkey.MonkeyType.LaserEyes;
+		monkey.m_MaxHealth = 100;
+		monkey.laserDamage = 2;
+		EnemyHud();
+		return monkey;
+	}
+
+	/// <summary>
+	/// The HUD's ability bars (AbilityPanel, a collider for each of slots bars, as Unity lays them out
+	/// out of the world) under the HUD camera with its UI camera, the targeting marker (AOE, Line)
+	/// and the ground (layer 8) it lands on.
+	/// </summary>
+	protected AbilityUseHandler AbilityBars(int slots)
+	{
+		Camera hud = GameObject.FindGameObjectWithTag("HUDCamera").AddComponent<Camera>();
+		hud.transform.position = new Vector3(0, -1000, 0);
+		Host.SetProjection(hud, true, 1);
+		hud.gameObject.AddComponent<UICamera>();
+		GameObject panel = Child("AbilityPanel", hud.gameObject);
+		for (int i = 0; i < slots; i++)
+		{
+			GameObject bar = Child("Ability" + i, panel, new Vector3(i * 0.5f - 1, -0.8f, 5));
+			bar.AddComponent<UIPanel>();
+			bar.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1);
+			bar.AddComponent<AbilityHandler>();
+		}
+		GameObject ground = new GameObject("Ground");
+		ground.layer = 8;
+		ground.transform.position = new Vector3(0, -0.5f, 0);
+		ground.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
+		GameObject marker = Inactive("AbilityMarker");
+		GameObject aoe = Child("AOE", marker);
+		aoe.AddComponent<SphereCollider>().isTrigger = true;
+		Child<Projector>("Projector", aoe);
+		Child("Line", marker);
+		AbilityUseHandler use = marker.AddComponent<AbilityUseHandler>();
+		use.myLayerMask = 1 << 8;
+		marker.SetActive(true);
+		return use;
+	}
+
+	/// <summary>The player presses the bar (seen by the HUD camera's 1-high orthographic view), holds it, drags it
+	/// over the ground at target and lets go; or, not moved, lets go where it pressed.</summary>
+	protected void Drag(GameObject bar, Vector3 target, bool moved = true)
+	{
+		Vector3 at = bar.transform.localPosition;
+		Vector3 from = new Vector3((at.x / 1.5f + 1) / 2 * Screen.width, (at.y + 1) / 2 * Screen.height, 0);
+		cam.transform.position = target + new Vector3(0, 30, -30);
+		cam.transform.rotation = Quaternion.LookRotation(target - cam.transform.position);
+		Vector3 to = moved ? new Vector3(Screen.width / 2, Screen.height / 2, 0) : from;
+		Host.SetMouse(from, true);
+		Host.Step();
+		Host.SetMouse(to, true);
+		Host.Step(2);
+		Host.SetMouse(to, false);
+		Host.Step(2);
+	}
+
 	/// <summary>The player taps the object on screen: a click through the main camera.</summary>
 	protected void Tap(GameObject target)
 	{
@@ -382,6 +483,33 @@ public class CombatTests : MissionTest
 	}
 
 	[Fact]
+	public void LeadersBlackHoleDraggedOntoAMonkeyPullsItInButATapUsesNothing()
+	{
+		BuildScene();
+		Ninja(0, new Vector3(0, 0, -30));
+		EnemyMonkey monkey = Monkey(new Vector3(0, 0, 10));
+		monkey.gameObject.SetActive(true);
+		AbilityUseHandler marker = AbilityBars(1);
+		MissionController con = Mission();
+		con.abilities.Add(ItemManager.Instance.GetAbilityByID("TG101"));
+		con.SendMessage("OnLevelWasLoaded", 1);
+		StartCombat();
+		GameObject bar = GameObject.Find("Ability0");
+
+		Drag(bar, monkey.transform.position, false);
+		Host.Step(30);
+		Assert.False(Get<bool>(monkey, "blackHole"));
+		Drag(bar, monkey.transform.position);
+		Assert.True(Get<bool>(monkey, "blackHole"));
+		Assert.False(marker.isUsingAbility);
+		Assert.Equal(Vector3.zero, marker.transform.Find("AOE").position);
+		Host.Step(60);
+		Assert.True(monkey == null);
+		Assert.NotNull(GameObject.Find("BlackHole"));
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void TapsAreIgnoredWhilePausedAndOnDeadOrFarEnemies()
 	{
 		BuildScene();
@@ -481,18 +609,6 @@ public class CombatTests : MissionTest
 /// </summary>
 public class EnemyTests : MissionTest
 {
-	/// <summary>A grenadier as its prefab holds it, with its grenade.</summary>
-	protected EnemyGrenader Grenadier(Vector3 pos)
-	{
-		EnemyGrenader grenadier = SpawnEnemy<EnemyGrenader, EnemyPathing>(pos, false);
-		Body(grenadier);
-		grenadier.m_GrenadeAttach = new GameObject("Hand");
-		grenadier.m_GrenadeAttach.transform.parent = grenadier.transform;
-		grenadier.m_GrenadePrefab = Host.CreatePrefab("Grenade");
-		grenadier.m_GrenadePrefab.AddComponent<Grenade>();
-		return grenadier;
-	}
-
 	[Fact]
 	public void GrenadierAggroesThrowsAGrenadeThatBlowsASquadMemberUp()
 	{
@@ -509,44 +625,6 @@ public class EnemyTests : MissionTest
 		Assert.Equal(70, Get<float>(ninja.GetComponent<Player>(), "m_Health"));
 		Assert.True(ninja.GetComponent<AstarAI>().GetBlownStatus());
 		Assert.Empty(Host.Errors);
-	}
-
-	/// <summary>A robot monkey as its prefab holds it (laser eyes unless told otherwise).</summary>
-	protected EnemyMonkey Monkey(Vector3 pos)
-	{
-		EnemyMonkey monkey = SpawnEnemy<EnemyMonkey, MonkeyPathing>(pos, false);
-		GameObject go = monkey.gameObject;
-		GameObject model = new GameObject("RB_Idle");
-		model.transform.parent = go.transform;
-		model.AddComponent<TagScript>();
-		model.AddComponent<Animation>();
-		Make<SkinnedMeshRenderer>("Mesh", model);
-		new GameObject("root_jt").transform.parent = new GameObject("jionts_gp").transform;
-		GameObject.Find("jionts_gp").transform.parent = model.transform;
-		new GameObject("Shadow").transform.parent = go.transform;
-		new GameObject("c_jaw_jt").transform.parent = go.transform;
-		monkey.m_HealthPivot = new GameObject("HealthPivot");
-		monkey.m_HealthPivot.transform.parent = go.transform;
-		monkey.m_AttackPoint = new GameObject("Eyes").transform;
-		monkey.m_AttackPoint.parent = go.transform;
-		monkey.m_AttackPoint.localPosition = new Vector3(0, 2, 0);
-		monkey.slowEffect = Host.CreatePrefab("Slow");
-		monkey.minimizerEffect = Host.CreatePrefab("Min");
-		monkey.coilFX = Host.CreatePrefab("Coil");
-		monkey.stunFX = new GameObject("Stun");
-		monkey.m_GrenadePrefab = Host.CreatePrefab("Grenade");
-		monkey.m_GrenadePrefab.AddComponent<Grenade>();
-		monkey.laserEyeEffect = Host.CreatePrefab("LaserEyes");
-		EyeLaser laser = monkey.laserEyeEffect.AddComponent<EyeLaser>();
-		Host.CreatePrefab("Muzzle").AddComponent<Animation>().transform.parent = laser.transform;
-		laser.hitEffect = Host.CreatePrefab("LaserHit");
-		laser.hitEffect.AddComponent<Animation>();
-		monkey.gunAudio = go.AddComponent<AudioSource>();
-		monkey.monkeyType = EnemyMonkey.MonkeyType.LaserEyes;
-		monkey.m_MaxHealth = 100;
-		monkey.laserDamage = 2;
-		EnemyHud();
-		return monkey;
 	}
 
 	[Fact]

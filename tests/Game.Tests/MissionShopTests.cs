@@ -188,8 +188,6 @@ public class MissionShopTests : HudSceneTest
 		Assert.Equal("Grenade", grenade.itemName);
 		AbilityHandler button = GameObject.Find("SideArm0").GetComponent<AbilityHandler>();
 		Assert.Equal("2", button.GetComponentInChildren<UILabel>().text);
-		button.SendMessage("OnClick");
-		Assert.Equal("1", button.GetComponentInChildren<UILabel>().text);
 		Assert.Empty(Host.Errors);
 	}
 

@@ -120,7 +120,7 @@ public class SquadSetupTests : GameTest
 		Assert.Equal("TG_002", PlayerPrefs.GetString("Companion 1"));
 		Click(squad, "Next");
 		Host.Step(40);
-		Assert.Equal(new[] { "Chrono Blast", "Cannon Barrage" }, m_Con.abilities.ConvertAll(a => a.itemName));
+		Assert.Equal(new[] { "Black Hole", "Cannon Barrage" }, m_Con.abilities.ConvertAll(a => a.itemName));
 		Assert.Equal("btn_startMission", squad.nextBtn.transform.Find("Background").GetComponent<UISprite>().spriteName);
 		Click(squad, "Next");
 		Host.Step();

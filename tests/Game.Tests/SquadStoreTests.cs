@@ -250,10 +250,10 @@ public class SquadStoreTests : GameTest
 		Assert.Equal("L1", abilities.abilitySlots[0].transform.Find("LevelLabel").GetComponent<UILabel>().text);
 		Assert.False(abilities.abilitySlots[1].activeSelf);
 
-		// Chrono Blast level 2 needs Retro at level 3.
+		// Black Hole level 2 needs Retro at level 3.
 		Click(abilities, "Buy_soft-0");
 		Assert.True(abilities.cantUpgrade.activeSelf);
-		Assert.Equal("Upgrade Retro to level 3 to upgrade Chrono Blast", abilities.upgradeCharLabel.text);
+		Assert.Equal("Upgrade Retro to level 3 to upgrade Black Hole", abilities.upgradeCharLabel.text);
 
 		ItemManager.Instance.SaveItemLevel(retro, 3);
 		ItemManager.Instance.AddGold(2500);
@@ -262,13 +262,13 @@ public class SquadStoreTests : GameTest
 		Assert.Equal("2000", window.costLabel.text);
 		Click(window, "Purchase");
 		Assert.Equal(500, ItemManager.Instance.GetGold());
-		Assert.Equal("TG101_2", PlayerPrefs.GetString("Chrono Blast"));
+		Assert.Equal("TG101_2", PlayerPrefs.GetString("Black Hole"));
 		Assert.Equal("L2", abilities.abilitySlots[0].transform.Find("LevelLabel").GetComponent<UILabel>().text);
 		Assert.Equal("500", m_Squad.goldText.text);
 
 		// Level 3 costs 4000 and Retro must reach level 5 first.
 		Click(abilities, "Buy_soft-0");
-		Assert.Equal("Upgrade Retro to level 5 to upgrade Chrono Blast", abilities.upgradeCharLabel.text);
+		Assert.Equal("Upgrade Retro to level 5 to upgrade Black Hole", abilities.upgradeCharLabel.text);
 		Assert.Empty(Host.Errors);
 	}
 
