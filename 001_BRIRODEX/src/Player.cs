@@ -267,6 +267,10 @@ public class Player : MonoBehaviour
 		m_bStealth = false;
 		if(m_HealthBar != null)
 			m_HealthBar.SetActive(false);
+		// The member's tap proxy stays on the body, for a tap to revive it.
+		foreach(TriggerHelper proxy in FindObjectsOfType(typeof(TriggerHelper)))
+			if(proxy.toAttach == gameObject)
+				proxy.newPosition = transform.position;
 
 		GameObject missionObj = GameObject.FindGameObjectWithTag("MissionController");
 		if(missionObj != null)

@@ -166,7 +166,7 @@ public class VillagerTests : MissionTest
 		Assert.True(combat.revivePanelShowing);
 		Object.Destroy(revive);
 		Host.Step(2);
-		Tap(GameObject.Find("HitProxy"));
+		Tap(ninja);
 		Assert.Same(ninja, GameObject.Find("RevivePanel").GetComponent<ReviveManager>().objectToRevive);
 		Assert.Empty(Host.Errors);
 	}
