@@ -29,8 +29,8 @@ public class DebugMenu : MonoBehaviour {
 	{
 		switch(name)
 		{
-			// RenderQuality packs two flags: 3 means shadows and bloom, 2 means shadows only, 1
-			// means bloom only, 0 means neither. Each toggle steps between the two states that
+			// RenderQuality packs two flags: 3 means shadows and bloom, 2 means bloom only, 1
+			// means shadows only, 0 means neither. Each toggle steps between the two states that
 			// differ only in its own flag.
 			case "Shadows":
 				if(shadows)

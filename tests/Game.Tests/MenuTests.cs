@@ -339,25 +339,6 @@ public class MenuTests : GameTest
 		Assert.Empty(Host.Errors);
 	}
 
-	/// <summary>The scene camera's quality script: it tells the debug menu the quality in use and takes the changes.</summary>
-	class QualityCamera : MonoBehaviour
-	{
-		public List<int> changes = new List<int>();
-
-		void GetQuality()
-		{
-			foreach (Object menu in Object.FindObjectsOfType(typeof(DebugMenu)))
-			{
-				((DebugMenu)menu).SendMessage("DebugQuality", 3);
-			}
-		}
-
-		void ChangeQuality(int quality)
-		{
-			changes.Add(quality);
-		}
-	}
-
 	[Fact]
 	public void DebugMenuChangesQualityCameraWeaponsAndSpawnsEnemies()
 	{
@@ -397,9 +378,12 @@ public class MenuTests : GameTest
 		Host.Step();
 
 		Click(debug, "Shadows");
+		Assert.False(quality.shadows);
+		Assert.True(quality.bloom);
 		Click(debug, "Bloom");
 		Click(debug, "Shadows");
-		Assert.Equal(new[] { 2, 4, 1 }, quality.changes);
+		Assert.True(quality.shadows);
+		Assert.False(quality.bloom);
 		Click(debug, "Change Camera");
 		Assert.Equal("Side", GameObject.Find("CameraLabel").GetComponent<UILabel>().text);
 		Click(debug, "Change Camera");
