@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Collects a dropped pickup when a squad member comes close: dark matter (with Antimatter), gold
-/// (with GoldCoin), a time gem, or an item bought in the mission store (given by PickupSpawner).
+/// (with GoldCoin), a time gem, an item bought in the mission store (given by PickupSpawner), or a
+/// collectible named by its id (Chrono_, Scroll_, Artifact_).
 /// N1 to N3 are the companions in slots 1 to 3; the leader is asked from the Combat Manager.
 /// </summary>
 public class Pickup : MonoBehaviour
@@ -71,6 +72,18 @@ public class Pickup : MonoBehaviour
 				tutorial.GetComponent<TutorialManager>().NextPage();
 			}
 		}
+		else if (gameObject.name.StartsWith("Chrono_"))
+		{
+			FindCollectible("ChronoFactPanel");
+		}
+		else if (gameObject.name.StartsWith("Scroll_"))
+		{
+			FindCollectible("NinjaScroll");
+		}
+		else if (gameObject.name.StartsWith("Artifact_"))
+		{
+			FindCollectible("ArtifactPanel");
+		}
 
 		m_Combat.ReportPickup(gameObject);
 		m_Combat.CheckPickups();
@@ -89,6 +102,19 @@ public class Pickup : MonoBehaviour
 		{
 			Destroy(gameObject);
 		}
+	}
+
+	/// <summary>
+	/// A collectible placed in the level is named by its id: it is saved as found and its popup
+	/// (a HUD prefab) opens on the HUD camera, pausing the mission until closed.
+	/// </summary>
+	private void FindCollectible(string popupName)
+	{
+		ItemManager.Instance.AddCollectible(gameObject.name);
+		GameObject popup = Instantiate(Resources.Load("HUD/" + popupName), Vector3.zero, Quaternion.identity) as GameObject;
+		popup.transform.parent = GameObject.FindGameObjectWithTag("HUDCamera").transform;
+		popup.transform.localScale = Vector3.one;
+		popup.SendMessage("UpdateCollectible", gameObject.name);
 	}
 
 	/// <summary>

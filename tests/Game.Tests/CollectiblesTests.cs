@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Object = UnityEngine.Object;
 using Xunit;
 
 /// <summary>
@@ -107,7 +106,7 @@ public class CollectiblesTests : GameTest
 		Assert.Empty(Host.Errors);
 	}
 
-	/// <summary>The mission's combat manager and followed camera, the squad's progress on MissionController.</summary>
+	/// <summary>The mission's combat manager, leader, HUD camera and followed camera, the squad's progress on MissionController.</summary>
 	static CameraFollow MissionScene()
 	{
 		GameManager.Instance.ToString();
@@ -121,6 +120,10 @@ public class CollectiblesTests : GameTest
 		GameObject boost = Host.CreatePrefab("SpeedBoostAudio");
 		boost.AddComponent<AudioSource>();
 		Host.SetPrefab("Abilities/SpeedBoostAudio", boost);
+		GameObject leader = new GameObject("Ninja");
+		leader.tag = "Player";
+		leader.AddComponent<AstarAI>().enabled = false;
+		new GameObject("HUD Camera").tag = "HUDCamera";
 		Make<CombatManager>("Combat Manager");
 		new GameObject("ObjManager");
 		GameObject cam = new GameObject("Main Camera");
@@ -131,20 +134,19 @@ public class CollectiblesTests : GameTest
 		return follow;
 	}
 
-	/// <summary>A popup prefab as the HUD holds it, found items being shown by Instantiate then UpdateCollectible(id).</summary>
-	static T Popup<T>(string name, Action<T> fill, string id, GameObject parent = null) where T : Component
+	/// <summary>A collectible placed in the level (named by its id) that the leader walks into, and its popup prefab as the HUD holds it.</summary>
+	static T WalkInto<T>(string name, Action<T> fill, string id) where T : Component
 	{
 		GameObject prefab = Host.CreatePrefab(name);
 		fill(prefab.AddComponent<T>());
-		GameObject popup = (GameObject)Object.Instantiate(prefab);
-		if (parent != null)
-		{
-			popup.transform.parent = parent.transform;
-		}
-		ItemManager.Instance.AddCollectible(id);
-		popup.SendMessage("UpdateCollectible", id);
-		Host.Step();
-		return popup.GetComponent<T>();
+		Host.SetPrefab("HUD/" + name, prefab);
+		GameObject collectible = new GameObject(id);
+		collectible.transform.position = new Vector3(12, 0, 6);
+		collectible.AddComponent<Pickup>();
+		GameObject.FindGameObjectWithTag("Player").transform.position = collectible.transform.position;
+		Host.Step(2);
+		Assert.Null(GameObject.Find(id));
+		return GameObject.Find(name + "(Clone)").GetComponent<T>();
 	}
 
 	[Fact]
@@ -152,7 +154,7 @@ public class CollectiblesTests : GameTest
 	{
 		CameraFollow camera = MissionScene();
 		MissionController mission = GameObject.Find("MissionController").GetComponent<MissionController>();
-		ChronoFactManager fact = Popup<ChronoFactManager>("ChronoFactPanel", FillFact, "Chrono_1-2");
+		ChronoFactManager fact = WalkInto<ChronoFactManager>("ChronoFactPanel", FillFact, "Chrono_1-2");
 		Assert.True(Get<bool>(camera, "m_bPaused"));
 		Assert.Equal("The Midnight Ride", fact.nameTitle.text);
 		Assert.Equal(1, mission.collectedFacts);
@@ -162,7 +164,7 @@ public class CollectiblesTests : GameTest
 		Assert.False(Get<bool>(camera, "m_bPaused"));
 		Assert.True(fact == null);
 
-		NinjaScrollHandler scroll = Popup<NinjaScrollHandler>("NinjaScroll", s => s.scrollText = Make<UILabel>("Text", s.gameObject), "Scroll_1-2", new GameObject("HUD"));
+		NinjaScrollHandler scroll = WalkInto<NinjaScrollHandler>("NinjaScroll", s => s.scrollText = Make<UILabel>("Text", s.gameObject), "Scroll_1-2");
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(Get<bool>(camera, "m_bPaused"));
 		Assert.Equal("The shadow moves where the lantern does not shine.", scroll.scrollText.text);
@@ -172,7 +174,7 @@ public class CollectiblesTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(scroll == null);
 
-		ArtifactHandler artifact = Popup<ArtifactHandler>("ArtifactPanel", a =>
+		ArtifactHandler artifact = WalkInto<ArtifactHandler>("ArtifactPanel", a =>
 		{
 			a.nameLabel = Make<UILabel>("Name", a.gameObject);
 			a.levelLabel = Make<UILabel>("Level", a.gameObject);
