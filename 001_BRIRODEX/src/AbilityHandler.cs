@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// One button of the side-arm bar (SideArmManager hands it its side arm) or of the squad slots'
@@ -6,7 +8,8 @@ using UnityEngine;
 /// MissionController.abilities). Pressed, held and dragged, it shows the AbilityUseHandler's marker
 /// under the finger; released over the ground, the power lands at the marker and a side arm spends
 /// one use, an ability its turn (its cooldown). Heal side arms restore the squad's health, or the
-/// tank's while the squad drives one; the others blast the enemies around the marker.
+/// tank's while the squad drives one; the others blast the enemies around the marker, and the
+/// Astral Giant has the squad strike with it.
 /// </summary>
 public class AbilityHandler : MonoBehaviour
 {
@@ -131,6 +134,10 @@ public class AbilityHandler : MonoBehaviour
 			else
 			{
 				Blast(point, BlastRadius, BlastDamage);
+				if (m_Item.itemName == "Astral Giant")
+				{
+					combat.StartCoroutine(AstralAttack(combat.GetPlayerArray()));
+				}
 			}
 			m_Item.numUses--;
 			foreach (Object found in FindObjectsOfType(typeof(SideArmManager)))
@@ -173,6 +180,30 @@ public class AbilityHandler : MonoBehaviour
 				break;
 		}
 		m_fReadyTime = Time.time + m_Ability.cooldown;
+	}
+
+	/// <summary>
+	/// The squad strikes with the Astral Giant, rising if it was knocked down, and stands idle again
+	/// once the attack has played.
+	/// </summary>
+	private IEnumerator AstralAttack(List<GameObject> squad)
+	{
+		foreach (GameObject player in squad)
+		{
+			player.GetComponent<AstarAI>().SetAstralAttack(true);
+		}
+		yield return null;
+		foreach (GameObject player in squad)
+		{
+			while (player != null && player.GetComponent<AstarAI>().anim.IsPlaying("AstralAttack"))
+			{
+				yield return null;
+			}
+			if (player != null)
+			{
+				player.GetComponent<AstarAI>().SetAstralAttack(false);
+			}
+		}
 	}
 
 	private void Heal(CombatManager combat)

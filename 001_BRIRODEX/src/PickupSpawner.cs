@@ -11,14 +11,15 @@ public class PickupSpawner : MonoBehaviour
 
 	public void SpawnMagnet()
 	{
-		SpawnPickup("Pickups/Pickup_Magnet", ItemManager.Instance.GetMagnet());
+		SpawnPickup("Pickups/Pickup_Magnet", ItemManager.Instance.GetMagnet(), DropDistance);
 	}
 
 	public void SpawnAstralGiant()
 	{
 		MissionItem astralGiant = new MissionItem("AstralGiant", "Astral Giant", 0, "astralgiant", string.Empty, "Damage");
 		astralGiant.quantity = 1;
-		SpawnPickup("Pickups/Pickup_AstralGiant", astralGiant);
+		// Dropped at the leader's feet: the tutorial keeps the squad still while it is used.
+		SpawnPickup("Pickups/Pickup_AstralGiant", astralGiant, 0f);
 	}
 
 	/// <summary>
@@ -31,11 +32,11 @@ public class PickupSpawner : MonoBehaviour
 		{
 			MissionItem bought = new MissionItem(item.itemID, item.itemName, item.price, item.spriteName, item.itemInfo, item.itemType);
 			bought.quantity = item.quantity;
-			SpawnPickup("Pickups/Pickup_Store", bought);
+			SpawnPickup("Pickups/Pickup_Store", bought, DropDistance);
 		}
 	}
 
-	private void SpawnPickup(string prefabPath, MissionItem item)
+	private void SpawnPickup(string prefabPath, MissionItem item, float dropDistance)
 	{
 		GameObject combat = GameObject.Find("Combat Manager");
 		GameObject leader = combat != null ? combat.GetComponent<CombatManager>().getNextPlayer() : null;
@@ -44,7 +45,7 @@ public class PickupSpawner : MonoBehaviour
 			return;
 		}
 
-		Vector3 position = leader.transform.position + leader.transform.forward * DropDistance
+		Vector3 position = leader.transform.position + leader.transform.forward * dropDistance
 			+ new Vector3(UnityEngine.Random.Range(-1f, 1f), 0f, UnityEngine.Random.Range(-1f, 1f));
 		GameObject pickup = Instantiate(Resources.Load(prefabPath), position, Quaternion.identity) as GameObject;
 		if (pickup.GetComponent<Pickup>() == null)

@@ -123,6 +123,12 @@ namespace UnityEngine
 			LayerMask.s_Names[name] = layer;
 		}
 
+		/// <summary>Unity's layer collision matrix (project settings): colliders on the two layers send each other no trigger messages.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2)
+		{
+			Triggers.s_Ignored.Add(layer1 < layer2 ? (layer1, layer2) : (layer2, layer1));
+		}
+
 		/// <summary>What Application.LoadLevel(name)/LoadLevelAsync(name) creates after the old scene is cleared.</summary>
 		public static void SetScene(string name, Action build)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's trigger messages (the engine is not rebuilt here): after each fixed step, OnTriggerEnter/Stay/Exit(other) for each pair of enabled colliders on active objects whose boxes overlap, one a trigger and one with a Rigidbody (on it or a parent), as Unity sends them.
+// Stand-in for Unity's trigger messages (the engine is not rebuilt here): after each fixed step, OnTriggerEnter/Stay/Exit(other) for each pair of enabled colliders on active objects whose boxes overlap, one a trigger and one with a Rigidbody (on it or a parent), on layers the collision matrix lets meet, as Unity sends them.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,10 +6,13 @@ namespace UnityEngine
 	internal static class Triggers
 	{
 		static HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
+		/// <summary>The pairs of layers (lower first) that the collision matrix keeps apart.</summary>
+		internal static HashSet<(int, int)> s_Ignored = new HashSet<(int, int)>();
 
 		internal static void Clear()
 		{
 			s_Touching.Clear();
+			s_Ignored.Clear();
 		}
 
 		static bool HasBody(Collider c)
@@ -25,6 +28,12 @@ namespace UnityEngine
 		static bool Live(Collider c)
 		{
 			return !c.m_Destroyed && c.m_Enabled && !c.m_GameObject.m_Destroyed && c.m_GameObject.m_Live;
+		}
+
+		static (int, int) Layers(Collider a, Collider b)
+		{
+			int la = a.m_GameObject.layer, lb = b.m_GameObject.layer;
+			return la < lb ? (la, lb) : (lb, la);
 		}
 
 		static bool Overlap(Bounds a, Bounds b)
@@ -63,7 +72,7 @@ namespace UnityEngine
 				for (int j = i + 1; j < all.Count; j++)
 				{
 					Collider a = all[i], b = all[j];
-					if ((a.m_IsTrigger || b.m_IsTrigger) && a.m_GameObject != b.m_GameObject && (HasBody(a) || HasBody(b)) && Overlap(a.GetBounds(), b.GetBounds()))
+					if ((a.m_IsTrigger || b.m_IsTrigger) && a.m_GameObject != b.m_GameObject && (HasBody(a) || HasBody(b)) && !s_Ignored.Contains(Layers(a, b)) && Overlap(a.GetBounds(), b.GetBounds()))
 						now.Add((a, b));
 				}
 			}

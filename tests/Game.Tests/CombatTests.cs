@@ -29,7 +29,7 @@ public abstract class MissionTest : GameTest
 		enemies = new GameObject("Enemies");
 	}
 
-	static GameObject PickupPrefab(string name, params System.Type[] kinds)
+	protected static GameObject PickupPrefab(string name, params System.Type[] kinds)
 	{
 		GameObject prefab = Host.CreatePrefab(name);
 		foreach (System.Type kind in kinds)
@@ -256,17 +256,19 @@ public abstract class MissionTest : GameTest
 	}
 
 	/// <summary>
-	/// The HUD's ability bars (AbilityPanel, a collider for each of slots bars, as Unity lays them out
-	/// out of the world) under the HUD camera with its UI camera, the targeting marker (AOE, Line)
-	/// and the ground (layer 8) it lands on.
+	/// The HUD's ability bars (AbilityPanel, a collider for each of slots bars) and the side-arm bar
+	/// (SideArmManager, with sideArmSlots slots), laid out where the HUD camera with its UI camera sees
+	/// them, out of the world; the targeting marker (AOE, Line) and the ground (layer 8) it lands on,
+	/// which the shots (layer 14) pass, as the project's collision matrix has it.
 	/// </summary>
-	protected AbilityUseHandler AbilityBars(int slots)
+	protected AbilityUseHandler AbilityBars(int slots, int sideArmSlots = 0)
 	{
-		Camera hud = GameObject.FindGameObjectWithTag("HUDCamera").AddComponent<Camera>();
+		GameObject hudCam = GameObject.FindGameObjectWithTag("HUDCamera");
+		Camera hud = hudCam.GetComponent<Camera>() ?? hudCam.AddComponent<Camera>();
 		hud.transform.position = new Vector3(0, -1000, 0);
 		Host.SetProjection(hud, true, 1);
-		hud.gameObject.AddComponent<UICamera>();
-		GameObject panel = Child("AbilityPanel", hud.gameObject);
+		hudCam.AddComponent<UICamera>();
+		GameObject panel = Child("AbilityPanel", hudCam);
 		for (int i = 0; i < slots; i++)
 		{
 			GameObject bar = Child("Ability" + i, panel, new Vector3(i * 0.5f - 1, -0.8f, 5));
@@ -274,12 +276,27 @@ public abstract class MissionTest : GameTest
 			bar.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1);
 			bar.AddComponent<AbilityHandler>();
 		}
+		GameObject sideArmBar = Inactive("SideArms", hudCam);
+		Child("Store", sideArmBar);
+		SideArmManager sideArms = sideArmBar.AddComponent<SideArmManager>();
+		sideArms.container = Child<UIGrid>("Grid", sideArmBar).transform;
+		sideArms.sideArmSlots = new AbilityHandler[sideArmSlots];
+		for (int i = 0; i < sideArmSlots; i++)
+		{
+			GameObject slot = Child("SideArm" + i, hudCam, new Vector3(i * 0.5f + 0.5f, -0.8f, 5));
+			slot.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.4f, 1);
+			Child<UILabel>("Uses", slot);
+			sideArms.sideArmSlots[i] = slot.AddComponent<AbilityHandler>();
+		}
+		sideArmBar.SetActive(true);
 		GameObject ground = new GameObject("Ground");
 		ground.layer = 8;
 		ground.transform.position = new Vector3(0, -0.5f, 0);
 		ground.AddComponent<BoxCollider>().size = new Vector3(1000, 1, 1000);
+		Host.IgnoreLayerCollision(8, 14);
 		GameObject marker = Inactive("AbilityMarker");
 		GameObject aoe = Child("AOE", marker);
+		aoe.layer = 2;
 		aoe.AddComponent<SphereCollider>().isTrigger = true;
 		Child<Projector>("Projector", aoe);
 		Child("Line", marker);
@@ -295,15 +312,49 @@ public abstract class MissionTest : GameTest
 	{
 		Vector3 at = bar.transform.localPosition;
 		Vector3 from = new Vector3((at.x / 1.5f + 1) / 2 * Screen.width, (at.y + 1) / 2 * Screen.height, 0);
-		cam.transform.position = target + new Vector3(0, 30, -30);
-		cam.transform.rotation = Quaternion.LookRotation(target - cam.transform.position);
-		Vector3 to = moved ? new Vector3(Screen.width / 2, Screen.height / 2, 0) : from;
+		Vector3 to = moved ? ScreenPoint(target) : from;
 		Host.SetMouse(from, true);
 		Host.Step();
 		Host.SetMouse(to, true);
 		Host.Step(2);
 		Host.SetMouse(to, false);
 		Host.Step(2);
+	}
+
+	/// <summary>
+	/// The boss intro as the level holds it: the cutscene camera on the main camera with its letterbox
+	/// UI, the boss prefab, and the boss portal, inactive until the caller wakes it.
+	/// </summary>
+	protected PortalBoss BossPortal()
+	{
+		GameObject ui = new GameObject("CutsceneUI");
+		GameObject letterbox = Child("LetterBoxPanel", Child("Camera", ui));
+		Make<UIFilledSprite>("Top", letterbox);
+		Make<UIFilledSprite>("Bottom", letterbox);
+		cam.gameObject.AddComponent<GameplayCutsceneCamera>().CutsceneUI = ui;
+		GameObject boss = Host.CreatePrefab("Ninja Enemy Commander 2X");
+		Host.CreatePrefab("AR_Walk").AddComponent<Animation>().transform.parent = boss.transform;
+		Host.SetPrefab("Characters/Ninja Enemy Commander 2X", boss);
+		GameObject portalGo = Inactive("Portal Boss");
+		PortalBoss portal = portalGo.AddComponent<PortalBoss>();
+		portal.m_Portal = new GameObject("Portal FX");
+		portal.m_Portal.transform.position = new Vector3(180, 6, 195);
+		portal.m_PortalSpawn = Make<Animation>("Spawn", portalGo);
+		portal.m_SwipeFX = new GameObject("Swipe FX");
+		portal.m_SwipeFX.SetActive(false);
+		portal.portalAnimObject = new GameObject("Portal Anim");
+		portal.portalAnimObject.AddComponent<AudioSource>();
+		portal.portalAnim = portal.portalAnimObject.AddComponent<Animation>();
+		portal.enterSFX = portal.closeSFX = portal.bossSFX = portal.bossSFX2 = portalGo.AddComponent<AudioSource>();
+		return portal;
+	}
+
+	/// <summary>Where the main camera (perspective, 60 degrees high) shows a world point on screen.</summary>
+	protected Vector3 ScreenPoint(Vector3 world)
+	{
+		Vector3 p = cam.transform.InverseTransformDirection(world - cam.transform.position);
+		float tan = (float)System.Math.Tan(System.Math.PI / 6) * p.z;
+		return new Vector3((p.x / (tan * Screen.width / Screen.height) + 1) / 2 * Screen.width, (p.y / tan + 1) / 2 * Screen.height, 0);
 	}
 
 	/// <summary>The player taps the object on screen: a click through the main camera.</summary>
@@ -495,6 +546,8 @@ public class CombatTests : MissionTest
 		con.SendMessage("OnLevelWasLoaded", 1);
 		StartCombat();
 		GameObject bar = GameObject.Find("Ability0");
+		cam.transform.position = new Vector3(0, 30, -20);
+		cam.transform.rotation = Quaternion.LookRotation(new Vector3(0, -30, 30));
 
 		Drag(bar, monkey.transform.position, false);
 		Host.Step(30);

@@ -132,7 +132,16 @@ public class MissionShopTests : HudSceneTest
 			Child<UILabel>("Uses", sideArms.sideArmSlots[i].gameObject);
 		}
 		bar.SetActive(true);
+		StorePrefab();
+		Host.Step();
 
+		Click(m_Hud, "Store");
+		m_Store = GameObject.Find("MissionStorePanel").GetComponent<MissionStoreManager>();
+	}
+
+	/// <summary>The store panel the HUD's "Store" button opens: side arms and boosts, totals, info window.</summary>
+	internal static void StorePrefab()
+	{
 		GameObject prefab = Host.CreatePrefab("MissionStorePanel");
 		prefab.AddComponent<UIPanel>();
 		MissionStoreManager store = prefab.AddComponent<MissionStoreManager>();
@@ -144,10 +153,6 @@ public class MissionShopTests : HudSceneTest
 		store.itemInfoLabel = Child<UILabel>("InfoLabel", prefab);
 		store.mainNav = new GameObject[0];
 		Host.SetPrefab("HUD/MissionStorePanel", prefab);
-		Host.Step();
-
-		Click(m_Hud, "Store");
-		m_Store = GameObject.Find("MissionStorePanel").GetComponent<MissionStoreManager>();
 	}
 
 	[Fact]

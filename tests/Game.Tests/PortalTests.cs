@@ -260,34 +260,11 @@ public class PortalTests : MissionTest
 		cam.gameObject.AddComponent<CameraShake>();
 		cam.gameObject.AddComponent<TerrainInput>();
 		GameObject.FindGameObjectWithTag("HUDCamera").AddComponent<Camera>();
-		GameObject ui = new GameObject("CutsceneUI");
-		GameObject letterbox = new GameObject("LetterBoxPanel");
-		letterbox.transform.parent = new GameObject("Camera").transform;
-		letterbox.transform.parent.parent = ui.transform;
-		Make<UIFilledSprite>("Top", letterbox);
-		Make<UIFilledSprite>("Bottom", letterbox);
-		GameplayCutsceneCamera cutscene = cam.gameObject.AddComponent<GameplayCutsceneCamera>();
-		cutscene.CutsceneUI = ui;
+		PortalBoss portal = BossPortal();
+		GameplayCutsceneCamera cutscene = cam.GetComponent<GameplayCutsceneCamera>();
 		GameObject ninja = Ninja(0, new Vector3(414, 0, 166));
 		GameObject pirate = Ninja(3, new Vector3(411, 0, 166));
-		GameObject boss = Host.CreatePrefab("Ninja Enemy Commander 2X");
-		Host.CreatePrefab("AR_Walk").AddComponent<Animation>().transform.parent = boss.transform;
-		Host.SetPrefab("Characters/Ninja Enemy Commander 2X", boss);
-		GameObject portalGo = Inactive("Portal Boss");
-		PortalBoss portal = portalGo.AddComponent<PortalBoss>();
-		portal.m_Portal = new GameObject("Portal FX");
-		portal.m_Portal.transform.position = new Vector3(180, 6, 195);
-		portal.m_PortalSpawn = Make<Animation>("Spawn", portalGo);
-		portal.m_SwipeFX = new GameObject("Swipe FX");
-		portal.m_SwipeFX.SetActive(false);
-		portal.portalAnimObject = new GameObject("Portal Anim");
-		portal.portalAnimObject.AddComponent<AudioSource>();
-		portal.portalAnim = portal.portalAnimObject.AddComponent<Animation>();
-		portal.enterSFX = portalGo.AddComponent<AudioSource>();
-		portal.closeSFX = portalGo.AddComponent<AudioSource>();
-		portal.bossSFX = portalGo.AddComponent<AudioSource>();
-		portal.bossSFX2 = portalGo.AddComponent<AudioSource>();
-		portalGo.SetActive(true);
+		portal.gameObject.SetActive(true);
 		CombatManager combat = StartCombat();
 
 		cutscene.PlayBossCutscene();
@@ -304,7 +281,6 @@ public class PortalTests : MissionTest
 		Host.Step(300);
 		Assert.True(cam.GetComponent<CameraFollow>().enabled);
 		Assert.True(GameObject.FindGameObjectWithTag("HUDCamera").GetComponent<Camera>().enabled);
-		Assert.NotNull(GameObject.Find("Pickup_AstralGiant(Clone)"));
 		Assert.Empty(Host.Errors);
 	}
 }

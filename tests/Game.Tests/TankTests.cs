@@ -110,6 +110,13 @@ public class TankTests : MissionTest
 		gunner.StoppingDistance = Enemy.Distance.Unlimited;
 		gunner.gameObject.SetActive(true);
 		tank.gameObject.SetActive(true);
+		ItemManager.Instance.CreateMissionStoreItems();
+		MissionItem medKit = ItemManager.Instance.GetSideArmByName("Med Kit");
+		medKit.numUses = 1;
+		Mission().sideArms.Add(medKit);
+		AbilityBars(0, 1);
+		cam.transform.position = new Vector3(0, 30, -34);
+		cam.transform.rotation = Quaternion.LookRotation(new Vector3(0, -30, 30));
 		CombatManager combat = StartCombat();
 
 		Tap(tank.m_TriggerObject);
@@ -121,6 +128,13 @@ public class TankTests : MissionTest
 		Host.Step(45);
 		Assert.Same(gunner.gameObject, tank.currentTarget);
 		Assert.True(gunner.CheckHealth() < 100);
+
+		// The Med Kit used from inside heals the tank; the members inside are untouched.
+		tank.SendMessage("TakeDamage", 150);
+		Drag(GameObject.Find("SideArm0"), tank.transform.position + new Vector3(4, 0, 0));
+		Host.Step(150);
+		Assert.Equal(0, medKit.numUses);
+		Assert.Equal(300, Get<float>(tank, "m_Health"));
 
 		ninja.GetComponent<AstarAI>().DetermineTargetFormation(new Vector3(0, 0, 22));
 		Host.Step(180);
