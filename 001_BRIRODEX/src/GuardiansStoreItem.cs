@@ -71,6 +71,7 @@ public class GuardiansStoreItem : MonoBehaviour
 			PlayerPrefs.SetInt(guardianPanel.GetDefaultWeapon(System.Convert.ToInt16(name.Split('_')[1])),1);
 			PlayerPrefs.Save();
 		}					
+		ItemManager.Instance.SpendGold(System.Convert.ToInt32(costLabel.text));
 
 		
 		

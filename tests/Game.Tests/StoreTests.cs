@@ -128,6 +128,7 @@ public class StoreTests : GameTest
 		Click(george, "Buy");
 		Click(m_Window, "Purchase");
 		Assert.Equal(1, PlayerPrefs.GetInt("George Washington"));
+		Assert.Equal(500, ItemManager.Instance.GetGold());
 		Assert.Equal(1, PlayerPrefs.GetInt("Laser Rifle"));
 		Assert.True(george.ownedSprite.gameObject.activeSelf);
 		Assert.False(george.transform.Find("Buy").gameObject.activeSelf);
