@@ -289,6 +289,7 @@ public class SquadStoreTests : GameTest
 			custom.storeItems[i] = Tile("CustomStoreItem_" + i, panel, "Customizables", new Vector3(-300 + 150 * i, 100, 10));
 			custom.storeItems[i].removeBtn = Child("Remove", custom.storeItems[i].gameObject);
 		}
+		PlayerPrefs.SetInt("H002", 1);
 		Wake();
 		SquadItemManager visor = custom.storeItems[3];
 		Assert.Equal("BUY NOW!", visor.itemStatusLabel.text);
@@ -301,8 +302,11 @@ public class SquadStoreTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt("H004"));
 		Assert.Equal("\nOwned", visor.itemStatusLabel.text);
 
+		// The visor replaces the Viking helmet on the head.
+		Drag(custom.storeItems[1].charDrag, custom.storeItems[1].transform.position, ninja.transform.position);
 		Drag(visor.charDrag, visor.transform.position, ninja.transform.position);
-		Assert.Equal("SpaceVisor", ninja.transform.Find("Ninja/HeadSlot").GetChild(0).name);
+		Assert.Equal("RetroSpaceVisor", ninja.transform.Find("Ninja/HeadSlot").GetChild(0).name);
+		Assert.Equal(1, ninja.transform.Find("Ninja/HeadSlot").childCount);
 		Assert.True(visor.removeBtn.activeSelf);
 
 		Click(visor, "Remove");
