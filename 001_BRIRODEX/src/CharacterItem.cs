@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 
 /// <summary>
 /// A time guardian of the squad store, from itemXML/characters.xml: upgrade rows are {cost, health},
@@ -31,7 +31,7 @@ public class CharacterItem : StoreItem
 
 	public void UpdateLevelValues()
 	{
-		int level = Math.Clamp(curLevel, 1, maxLevel);
+		int level = Mathf.Clamp(curLevel, 1, maxLevel);
 		maxHealth = upgradeValues[level - 1][1];
 		UpdatePrice(upgradeValues, maxLevel);
 	}

@@ -90,7 +90,7 @@ public class TimeGuardianEnemy : MonoBehaviour
 		ApplyWeapon();
 	}
 
-	public void SetWeaponFireRate(int rate)
+	public void SetWeaponFireRate(float rate)
 	{
 		fireRate_MP = rate;
 		ApplyWeapon();

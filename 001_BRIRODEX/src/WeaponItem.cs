@@ -1,4 +1,4 @@
-using System;
+using UnityEngine;
 
 /// <summary>
 /// A weapon of the squad store, from itemXML/weapons.xml: upgrade rows are {cost, damage, range,
@@ -17,8 +17,8 @@ public class WeaponItem : StoreItem
 	public bool isEquipped;
 	public float damage;
 	public float range;
-	public int fireRate;
-	public int accuracy;
+	public float fireRate;
+	public float accuracy;
 	public int[][] upgradeValues = new int[MAXLEVELS][];
 	public int[][] storeValues = new int[MAXLEVELS][];
 
@@ -34,7 +34,7 @@ public class WeaponItem : StoreItem
 
 	public void UpdateLevelValues()
 	{
-		int[] row = upgradeValues[Math.Clamp(curLevel, 1, maxLevel) - 1];
+		int[] row = upgradeValues[Mathf.Clamp(curLevel, 1, maxLevel) - 1];
 		damage = row[1];
 		range = row[2];
 		fireRate = row[3];

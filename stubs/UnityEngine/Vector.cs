@@ -356,6 +356,11 @@ namespace UnityEngine
 			return from + (to - from) * Clamp01(t);
 		}
 
+		public static int Clamp(int value, int min, int max)
+		{
+			return value < min ? min : (value > max ? max : value);
+		}
+
 		internal static float Clamp01(float v)
 		{
 			return v < 0f ? 0f : (v > 1f ? 1f : v);

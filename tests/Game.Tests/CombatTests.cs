@@ -371,6 +371,7 @@ public class CombatTests : MissionTest
 		soldier.gameObject.SetActive(true);
 		StartCombat();
 		Assert.Equal(rifle.weaponInfo.damage, rifle.damage);
+		Assert.Equal(0.7f, rifle.accuracy);
 
 		Tap(soldier.gameObject);
 		Assert.Same(soldier.gameObject, Get<GameObject>(companion.GetComponent<Player>(), "m_Target"));
