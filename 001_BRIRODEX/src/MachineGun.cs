@@ -52,6 +52,7 @@ public class MachineGun : Weapon
             projectile.direction = Vector3.Normalize(nextTarget - transform.position);
             projectile.projectileSpeed = projectileSpeed;
             projectile.damage = damage;
+            projectile.isActive = true;
 
           
     }

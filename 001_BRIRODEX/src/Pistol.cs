@@ -84,6 +84,7 @@ public class Pistol : Weapon
             }
             projectile.projectileSpeed = projectileSpeed;
             projectile.damage = damage;
+            projectile.isActive = true;
             bulletsFired++;
             // Strictly greater, so one burst fires fireRate + 1 shots, e.g. 5 for fireRate 4, one
             // more than the pooled guns.

@@ -379,6 +379,21 @@ public class CombatTests : MissionTest
 		Host.Step(150);
 		float lost = 1000 - soldier.CheckHealth();
 		Assert.True(lost > 0 && lost % rifle.weaponInfo.damage == 0);
+
+		// The companion takes the store's pistol instead: its shots fly to the target and hurt it.
+		Pistol pistol = Inactive("Pistol", companion).AddComponent<Pistol>();
+		pistol.weaponProjectile = Host.CreatePrefab("Bullet");
+		pistol.weaponProjectile.AddComponent<Rigidbody>();
+		pistol.weaponProjectile.AddComponent<SphereCollider>().isTrigger = true;
+		pistol.weaponInfo = ItemManager.Instance.GetWeaponByName("Pistol");
+		Wire(pistol).transform.localPosition = new Vector3(0, 1, 0);
+		pistol.gameObject.SetActive(true);
+		companion.GetComponent<Player>().AttachWeapon(pistol);
+		Host.Step(15);
+		float health = soldier.CheckHealth();
+		Host.Step(150);
+		lost = health - soldier.CheckHealth();
+		Assert.True(lost > 0 && lost % pistol.weaponInfo.damage == 0);
 		Assert.Empty(Host.Errors);
 	}
 
