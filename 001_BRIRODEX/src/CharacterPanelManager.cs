@@ -268,6 +268,8 @@ public class CharacterPanelManager : SquadPanelManager
 		WeaponPanelManager weaponsPanel = panel.GetComponent<WeaponPanelManager>();
 		if(weaponsPanel.equippedIndex[slot] >= 0)
 			return;
+		// The tiles mark the unlocked default weapons owned; on a first visit they have not yet.
+		weaponsPanel.UpdateStoreItems();
 		int weaponIndex = weaponsPanel.weapons.FindIndex(w => w.prefabName == defaultWeapon);
 		if(weaponIndex < 0 || !weaponsPanel.weapons[weaponIndex].isOwned || weaponsPanel.weapons[weaponIndex].isEquipped)
 		{

@@ -131,6 +131,7 @@ public class SquadStoreTests : GameTest
 		BuildSquadScreen("Level 1-4");
 		Wake();
 		Assert.Empty(Host.Errors);
+		Assert.Equal("LaserRifle 1", m_Slots[0].transform.Find("Ninja/WeaponSlot").GetChild(0).name);
 		SquadItemManager george = m_Chars.storeItems[2];
 		Assert.Equal("2500", george.buySoft.text);
 		Assert.Equal("BUY NOW!", george.itemStatusLabel.text);
