@@ -131,6 +131,7 @@ public class SquadStoreTests : GameTest
 		BuildSquadScreen("Level 1-4");
 		Wake();
 		Assert.Empty(Host.Errors);
+		Assert.Equal("LaserRifle 1", m_Slots[0].transform.Find("Ninja/WeaponSlot").GetChild(0).name);
 		SquadItemManager george = m_Chars.storeItems[2];
 		Assert.Equal("2500", george.buySoft.text);
 		Assert.Equal("BUY NOW!", george.itemStatusLabel.text);
@@ -289,6 +290,7 @@ public class SquadStoreTests : GameTest
 			custom.storeItems[i] = Tile("CustomStoreItem_" + i, panel, "Customizables", new Vector3(-300 + 150 * i, 100, 10));
 			custom.storeItems[i].removeBtn = Child("Remove", custom.storeItems[i].gameObject);
 		}
+		PlayerPrefs.SetInt("H002", 1);
 		Wake();
 		SquadItemManager visor = custom.storeItems[3];
 		Assert.Equal("BUY NOW!", visor.itemStatusLabel.text);
@@ -301,8 +303,11 @@ public class SquadStoreTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt("H004"));
 		Assert.Equal("\nOwned", visor.itemStatusLabel.text);
 
+		// The visor replaces the Viking helmet on the head.
+		Drag(custom.storeItems[1].charDrag, custom.storeItems[1].transform.position, ninja.transform.position);
 		Drag(visor.charDrag, visor.transform.position, ninja.transform.position);
-		Assert.Equal("SpaceVisor", ninja.transform.Find("Ninja/HeadSlot").GetChild(0).name);
+		Assert.Equal("RetroSpaceVisor", ninja.transform.Find("Ninja/HeadSlot").GetChild(0).name);
+		Assert.Equal(1, ninja.transform.Find("Ninja/HeadSlot").childCount);
 		Assert.True(visor.removeBtn.activeSelf);
 
 		Click(visor, "Remove");
