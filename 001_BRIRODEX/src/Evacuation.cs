@@ -133,7 +133,7 @@ public class Evacuation : MonoBehaviour
 
 	/// <summary>
 	/// The raider gets the loot taken (what was at stake less what the raid HUD has left) and the trophy change;
-	/// on the server the raider's row keeps the trophies and the raided player's row the loss (GoldCurrencyLost,
+	/// on the server the raider's row keeps the trophies and XP and the raided player's row the loss (GoldCurrencyLost,
 	/// DMCurrencyLost, only from their collectors' share), and a "Raids" row tells them who raided.
 	/// </summary>
 	private void SettleRaid(int stars, PostMPPanelManager results)
@@ -154,6 +154,7 @@ public class Evacuation : MonoBehaviour
 		{
 			return;
 		}
+		server.SavePlayerInfo();
 		BigDB db = server.m_Client.BigDB;
 		db.Load("PlayerLevel", server.m_Client.ConnectUserId, delegate(DatabaseObject row)
 		{
@@ -171,7 +172,7 @@ public class Evacuation : MonoBehaviour
 		DatabaseObject record = new DatabaseObject();
 		record.Set("SystemKey", server.RaidingKey);
 		record.Set("RaiderKey", server.m_Client.ConnectUserId);
-		record.Set("RaiderName", PlayerPrefs.GetString("UserName"));
+		record.Set("RaiderName", server.userName);
 		record.Set("RaiderLevel", GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerLevel);
 		record.Set("RaiderWon", won);
 		record.Set("Performance", stars);

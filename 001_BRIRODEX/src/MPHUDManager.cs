@@ -341,6 +341,7 @@ public class MPHUDManager : MonoBehaviour {
 		case "Attack":
 			//Show the raid confirmation with its cost
 
+			_database.GetComponent<ServerController>().isRevenge = false;
 			raidConfirm.SetActive(true);
 			
 			raidCost = raidCosts[playerStats.TMLevel - 1];

@@ -40,15 +40,16 @@ public class RaidPanelPlayerInfoManager : MonoBehaviour
                 break;
             case "Revenge":
                 Debug.Log("Click Revenge");
-                // A shielded raider shows the notice; otherwise the raid starts on their base.
+                // A shielded raider shows the notice; otherwise the HUD's raid confirmation (fee, shield warning) opens against them.
                 ServerController server = GameObject.Find("ServerController").GetComponent<ServerController>();
                 server.m_Client.BigDB.Load("PlayerLevel", raiderKey, delegate(PlayerIOClient.DatabaseObject raider) {
                     if (raider.GetBool("isShielded") && raider.GetDateTime("ShieldEndTime") > System.DateTime.UtcNow)
                         raidPanel.OpenPlayerShielded();
                     else
                     {
+                        GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>().HandleClick("Attack");
                         server.RaidingKey = raiderKey;
-                        server.StartRaiding(false);
+                        server.isRevenge = true;
                     }
                 });
                 break;

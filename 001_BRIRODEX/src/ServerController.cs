@@ -28,6 +28,7 @@ public class ServerController : MonoBehaviour
 	}
 	
 	public bool isRaidingTutorial;
+	public bool isRevenge;
 	
 	public string RaidinguserName;
 	public string userName;
@@ -476,7 +477,8 @@ public class ServerController : MonoBehaviour
 		}
 		else
 		{
-			result.Set("UserName", "NewAccount" + Random.Range(0,9999999));
+			userName = "NewAccount" + Random.Range(0,9999999);
+			result.Set("UserName", userName);
 		}
 		
 		if(!result.Contains("FacebookID") && FacebookAndroid.isSessionValid() && PlayerPrefs.HasKey("MPFacebookID"))
@@ -770,6 +772,10 @@ public class ServerController : MonoBehaviour
 				{
 					StartCoroutine(RaidTutorialAccount());
 				}
+				else if (isRevenge == true)
+				{
+					StartRaiding(false);
+				}
 				else
 				{
 					FindRaidingMatch(false);
@@ -1054,7 +1060,7 @@ public class ServerController : MonoBehaviour
         }
     }
 
-    public void StartRaiding(bool repeat)
+    private void StartRaiding(bool repeat)
     {
         if (RaidingKey == "NoFoundMatch")
         {

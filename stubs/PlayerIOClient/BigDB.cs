@@ -6,8 +6,8 @@ using UnityEngine;
 namespace PlayerIOClient
 {
 	/// <summary>
-	/// The database. Tables live in static memory, so they survive reconnects. Loads answer copies; Save writes a copy
-	/// back. An index orders by the object property of the same name, except "Matchmaking" (RankedSkill, highest first);
+	/// The database. Tables live in static memory, so they survive reconnects. Loads answer copies; Save writes the changed
+	/// properties back. An index orders by the object property of the same name, except "Matchmaking" (RankedSkill, highest first);
 	/// objects without the property are not in the index. Each request is done, and answered, in order through
 	/// PlayerIO.Post (on the next frame once PlayerIO.UnityInit was called).
 	/// </summary>
@@ -37,6 +37,13 @@ namespace PlayerIOClient
 		internal static void Store(DatabaseObject obj)
 		{
 			Table(obj.m_Table)[obj.Key] = obj.Copy(obj.m_Table, obj.Key);
+		}
+
+		internal static DatabaseObject Stored(DatabaseObject obj)
+		{
+			DatabaseObject row;
+			Table(obj.m_Table).TryGetValue(obj.Key, out row);
+			return row;
 		}
 
 		public void Load(string table, string key, Action<DatabaseObject> successCallback)

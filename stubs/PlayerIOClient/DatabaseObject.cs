@@ -6,14 +6,15 @@ using System.Globalization;
 namespace PlayerIOClient
 {
 	/// <summary>
-	/// A set of named values. An object loaded from a table saves back to it with Save. The typed getters answer the
-	/// type's default value when the property is missing.
+	/// A set of named values. An object loaded from a table saves back to it with Save, which writes only the properties
+	/// set since it was loaded or last saved. The typed getters answer the type's default value when the property is missing.
 	/// </summary>
 	public class DatabaseObject
 	{
 		internal string m_Table;
 		private string m_Key;
 		private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+		private readonly HashSet<string> m_Changed = new HashSet<string>();
 
 		public string Key
 		{
@@ -23,7 +24,7 @@ namespace PlayerIOClient
 		public object this[string property]
 		{
 			get { return GetValue(property); }
-			set { m_Values[property] = value; }
+			set { Put(property, value); }
 		}
 
 		public bool Contains(string property)
@@ -70,45 +71,57 @@ namespace PlayerIOClient
 
 		public void Set(string property, DatabaseArray value)
 		{
-			m_Values[property] = value;
+			Put(property, value);
 		}
 
 		public void Set(string property, DatabaseObject value)
 		{
-			m_Values[property] = value;
+			Put(property, value);
 		}
 
 		public void Set(string property, DateTime value)
 		{
-			m_Values[property] = value;
+			Put(property, value);
 		}
 
 		public void Set(string property, bool value)
 		{
-			m_Values[property] = value;
+			Put(property, value);
 		}
 
 		public void Set(string property, float value)
 		{
-			m_Values[property] = value;
+			Put(property, value);
 		}
 
 		public void Set(string property, int value)
 		{
-			m_Values[property] = value;
+			Put(property, value);
 		}
 
 		public void Set(string property, string value)
 		{
-			m_Values[property] = value;
+			Put(property, value);
 		}
 
-		/// <summary>Writes the object to its table; an object not loaded from a table has nowhere to go.</summary>
+		private void Put(string property, object value)
+		{
+			m_Values[property] = value;
+			m_Changed.Add(property);
+		}
+
+		/// <summary>Writes the properties set since the load over the stored object; an object not loaded from a table has nowhere to go.</summary>
 		public void Save()
 		{
 			if (m_Table != null)
 			{
-				BigDB.Store(this);
+				DatabaseObject stored = BigDB.Stored(this) ?? this;
+				foreach (string property in m_Changed)
+				{
+					stored.m_Values[property] = CopyValue(m_Values[property]);
+				}
+				m_Changed.Clear();
+				BigDB.Store(stored);
 			}
 		}
 

@@ -79,9 +79,14 @@ public class RaidTests : GameTest
 		ResultsPrefab();
 		Host.SetScene("MP Level 1", RaidScene);
 		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		ItemManager.Instance.AddGold(100);
+		MPEController.instance.SelectObject(GameObject.Find("TimeMachine_MP").GetComponent<MPEStructureItem>());
+		Click(hud.selectedHandler, "03_Upgrade");
+		Click(hud.infoWindow, "Upgrade");
+		Host.Step(125, 1f);
 		ItemManager.Instance.AddDarkMatter(5);
 		Click(hud, "Attack");
-		Assert.Equal("10", Get<UILabel>(hud, "raidCostLabel").text);
+		Assert.Equal("50", Get<UILabel>(hud, "raidCostLabel").text);
 		Click(hud, "RaidContinue");
 		Assert.True(Get<GameObject>(hud, "activeShield").activeSelf);
 		Click(hud, "RaidContinue");
@@ -96,10 +101,11 @@ public class RaidTests : GameTest
 		Host.Step(8);
 		Assert.Equal("MP Level 1", Application.loadedLevelName);
 		Assert.Equal("rival", server.RaidingKey);
-		Assert.Equal(90, ItemManager.Instance.GetDarkMatter());
+		Assert.Equal(50, ItemManager.Instance.GetDarkMatter());
 		Assert.False(ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetBool("isShielded"));
 		MPRaidHUDManager raid = GameObject.Find("MPRaid").GetComponent<MPRaidHUDManager>();
 		Assert.Equal("Rival", Get<UILabel>(raid, "playerLabel").text);
+		Assert.Equal("50", Get<UILabel>(raid, "raidCostLabel").text);
 		Assert.Equal("1125", Get<UILabel>(raid, "availableGold").text);
 		Assert.Equal("5", Get<UILabel>(raid, "availableTrophies").text);
 
@@ -120,9 +126,13 @@ public class RaidTests : GameTest
 		DatabaseObject rival = ServerTests.Row("PlayerLevel", "rival");
 		Assert.Equal(125, rival.GetInt("GoldCurrencyLost"));
 		Assert.Equal(11, ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetInt("RankedSkill"));
+		DatabaseObject[] raids = null;
+		new BigDB().LoadRange("Raids", "SystemKey", new object[] { "rival" }, null, null, 1, delegate(DatabaseObject[] r) { raids = r; });
+		Assert.Equal(ServerTests.Row("PlayerLevel", SystemInfo.deviceUniqueIdentifier).GetString("UserName"), raids[0].GetString("RaiderName"));
 		Click(results, "Next");
 		Host.Step(5);
 		Assert.Equal("MP Editor", Application.loadedLevelName);
+		Assert.Equal(xp + 1, GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().PlayerCurrentXP);
 		Assert.Empty(Host.Errors);
 	}
 
@@ -189,10 +199,21 @@ public class RaidTests : GameTest
 		Assert.True(Get<GameObject>(panel, "playerShielded").activeSelf);
 		Assert.False(panel.transform.Find("List").gameObject.activeSelf);
 		Click(panel, "CloseShielded");
+		MPHUDManager hud = GameObject.Find("MPEditorHUD").GetComponent<MPHUDManager>();
+		ItemManager.Instance.AddDarkMatter(5);
 		Click(rows[1], "Revenge");
+		Assert.Equal("10", Get<UILabel>(hud, "raidCostLabel").text);
+		Click(hud, "RaidContinue");
+		Click(hud, "RaidContinue");
+		Assert.NotNull(GameObject.Find("NeedMorePanel"));
+		ItemManager.Instance.AddDarkMatter(5);
+		Click(rows[1], "Revenge");
+		Click(hud, "RaidContinue");
+		Click(hud, "RaidContinue");
 		Host.Step(8);
 		Assert.Equal("MP Level 1", Application.loadedLevelName);
 		Assert.Equal("rival", server.RaidingKey);
+		Assert.Equal(0, ItemManager.Instance.GetDarkMatter());
 		Click(GameObject.Find("MPRaid").GetComponent<MPRaidHUDManager>(), "EndRaid");
 		Host.Step(6);
 		Assert.Equal("MP Editor", Application.loadedLevelName);
