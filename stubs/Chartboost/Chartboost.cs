@@ -23,12 +23,8 @@ public class CBLocation
 /// <summary>Ad requests: no ad is cached, so every interstitial request fails at once.</summary>
 public static class ChartboostAndroid
 {
-	/// <summary>Interstitials requested so far.</summary>
-	public static int InterstitialRequests;
-
 	public static void showInterstitial(CBLocation location)
 	{
-		InterstitialRequests++;
 		ChartboostAndroidManager.RaiseFailToCache(location);
 	}
 }

@@ -1,6 +1,4 @@
-// Stand-in for the GameAnalytics SDK (GA.API.Design): design events are kept in memory; nothing is sent.
-using System.Collections.Generic;
-
+// Stand-in for the GameAnalytics SDK (GA.API.Design): design events are dropped; nothing is sent.
 /// <summary>The analytics entry point.</summary>
 public class GA
 {
@@ -19,11 +17,7 @@ public class GA
 /// <summary>Design (gameplay) events.</summary>
 public class Design
 {
-	/// <summary>Every event id logged, in order.</summary>
-	public static readonly List<string> Events = new List<string>();
-
 	public void NewEvent(string eventName)
 	{
-		Events.Add(eventName);
 	}
 }

@@ -4,9 +4,6 @@ using UnityEngine;
 /// <summary>A slider or progress bar: the value sizes the foreground, left to right.</summary>
 public class UISlider : IgnoreTimeScale
 {
-	/// <summary>The bar that shows the value (set by the scene; else the child named "Foreground").</summary>
-	public Transform foreground;
-
 	float m_Value = 1f;
 	Vector3 m_FullScale;
 	bool m_FullKept;
@@ -29,13 +26,10 @@ public class UISlider : IgnoreTimeScale
 
 	void Show()
 	{
+		Transform foreground = transform.Find("Foreground");
 		if (foreground == null)
 		{
-			foreground = transform.Find("Foreground");
-			if (foreground == null)
-			{
-				return;
-			}
+			return;
 		}
 		UIFilledSprite filled = foreground.GetComponent<UIFilledSprite>();
 		if (filled != null)

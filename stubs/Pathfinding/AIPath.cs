@@ -14,9 +14,9 @@ public class AIPath : MonoBehaviour
 	public bool canMove = true;
 	public float speed = 3f;
 	public float turningSpeed = 5f;
-	public float slowdownDistance = 0.6f;
-	public float pickNextWaypointDist = 2f;
-	public float endReachedDistance = 0.2f;
+	private const float SlowdownDistance = 0.6f;
+	private const float PickNextWaypointDist = 2f;
+	private const float EndReachedDistance = 0.2f;
 
 	protected Seeker seeker;
 	protected Transform tr;
@@ -111,14 +111,14 @@ public class AIPath : MonoBehaviour
 		{
 			return Vector3.zero;
 		}
-		while (m_Waypoint < m_Path.Count - 1 && Flat(m_Path[m_Waypoint] - currentPosition).magnitude < pickNextWaypointDist)
+		while (m_Waypoint < m_Path.Count - 1 && Flat(m_Path[m_Waypoint] - currentPosition).magnitude < PickNextWaypointDist)
 		{
 			m_Waypoint++;
 		}
 		Vector3 dir = Flat(m_Path[m_Waypoint] - currentPosition);
 		float dist = dir.magnitude;
 		targetDirection = dir;
-		if (m_Waypoint == m_Path.Count - 1 && dist <= endReachedDistance)
+		if (m_Waypoint == m_Path.Count - 1 && dist <= EndReachedDistance)
 		{
 			if (!targetReached)
 			{
@@ -128,9 +128,9 @@ public class AIPath : MonoBehaviour
 			return Vector3.zero;
 		}
 		float scale = speed;
-		if (m_Waypoint == m_Path.Count - 1 && dist < slowdownDistance)
+		if (m_Waypoint == m_Path.Count - 1 && dist < SlowdownDistance)
 		{
-			scale = speed * dist / slowdownDistance;
+			scale = speed * dist / SlowdownDistance;
 		}
 		return dir / dist * scale;
 	}

@@ -109,13 +109,12 @@ namespace PlayerIOClient
 	}
 
 	/// <summary>
-	/// A room connection: Send records the message (in Sent). The room plays the game's server for "MatchMaking"
+	/// A room connection. The room plays the game's server for "MatchMaking"
 	/// (user id, ranked skill): it answers "FoundMatch" with the key of another player's stored base (see
 	/// BigDB.FindOpponent), else "NoFoundMatch", delivered to the message handlers through PlayerIO.Post.
 	/// </summary>
 	public class Connection
 	{
-		public readonly List<Message> Sent = new List<Message>();
 		private readonly List<Action<object, Message>> m_Handlers = new List<Action<object, Message>>();
 
 		public bool Connected
@@ -130,7 +129,6 @@ namespace PlayerIOClient
 
 		public void Send(string type, string arg0, int arg1)
 		{
-			Sent.Add(new Message(type, arg0, arg1));
 			if (type == "MatchMaking")
 			{
 				string key = BigDB.FindOpponent(arg0, arg1);

@@ -12,17 +12,14 @@ public enum FacebookSessionLoginBehavior
 
 /// <summary>
 /// Session and dialogs. A login waits for a user; only a test's SignInUser signs one in (and completes a waiting
-/// login). Dialogs are recorded in Dialogs.
+/// login).
 /// </summary>
 public static class FacebookAndroid
 {
 	internal static bool s_SessionValid;
 	internal static List<string> s_FriendIds = new List<string>();
 	private static bool s_LoginWaiting;
-	public static bool Initialised;
 	public static FacebookSessionLoginBehavior LoginBehavior;
-	/// <summary>Dialogs shown, by name.</summary>
-	public static readonly List<string> Dialogs = new List<string>();
 
 	/// <summary>For tests: a user signs in, with these friends' ids.</summary>
 	public static void SignInUser(params string[] friendIds)
@@ -42,13 +39,11 @@ public static class FacebookAndroid
 		s_SessionValid = false;
 		s_LoginWaiting = false;
 		s_FriendIds = new List<string>();
-		Dialogs.Clear();
 		Facebook.Posts.Clear();
 	}
 
 	public static void init(bool printDebug)
 	{
-		Initialised = true;
 	}
 
 	public static bool isSessionValid()
@@ -84,7 +79,6 @@ public static class FacebookAndroid
 
 	public static void showDialog(string dialogType, Dictionary<string, string> parameters)
 	{
-		Dialogs.Add(dialogType);
 	}
 }
 

@@ -7,7 +7,6 @@ public static class TwitterAndroid
 {
 	private static string s_User;
 	private static bool s_LoginWaiting;
-	public static bool Initialised;
 	/// <summary>Status updates posted.</summary>
 	public static readonly List<string> Posts = new List<string>();
 
@@ -32,7 +31,6 @@ public static class TwitterAndroid
 
 	public static void init(string consumerKey, string consumerSecret)
 	{
-		Initialised = true;
 	}
 
 	public static bool isLoggedIn()

@@ -33,9 +33,6 @@ namespace UnityEngine
 		/// <summary>The level asked for by Application.LoadLevel/LoadLevelAsync and not loaded yet (null if none).</summary>
 		public static string PendingLevel { get { return Application.s_PendingLevel ?? (Application.s_AsyncOperation != null ? Application.s_AsyncLevel : null); } }
 
-		/// <summary>Frames run since the last Reset.</summary>
-		public static int FrameCount { get { return Time.s_FrameCount; } }
-
 		/// <summary>Folder of Application.persistentDataPath (PlayerPrefs.txt is kept there); default a folder under the temp path for this process.</summary>
 		public static string PersistentDataPath
 		{
@@ -47,14 +44,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Folder read by Resources.Load for text files (default: Resources beside the build output).</summary>
-		public static string ResourcesFolder
-		{
-			get { return Resources.Root; }
-			set { Resources.s_Root = value; }
-		}
-
-		/// <summary>Destroys every scene object and asset at once (no messages), clears PlayerPrefs (memory and file), input, time, the level name, prefabs, scenes, layer names, logs, the last URL, Online and the screen size.</summary>
+		/// <summary>Destroys every scene object and asset at once (no messages), clears PlayerPrefs (memory and file), input, time, the level name, prefabs, scenes, logs, the last URL, Online and the screen size.</summary>
 		public static void Reset()
 		{
 			Engine.Clear();
@@ -71,7 +61,6 @@ namespace UnityEngine
 			Application.s_QuitRequested = false;
 			Application.s_Scenes.Clear();
 			Application.s_SceneOrder.Clear();
-			LayerMask.s_Names.Clear();
 			TouchScreenKeyboard.s_Current = null;
 			Logs.Clear();
 			Errors.Clear();
@@ -115,12 +104,6 @@ namespace UnityEngine
 				go.m_Transform.SetParent(null, true);
 			Engine.MarkAsset(go);
 			Engine.RefreshLive(go);
-		}
-
-		/// <summary>Names a user layer for LayerMask.NameToLayer (Unity's project settings).</summary>
-		public static void SetLayerName(int layer, string name)
-		{
-			LayerMask.s_Names[name] = layer;
 		}
 
 		/// <summary>What Application.LoadLevel(name)/LoadLevelAsync(name) creates after the old scene is cleared.</summary>
@@ -176,12 +159,6 @@ namespace UnityEngine
 		public static void SendApplicationPause(bool paused)
 		{
 			Engine.SendToAll("OnApplicationPause", paused, true);
-		}
-
-		/// <summary>Sends OnApplicationQuit() to every live MonoBehaviour.</summary>
-		public static void SendApplicationQuit()
-		{
-			Engine.SendToAll("OnApplicationQuit", null, false);
 		}
 	}
 }

@@ -98,7 +98,6 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		internal static Dictionary<string, int> s_Names = new Dictionary<string, int>();
 		int m_Mask;
 
 		public int value
@@ -119,7 +118,7 @@ namespace UnityEngine
 			return mask.m_Mask;
 		}
 
-		/// <summary>The built-in layers, plus those named with Host.SetLayerName; -1 for an unknown name.</summary>
+		/// <summary>The built-in layers; -1 for any other name.</summary>
 		public static int NameToLayer(string layerName)
 		{
 			switch (layerName)
@@ -130,8 +129,7 @@ namespace UnityEngine
 				case "Water": return 4;
 				case "UI": return 5;
 			}
-			int layer;
-			return s_Names.TryGetValue(layerName, out layer) ? layer : -1;
+			return -1;
 		}
 	}
 

@@ -9,11 +9,10 @@ namespace UnityEngine
 	{
 		internal static Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
 		static Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
-		internal static string s_Root;
 
 		internal static string Root
 		{
-			get { return s_Root ?? Path.Combine(AppContext.BaseDirectory, "Resources"); }
+			get { return Path.Combine(AppContext.BaseDirectory, "Resources"); }
 		}
 
 		internal static void Clear()

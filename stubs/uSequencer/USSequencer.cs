@@ -4,14 +4,10 @@ using UnityEngine;
 
 /// <summary>
 /// A cutscene. Play runs it from its running time; each frame the time advances, the USEventBase components under it
-/// fire at their FireTime and then process; at Duration it stops and raises PlaybackFinished.
+/// fire at their FireTime and then process; at Duration it stops.
 /// </summary>
 public class USSequencer : MonoBehaviour
 {
-	public delegate void PlaybackDelegate(USSequencer sequencer);
-
-	public static event PlaybackDelegate PlaybackFinished;
-
 	public float Duration = 10f;
 	private float m_RunningTime;
 	private bool m_Playing;
@@ -19,11 +15,6 @@ public class USSequencer : MonoBehaviour
 	public bool IsPlaying
 	{
 		get { return m_Playing; }
-	}
-
-	public float RunningTime
-	{
-		get { return m_RunningTime; }
 	}
 
 	public void Play()
@@ -78,10 +69,6 @@ public class USSequencer : MonoBehaviour
 		if (m_RunningTime >= Duration)
 		{
 			m_Playing = false;
-			if (PlaybackFinished != null)
-			{
-				PlaybackFinished(this);
-			}
 		}
 	}
 }
