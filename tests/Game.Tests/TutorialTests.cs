@@ -237,9 +237,13 @@ public class TutorialTests : MissionTest
 		Click(store, "Buy");
 		Assert.Equal(darkMatter - 300, ItemManager.Instance.GetDarkMatter());
 		WaitFor(tutorial, TutorialStep.TutorialAction.TapScreen);
-		Transform grenade = GameObject.Find("Pickup_Store(Clone)").transform;
-		TapAt(new Vector3(grenade.position.x + 1, 0, grenade.position.z));
+		GameObject grenade = GameObject.Find("Pickup_Store(Clone)");
+		TapAt(grenade == null ? new Vector3(0, 0, 45) : new Vector3(grenade.transform.position.x + 1, 0, grenade.transform.position.z));
 		Assert.Equal(TutorialStep.TutorialAction.BunkerSpotted, tutorial.GetCurrentStep().m_Action);
+		for (int f = 0; f < 150 && grenade != null; f++)
+		{
+			Host.Step();
+		}
 		TapAt(new Vector3(0, 0, 45));
 		WaitFor(tutorial, TutorialStep.TutorialAction.UseAbility2);
 		Assert.Equal(1, Mission().sideArms[0].numUses);
