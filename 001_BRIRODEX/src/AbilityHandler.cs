@@ -133,7 +133,7 @@ public class AbilityHandler : MonoBehaviour
 			}
 			else
 			{
-				Blast(point, BlastRadius, BlastDamage);
+				SendAround(point, BlastRadius, "TakeGrenadeDamage", BlastDamage);
 				if (m_Item.itemName == "Astral Giant")
 				{
 					combat.StartCoroutine(AstralAttack(combat.GetPlayerArray()));
@@ -153,14 +153,7 @@ public class AbilityHandler : MonoBehaviour
 				// Named as the enemies look the hole up when it has swallowed them.
 				GameObject hole = (GameObject)Instantiate(Resources.Load("Abilities/" + m_Ability.prefabName), point, Quaternion.identity);
 				hole.name = m_Ability.prefabName;
-				foreach (Collider hit in Physics.OverlapSphere(point, m_Ability.radius))
-				{
-					EnemyInput enemy = hit.GetComponent<EnemyInput>();
-					if (enemy != null && enemy.rootObject != null)
-					{
-						enemy.rootObject.SendMessage("BlackHole", point, SendMessageOptions.DontRequireReceiver);
-					}
-				}
+				SendAround(point, m_Ability.radius, "BlackHole", point);
 				AchievementManager.Instance.ReportBlackHoleUnlock();
 				break;
 			case "Speed Boost":
@@ -176,7 +169,7 @@ public class AbilityHandler : MonoBehaviour
 				Heal(combat);
 				break;
 			default:
-				Blast(point, m_Ability.radius, m_Ability.damage);
+				SendAround(point, m_Ability.radius, "TakeGrenadeDamage", (float)m_Ability.damage);
 				break;
 		}
 		m_fReadyTime = Time.time + m_Ability.cooldown;
@@ -220,18 +213,21 @@ public class AbilityHandler : MonoBehaviour
 		}
 	}
 
-	private void Blast(Vector3 point, float radius, float damage)
+	/// <summary>
+	/// Sends the message to every enemy and building within radius of the point.
+	/// </summary>
+	private void SendAround(Vector3 point, float radius, string message, object value)
 	{
 		foreach (Collider hit in Physics.OverlapSphere(point, radius))
 		{
 			EnemyInput enemy = hit.GetComponent<EnemyInput>();
 			if (enemy != null && enemy.rootObject != null)
 			{
-				enemy.rootObject.SendMessage("TakeGrenadeDamage", damage, SendMessageOptions.DontRequireReceiver);
+				enemy.rootObject.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
 			}
 			else if (hit.GetComponent<TowerObject>() != null)
 			{
-				hit.SendMessage("TakeGrenadeDamage", damage);
+				hit.SendMessage(message, value, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
