@@ -43,6 +43,8 @@ public class AutoPlaySequence : MonoBehaviour {
 	/// </summary>
 	void Awake()
 	{
+		if(!sequence)
+			return;
         Camera.main.GetComponent<CameraShake>().enabled = false;
         Camera.main.GetComponent<CameraFollow>().enabled = false;
 		UICamera = GameObject.FindGameObjectWithTag("HUDCamera").camera;
