@@ -38,6 +38,8 @@ public class AutoPlaySequenceBasic : MonoBehaviour
 		{
 			// After playback stops, the mission screen is requested.
 			LoadManager.Instance.LoadScene("MissionScreen", true);
+			enabled = false;
+			return;
 		}
 		
 		currentTime += Time.deltaTime;

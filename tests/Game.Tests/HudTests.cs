@@ -143,6 +143,31 @@ public class HudTests : GameTest
 	}
 
 	[Fact]
+	public void ACutsceneSceneEndsOnTheMissionScreenWithoutPlayingAgain()
+	{
+		GameObject track = Host.CreatePrefab("Colonial");
+		track.AddComponent<AudioSource>();
+		Host.SetPrefab("Music/Colonial", track);
+		GameObject music = Inactive("BackgroundMusic");
+		music.tag = "Music";
+		music.AddComponent<MusicManager>();
+		music.SetActive(true);
+		GameObject cutscene = Inactive("Cutscene");
+		USSequencer sequence = cutscene.AddComponent<USSequencer>();
+		sequence.Duration = 1f;
+		AutoPlaySequenceBasic autoPlay = cutscene.AddComponent<AutoPlaySequenceBasic>();
+		autoPlay.sequence = sequence;
+		autoPlay.m_CutsceneObjects = new GameObject[0];
+		cutscene.SetActive(true);
+		Host.Step(2);
+		Assert.True(sequence.IsPlaying);
+		Host.Step(33);
+		Assert.Equal("MissionScreen", LoadManager.Instance.ScenetoLoad);
+		Assert.False(sequence.IsPlaying);
+		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
 	public void IntroOffersLeaveOutWhatThePlayerOwns()
 	{
 		Level.Prefab("BuyPopup", null);
