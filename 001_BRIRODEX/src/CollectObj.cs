@@ -80,7 +80,7 @@ public class CollectObj : Objective {
 				collectables.Remove(collectables[i]);
 
 				// Secondary objectives leave their icon in place when an entry disappears.
-				if(objType != ObjectiveType.Secondary)
+				if(objType != ObjectiveType.Secondary && objType != ObjectiveType.None)
 				{
 					GameObject icon = icons[i];
 					icons.Remove(icon);
