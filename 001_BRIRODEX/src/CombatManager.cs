@@ -366,9 +366,8 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public void SetMagnet()
     {
-        // This local shadows the field, so the field read by SpawnAntiMatter and SpawnGold stays
-        // false.
-        bool hasMagnet = false;
+        // This sets the field read by SpawnAntiMatter and SpawnGold.
+        hasMagnet = false;
         
         if(PlayerPrefs.HasKey("Magnet"))
         {
