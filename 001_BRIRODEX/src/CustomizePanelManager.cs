@@ -54,7 +54,7 @@ public class CustomizePanelManager : SquadPanelManager
 			}
 			if(item.itemID == string1)
 			{
-				EquipItem(i, GameObject.Find("NinjaSlot_0").transform);
+				EquipItem(i, GameObject.Find("NinjaSlot_1").transform);
 			}		
 			i++;
 		}
@@ -154,7 +154,7 @@ public class CustomizePanelManager : SquadPanelManager
 		{
 			mission = missionCon.levelToLoad;
 		}
-		if(missionCon.m_bBattleMode || missionCon.m_bTimeRaid)
+		if(missionCon != null && (missionCon.m_bBattleMode || missionCon.m_bTimeRaid))
 		{
 			mission = missionCon.GetNextMission();
 		}
@@ -342,13 +342,14 @@ public class CustomizePanelManager : SquadPanelManager
 			customItems.Insert(0, equippedItems[j]);
 		}
 		
-		// Because equipped items now sit at the front, an occupied slot k points at index k; empty
-		// slots stay -1.
+		// Because equipped items now sit at the front in slot order, occupied slots point at
+		// consecutive indices from zero; empty slots stay -1.
+		int packedIndex = 0;
 		for(int k = 0; k < equippedIndex.Length; k++)
 		{
 			if(equippedIndex[k] != -1)
 			{
-				equippedIndex[k] = k;
+				equippedIndex[k] = packedIndex++;
 			}
 			else
 			{
@@ -373,7 +374,7 @@ public class CustomizePanelManager : SquadPanelManager
 		// "NinjaSlot_0" gives slot 0.
 		int slot = System.Convert.ToInt32(characterSlot.name.Split('_')[1]);
 		
-		Transform[] characterTransform = GameObject.Find("NinjaSlot_0").GetComponentsInChildren<Transform>();
+		Transform[] characterTransform = characterSlot.GetComponentsInChildren<Transform>();
 		
 		foreach(Transform component in characterTransform)
 		{
