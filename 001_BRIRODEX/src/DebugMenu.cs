@@ -105,7 +105,7 @@ public class DebugMenu : MonoBehaviour {
 				currentWeapon.transform.parent = GameObject.Find("Weapons").transform;
 				currentWeapon.transform.localPosition = Vector3.zero;
 				// The index is advanced before use, so element 0 is only reached after wrapping,
-				// and the wrap to 0 happens after the last weapon is equipped.
+				// and after the last weapon is equipped the index is reset so the next press reaches 0.
 				curWeapon++;
 				player.weapon = weapons[curWeapon];
 				player.weapon.transform.parent = player.transform;
@@ -113,7 +113,7 @@ public class DebugMenu : MonoBehaviour {
 				player.weapon.transform.localPosition = new Vector3(0,1,0);
 				if(curWeapon == weapons.Length-1)
 				{
-					curWeapon = 0;
+					curWeapon = -1;
 				}
 				break;
 			case "KillAllEnemies":
@@ -192,9 +192,9 @@ public class DebugMenu : MonoBehaviour {
 		Vector3 SpawnPoint = new Vector3(spawnX, spawnHeight, spawnZ);
 		flash.transform.position = SpawnPoint+new Vector3(0f,2f,0f);
 		flash.particleSystem.Play();
-		Instantiate(en, SpawnPoint, Quaternion.identity);
+		GameObject spawned = (GameObject)Instantiate(en, SpawnPoint, Quaternion.identity);
 		UpdateEnemyCount(1);
-		c_manager.AddEnemy(en);
+		c_manager.AddEnemy(spawned);
 	}
 	
 	public void AddHigh()

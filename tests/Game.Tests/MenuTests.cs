@@ -399,7 +399,7 @@ public class MenuTests : GameTest
 		Assert.Equal("Weapons", GameObject.Find("Katana").transform.parent.name);
 		Click(debug, "Toggle Weapon");
 		Click(debug, "Toggle Weapon");
-		Assert.Equal("Shotgun", debug.weaponLabel.text);
+		Assert.Equal("Laser", debug.weaponLabel.text);
 		Click(debug, "KillAllEnemies");
 		Assert.Empty(Host.Errors);
 	}
