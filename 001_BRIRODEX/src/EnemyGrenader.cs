@@ -686,13 +686,13 @@ public class EnemyGrenader : Enemy
                     if (patrolPartner.GetComponent<Enemy>().inPatrolPosition == true)
                     {
                         // This timer uses fixedDeltaTime even though it runs in Update, so the 3
-                        // second pause depends on the frame rate. The partner branch also never
-                        // resets pauseTimer, so once the pause is reached it re-targets every
-                        // frame.
+                        // second pause depends on the frame rate. pauseTimer is reset once the
+                        // pause is reached.
                         pauseTimer += Time.fixedDeltaTime;
 
                         if (pauseTimer >= 3)
                         {
+                            pauseTimer = 0;
                             // At the last node the route flips and the counter jumps back to 0.
                             // The patrol therefore restarts at the first node instead of walking
                             // back.
