@@ -697,7 +697,7 @@ public class EnemyMonkey : Actor {
 	}
 	
 	public void CheckDeath() {
-		if(m_Health <= 0) {
+		if(m_Health <= 0 && !_epath.GetDeathStatus()) {
 			_epath.SetHasDied(true);
 			if(isBoss) {
 				modelMesh.gameObject.transform.parent.position += new Vector3(0, 11f, 0);
@@ -1063,7 +1063,7 @@ public class EnemyMonkey : Actor {
 					if(Physics.Raycast(transform.position, Vector3.Normalize(pathTarget - transform.position), out _hit, Vector3.Distance(pathTarget, transform.position))) {
 						if (_hit.collider.gameObject.layer == 9 || _hit.collider.gameObject.layer == 17 || _hit.collider.gameObject.layer == 24 || _hit.collider.gameObject.layer == 16)
 						{
-							pathTarget *= -1;
+							pathTarget = transform.position - (pathTarget - transform.position);
 						}
 					}
 
@@ -1142,6 +1142,9 @@ public class EnemyMonkey : Actor {
 									currentTarget = patrolPathList[nodeCounter].transform;
 									nodeCounter = 0;
 								}
+								
+								_epath.target.position = new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z);
+								pauseTimer = 0.0f;
 							}
 						}
 					} else {
@@ -1230,7 +1233,7 @@ public class EnemyMonkey : Actor {
 						if(Physics.Raycast(transform.position, Vector3.Normalize(avoidPosition - transform.position), out _hit, Vector3.Distance(avoidPosition, transform.position))) {
 							if (_hit.collider.gameObject.layer == 9 || _hit.collider.gameObject.layer == 17 || _hit.collider.gameObject.layer == 24 || _hit.collider.gameObject.layer == 16)
 							{
-								avoidPosition *= -1;
+								avoidPosition = transform.position - (avoidPosition - transform.position);
 							}
 						}
 
@@ -1347,7 +1350,7 @@ public class EnemyMonkey : Actor {
 									if(Physics.Raycast(transform.position, Vector3.Normalize(backOff - transform.position), out _hit, Vector3.Distance(backOff, transform.position))) {
 										if (_hit.collider.gameObject.layer == 9 || _hit.collider.gameObject.layer == 17 || _hit.collider.gameObject.layer == 24 || _hit.collider.gameObject.layer == 16)
 										{
-											backOff *= -1;
+											backOff = transform.position - (backOff - transform.position);
 										}
 									}
 									_epath.target.position = backOff;
