@@ -245,6 +245,7 @@ public class GameplayCutsceneCamera : MonoBehaviour
     {
         // Stops ResetCamera's look-at loop so it cannot fight CameraFollow.
         StopAllCoroutines();
+        this.CutsceneUI.SetActive(false);
         StartCoroutine(FixRotation());
       
         
