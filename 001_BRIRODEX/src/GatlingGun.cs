@@ -113,6 +113,7 @@ public class GatlingGun : Weapon
             else
             {
 
+                lastPosition = target.transform.position;
                 InvokeRepeating("ShootGun", 0.01f, bulletsPerSecond);
                 isFiring = true;
             }
@@ -132,9 +133,6 @@ public class GatlingGun : Weapon
             isTrueFiring = true;
             Vector3 targetPosition = target.transform.position;
             targetPosition.y = targetPosition.y + 2;
-            // lastPosition is set to the current target point just before the deltas below, so x,
-            // z are always 0 and y is -2.
-            lastPosition = targetPosition;
 
 
             //Turn on and fire the new projectile
@@ -164,6 +162,8 @@ public class GatlingGun : Weapon
             float y = target.transform.position.y - lastPosition.y;
             float z = target.transform.position.z - lastPosition.z;
             Vector3 lastTarget = targetPosition + new Vector3(x, y, z) * 2;
+            // Remember where the target was on this shot so the next shot can lead its motion.
+            lastPosition = target.transform.position;
 
             //audio
             gunShotAudio.Play();
