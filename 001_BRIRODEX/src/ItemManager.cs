@@ -273,7 +273,7 @@ public  class  ItemManager  {
 			// Every loaded ability starts with quantity 1 regardless of the XML.
 			newAbility .quantity = 1;
 			newAbility .upgradeInfo  =  node .SelectSingleNode ( "upgradeInfo" ).InnerText ;
-			newAbility .radius  =  float .Parse (node .SelectSingleNode ( "radius" ).InnerText );
+			newAbility .radius  =  float .Parse (node .SelectSingleNode ( "radius" ).InnerText ,  System .Globalization .CultureInfo .InvariantCulture );
 			newAbility .abilityLevel  =  Convert .ToInt32 (node .SelectSingleNode ( "abilityLevel" ).InnerText );
 			newAbility .owner  =  node .SelectSingleNode ( "owner" ).InnerText ;
 			newAbility .shortName  =  node .SelectSingleNode ( "shortName" ).InnerText ;
