@@ -52,9 +52,9 @@ public class KillTargetsObj : Objective {
 					for(int i = 0; i < bases.Length; i++)
 						targets.Add(bases[i]);
 
-					// doOnce marks that a search ran; an empty result still counts, since
-					// FindGameObjectsWithTag returns an empty array rather than null.
-					doOnce = true;
+					// doOnce marks that a search found buildings; an empty result leaves the Update
+					// retry running, since FindGameObjectsWithTag returns an empty array rather than null.
+					doOnce = bases.Length > 0;
 				}
 				break;
 
@@ -65,7 +65,7 @@ public class KillTargetsObj : Objective {
 					for(int i = 0; i < collectors.Length; i++)
 						targets.Add(collectors[i]);
 
-					doOnce = true;
+					doOnce = collectors.Length > 0;
 				}
 				break;
 			case MPBuildingType.DMStorage:
@@ -77,7 +77,7 @@ public class KillTargetsObj : Objective {
 					for(int i = 0; i < storage.Length; i++)
 						targets.Add(storage[i]);
 
-					doOnce = true;
+					doOnce = storage.Length > 0;
 				}
 				break;
 			}
@@ -185,9 +185,9 @@ public class KillTargetsObj : Objective {
 	{
 		for(int i = 0; i < targets.Count; i++)
 		{
-			// In multiplayer a null target is not removed, so the target count only drops through
-			// the tower check.
-			if(targets[i] == null && UseMultiplayerBehavior == false)
+			// A destroyed target is removed; otherwise the target count drops through the tower
+			// check.
+			if(targets[i] == null)
 			{
 				targets.Remove(targets[i]);
 

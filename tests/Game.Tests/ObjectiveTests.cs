@@ -390,6 +390,30 @@ public class ObjectiveTests : GameTest
 	}
 
 	[Fact]
+	public void ARaidBuildingObjectiveWaitsForTheBuildingSpawnedLaterAndCompletesWhenItFalls()
+	{
+		KillTargetsObj machine = null;
+		Level.Build("Level 2-2", man =>
+		{
+			man.GetComponent<ObjectiveManager>().UseMultiplayerBehavior = true;
+			machine = Level.AddObjective<KillTargetsObj>(man, "Machine", Objective.ObjectiveType.Primary, "Destroy the Time Machine");
+			machine.UseMultiplayerBehavior = true;
+			machine.mpType = KillTargetsObj.MPBuildingType.Base;
+		});
+		Host.Step(3);
+		Assert.False(machine.IsComplete());
+		GameObject building = new GameObject("TimeMachine_MP");
+		building.tag = "MP_Base";
+		Host.Step(3);
+		Assert.False(machine.IsComplete());
+		Object.Destroy(building);
+		Host.Step(3);
+		Assert.True(machine.IsComplete());
+		Assert.Empty(Host.Errors);
+		Level.Clean();
+	}
+
+	[Fact]
 	public void OnlyAnEndObjectiveEndsAStoryMissionWhileARaidEndsWhenTheRequiredOnesAreDone()
 	{
 		foreach (bool raid in new[] { false, true })
