@@ -165,6 +165,7 @@ public class LeaderboardManager : MonoBehaviour
 			_friends = friends;
 
 			nPage = 0;
+			nLastPage = -1;
 			DisplayPage(0);
 			// Hides the login or invite button only when the new list has entries.
 			if (_friends.Count > 0)
@@ -182,6 +183,7 @@ public class LeaderboardManager : MonoBehaviour
             _topPlayers = _players;
 
             nPage = 0;
+            nLastPage = -1;
             DisplayPage(0);
         }
     }
