@@ -394,7 +394,7 @@ public class LevelSelectManager : MonoBehaviour {
 			{
 				int currentChapterNum = int.Parse(missionCon.currentMission.Split(' ')[1].Split('-')[0]);
 				
-				SelectCurrentChapter(currentChapterNum);
+				SelectCurrentChapter(currentChapterNum - 1);
 			}
 		}
 

@@ -222,4 +222,21 @@ public class MissionSelectTests : GameTest
 		Assert.False(m_Missions.gameObject.activeSelf);
 		Assert.Empty(Host.Errors);
 	}
+
+	[Fact]
+	public void AfterTheLastMissionOfAChapterIsWonThatChapterIsSelected()
+	{
+		Host.LoadScene("Level 2-7");
+		// Chapter 2's list of seven missions was open before the mission.
+		Mission().m_bInit = true;
+		Mission().chapterMissions = 7;
+		Mission().SaveMissionInfo("Level 2-7", string.Empty);
+		Mission().levelToLoad = "Level 2-7";
+		Mission().PostMissionUpdate(true);
+		Host.LoadScene("MissionScreen");
+		MissionScreen(null);
+		Assert.Equal(Color.green, Chapter(2, "Unlocked_2/Sprite (levelOverlay)").GetComponent<UISprite>().color);
+		Assert.Equal(Color.white, Chapter(3, "Unlocked_3/Sprite (levelOverlay)").GetComponent<UISprite>().color);
+		Assert.Empty(Host.Errors);
+	}
 }
