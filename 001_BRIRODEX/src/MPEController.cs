@@ -483,17 +483,17 @@ public class MPEController : MonoBehaviour
 	private void ZoomCamera(float amount)
 	{
 		this._zoomLevel += amount;
-		// Out-of-range steps are clamped and return without moving the camera, so the camera never
-		// steps past a limit.
+		// Out-of-range steps are shortened to end at the limit, so the camera never steps past a
+		// limit.
 		if (this._zoomLevel < this.minZoom)
 		{
+			amount -= this._zoomLevel - this.minZoom;
 			this._zoomLevel = this.minZoom;
-			return;
 		}
 		if (this._zoomLevel > this.maxZoom)
 		{
+			amount -= this._zoomLevel - this.maxZoom;
 			this._zoomLevel = this.maxZoom;
-			return;
 		}
 		Transform transform = this.levelCam.transform;
 		transform.Translate(Vector3.back * amount);

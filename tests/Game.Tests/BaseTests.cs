@@ -518,7 +518,7 @@ public class BaseTests : GameTest
 		EasyTouch.Pinch(-40);
 		Assert.Equal(60f, GameObject.Find("LevelCamera").transform.position.y, 3);
 		EasyTouch.Pinch(200);
-		Assert.Equal(60f, GameObject.Find("LevelCamera").transform.position.y, 3);
+		Assert.Equal(20f, GameObject.Find("LevelCamera").transform.position.y, 3);
 		Assert.Empty(Host.Errors);
 	}
 
