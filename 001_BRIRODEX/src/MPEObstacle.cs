@@ -70,7 +70,7 @@ public class MPEObstacle : MPEObject
 				localTimer += Time.deltaTime;
 				
 				DisplayRemoveBar();
-				// removeTime is in seconds here, though CalculateTimePassed treats it as minutes.
+				// removeTime is in seconds here, as in CalculateTimePassed.
 				if (localTimer >= removeTime)
 				{
 					Debug.Log("Setting removing to false");
@@ -139,7 +139,7 @@ public class MPEObstacle : MPEObject
 		
 		// Elapsed minutes become seconds; if they and the earlier progress pass the removal time,
 		// it completes at once.
-		if ((currentTotalMinutes * 60 + localTimer) > (removeTime * 60))
+		if ((currentTotalMinutes * 60 + localTimer) > removeTime)
 		{
 			localTimer = 0;
 			removing = false;
