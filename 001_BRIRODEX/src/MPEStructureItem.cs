@@ -115,7 +115,7 @@ public class MPEStructureItem : MPEObject
             Transform hl = highLight.transform;
 
             // Reset any rotation since it won't work well with the shader.
-            hl.rotation.eulerAngles.Set(0.0f, 0.0f, 0.0f);
+            hl.rotation = Quaternion.identity;
 
             // Set the scale to be the size of the structure.
             float sx = xSize / 2.0f;
