@@ -125,8 +125,8 @@ public class MPHUDManager : MonoBehaviour {
 			// it ended.
 			System.TimeSpan timeLeft = (System.DateTime.UtcNow) - _database.GetComponent<ServerController>().shieldEndTime;
 			timeLeft = timeLeft.Duration();
-			// The "None" set here is overwritten by the timer branches below in the same frame
-			// while isShielded stays true on the ServerController.
+			// Once the shield end time has passed, "None" is shown instead of the timer branches
+			// below.
 			if (System.DateTime.UtcNow > _database.GetComponent<ServerController>().shieldEndTime)
 			{
 				//The shield expired 'mid game
@@ -135,7 +135,7 @@ public class MPHUDManager : MonoBehaviour {
 			}
 
 			//Shield timer
-			if (timeLeft.Days > 0 && timeLeft.Hours > 0)
+			else if (timeLeft.Days > 0 && timeLeft.Hours > 0)
 			{
 				shieldLabel.text = timeLeft.Days + "D " + timeLeft.Hours + "H";
 			}
