@@ -367,12 +367,16 @@ public class MPTGEquipManager : MonoBehaviour {
 		}
 		
 		
-		// When no free owned weapon exists this stays empty and GetItem then tries to load
-		// "Weapons/Mission/".
+		// When no free owned weapon exists this stays empty and the slot is left without a
+		// weapon.
 		if(defaultWeapon == string.Empty)
 		{
 			Debug.Log("Default weapon is blank. Getting a new one");
 			defaultWeapon = GetNextAvailableWeapon();
+			if(defaultWeapon == string.Empty)
+			{
+				return;
+			}
 		}
 		
 		
