@@ -85,9 +85,17 @@ public class MultiplayerObj : Objective {
 				//each structure under the MP_BuildingHolder
 				for(int i = 0; i < holder.transform.childCount;i++)
 				{
-					// Unlike Start, this retry adds every child without filtering by tag or name.
-					structures.Add(holder.transform.GetChild(i).gameObject);
-					doOnce = true;
+					// Like Start, this retry keeps only bases, collectors, bunkers and towers.
+					GameObject structure = holder.transform.GetChild(i).gameObject;
+					if(structure.tag == "MP_Base" 
+					   || structure.tag == "MP_DMCollector" 
+					   || structure.tag == "MP_GoldCollector"
+					   || structure.name.Contains("Bunker_MP")
+					   || structure.name.Contains("Tower_MP"))
+					{
+						structures.Add(structure);
+						doOnce = true;
+					}
 				}
 			}
 
