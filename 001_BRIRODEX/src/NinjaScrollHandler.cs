@@ -50,7 +50,9 @@ public class NinjaScrollHandler : MonoBehaviour {
 			case "Close":
 				// This restores the state PauseGame set. The time scale goes back to 1, not to any
 				// earlier value.
-				UnpauseGame();
+				if(transform.parent.name != "NinjaScrollPanel") {
+					UnpauseGame();
+				}
 
 				//Forces the Unity garbage collector to get rid of atlases
 				foreach (UISprite mat in GetComponentsInChildren<UISprite>()) {
