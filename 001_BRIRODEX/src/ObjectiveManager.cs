@@ -47,8 +47,10 @@ public class ObjectiveManager : MonoBehaviour {
 
 		foreach(Transform child in transform)
 		{
-			// Children without an Objective add a null entry, which breaks later loops.
-			objectiveList.Add(child.GetComponent<Objective>());
+			// Children without an Objective are skipped.
+			Objective childObjective = child.GetComponent<Objective>();
+			if(childObjective != null)
+				objectiveList.Add(childObjective);
 		}
 
 		// The popout walks the list from the last goal backwards, one every 0.1 seconds.
@@ -130,7 +132,7 @@ public class ObjectiveManager : MonoBehaviour {
 		{
 			timer += Time.deltaTime;
 
-			if(timer >= 0.1f)
+			if(timer >= 0.1f && displayIndex >= 0)
 			{
 
 				if(!objectiveList[displayIndex].IsComplete() && objectiveList[displayIndex].objType != Objective.ObjectiveType.TimerOnly)
