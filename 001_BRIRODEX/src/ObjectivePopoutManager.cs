@@ -160,6 +160,10 @@ public class ObjectivePopoutManager : MonoBehaviour
 			objectiveText.text = numKilled + " of " + totalCount + " " + type;
 			// The printed size is in font units, so it is multiplied by the label scale to get the
 			// size on screen.
+			if(objectiveText.font == null)
+			{
+				objectiveText.font = labelFont;
+			}
 			Vector2 size = objectiveText.font.CalculatePrintedSize(objectiveText.processedText, true, UIFont.SymbolStyle.Colored);
 			Vector2 buttonSize = new Vector2(size.x * objectiveText.transform.localScale.x, size.y * objectiveText.transform.localScale.y);
 			// The background is text width + 3 * padding + sprite width; with text 200 wide and
@@ -415,6 +419,10 @@ public class ObjectivePopoutManager : MonoBehaviour
 		missionSprite.transform.localRotation = Quaternion.identity;
 		// Here the result string is measured directly, and the background uses only a single
 		// padding.
+		if(objectiveText.font == null)
+		{
+			objectiveText.font = labelFont;
+		}
 		Vector2 size = objectiveText.font.CalculatePrintedSize(result, true, UIFont.SymbolStyle.Colored);
 		Vector2 buttonSize = new Vector2(size.x * objectiveText.transform.localScale.x, size.y * objectiveText.transform.localScale.y);
 		darkBackground.transform.localScale = new Vector3(buttonSize.x + padding + missionSprite.transform.localScale.x, buttonSize.y, 0f);
