@@ -49,7 +49,10 @@ public class Pistol : Weapon
         {
             Vector3 targetPosition = target.transform.position;
             targetPosition.y = targetPosition.y + 2;
-            lastPosition = targetPosition;
+            if (bulletsFired == 0)
+            {
+                lastPosition = targetPosition;
+            }
 
             GameObject spawnedProjectile = Object.Instantiate(weaponProjectile, muzzleJoint.transform.position, Quaternion.identity) as GameObject;
             Projectiles projectile = spawnedProjectile.AddComponent(typeof(Projectiles)) as Projectiles;
@@ -59,6 +62,7 @@ public class Pistol : Weapon
             float y = targetPosition.y - lastPosition.y;
             float z = targetPosition.z - lastPosition.z;
             Vector3 nextTarget = targetPosition + new Vector3(x, y, z) * 2;
+            lastPosition = targetPosition;
         
             //combined code from using EnemyBullets with Projectiles
             gunShotAudio.Play();
