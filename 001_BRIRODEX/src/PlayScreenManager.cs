@@ -236,14 +236,15 @@ public class PlayScreenManager : MonoBehaviour {
 			}
 			
 			System.TimeSpan difference = System.DateTime.UtcNow - _database.GetComponent<ServerController>().shieldEndTime;
-			// Duration() makes the difference positive, so once the shield has expired the chain
-			// below still writes elapsed time over the "None" set just above.
+			// Duration() makes the difference positive; once the shield has expired, "None" is
+			// shown instead and the chain below is skipped.
 			difference = difference.Duration();
 			if(System.DateTime.UtcNow > _database.GetComponent<ServerController>().shieldEndTime)
 			{
 				isShielded = false;
 				
 				shieldLabel.text = "None";
+				return;
 
 			}
 			
