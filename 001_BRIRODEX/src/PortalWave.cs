@@ -85,7 +85,7 @@ public class PortalWave : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Releases an enemy's movement once it is more than 3 units from newPos; newPos is the landing
+	/// Releases an enemy's movement once it is within 3 units of newPos; newPos is the landing
 	/// point of the most recent spawn only, so earlier enemies are measured against it too.
 	/// </summary>
 	void Update()
@@ -101,7 +101,7 @@ public class PortalWave : MonoBehaviour
 			else
 			{
 				
-				if ( Vector3.Distance( spawnedEnemies[i].transform.position, newPos) > 3.0f )
+				if ( Vector3.Distance( spawnedEnemies[i].transform.position, newPos) < 3.0f )
 				{
 					if ( spawnedEnemies[i].GetComponent<EnemyPathing>() != null )
 					{
@@ -338,7 +338,7 @@ public class PortalWave : MonoBehaviour
 			
 			EnemyPathing pathComponent = enemy.GetComponent<EnemyPathing>();
 			// Starts the enemy in the jumping state with movement blocked; Update clears it once
-			// the enemy is more than 3 units from newPos.
+			// the enemy is within 3 units of newPos.
 			pathComponent.SetIsJumping(true, 0.0f, 0.0f);
 		}
 		else if (_enemy._type == EnemyType.FrostKing || _enemy._type == EnemyType.FrostGiant)
