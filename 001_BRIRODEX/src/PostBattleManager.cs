@@ -57,6 +57,14 @@ public class PostBattleManager : MonoBehaviour
 	{
 		// The handler unsubscribes itself, so later Twitter requests do not hide the dialog again.
 		TwitterManager.requestDidFinishEvent -= TwitterPosted;
+		TwitterManager.requestDidFailEvent -= TwitterPostFailed;
+		EtceteraAndroid.hideProgressDialog();
+	}
+
+	void TwitterPostFailed(object error)
+	{
+		TwitterManager.requestDidFinishEvent -= TwitterPosted;
+		TwitterManager.requestDidFailEvent -= TwitterPostFailed;
 		EtceteraAndroid.hideProgressDialog();
 	}
 
@@ -66,6 +74,7 @@ public class PostBattleManager : MonoBehaviour
 		// The post is sent only after login has succeeded, so the finish handler is attached here
 		// and not before the login dialog.
 		TwitterManager.requestDidFinishEvent += TwitterPosted;
+		TwitterManager.requestDidFailEvent += TwitterPostFailed;
 		szPost = "I made it to wave " + _WavesCompleted.text + " of @ExampleGameStudio Battle Mode! Can you top my score of "+nScore+", and a time of "+_TotalTime.text +"? #NinjaTimePirates";
 		EtceteraAndroid.showProgressDialog(string.Empty, "Posting to Twitter...");
 		TwitterAndroid.postStatusUpdate(szPost);
@@ -87,6 +96,7 @@ public class PostBattleManager : MonoBehaviour
 			else
 			{
 				TwitterManager.requestDidFinishEvent += TwitterPosted;
+				TwitterManager.requestDidFailEvent += TwitterPostFailed;
 				EtceteraAndroid.showProgressDialog(string.Empty, "Posting to Twitter...");
 				TwitterAndroid.postStatusUpdate(szPost);
 				m_bPostedTwitterScore = true;
