@@ -96,22 +96,19 @@ public class PostMPPanelManager : MonoBehaviour
         switch (buttonName)
         {
             case "Next":
-                // Either object may be absent. With no tutorial manager found, only the scene load
-                // runs. When one is found but its step is not RaidResult, the ServerController is
-                // assumed to exist.
+                // Either object may be absent. Unless the tutorial is on its RaidResult step, the
+                // raid is reported to the ServerController when one is found.
                 GameObject objDiag = GameObject.Find("MPTutorialManager");
                 GameObject objServer = GameObject.Find("ServerController");
-                if(objDiag != null){
-                    if (objDiag.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.RaidResult)
-                    {
-                        objDiag.GetComponent<MPTutorialManager>().NextPage();
-                    }
-                    else
-                    {
-                        objServer.GetComponent<ServerController>().ReportRaiderAttacked(false);
-                        objServer.GetComponent<ServerController>().isRaiding = false;
-                        objServer.GetComponent<ServerController>().showAd = true;
-                    }
+                if (objDiag != null && objDiag.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.RaidResult)
+                {
+                    objDiag.GetComponent<MPTutorialManager>().NextPage();
+                }
+                else if (objServer != null)
+                {
+                    objServer.GetComponent<ServerController>().ReportRaiderAttacked(false);
+                    objServer.GetComponent<ServerController>().isRaiding = false;
+                    objServer.GetComponent<ServerController>().showAd = true;
                 }
                 // The scene reload runs on every path through Next, whether or not the tutorial
                 // consumed the click.
