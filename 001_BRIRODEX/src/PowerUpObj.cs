@@ -99,9 +99,9 @@ public class PowerUpObj : Objective {
 			icons[0].GetComponent<UIFollowTarget>().disableIfVisible = true;
 		}
 
-		// Removing while counting up skips every other icon, so some are left behind after
-		// completion.
-		for(int i = 0; i < icons.Count; i++)
+		// Removing while counting down keeps the remaining indices in place, so every icon is
+		// removed on completion.
+		for(int i = icons.Count - 1; i >= 0; i--)
 		{
 			GameObject icon = icons[i];
 			icons.Remove(icon);
