@@ -70,7 +70,8 @@ public class ProgressiveObj : Objective {
 
 		for(int i = 0; i < progressiveList.Count; i++)
 		{
-			if(!progressiveList[i].IsComplete())
+			if(!progressiveList[i].IsComplete() &&
+			   !(progressiveList[i].IsFailed() && progressiveList[i].objType != ObjectiveType.Primary))
 				return false;
 		}
 
