@@ -414,7 +414,7 @@ public class ServerController : MonoBehaviour
 			value.Save();
 		});
 		
-		string szURL = "userid=" + userID + "&email=" + emailFrom + "&message=" + emailBody + "&subject=" + emailSubject + "&version=" + version;
+		string szURL = "userid=" + userID + "&email=" + WWW.EscapeURL(emailFrom) + "&message=" + WWW.EscapeURL(emailBody) + "&subject=" + WWW.EscapeURL(emailSubject) + "&version=" + version;
 		
 		
 		StartCoroutine(SendEmailAndWait(szURL, _manager));

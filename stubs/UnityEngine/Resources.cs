@@ -200,6 +200,11 @@ namespace UnityEngine
 
 		public string error { get { return m_Error; } }
 
+		public static string EscapeURL(string s)
+		{
+			return System.Net.WebUtility.UrlEncode(s);
+		}
+
 		public Texture2D texture
 		{
 			get
