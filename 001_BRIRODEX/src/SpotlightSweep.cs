@@ -72,7 +72,8 @@ public class SpotlightSweep : MonoBehaviour {
     {
         // Only this call raises timer in this class, so Update releases the hero on the next frame
         // in position.
-        timer = foundTime;
+        if (foundPlayer)
+            timer = foundTime;
     }
 
     // Method to help pause things that the spotlight could affect.
