@@ -541,12 +541,14 @@ public class SquadSetupManager : MonoBehaviour {
                         tgs[i].m_MaxHealth = charPanel.characters[charPanel.equippedIndex[e]].maxHealth;
 
                         //Weapons
-						tgs[i].SetWeaponByName (weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].itemName, true);
+                        if (weaponsPanel.equippedIndex[e] >= 0) {
+                            tgs[i].SetWeaponByName (weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].itemName, true);
 
-                        tgs[i].SetWeaponDamage(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].damage);
-                        tgs[i].SetWeaponRange(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].range);
-                        tgs[i].SetWeaponFireRate(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].fireRate);
-                        tgs[i].SetWeaponLevel(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].curLevel);
+                            tgs[i].SetWeaponDamage(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].damage);
+                            tgs[i].SetWeaponRange(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].range);
+                            tgs[i].SetWeaponFireRate(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].fireRate);
+                            tgs[i].SetWeaponLevel(weaponsPanel.weapons[weaponsPanel.equippedIndex[e]].curLevel);
+                        }
                     }
                 }
             }
