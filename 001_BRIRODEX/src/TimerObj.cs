@@ -226,8 +226,9 @@ public class TimerObj : Objective
                 killLevel = true;
             }
         }
-        else if (isFailed && UseMultiplayerBehavior)
+        else if (isFailed && UseMultiplayerBehavior && !killLevel)
         {
+            killLevel = true;
             GameObject starCount = GameObject.Find("MultiplayerObj");
 
             if (starCount != null)
