@@ -20,8 +20,8 @@ public class TriggerHelper : MonoBehaviour {
 
         void Update () {
                 // AIComp is set only for Player or Companions tags; any other target leaves it
-                // null and this throws each frame.
-                if ( AIComp .GetDeathStatus () )
+                // null and the trigger simply follows the target.
+                if ( AIComp != null && AIComp .GetDeathStatus () )
                 {
                         // While the unit is dead the trigger moves to newPosition, offset by its
                         // collider height, and is widened so the body is easier to tap for revive.
@@ -44,7 +44,7 @@ public class TriggerHelper : MonoBehaviour {
                 }
 
 
-                if ( AIComp .GetFrozen () )
+                if ( AIComp != null && AIComp .GetFrozen () )
                 {
                         tapCount ++ ;
 
@@ -64,7 +64,7 @@ public class TriggerHelper : MonoBehaviour {
                         toAttach .transform .parent .BroadcastMessage ( "SetHealthBarActive" , true , SendMessageOptions .DontRequireReceiver );
 
 
-                        if ( AIComp.GetDeathStatus () )
+                        if ( AIComp != null && AIComp.GetDeathStatus () )
                         {
                                 //invoke revive on members button psssh
                                 GameObject.FindGameObjectWithTag("HUDCamera").transform.GetComponentInChildren<HUDManager>().OpenRevival(toAttach.gameObject);
