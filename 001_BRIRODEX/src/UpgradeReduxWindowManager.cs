@@ -60,7 +60,8 @@ public class UpgradeReduxWindowManager : MonoBehaviour {
     {
         // Both panels are looked up by scene object name, so renaming either object breaks these
         // lookups.
-        weaponsPanel = GameObject.Find("WeaponsPanel").GetComponent<WeaponPanelManager>();
+        GameObject weaponsObject = GameObject.Find("WeaponsPanel");
+        weaponsPanel = weaponsObject != null ? weaponsObject.GetComponent<WeaponPanelManager>() : null;
         charPanel = GameObject.Find("CharactersPanel").GetComponent<CharacterPanelManager>();
 
        
