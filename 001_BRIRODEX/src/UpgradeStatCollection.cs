@@ -506,7 +506,7 @@ public class UpgradeStatCollection : MonoBehaviour
 				num = this.TimeIndex[i];
 				num3 = this.TimeGemMultiplier[i];
 			}
-			else if (this.localTimer < (float)this.TimeIndex[i])
+			else if (num6 <= (float)this.TimeIndex[i])
 			{
 				num2 = this.TimeIndex[i];
 				num4 = this.TimeGemMultiplier[i];
