@@ -52,6 +52,7 @@ public class VehicleEnemy : Actor
     protected bool bHit;
     
     private bool isPaused;
+    private bool m_Dead;
 	private Player playerRef;
 	
     public Controllable controllable = Controllable.Yes;
@@ -256,8 +257,9 @@ public class VehicleEnemy : Actor
     
     protected void CheckDeath()
     {
-        if(m_Health <= 0)
+        if(m_Health <= 0 && !m_Dead)
         {   
+			m_Dead = true;
 			// The sound source is detached before playing, so the clip keeps playing after the
 			// tank is destroyed.
 			m_TankExplosion.transform.parent = null;
@@ -397,7 +399,7 @@ public class VehicleEnemy : Actor
         // the bar up for about three seconds after the last hit or sighting. The slider is
         // refreshed when the bar is re-shown, because it may have been hidden while health
         // changed.
-        if(m_fHealthFadeOut > 0)
+        if(m_fHealthFadeOut > 0 && m_HealthBar != null)
         {
             if(!m_HealthBar.gameObject.activeSelf)
             {
@@ -547,7 +549,7 @@ public class VehicleEnemy : Actor
 		if(dir == Vector3.zero) //use this to reset
 		{
 			Quaternion l_rot = turret.transform.localRotation;
-            Quaternion backRot = Quaternion.LookRotation(transform.localRotation.eulerAngles);
+            Quaternion backRot = Quaternion.identity;
             // The slerp factor is 10 times the fixed timestep. With Unity's default 0.02 this
             // closes 20% of the gap per call regardless of frame rate. Zeroing x and z keeps only
             // yaw, so the turret never tilts.

@@ -183,9 +183,12 @@ public class TankTests : MissionTest
 		Assert.Contains(go, combat.attackerList);
 		Assert.True(Get<float>(ninja.GetComponent<Player>(), "m_Health") < 100);
 
+		// A grenade lands in the same frame as the killing shot.
 		go.SendMessage("TakeDamage", 250);
+		go.SendMessage("TakeGrenadeDamage", 50f);
 		Host.Step(2);
 		Assert.True(tank == null);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(Antimatter)));
 		Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(VehicleControl)));
 		Assert.Empty(combat.lvlEnemyContainer);
 		Assert.Empty(Host.Errors);
