@@ -108,9 +108,9 @@ public class VehiclePathing : AIPath {
 			savedForward = transform_copy.forward;
 			Quaternion r = tr.rotation;
 	        Quaternion rot3 = Quaternion.LookRotation(dir);	
-	        // The hull turns by turningSpeed times the fixed timestep per call and keeps only yaw,
+	        // The hull turns by turningSpeed times the frame time per call and keeps only yaw,
 	        // so slopes never tilt it.
-	        rot = Quaternion.Slerp(rot, rot2, turningSpeed * Time.fixedDeltaTime);
+	        rot = Quaternion.Slerp(rot, rot2, turningSpeed * Time.deltaTime);
 			Vector3 euler = rot.eulerAngles;
 			euler.z = 0;
 			euler.x = 0;
@@ -133,7 +133,7 @@ public class VehiclePathing : AIPath {
 			if(targetDirection == Vector3.zero) { // When no target direction but weapon is orientated towards a target.
 				targetDirection = transform.localRotation.eulerAngles;		// This gives direction of tank exactly
 			}
-            Quaternion backRot = Quaternion.LookRotation(transform.localRotation.eulerAngles);
+            Quaternion backRot = Quaternion.Inverse(turret.transform.parent.rotation) * transform.rotation;
             l_rot = Quaternion.Slerp(l_rot, backRot, 10 * Time.fixedDeltaTime);
 			Vector3 euler = l_rot.eulerAngles;
 			euler.z = 0;

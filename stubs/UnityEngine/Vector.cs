@@ -163,6 +163,8 @@ namespace UnityEngine
 				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 		}
 
+		public static Quaternion operator *(Quaternion a, Quaternion b) { return Mul(a, b); }
+
 		internal static Vector3 Rotate(Quaternion q, Vector3 v)
 		{
 			// v' = v + 2w(u x v) + 2u x (u x v), u = (x, y, z); q is taken as normalized.
@@ -171,7 +173,7 @@ namespace UnityEngine
 			return v + t * q.w + Vector3.Cross(u, t);
 		}
 
-		internal static Quaternion Inverse(Quaternion q)
+		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
 			if (n <= 0f)
