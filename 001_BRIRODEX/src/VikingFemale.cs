@@ -387,7 +387,7 @@ public class VikingFemale : AIPath
 									else
 									{
 										currentTarget = patrolNodes[nodeCounter].transform;
-										nodeCounter = 0;
+										nodeCounter = Mathf.Max(nodeCounter - 1, 0);
 									}
 									
 									rvoController.maxSpeed = 4f;
