@@ -421,11 +421,12 @@ public class WeaponPanelManager : SquadPanelManager
 
         // Now that they are at the front we reset the equipedIndex
         // So that the equipped weapons are now the first weapons in the list
+        int packedIndex = 0;
         for (int i = 0; i < equippedIndex.Length; i++)
         {
             if (equippedIndex[i] != -1)
             {
-                equippedIndex[i] = i;
+                equippedIndex[i] = packedIndex++;
             }
             else
             {
