@@ -48,6 +48,7 @@ public class Antimatter : MonoBehaviour {
 	public void ActivateAntimatter()
 	{
 		lifespan = 0;
+		speedCounter = 3f;
 		haltAnimation = true;
 		collider.enabled = true;
 		explosiveSpawn();
@@ -68,7 +69,7 @@ public class Antimatter : MonoBehaviour {
 				
 			// Each frame short of the target trims 0.01 s off the tween time; from 3 s it is 2 s
 			// after 100 frames, so the pull speeds up.
-			if(this.transform.position != player.transform.position + new Vector3(0,1f,0))
+			if(this.transform.position != player.transform.position + new Vector3(0,1f,0) && speedCounter > 0.01f)
 			{
 				speedCounter -= 0.01f;
 			}
@@ -187,6 +188,10 @@ public class Antimatter : MonoBehaviour {
 				{
 					originalPos = new Vector3(transform.position.x + -player.transform.forward.x*5+xDisplacement, player.transform.position.y + 1.5f, transform.position.z + -player.transform.forward.z*5 + zDisplacement);
 				}
+			}
+			else
+			{
+				originalPos = new Vector3(transform.position.x + -player.transform.forward.x*5+xDisplacement, player.transform.position.y + 1.5f, transform.position.z + -player.transform.forward.z*5 + zDisplacement);
 			}
 			
 		
