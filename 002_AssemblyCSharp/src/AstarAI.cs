@@ -386,9 +386,10 @@ public class AstarAI : AIPath {
     /// Removes obj from every member's own list, since each member keeps a separate copy.
     /// </summary>
     public void RemovePlayerFromAllParty(GameObject obj) {
-        for (int i = 0; i < party.Count; i++) {
-            if (party[i] != null) {
-                party[i].GetComponent<AstarAI>().RemovePlayer (obj);
+        List<GameObject> members = new List<GameObject>(party);
+        for (int i = 0; i < members.Count; i++) {
+            if (members[i] != null) {
+                members[i].GetComponent<AstarAI>().RemovePlayer (obj);
             }
         }
     }
