@@ -693,9 +693,8 @@ public class EnemyGrenader : Enemy
                         if (pauseTimer >= 3)
                         {
                             pauseTimer = 0;
-                            // At the last node the route flips and the counter jumps back to 0.
-                            // The patrol therefore restarts at the first node instead of walking
-                            // back.
+                            // At the last node the route flips and the counter steps back, so
+                            // the patrol walks the path back to the first node.
                             if (nodeCounter >= patrolPathList.Count - 1)
                             {
                                 switchRoute = true;
@@ -715,7 +714,7 @@ public class EnemyGrenader : Enemy
                             {
                                 currentTarget = patrolPathList[nodeCounter].transform;
 
-                                nodeCounter = 0;
+                                nodeCounter = Mathf.Max(nodeCounter - 1, 0);
                             }
 
 							_epath.target.position = new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z);
@@ -747,7 +746,7 @@ public class EnemyGrenader : Enemy
                         {
                             currentTarget = patrolPathList[nodeCounter].transform;
 
-                            nodeCounter = 0;
+                            nodeCounter = Mathf.Max(nodeCounter - 1, 0);
                         }
 
 						_epath.target.position = new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z);

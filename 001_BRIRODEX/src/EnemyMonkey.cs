@@ -1127,8 +1127,8 @@ public class EnemyMonkey : Actor {
 							pauseTimer += Time.fixedDeltaTime;
 							if(pauseTimer >= 3.0f) {
 								// The index moves forward while it is below the last node. At the
-								// end it is used once more and then jumps back to 0, so the route
-								// restarts from the first node.
+								// end the route flips and the index steps back, so the route is
+								// walked back to the first node.
 								if(nodeCounter >= patrolPathList.Count - 1) {
 									switchRoute = true;
 								} else if(nodeCounter <= 0) {
@@ -1140,7 +1140,7 @@ public class EnemyMonkey : Actor {
 									nodeCounter++;
 								} else {
 									currentTarget = patrolPathList[nodeCounter].transform;
-									nodeCounter = 0;
+									nodeCounter = Mathf.Max(nodeCounter - 1, 0);
 								}
 								
 								_epath.target.position = new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z);
@@ -1163,7 +1163,7 @@ public class EnemyMonkey : Actor {
 								nodeCounter++;
 							} else {
 								currentTarget = patrolPathList[nodeCounter].transform;
-								nodeCounter = 0;
+								nodeCounter = Mathf.Max(nodeCounter - 1, 0);
 							}
 							
 							_epath.target.position = new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z);

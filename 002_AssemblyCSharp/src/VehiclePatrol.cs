@@ -70,8 +70,7 @@ public class VehiclePatrol : MonoBehaviour {
 				// vehicle's own; within 1 unit counts as arrived.
 				if( Vector3.Distance(transform.position, new Vector3(currentTarget.position.x, transform.position.y, currentTarget.position.z)) <= 1f)
 				{	
-					// With 3 nodes the targets run 0, 1, 2, then the counter resets and they run
-					// 0, 1, 2 again.
+					// With 3 nodes the targets run 0, 1, 2, then back 1, 0 and forward again.
 					if( nodeCounter >= (patrolNodes.Count - 1) ) //loop started from backwards
 					{
 						switchRoute = true;
@@ -89,7 +88,7 @@ public class VehiclePatrol : MonoBehaviour {
 					}
 					else{ //follow backwards loop
 						currentTarget = patrolNodes[nodeCounter].transform;
-						nodeCounter = 0;
+						nodeCounter = Mathf.Max(nodeCounter - 1, 0);
 					}
 					
 					//move tank to new location
