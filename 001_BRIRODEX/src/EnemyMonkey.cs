@@ -505,6 +505,7 @@ public class EnemyMonkey : Actor {
 	public void RunOver() {
 		// Half of max health, truncated to an int first. Max health 75.9 gives 37 damage.
 		TakeDamage(((int) m_MaxHealth / 2));
+		runOverTimer = 0.0f;
 		_epath.SetRunOver(true);
 	}
 
