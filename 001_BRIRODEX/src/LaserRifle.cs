@@ -127,7 +127,10 @@ public class LaserRifle : Weapon
             isTrueFiring = true;
             Vector3 targetPosition = target.transform.position;
             targetPosition.y = targetPosition.y + 2;
-            lastPosition = targetPosition;
+            if (bulletsFired == 0)
+            {
+                lastPosition = targetPosition;
+            }
 
 
             //Turn on and fire the new projectile
@@ -169,11 +172,11 @@ public class LaserRifle : Weapon
          
             //Set up where the target is last so that the projectile will head in the correct direction, set it 2 more for a head-on hit
             float x = target.transform.position.x - lastPosition.x;
-            // Unlike GatlingGun, the +2 here cancels the raised lastPosition, so all three deltas
-            // are 0 and lastTarget equals targetPosition.
+            // Unlike GatlingGun, the +2 here matches the raised lastPosition.
             float y = target.transform.position.y +2 - lastPosition.y;
             float z = target.transform.position.z - lastPosition.z;
             Vector3 lastTarget = targetPosition + new Vector3(x, y, z) * 2;
+            lastPosition = targetPosition;
 
             //audio
             if (gunShotAudio != null)
