@@ -226,8 +226,9 @@ public class PostMPPanelManager : MonoBehaviour
 
     void TwitterFailed(object result)
     {
-        // unregister from the failed event
+        // unregister from the failed and completion events
         TwitterManager.requestDidFailEvent -= TwitterFailed;
+        TwitterManager.requestDidFinishEvent -= TwitterPosted;
         EtceteraAndroid.hideProgressDialog();
     }
     void TwitterPosted(object result)
@@ -237,8 +238,8 @@ public class PostMPPanelManager : MonoBehaviour
         EtceteraAndroid.hideProgressDialog();
     }
     /// <summary>
-    /// After login, the handler subscribes only to the finish event and not the fail event. It also
-    /// appends the handle suffix, which the direct-post path does not.
+    /// After login, the handler subscribes to the finish and fail events. It also appends the handle
+    /// suffix, which the direct-post path does not.
     /// </summary>
     void TwitterLoggedIn(string result)
     {
@@ -246,6 +247,7 @@ public class PostMPPanelManager : MonoBehaviour
 
         // Each handler removes itself when it fires, so a later post does not trigger it twice.
         TwitterManager.requestDidFinishEvent += TwitterPosted;
+        TwitterManager.requestDidFailEvent += TwitterFailed;
         EtceteraAndroid.showProgressDialog("", "Posting to Twitter...");
         TwitterAndroid.postStatusUpdate(szPost + " @ExampleGame");
     }

@@ -372,6 +372,7 @@ public class PostMissionManager : MonoBehaviour
 	void TwitterFailed(object result)
 	{
 		TwitterManager.requestDidFailEvent -= TwitterFailed;
+		TwitterManager.requestDidFinishEvent -= TwitterPosted;
 		EtceteraAndroid.hideProgressDialog();
 	}
 	
