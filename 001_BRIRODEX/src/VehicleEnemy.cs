@@ -550,10 +550,9 @@ public class VehicleEnemy : Actor
 		{
 			Quaternion l_rot = turret.transform.localRotation;
             Quaternion backRot = Quaternion.identity;
-            // The slerp factor is 10 times the fixed timestep. With Unity's default 0.02 this
-            // closes 20% of the gap per call regardless of frame rate. Zeroing x and z keeps only
-            // yaw, so the turret never tilts.
-            l_rot = Quaternion.Slerp(l_rot, backRot, 10 * Time.fixedDeltaTime);
+            // The slerp factor is 10 times the frame time, e.g. 20% of the gap in a 0.02 s frame.
+            // Zeroing x and z keeps only yaw, so the turret never tilts.
+            l_rot = Quaternion.Slerp(l_rot, backRot, 10 * Time.deltaTime);
 			Vector3 euler = l_rot.eulerAngles;
 			euler.z = 0;
 			euler.x = 0;
@@ -564,7 +563,7 @@ public class VehicleEnemy : Actor
 		{	
 	        Quaternion l_rot = turret.transform.rotation;
 	        Quaternion rot = Quaternion.LookRotation(dir);
-	        l_rot = Quaternion.Slerp(l_rot, rot, 10 * Time.fixedDeltaTime);
+	        l_rot = Quaternion.Slerp(l_rot, rot, 10 * Time.deltaTime);
 			Vector3 euler = l_rot.eulerAngles;
 			euler.z = 0;
 			euler.x = 0;
