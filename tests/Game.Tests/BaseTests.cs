@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// G2–G6: the multiplayer base ("MP Editor"): saved and loaded on the server, editor, shop,
+/// The multiplayer base ("MP Editor"): saved and loaded on the server, editor, shop,
 /// building actions, HUD.
 /// </summary>
 public class BaseTests : GameTest

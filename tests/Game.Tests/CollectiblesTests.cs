@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B3: the collectibles screen; B4: a collectible found in a mission.
+/// The collectibles screen; a collectible found in a mission.
 /// </summary>
 public class CollectiblesTests : GameTest
 {

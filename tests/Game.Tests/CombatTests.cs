@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The mission scene's part that every combat job needs: the camera, HUD camera, cursors, the
+/// The mission scene's part that every combat test needs: the camera, HUD camera, cursors, the
 /// squad (AstarAI, Player, a gatling gun, a hit proxy), the "Enemies" container, the pickup
 /// prefabs and the Combat Manager, built as the scene holds them.
 /// </summary>
@@ -371,7 +371,7 @@ public abstract class MissionTest : GameTest
 }
 
 /// <summary>
-/// E4: squad combat.
+/// Squad combat.
 /// </summary>
 public class CombatTests : MissionTest
 {
@@ -622,7 +622,7 @@ public class CombatTests : MissionTest
 		Assert.Equal(150, soldier.CheckHealth());
 	}
 
-	/// <summary>E13: the HUD starts recording unless the setting is off; the results' replay button stops it and opens the view.</summary>
+	/// <summary>The HUD starts recording unless the setting is off; the results' replay button stops it and opens the view.</summary>
 	[Fact]
 	public void RecordingFollowsTheSettingAndTheReplayViewOpensFromResults()
 	{
@@ -674,7 +674,7 @@ public class CombatTests : MissionTest
 }
 
 /// <summary>
-/// E5: the enemy kinds.
+/// The enemy kinds.
 /// </summary>
 public class EnemyTests : MissionTest
 {
@@ -792,7 +792,7 @@ public class EnemyTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
-	/// <summary>E6: the commander drop.</summary>
+	/// <summary>The commander drop.</summary>
 	[Fact]
 	public void CommanderPortalDropsTheBossWhoLandsAndCanBeFought()
 	{

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// C1: currencies and the catalogues of ItemManager.
+/// Currencies and the catalogues of ItemManager.
 /// </summary>
 public class EconomyTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// E7: hazards and devices.
+/// Hazards and devices.
 /// </summary>
 public class HazardTests : MissionTest
 {
@@ -89,7 +89,7 @@ public class HazardTests : MissionTest
 }
 
 /// <summary>
-/// E9: villager, the squad's tap proxy, the guardian marker.
+/// The villager, the squad's tap proxy, the guardian marker.
 /// </summary>
 public class VillagerTests : MissionTest
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// E2: the mission HUD (currencies, store, compass, treasures, revive) and the pause menu.
+/// The mission HUD (currencies, store, compass, treasures, revive) and the pause menu.
 /// </summary>
 public class HudTests : GameTest
 {
@@ -192,7 +192,7 @@ public class HudTests : GameTest
 	}
 }
 
-/// <summary>Stands for the mission store panel prefab (its own job): records the messages the HUD sends it.</summary>
+/// <summary>Stands for the mission store panel prefab (tested on its own): records the messages the HUD sends it.</summary>
 class StorePanel : MonoBehaviour
 {
 	public List<string> calls = new List<string>();

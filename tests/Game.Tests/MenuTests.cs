@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A2-A8: main menu, scene loading, music, settings, rate prompt, no-internet warning, debug menu.
+/// Main menu, scene loading, music, settings, rate prompt, no-internet warning, debug menu.
 /// </summary>
 public class MenuTests : GameTest
 {
@@ -258,7 +258,7 @@ public class MenuTests : GameTest
 	}
 
 	/// <summary>The store screen before squad setup, with the squad setup panel beside it (inactive; its own
-	/// squad scene, job D1, is not built here, so its Start logs errors once it opens).</summary>
+	/// squad scene is not built here, so its Start logs errors once it opens).</summary>
 	static StoreManager Store()
 	{
 		GameObject popup = Host.CreatePrefab("RateAppPopup");
@@ -354,7 +354,7 @@ public class MenuTests : GameTest
 			Host.SetPrefab("Pickups/Pickup_" + pickup, prefab);
 		}
 		Make<CombatManager>("Combat Manager");
-		// The player is dropped in once the level runs (a bare one: its pathing is job E4's).
+		// The player is dropped in once the level runs (a bare one: its pathing is tested with squad combat).
 		Host.Step();
 		new GameObject("UFO").transform.position = new Vector3(50, 0, 50);
 		Make<UILabel>("CameraLabel");

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// B1: chapter select; B2: mission select (the MissionScreen scene).
+/// Chapter select; mission select (the MissionScreen scene).
 /// </summary>
 public class MissionSelectTests : GameTest
 {

@@ -93,7 +93,7 @@ public abstract class HudSceneTest : GameTest
 }
 
 /// <summary>
-/// D2: the in-mission shop.
+/// The in-mission shop.
 /// </summary>
 public class MissionShopTests : HudSceneTest
 {
@@ -233,7 +233,7 @@ public class MissionShopTests : HudSceneTest
 }
 
 /// <summary>
-/// E10: a fallen squad member revived for 5000 dark matter, or the revive declined.
+/// A fallen squad member revived for 5000 dark matter, or the revive declined.
 /// </summary>
 public class ReviveTests : HudSceneTest
 {

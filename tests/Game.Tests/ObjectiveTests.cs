@@ -216,7 +216,7 @@ static class Level
 }
 
 /// <summary>
-/// E3: objectives reach complete or failed by their own rules, banners, mission end.
+/// Objectives reach complete or failed by their own rules, banners, mission end.
 /// </summary>
 public class ObjectiveTests : GameTest
 {
@@ -442,7 +442,7 @@ public class ObjectiveTests : GameTest
 	}
 }
 
-/// <summary>Stands for the results panel prefab (E11's PostMissionManager): records what it was shown.</summary>
+/// <summary>Stands for the results panel prefab (the results panel's PostMissionManager): records what it was shown.</summary>
 class ResultsPanel : MonoBehaviour
 {
 	public bool? shown;

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// E12 battle mode; E6 stage portals and waves.
+/// Battle mode; stage portals and waves.
 /// </summary>
 public class PortalTests : MissionTest
 {
@@ -182,7 +182,7 @@ public class PortalTests : MissionTest
 		return tower;
 	}
 
-	/// <summary>E6 prison and E7 tesla machine.</summary>
+	/// <summary>The prison and the tesla machine.</summary>
 	[Fact]
 	public void ShieldedPrisonFallsOnlyAfterItsGeneratorAndFreesTheTeslaMachineThatATapPowersUp()
 	{
@@ -247,7 +247,7 @@ public class PortalTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
-	/// <summary>E6: the boss portal and the boss-intro camera (the level's camera sits on a rig).</summary>
+	/// <summary>The boss portal and the boss-intro camera (the level's camera sits on a rig).</summary>
 	[Fact]
 	public void BossIntroFlysTheCameraToThePortalTheBossSwipesTheSquadAndPlayResumes()
 	{

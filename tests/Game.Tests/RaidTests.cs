@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// G7–G8: raids on another stored player's base, the raided-by list and revenge.
+/// Raids on another stored player's base, the raided-by list and revenge.
 /// </summary>
 public class RaidTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// E11: the results panel after a mission.
+/// The results panel after a mission.
 /// </summary>
 public class ResultsTests : HudSceneTest
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// G1, G9–G11: the account on the server (the PlayerIO stand-in), leaderboards, names, support mail.
+/// The account on the server (the PlayerIO stand-in), leaderboards, names, support mail.
 /// </summary>
 public class ServerTests : GameTest
 {

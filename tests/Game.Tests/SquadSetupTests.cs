@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// D1: the squad setup screen, characters → abilities → weapons → the mission.
+/// The squad setup screen, characters → abilities → weapons → the mission.
 /// </summary>
 public class SquadSetupTests : GameTest
 {

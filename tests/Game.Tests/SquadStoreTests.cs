@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// C2-C5: the squad screen's store panels (characters, weapons, abilities, helmets), their
+/// The squad screen's store panels (characters, weapons, abilities, helmets), their
 /// purchase and upgrade windows and the need-more popup they open.
 /// </summary>
 public class SquadStoreTests : GameTest

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// A1: the start, from the splash scene to the main menu.
+/// The start, from the splash scene to the main menu.
 /// </summary>
 public class StartTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// C6-C11: the main store's sections (guardians, specials, treasures), its purchase window, the
+/// The main store's sections (guardians, specials, treasures), its purchase window, the
 /// need-more popup, the navigation and the offer popups of a mission.
 /// </summary>
 public class StoreTests : GameTest

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// E8: tanks.
+/// Tanks.
 /// </summary>
 public class TankTests : MissionTest
 {
@@ -194,7 +194,7 @@ public class TankTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
-	/// <summary>E6: a fallen prison opens its linked tank portal; the tank drops in and the portal closes.</summary>
+	/// <summary>A fallen prison opens its linked tank portal; the tank drops in and the portal closes.</summary>
 	[Fact]
 	public void FallenPrisonDropsATankThroughItsPortal()
 	{

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// F1: the first-run tutorial in Level 1-1; F2: the multiplayer tutorial.
+/// The first-run tutorial in Level 1-1; the multiplayer tutorial.
 /// </summary>
 public class TutorialTests : MissionTest
 {
@@ -407,7 +407,7 @@ public class TutorialTests : MissionTest
 	}
 }
 
-/// <summary>Stands for the base editor's HUD (its own job): counts the currency refreshes it is sent.</summary>
+/// <summary>Stands for the base editor's HUD (tested on its own): counts the currency refreshes it is sent.</summary>
 class EditorHud : MonoBehaviour
 {
 	public int updates;
