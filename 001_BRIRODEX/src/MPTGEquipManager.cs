@@ -180,19 +180,19 @@ public class MPTGEquipManager : MonoBehaviour {
 	public void EquipWeapon(int index, Transform characterSlot)
 	{
 		GameObject item;
-		int num = int.Parse (characterSlot.name.Split ("_" [0]) [1]);
+		int slot = int.Parse (characterSlot.name.Split ("_" [0]) [1]);
 		// A slot with no character model cannot hold a weapon.
 		if(characterSlot.childCount <= 0)
 		{
 			return;
 		}
 		
-		if(equippedWeaponIndex[num] >= 0)
+		if(equippedWeaponIndex[slot] >= 0)
 		{
-			weapons[equippedWeaponIndex[num]].isEquipped = false;
+			weapons[equippedWeaponIndex[slot]].isEquipped = false;
 		}
 		
-		equippedWeaponIndex[num] = index;
+		equippedWeaponIndex[slot] = index;
 		weapons[index].isEquipped = true;
 		
 		item = GetItem(weapons[index].prefabName, "Weapons/Mission");
@@ -218,16 +218,16 @@ public class MPTGEquipManager : MonoBehaviour {
 	public void EquipCharacter(int index, Transform characterSlot)
 	{
 		GameObject item;
-		int num = int.Parse (characterSlot.name.Split ("_" [0]) [1]);
+		int slot = int.Parse (characterSlot.name.Split ("_" [0]) [1]);
 		item = GetItem(characters[index].prefabName, "Characters");
 		
 		
-		if(equippedCharacterIndex[num] >= 0)
+		if(equippedCharacterIndex[slot] >= 0)
 		{
-			characters[equippedCharacterIndex[num]].isEquipped = false;
+			characters[equippedCharacterIndex[slot]].isEquipped = false;
 		}
 		
-		equippedCharacterIndex[num] = index;
+		equippedCharacterIndex[slot] = index;
 		characters[index].isEquipped = true;
 		
 		
