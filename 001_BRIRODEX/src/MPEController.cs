@@ -108,16 +108,16 @@ public class MPEController : MonoBehaviour
 	public void ClearSelected()
 	{
 		this.DeselectObject();
-		GameObject gameObject = GameObject.Find("MPEditorHUD");
-		if (gameObject != null)
+		GameObject editorHud = GameObject.Find("MPEditorHUD");
+		if (editorHud != null)
 		{
-			GameObject selectionBoxes = gameObject.GetComponent<MPHUDManager>().selectionBoxes;
+			GameObject selectionBoxes = editorHud.GetComponent<MPHUDManager>().selectionBoxes;
 			if (selectionBoxes != null)
 			{
-				MPESelectedUI component = selectionBoxes.GetComponent<MPESelectedUI>();
-				if (component != null)
+				MPESelectedUI selectedUI = selectionBoxes.GetComponent<MPESelectedUI>();
+				if (selectedUI != null)
 				{
-					component.ResetObstacleInfo();
+					selectedUI.ResetObstacleInfo();
 					UnityEngine.Debug.Log("Reset!");
 				}
 			}
@@ -151,7 +151,7 @@ public class MPEController : MonoBehaviour
 		{
 			MPEStructureItem mpesi = (MPEStructureItem)this._delayedTGS[0];
 			this._delayedTGS.RemoveAt(0);
-			bool flag = this._grid.PlaceInOpenSpot(mpesi, false);
+			this._grid.PlaceInOpenSpot(mpesi, false);
 		}
 		// The zoom level starts from the camera parent's height, so the clamps in ZoomCamera are
 		// measured in world units of height.
@@ -181,9 +181,9 @@ public class MPEController : MonoBehaviour
 		// nor starts a pan.
 		if (Input.GetMouseButtonDown(0))
 		{
-			Ray ray = this.hudCam.ScreenPointToRay(Input.mousePosition);
+			Ray hudRay = this.hudCam.ScreenPointToRay(Input.mousePosition);
 			RaycastHit hitInfo;
-			if (Physics.Raycast(ray, out hitInfo, 500f, 2048))
+			if (Physics.Raycast(hudRay, out hitInfo, 500f, 2048))
 			{
 				return;
 			}
@@ -192,23 +192,23 @@ public class MPEController : MonoBehaviour
 			// a ground pan.
 			if (this._selectedObject)
 			{
-				Ray ray2 = this.levelCam.ScreenPointToRay(Input.mousePosition);
-				if (Physics.Raycast(ray2, out hitInfo, 500f))
+				Ray itemRay = this.levelCam.ScreenPointToRay(Input.mousePosition);
+				if (Physics.Raycast(itemRay, out hitInfo, 500f))
 				{
-					bool flag = false;
+					bool isSelectable = false;
 					if (hitInfo.transform.tag == "EditItem")
 					{
-						flag = true;
+						isSelectable = true;
 					}
 					else if (hitInfo.transform.tag.Contains("MP_"))
 					{
-						flag = true;
+						isSelectable = true;
 					}
 					else if (hitInfo.transform.tag == "Enemies")
 					{
-						flag = true;
+						isSelectable = true;
 					}
-					if (flag && this._selectedObject == hitInfo.transform.gameObject.GetComponent<MPEStructureItem>())
+					if (isSelectable && this._selectedObject == hitInfo.transform.gameObject.GetComponent<MPEStructureItem>())
 					{
 						if (hitInfo.transform.gameObject.GetComponent<ProductionCollection>() != null)
 						{
@@ -221,10 +221,10 @@ public class MPEController : MonoBehaviour
 			}
 			if (!this._selectedGrab)
 			{
-				Ray ray3 = this.levelCam.ScreenPointToRay(Input.mousePosition);
+				Ray groundRay = this.levelCam.ScreenPointToRay(Input.mousePosition);
                 // Mask 256 is layer 8; only hits on it start a camera pan.
                 LayerMask mask = 256;
-                if (Physics.Raycast(ray3, out hitInfo, 500f, mask))
+                if (Physics.Raycast(groundRay, out hitInfo, 500f, mask))
 				{
 					this._isDragging = true;
 					this._camStartPos = this.camContainer.position;
@@ -235,9 +235,9 @@ public class MPEController : MonoBehaviour
 		}
 		else if (Input.GetMouseButton(0))
 		{
-			Ray ray4 = this.hudCam.ScreenPointToRay(Input.mousePosition);
+			Ray hudRay = this.hudCam.ScreenPointToRay(Input.mousePosition);
 			RaycastHit raycastHit;
-			if (Physics.Raycast(ray4, out raycastHit, 500f, 2048))
+			if (Physics.Raycast(hudRay, out raycastHit, 500f, 2048))
 			{
 				return;
 			}
@@ -252,9 +252,9 @@ public class MPEController : MonoBehaviour
 			}
 			if (this._isDragging)
 			{
-				Ray ray5 = this.levelCam.ScreenPointToRay(Input.mousePosition);
+				Ray groundRay = this.levelCam.ScreenPointToRay(Input.mousePosition);
                 LayerMask mask = 256;
-                if (Physics.Raycast(ray5, out raycastHit, 500f, mask))
+                if (Physics.Raycast(groundRay, out raycastHit, 500f, mask))
 				{
 					this._dragPos = raycastHit.point;
 					// Only real pointer movement counts as a drag, so a still press still ends as
@@ -273,66 +273,66 @@ public class MPEController : MonoBehaviour
 			this._isDragging = false;
 			if (!this._didDrag)
 			{
-				Ray ray6 = this.hudCam.ScreenPointToRay(Input.mousePosition);
-				RaycastHit raycastHit2;
-				if (Physics.Raycast(ray6, out raycastHit2, 500f, 2048))
+				Ray hudRay = this.hudCam.ScreenPointToRay(Input.mousePosition);
+				RaycastHit tapHit;
+				if (Physics.Raycast(hudRay, out tapHit, 500f, 2048))
 				{
 					return;
 				}
-				Ray ray7 = this.levelCam.ScreenPointToRay(Input.mousePosition);
-				if (Physics.Raycast(ray7, out raycastHit2, 500f))
+				Ray tapRay = this.levelCam.ScreenPointToRay(Input.mousePosition);
+				if (Physics.Raycast(tapRay, out tapHit, 500f))
 				{
-					bool flag2 = false;
-					bool flag3 = false;
+					bool isSelectable = false;
+					bool isObstacle = false;
 
 					// During the tutorial every tap is ignored unless the current step is SelectTM
 					// and the hit is tagged MP_Base, which advances the page instead.
 					if (isTutorial)
 					{
-                        GameObject gameObject = GameObject.Find("MPTutorialManager");
-						if (gameObject!=null)
+                        GameObject tutorialObject = GameObject.Find("MPTutorialManager");
+						if (tutorialObject!=null)
 						{
-							bool flag4 = true;
-							if (gameObject.GetComponent<MPTutorialManager>().GetCurrentStep() != null)
+							bool blockTap = true;
+							if (tutorialObject.GetComponent<MPTutorialManager>().GetCurrentStep() != null)
 							{
-								MPTutorialStep.TutorialAction action = gameObject.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action;
+								MPTutorialStep.TutorialAction action = tutorialObject.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action;
 								if (action == MPTutorialStep.TutorialAction.SelectTM)
 								{
                                    
-									if (raycastHit2.transform.tag == "MP_Base")
+									if (tapHit.transform.tag == "MP_Base")
 									{
-										gameObject.GetComponent<MPTutorialManager>().NextPage();
-										flag4 = false;
+										tutorialObject.GetComponent<MPTutorialManager>().NextPage();
+										blockTap = false;
 									}
 								}
 							}
 							// Also returns when there is no current step, so no selection happens
 							// in the tutorial without a step allowing it.
-							if (flag4)
+							if (blockTap)
 							{
 								return;
 							}
 						}
 					}
-					if (raycastHit2.transform.tag == "EditItem")
+					if (tapHit.transform.tag == "EditItem")
 					{
-						flag2 = true;
+						isSelectable = true;
 					}
-					else if (raycastHit2.transform.tag.Contains("MP_"))
+					else if (tapHit.transform.tag.Contains("MP_"))
 					{
-						flag2 = true;
+						isSelectable = true;
 					}
-					else if (raycastHit2.transform.tag == "Enemies")
+					else if (tapHit.transform.tag == "Enemies")
 					{
-						flag2 = true;
+						isSelectable = true;
 					}
-					else if (raycastHit2.transform.tag == "Obstacle")
+					else if (tapHit.transform.tag == "Obstacle")
 					{
-						flag3 = true;
+						isObstacle = true;
 					}
-					if (flag2)
+					if (isSelectable)
 					{
-						MPEStructureItem mpesi = raycastHit2.transform.gameObject.GetComponent<MPEStructureItem>();
+						MPEStructureItem mpesi = tapHit.transform.gameObject.GetComponent<MPEStructureItem>();
 						// Tapping the selected item again deselects it; tapping anything else
 						// selectable switches to it.
 						if (this._selectedObject == mpesi && this._selectedObject != null)
@@ -344,16 +344,16 @@ public class MPEController : MonoBehaviour
 							this.SelectObject(mpesi);
 						}
 					}
-					else if (flag3)
+					else if (isObstacle)
 					{
-						MPEObstacle mpeobstacle = raycastHit2.transform.gameObject.GetComponent<MPEObstacle>();
-						if (this._selectedObstacle == mpeobstacle && this._selectedObstacle != null)
+						MPEObstacle obstacle = tapHit.transform.gameObject.GetComponent<MPEObstacle>();
+						if (this._selectedObstacle == obstacle && this._selectedObstacle != null)
 						{
 							this.DeselectObject();
 						}
 						else
 						{
-							this.SelectObstacle(mpeobstacle);
+							this.SelectObstacle(obstacle);
 						}
 					}
 					else
@@ -432,32 +432,32 @@ public class MPEController : MonoBehaviour
 	/// </summary>
 	private void ScrollCamera()
 	{
-		Vector3 a = this._dragPos - this._dragStart;
-		a.y = 0f;
-		a *= -1f;
+		Vector3 dragOffset = this._dragPos - this._dragStart;
+		dragOffset.y = 0f;
+		dragOffset *= -1f;
 		// The scroll limits widen with the camera's local height: at local y -40 the x limits
 		// become -190 and 190.
-		float num = -1f * this.levelCam.transform.localPosition.y;
-		if (this.camContainer.position.x >= this.scrollMaxX + num && a.x > 0f)
+		float heightOffset = -1f * this.levelCam.transform.localPosition.y;
+		if (this.camContainer.position.x >= this.scrollMaxX + heightOffset && dragOffset.x > 0f)
 		{
-			a.x = 0f;
+			dragOffset.x = 0f;
 		}
-		else if (this.camContainer.position.x <= this.scrollMinX - num && a.x < 0f)
+		else if (this.camContainer.position.x <= this.scrollMinX - heightOffset && dragOffset.x < 0f)
 		{
-			a.x = 0f;
+			dragOffset.x = 0f;
 		}
-		if (this.camContainer.position.z >= this.scrollMaxZ + num && a.z > 0f)
+		if (this.camContainer.position.z >= this.scrollMaxZ + heightOffset && dragOffset.z > 0f)
 		{
-			a.z = 0f;
+			dragOffset.z = 0f;
 		}
-		else if (this.camContainer.position.z <= this.scrollMinZ - num || this.camContainer.position.z <= -60f)
+		else if (this.camContainer.position.z <= this.scrollMinZ - heightOffset || this.camContainer.position.z <= -60f)
 		{
-			if (a.z < 0f)
+			if (dragOffset.z < 0f)
 			{
-				a.z = 0f;
+				dragOffset.z = 0f;
 			}
 		}
-		this.camContainer.Translate(a);
+		this.camContainer.Translate(dragOffset);
 		Ray ray = this.levelCam.ScreenPointToRay(Input.mousePosition);
 		RaycastHit raycastHit;
         LayerMask mask = 256;
@@ -470,14 +470,14 @@ public class MPEController : MonoBehaviour
 	public void ZoomCameraIn(Gesture gesture)
 	{
 		// A quarter of the pinch delta per event; zooming in always moves by a negative amount.
-		float a = -Mathf.Abs(gesture.deltaPinch) * 0.25f;
-		this.ZoomCamera(a);
+		float zoomStep = -Mathf.Abs(gesture.deltaPinch) * 0.25f;
+		this.ZoomCamera(zoomStep);
 	}
 
 	public void ZoomCameraOut(Gesture gesture)
 	{
-		float a = Mathf.Abs(gesture.deltaPinch) * 0.25f;
-		this.ZoomCamera(a);
+		float zoomStep = Mathf.Abs(gesture.deltaPinch) * 0.25f;
+		this.ZoomCamera(zoomStep);
 	}
 
 	private void ZoomCamera(float amount)
@@ -495,44 +495,44 @@ public class MPEController : MonoBehaviour
 			amount -= this._zoomLevel - this.maxZoom;
 			this._zoomLevel = this.maxZoom;
 		}
-		Transform transform = this.levelCam.transform;
-		transform.Translate(Vector3.back * amount);
-		Vector3 localPosition = transform.localPosition;
+		Transform camTransform = this.levelCam.transform;
+		camTransform.Translate(Vector3.back * amount);
+		Vector3 localPosition = camTransform.localPosition;
 		// Mirrors the camera offset in x and z on the counterbalance, keeping its y the same as
 		// the camera's.
 		this._counterBalance.localPosition = new Vector3(-localPosition.x, localPosition.y, -localPosition.z);
-		float num = -1f * transform.localPosition.y;
-		float z = 0f;
-		float z2 = 0f;
+		float heightOffset = -1f * camTransform.localPosition.y;
+		float clampedX = 0f;
+		float clampedZ = 0f;
 		Vector3 position = this.camContainer.position;
-		if (position.x > this.scrollMaxX + num)
+		if (position.x > this.scrollMaxX + heightOffset)
 		{
-			z = this.scrollMaxX + num;
+			clampedX = this.scrollMaxX + heightOffset;
 		}
-		else if (position.x < this.scrollMinX - num)
+		else if (position.x < this.scrollMinX - heightOffset)
 		{
-			z = this.scrollMinX - num;
+			clampedX = this.scrollMinX - heightOffset;
 		}
-		if (position.z >= this.scrollMaxZ + num)
+		if (position.z >= this.scrollMaxZ + heightOffset)
 		{
-			z2 = this.scrollMaxZ + num;
+			clampedZ = this.scrollMaxZ + heightOffset;
 		}
-		else if (position.z <= this.scrollMinZ - num)
+		else if (position.z <= this.scrollMinZ - heightOffset)
 		{
-			z2 = this.scrollMinZ - num;
+			clampedZ = this.scrollMinZ - heightOffset;
 		}
 		// Zero marks an axis as inside its limits, so an exact limit of 0 would not be clamped.
-		if (z != 0f && z2 != 0f)
+		if (clampedX != 0f && clampedZ != 0f)
 		{
-			this.camContainer.position = new Vector3(z, position.y, z2);
+			this.camContainer.position = new Vector3(clampedX, position.y, clampedZ);
 		}
-		else if (z != 0f)
+		else if (clampedX != 0f)
 		{
-			this.camContainer.position = new Vector3(z, position.y, position.z);
+			this.camContainer.position = new Vector3(clampedX, position.y, position.z);
 		}
-		else if (z2 != 0f)
+		else if (clampedZ != 0f)
 		{
-			this.camContainer.position = new Vector3(position.x, position.y, z2);
+			this.camContainer.position = new Vector3(position.x, position.y, clampedZ);
 		}
 	}
 
@@ -619,13 +619,13 @@ public class MPEController : MonoBehaviour
 		this._storeSelect = false;
 		// Keeps the item, since DeselectObject clears _selectedObject before the grid squares are
 		// freed.
-		MPEStructureItem mpestructureItem = this._selectedObject;
+		MPEStructureItem storeItem = this._selectedObject;
 		this.DeselectObject();
-		Vector3 localPosition = mpestructureItem.transform.localPosition;
-		this.grid.EmptyGridSquares(localPosition.x, localPosition.z, mpestructureItem);
-		mpestructureItem.transform.parent = null;
-		mpestructureItem.transform.position = Vector3.zero;
-		UnityEngine.Object.Destroy(mpestructureItem.gameObject);
+		Vector3 localPosition = storeItem.transform.localPosition;
+		this.grid.EmptyGridSquares(localPosition.x, localPosition.z, storeItem);
+		storeItem.transform.parent = null;
+		storeItem.transform.position = Vector3.zero;
+		UnityEngine.Object.Destroy(storeItem.gameObject);
 	}
 
     public MPEGrid grid
