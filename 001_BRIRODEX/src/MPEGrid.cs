@@ -54,8 +54,8 @@ public class MPEGrid
 			for (int j = this.minXSquare; j < this.maxZSquare; j++)
 			{
 				MPEGridSquare mpegridSquare = new MPEGridSquare();
-				mpegridSquare.x = (float)i;
-				mpegridSquare.z = (float)j;
+				mpegridSquare.x = i;
+				mpegridSquare.z = j;
 				// Cells on or beyond the bounds start filled, so nothing is placed there.
 				if (i <= leftbound || i >= rightbound || j <= bottombound || j >= topbound)
 				{
@@ -68,33 +68,33 @@ public class MPEGrid
 				this._grid[i, j] = mpegridSquare;
 			}
 		}
-		MPEObject[] componentsInChildren = buildings.GetComponentsInChildren<MPEObject>();
-		foreach (MPEObject mpeobject in componentsInChildren)
+		MPEObject[] buildingObjects = buildings.GetComponentsInChildren<MPEObject>();
+		foreach (MPEObject buildingObject in buildingObjects)
 		{
 			// Only objects whose name contains Clone are marked as placed; enemies are marked
 			// without that check.
-			if (mpeobject.name.Contains("Clone"))
+			if (buildingObject.name.Contains("Clone"))
 			{
-				Vector3 localPosition = mpeobject.transform.localPosition;
-				mpeobject.CalcGridSpaces();
-				this.FillGridSquares(localPosition.x, localPosition.z, mpeobject);
+				Vector3 buildingPosition = buildingObject.transform.localPosition;
+				buildingObject.CalcGridSpaces();
+				this.FillGridSquares(buildingPosition.x, buildingPosition.z, buildingObject);
 			}
 		}
-		MPEObject[] componentsInChildren2 = enemies.GetComponentsInChildren<MPEObject>();
-		foreach (MPEObject mpeobject2 in componentsInChildren2)
+		MPEObject[] enemyObjects = enemies.GetComponentsInChildren<MPEObject>();
+		foreach (MPEObject enemyObject in enemyObjects)
 		{
-			Vector3 localPosition2 = mpeobject2.transform.localPosition;
-			mpeobject2.CalcGridSpaces();
-			this.FillGridSquares(localPosition2.x, localPosition2.z, mpeobject2);
+			Vector3 enemyPosition = enemyObject.transform.localPosition;
+			enemyObject.CalcGridSpaces();
+			this.FillGridSquares(enemyPosition.x, enemyPosition.z, enemyObject);
 		}
-		MPEObject[] componentsInChildren3 = obstacles.GetComponentsInChildren<MPEObject>();
-		foreach (MPEObject mpeobject3 in componentsInChildren3)
+		MPEObject[] obstacleObjects = obstacles.GetComponentsInChildren<MPEObject>();
+		foreach (MPEObject obstacleObject in obstacleObjects)
 		{
-			if (mpeobject3.name.Contains("Clone"))
+			if (obstacleObject.name.Contains("Clone"))
 			{
-				Vector3 localPosition3 = mpeobject3.transform.localPosition;
-				mpeobject3.CalcGridSpaces();
-				this.FillGridSquares(localPosition3.x, localPosition3.z, mpeobject3);
+				Vector3 obstaclePosition = obstacleObject.transform.localPosition;
+				obstacleObject.CalcGridSpaces();
+				this.FillGridSquares(obstaclePosition.x, obstaclePosition.z, obstacleObject);
 			}
 		}
 		this.initialized = true;
@@ -112,13 +112,13 @@ public class MPEGrid
 	{
 		// The footprint is centred on the cell: xSize 3 at cell 10 covers cells 9 to 11, xSize 2
 		// covers 9 and 10.
-		int num = xSquare - mpeo.xSize / 2;
-		int num2 = num + mpeo.xSize;
-		int num3 = zSquare - mpeo.zSize / 2;
-		int num4 = num3 + mpeo.zSize;
-		for (int i = num; i < num2; i++)
+		int firstX = xSquare - mpeo.xSize / 2;
+		int endX = firstX + mpeo.xSize;
+		int firstZ = zSquare - mpeo.zSize / 2;
+		int endZ = firstZ + mpeo.zSize;
+		for (int i = firstX; i < endX; i++)
 		{
-			for (int j = num3; j < num4; j++)
+			for (int j = firstZ; j < endZ; j++)
 			{
 				MPEGridSquare mpegridSquare = this._grid[i, j];
 				mpegridSquare.filled = true;
@@ -135,18 +135,18 @@ public class MPEGrid
 
 	public void EmptyGridSquares(int xSquare, int zSquare, MPEObject mpeo)
 	{
-		int num = xSquare - mpeo.xSize / 2;
-		int num2 = num + mpeo.xSize;
-		int num3 = zSquare - mpeo.zSize / 2;
-		int num4 = num3 + mpeo.zSize;
+		int firstX = xSquare - mpeo.xSize / 2;
+		int endX = firstX + mpeo.xSize;
+		int firstZ = zSquare - mpeo.zSize / 2;
+		int endZ = firstZ + mpeo.zSize;
 		// Checked after the footprint maths so emptying after CleanUp does nothing.
 		if (this._grid == null)
 		{
 			return;
 		}
-		for (int i = num; i < num2; i++)
+		for (int i = firstX; i < endX; i++)
 		{
-			for (int j = num3; j < num4; j++)
+			for (int j = firstZ; j < endZ; j++)
 			{
 				MPEGridSquare mpegridSquare = this._grid[i, j];
 				mpegridSquare.filled = false;
@@ -164,13 +164,13 @@ public class MPEGrid
 	public bool IsOverlapping(int xSquare, int zSquare, MPEObject mpeo)
 	{
 		bool result = false;
-		int num = xSquare - mpeo.xSize / 2;
-		int num2 = num + mpeo.xSize;
-		int num3 = zSquare - mpeo.zSize / 2;
-		int num4 = num3 + mpeo.zSize;
-		for (int i = num; i < num2; i++)
+		int firstX = xSquare - mpeo.xSize / 2;
+		int endX = firstX + mpeo.xSize;
+		int firstZ = zSquare - mpeo.zSize / 2;
+		int endZ = firstZ + mpeo.zSize;
+		for (int i = firstX; i < endX; i++)
 		{
-			for (int j = num3; j < num4; j++)
+			for (int j = firstZ; j < endZ; j++)
 			{
 				MPEGridSquare mpegridSquare = this._grid[i, j];
 				if (mpegridSquare.filled)
@@ -186,13 +186,13 @@ public class MPEGrid
 
 	public bool PlaceInOpenSpot(MPEObject mpeo, bool building = true)
 	{
-		bool flag = false;
-		bool flag2 = false;
-		int num = -1;
-		int num2 = 1;
-		int num3 = 0;
+		bool found = false;
+		bool outOfBounds = false;
+		int stepsInRun = -1;
+		int runLength = 1;
+		int direction = 0;
 		// Directions for a square spiral outward from the start cell: right, up, left, down.
-		Vector2[] array = new Vector2[]
+		Vector2[] directions = new Vector2[]
 		{
 			new Vector2(1f, 0f),
 			new Vector2(0f, 1f),
@@ -201,54 +201,54 @@ public class MPEGrid
 		};
 		mpeo.CalcGridSpaces();
 		// Search starts at cell (53, 42).
-		int num4 = 53;
-		int num5 = 42;
+		int xSquare = 53;
+		int zSquare = 42;
 		do
 		{
-			flag = !this.IsOverlapping(num4, num5, mpeo);
-			if (!flag)
+			found = !this.IsOverlapping(xSquare, zSquare, mpeo);
+			if (!found)
 			{
-				num++;
-				if (num == num2)
+				stepsInRun++;
+				if (stepsInRun == runLength)
 				{
-					num = 0;
-					num3++;
+					stepsInRun = 0;
+					direction++;
 					// The run length grows after every second turn, giving runs 1,1,2,2,3,3 and so
 					// on.
-					if (num3 == 2)
+					if (direction == 2)
 					{
-						num2++;
+						runLength++;
 					}
-					if (num3 == 4)
+					if (direction == 4)
 					{
-						num2++;
-						num3 = 0;
+						runLength++;
+						direction = 0;
 					}
 				}
-				num4 += (int)array[num3].x;
-				num5 += (int)array[num3].y;
+				xSquare += (int)directions[direction].x;
+				zSquare += (int)directions[direction].y;
 				// The search gives up once it reaches within 5 cells of the grid edge, and then
 				// returns false without moving the object.
-				if (num4 > this.maxXSquare - 5 || num4 < this.minXSquare + 5 || num5 > this.maxZSquare - 5 || num5 < this.minZSquare + 5)
+				if (xSquare > this.maxXSquare - 5 || xSquare < this.minXSquare + 5 || zSquare > this.maxZSquare - 5 || zSquare < this.minZSquare + 5)
 				{
-					flag2 = true;
+					outOfBounds = true;
 				}
 			}
 		}
-		while (!flag && !flag2);
-		if (flag)
+		while (!found && !outOfBounds);
+		if (found)
 		{
-			float num6 = 0f;
-			float num7 = 0f;
+			float xOffset = 0f;
+			float zOffset = 0f;
 			// Odd footprints are shifted half a square so the object sits on the centre of its
 			// middle cell.
 			if (mpeo.xSize % 2 != 0)
 			{
-				num6 += this.squareSize / 2f;
+				xOffset += this.squareSize / 2f;
 			}
 			if (mpeo.zSize % 2 != 0)
 			{
-				num7 += this.squareSize / 2f;
+				zOffset += this.squareSize / 2f;
 			}
 			if (building)
 			{
@@ -260,13 +260,13 @@ public class MPEGrid
 			}
 			UnityEngine.Debug.Log(string.Concat(new object[]
 			{
-				(float)num4 * this.squareSize + num6,
+				(float)xSquare * this.squareSize + xOffset,
 				" ",
-				(float)num5 * this.squareSize + num7
+				(float)zSquare * this.squareSize + zOffset
 			}));
-			mpeo.transform.localPosition = new Vector3((float)num4 * this.squareSize + num6, 0f, (float)num5 * this.squareSize + num7);
-			this.FillGridSquares(num4, num5, mpeo);
+			mpeo.transform.localPosition = new Vector3((float)xSquare * this.squareSize + xOffset, 0f, (float)zSquare * this.squareSize + zOffset);
+			this.FillGridSquares(xSquare, zSquare, mpeo);
 		}
-		return flag;
+		return found;
 	}
 }
