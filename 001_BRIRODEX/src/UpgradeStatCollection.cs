@@ -302,10 +302,10 @@ public class UpgradeStatCollection : MonoBehaviour
 				{
 					// Economy buildings also settle production and stolen loot for the offline
 					// period when they load.
-					GameObject gameObject = GameObject.Find("ServerController");
+					GameObject serverControllerObj = GameObject.Find("ServerController");
 					base.gameObject.GetComponent<ProductionCollection>().CalculateTimePassed();
-					base.gameObject.GetComponent<ProductionCollection>().UpdateCollectionStolen(gameObject.GetComponent<ServerController>());
-					gameObject.GetComponent<ServerController>().UpdateLootStolen();
+					base.gameObject.GetComponent<ProductionCollection>().UpdateCollectionStolen(serverControllerObj.GetComponent<ServerController>());
+					serverControllerObj.GetComponent<ServerController>().UpdateLootStolen();
 				}
 				this.loaded = false;
 			}
@@ -339,13 +339,13 @@ public class UpgradeStatCollection : MonoBehaviour
 					{
 						this.FinishPhase.transform.position = base.gameObject.transform.position;
 						this.FinishPhase.SetActive(true);
-						GameObject gameObject2 = GameObject.Find("MPTutorialManager");
-						if (gameObject2 != null)
+						GameObject tutorialManagerObj = GameObject.Find("MPTutorialManager");
+						if (tutorialManagerObj != null)
 						{
-							if (gameObject2.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.FinishSniperTower)
+							if (tutorialManagerObj.GetComponent<MPTutorialManager>().GetCurrentStep().m_Action == MPTutorialStep.TutorialAction.FinishSniperTower)
 							{
 								MPEController.instance.selectUI.GetComponent<MPESelectedUI>().TutorialUpgradeFinish();
-								gameObject2.GetComponent<MPTutorialManager>().NextPage();
+								tutorialManagerObj.GetComponent<MPTutorialManager>().NextPage();
 							}
 						}
 						else
@@ -478,58 +478,59 @@ public class UpgradeStatCollection : MonoBehaviour
 	/// </summary>
 	public int CalculateCost()
 	{
-		// These defaults are used when the loop sets no bracket. num3 and num4 start at zero for
-		// the same reason.
-		int num = this.TimeIndex[0];
-		int num2 = this.TimeIndex[1];
-		float num3 = 0f;
-		float num4 = 0f;
-		float num5 = 0f;
-		float num6 = 0f;
-		float num7 = 0f;
-		float num8 = 0f;
+		// These defaults are used when the loop sets no bracket. lowerMultiplier and
+		// upperMultiplier start at zero for the same reason.
+		int lowerBracketMinutes = this.TimeIndex[0];
+		int upperBracketMinutes = this.TimeIndex[1];
+		float lowerMultiplier = 0f;
+		float upperMultiplier = 0f;
+		float remainingSeconds = 0f;
+		float remainingMinutes = 0f;
+		float multiplierRange = 0f;
+		float upperToRemainingRatio = 0f;
 		// Remaining minutes of the current upgrade: full duration in seconds minus elapsed
 		// seconds, divided by 60. TimeIndex entries are compared against this minute value.
-		num5 = (float)(this.TimeToUpgrade[this.currentIndex] * 60) - this.localTimer;
-		num6 = num5 / 60f;
+		remainingSeconds = (float)(this.TimeToUpgrade[this.currentIndex] * 60) - this.localTimer;
+		remainingMinutes = remainingSeconds / 60f;
 		// Walks the thresholds upward. Each threshold the remaining time exceeds becomes the lower
-		// bracket (num, num3). The first one it doesn't exceed becomes the upper bracket (num2,
-		// num4), and setting i to 9999 ends the loop.
+		// bracket (lowerBracketMinutes, lowerMultiplier). The first one it doesn't exceed becomes
+		// the upper bracket (upperBracketMinutes, upperMultiplier), and setting i to 9999 ends the
+		// loop.
 		for (int i = 0; i < this.TimeIndex.Length; i++)
 		{
-			if (num6 > (float)this.TimeIndex[i])
+			if (remainingMinutes > this.TimeIndex[i])
 			{
 				if (i == this.TimeIndex.Length - 1)
 				{
-					num2 = this.TimeIndex[i];
+					upperBracketMinutes = this.TimeIndex[i];
 				}
-				num = this.TimeIndex[i];
-				num3 = this.TimeGemMultiplier[i];
+				lowerBracketMinutes = this.TimeIndex[i];
+				lowerMultiplier = this.TimeGemMultiplier[i];
 			}
-			else if (num6 <= (float)this.TimeIndex[i])
+			else if (remainingMinutes <= this.TimeIndex[i])
 			{
-				num2 = this.TimeIndex[i];
-				num4 = this.TimeGemMultiplier[i];
+				upperBracketMinutes = this.TimeIndex[i];
+				upperMultiplier = this.TimeGemMultiplier[i];
 				i = 9999;
 			}
 		}
-		Debug.Log("MIN: " + num);
-		Debug.Log("MAX: " + num2);
+		Debug.Log("MIN: " + lowerBracketMinutes);
+		Debug.Log("MAX: " + upperBracketMinutes);
 		// The multiplier is interpolated between the two brackets in proportion to
 		// remaining/upper. Example: 30 minutes left with localTimer 0 gives lower 4 (1.0) and
-		// upper 60 (0.33). Then num8 = 60/30 = 2, num9 = -0.67/2 = -0.335, the multiplier becomes
-		// 0.665, and the cost is 30*0.665 ≈ 20.
-		num7 = num4 - num3;
-		num8 = (float)num2 / num6;
-		float num9 = num7 / num8;
-		num4 -= num9;
-		num6 *= num4;
+		// upper 60 (0.33). Then upperToRemainingRatio = 60/30 = 2, multiplierReduction = -0.67/2 =
+		// -0.335, the multiplier becomes 0.665, and the cost is 30*0.665 ≈ 20.
+		multiplierRange = upperMultiplier - lowerMultiplier;
+		upperToRemainingRatio = (float)upperBracketMinutes / remainingMinutes;
+		float multiplierReduction = multiplierRange / upperToRemainingRatio;
+		upperMultiplier -= multiplierReduction;
+		remainingMinutes *= upperMultiplier;
 		// The cost never drops below one, even when almost no time remains.
-		if (num6 < 1f)
+		if (remainingMinutes < 1f)
 		{
-			num6 = 1f;
+			remainingMinutes = 1f;
 		}
-		return Mathf.RoundToInt(num6);
+		return Mathf.RoundToInt(remainingMinutes);
 	}
 
 	/// <summary>
@@ -597,10 +598,10 @@ public class UpgradeStatCollection : MonoBehaviour
 				FlurryBinding.logEvent("MP Boost: Sniper Tower Level " + this.Level[this.currentIndex].ToString(), false);
 			}
 		}
-		GameObject gameObject = GameObject.Find("ServerController");
-		gameObject.GetComponent<ServerController>().SaveOnlineStatus(true);
-		gameObject.GetComponent<ServerController>().SavePlayerInfo();
-		gameObject.GetComponent<ServerController>().SaveBuildingsAndActors(false, false, false);
+		GameObject serverControllerObj = GameObject.Find("ServerController");
+		serverControllerObj.GetComponent<ServerController>().SaveOnlineStatus(true);
+		serverControllerObj.GetComponent<ServerController>().SavePlayerInfo();
+		serverControllerObj.GetComponent<ServerController>().SaveBuildingsAndActors(false, false, false);
 	}
 
 	/// <summary>
@@ -611,41 +612,41 @@ public class UpgradeStatCollection : MonoBehaviour
 	public void DisplayUpgradeBar()
 	{
 		this.upgradeInfoContainer.SetActive(true);
-		string text = string.Empty;
-		float num;
+		string timeText = string.Empty;
+		float remainingMinutes;
 		if (this.bProd.IsBuilding() != 1)
 		{
 			// The remaining time here is in minutes.
-			num = (float)this.TimeToUpgrade[this.currentIndex] - this.localTimer / 60f;
+			remainingMinutes = (float)this.TimeToUpgrade[this.currentIndex] - this.localTimer / 60f;
 		}
 		else
 		{
-			num = (float)this.bProd.TimeToBuild - this.bProd.localTimer / 60f;
+			remainingMinutes = (float)this.bProd.TimeToBuild - this.bProd.localTimer / 60f;
 		}
-		if (num >= 1f)
+		if (remainingMinutes >= 1f)
 		{
-			float num2 = num / 60f;
-			float num3 = num % 60f;
-			if (num2 >= 1f)
+			float remainingHours = remainingMinutes / 60f;
+			float remainderMinutes = remainingMinutes % 60f;
+			if (remainingHours >= 1f)
 			{
-				text += Mathf.FloorToInt(num2);
-				text += "h ";
-				text += Mathf.RoundToInt(num3);
-				text += "m";
+				timeText += Mathf.FloorToInt(remainingHours);
+				timeText += "h ";
+				timeText += Mathf.RoundToInt(remainderMinutes);
+				timeText += "m";
 			}
-			else if (num3 >= 1f)
+			else if (remainderMinutes >= 1f)
 			{
-				text += Mathf.FloorToInt(num3);
-				text += "m ";
-				text += Mathf.RoundToInt(60f * (num3 % 1f));
-				text += "s";
+				timeText += Mathf.FloorToInt(remainderMinutes);
+				timeText += "m ";
+				timeText += Mathf.RoundToInt(60f * (remainderMinutes % 1f));
+				timeText += "s";
 			}
 		}
 		else
 		{
-			text = Mathf.CeilToInt(60f * num) + "s";
+			timeText = Mathf.CeilToInt(60f * remainingMinutes) + "s";
 		}
-		this.upgradeLabel.text = text;
+		this.upgradeLabel.text = timeText;
 		if (this.bProd.IsBuilding() != 1)
 		{
 			this.upgradeBar.fillAmount = this.localTimer / (float)(this.TimeToUpgrade[this.currentIndex] * 60);
@@ -703,21 +704,21 @@ public class UpgradeStatCollection : MonoBehaviour
 		{
 			if (base.gameObject.GetComponent<TowerObject>() != null)
 			{
-				TowerObject component = base.gameObject.GetComponent<TowerObject>();
-				component.SetHealthMP(this.CurrentHealth);
-				for (int i = 0; i < component.m_Enemies.Length; i++)
+				TowerObject economyTower = base.gameObject.GetComponent<TowerObject>();
+				economyTower.SetHealthMP(this.CurrentHealth);
+				for (int i = 0; i < economyTower.m_Enemies.Length; i++)
 				{
-					component.m_Enemies[i].SetDamage(this.CurrentDamage);
+					economyTower.m_Enemies[i].SetDamage(this.CurrentDamage);
 				}
 			}
 		}
 		else if (this.bType == UpgradeStatCollection.BuildingType.Defense && base.gameObject.GetComponent<TowerObject>() != null)
 		{
-			TowerObject component2 = base.gameObject.GetComponent<TowerObject>();
-			component2.SetHealthMP(this.CurrentHealth);
-			for (int j = 0; j < component2.m_Enemies.Length; j++)
+			TowerObject defenseTower = base.gameObject.GetComponent<TowerObject>();
+			defenseTower.SetHealthMP(this.CurrentHealth);
+			for (int j = 0; j < defenseTower.m_Enemies.Length; j++)
 			{
-				component2.m_Enemies[j].SetDamage(this.CurrentDamage);
+				defenseTower.m_Enemies[j].SetDamage(this.CurrentDamage);
 			}
 		}
 		if (base.gameObject.GetComponent<ProductionCollection>() != null && this.bType == UpgradeStatCollection.BuildingType.Economy)
@@ -736,8 +737,8 @@ public class UpgradeStatCollection : MonoBehaviour
 		DateTime utcNow = DateTime.UtcNow;
 		Debug.Log("Current: " + utcNow);
 		Debug.Log("Logged: " + this.lastKnownTime);
-		TimeSpan timeSpan = utcNow.Subtract(this.lastKnownTime);
-		double totalMinutes = timeSpan.TotalMinutes;
+		TimeSpan timeAway = utcNow.Subtract(this.lastKnownTime);
+		double totalMinutes = timeAway.TotalMinutes;
 		// Offline time (in seconds) plus the in-session timer is compared with the full duration.
 		// If the total passes it, the upgrade completes immediately. Only one level is applied,
 		// however long the absence was.
@@ -838,9 +839,9 @@ public class UpgradeStatCollection : MonoBehaviour
 			{
 				this.m_UpgradeSound.Play();
 			}
-			GameObject gameObject = GameObject.Find("ServerController");
-			gameObject.GetComponent<ServerController>().SavePlayerInfo();
-			gameObject.GetComponent<ServerController>().SaveBuildingsAndActors(false, false, false);
+			GameObject serverControllerObj = GameObject.Find("ServerController");
+			serverControllerObj.GetComponent<ServerController>().SavePlayerInfo();
+			serverControllerObj.GetComponent<ServerController>().SaveBuildingsAndActors(false, false, false);
 			this.upgrading = true;
 		}
 	}
@@ -875,16 +876,16 @@ public class UpgradeStatCollection : MonoBehaviour
 	{
 		if (this.upgradeObj != string.Empty)
 		{
-			GameObject gameObject = (GameObject)Resources.Load("Destructible Buildings/" + this.upgradeObj);
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(gameObject, base.transform.position, base.transform.rotation);
-			gameObject2.transform.parent = base.transform.parent;
-			if (gameObject2.GetComponent<ProductionCollection>() != null)
+			GameObject upgradePrefab = (GameObject)Resources.Load("Destructible Buildings/" + this.upgradeObj);
+			GameObject nextBuilding = (GameObject)UnityEngine.Object.Instantiate(upgradePrefab, base.transform.position, base.transform.rotation);
+			nextBuilding.transform.parent = base.transform.parent;
+			if (nextBuilding.GetComponent<ProductionCollection>() != null)
 			{
-				gameObject2.GetComponent<UpgradeStatCollection>().TranferStats(this.currentIndex, this.Level, this.Health, this.TimeToUpgrade, this.XP, this.Damage, this.UpgradeCost, this.ProductionRate, this.ProductionCap, this.RequiredLevel, base.GetComponent<ProductionCollection>().exactAmount);
+				nextBuilding.GetComponent<UpgradeStatCollection>().TranferStats(this.currentIndex, this.Level, this.Health, this.TimeToUpgrade, this.XP, this.Damage, this.UpgradeCost, this.ProductionRate, this.ProductionCap, this.RequiredLevel, base.GetComponent<ProductionCollection>().exactAmount);
 			}
 			else
 			{
-				gameObject2.GetComponent<UpgradeStatCollection>().TranferStats(this.currentIndex, this.Level, this.Health, this.TimeToUpgrade, this.XP, this.Damage, this.UpgradeCost, this.ProductionRate, this.ProductionCap, this.RequiredLevel, 0f);
+				nextBuilding.GetComponent<UpgradeStatCollection>().TranferStats(this.currentIndex, this.Level, this.Health, this.TimeToUpgrade, this.XP, this.Damage, this.UpgradeCost, this.ProductionRate, this.ProductionCap, this.RequiredLevel, 0f);
 			}
 		}
 	}
