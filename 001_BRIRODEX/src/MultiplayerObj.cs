@@ -37,13 +37,8 @@ public class MultiplayerObj : Objective {
 			{
 				//filter structures 
 				GameObject structure = holder.transform.GetChild(i).gameObject;
-				if(structure.tag == "MP_Base" 
-				   || structure.tag == "MP_DMCollector" 
-				   || structure.tag == "MP_GoldCollector"
-				   || structure.name.Contains("Bunker_MP")
-				   || structure.name.Contains("Tower_MP"))
+				if(CountsTowardRaid(structure))
 				{
-					// Only bases, collectors, bunkers and towers count toward the raid total.
 					structures.Add(holder.transform.GetChild(i).gameObject);
 				}
 			}
@@ -54,6 +49,18 @@ public class MultiplayerObj : Objective {
 
 		if(totalCount != 0)
 			doOnce = true;
+	}
+
+	/// <summary>
+	/// Only bases, collectors, bunkers and towers count toward the raid total.
+	/// </summary>
+	bool CountsTowardRaid(GameObject structure)
+	{
+		return structure.tag == "MP_Base" 
+		   || structure.tag == "MP_DMCollector" 
+		   || structure.tag == "MP_GoldCollector"
+		   || structure.name.Contains("Bunker_MP")
+		   || structure.name.Contains("Tower_MP");
 	}
 
 	public float BuildingsCleared()
@@ -85,13 +92,9 @@ public class MultiplayerObj : Objective {
 				//each structure under the MP_BuildingHolder
 				for(int i = 0; i < holder.transform.childCount;i++)
 				{
-					// Like Start, this retry keeps only bases, collectors, bunkers and towers.
+					// Like Start, this retry keeps only the structures that count toward the raid.
 					GameObject structure = holder.transform.GetChild(i).gameObject;
-					if(structure.tag == "MP_Base" 
-					   || structure.tag == "MP_DMCollector" 
-					   || structure.tag == "MP_GoldCollector"
-					   || structure.name.Contains("Bunker_MP")
-					   || structure.name.Contains("Tower_MP"))
+					if(CountsTowardRaid(structure))
 					{
 						structures.Add(structure);
 						doOnce = true;
