@@ -91,6 +91,15 @@ public class EnemyCommander : Enemy
 			hitFXs.Add(go);
 			go.SetActive(false);
 		}
+		// The roar and sweep effects are made in a tower too, since the attacks there use them.
+		m_SweepFX = (GameObject)Instantiate(sweepFX);
+		m_SweepFX.name = "SweepFX";
+		m_SweepFX.SetActive(false);
+		
+		m_RoarFX = (GameObject)Instantiate(roarFX);
+		m_RoarFX.name = "RoarFX";
+		m_RoarFX.SetActive(false);
+		
 		//Effects
 		if(inTower == false && m_Attackable)
 		{
@@ -101,14 +110,6 @@ public class EnemyCommander : Enemy
 			priv_MinEffect = (GameObject)Instantiate(minimizerEffect);
 			priv_MinEffect.name = "MinimizerEffect";
 			priv_MinEffect.SetActive(false);
-			
-			m_SweepFX = (GameObject)Instantiate(sweepFX);
-			m_SweepFX.name = "SweepFX";
-			m_SweepFX.SetActive(false);
-			
-			m_RoarFX = (GameObject)Instantiate(roarFX);
-			m_RoarFX.name = "RoarFX";
-			m_RoarFX.SetActive(false);
 			
 			stunFX.SetActive(false);
 		}

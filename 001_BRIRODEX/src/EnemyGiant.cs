@@ -118,6 +118,15 @@ public class EnemyGiant : Enemy {
 			newHitFX.SetActive(false);
 		}
 		
+		// The sweep and breath effects are made in a tower too, since the attacks there use them.
+		m_SweepFX = (GameObject)Instantiate(sweepFX);
+		m_SweepFX.name = "SweepFX"; 
+		m_SweepFX.SetActive(false);
+		
+		m_RoarFX = (GameObject)Instantiate(roarFX);
+		m_RoarFX.name = "RoarFX"; 
+		m_RoarFX.SetActive(false);
+		
 		// If we're not in the tower, create the time fx
 		if(!inTower && m_Attackable)
 		{
@@ -130,14 +139,6 @@ public class EnemyGiant : Enemy {
 			priv_MinEffect =  (GameObject)Instantiate(minimizerEffect);
 			priv_MinEffect.name = "MinimizerEffect"; 
 			priv_MinEffect.SetActive(false);
-			
-			m_SweepFX = (GameObject)Instantiate(sweepFX);
-			m_SweepFX.name = "SweepFX"; 
-			m_SweepFX.SetActive(false);
-			
-			m_RoarFX = (GameObject)Instantiate(roarFX);
-			m_RoarFX.name = "RoarFX"; 
-			m_RoarFX.SetActive(false);
 			
 			// Add the Gauntlet fx
 			priv_coilFX =  (GameObject)Instantiate(coilFX);

@@ -735,13 +735,17 @@ public class EnemyTests : MissionTest
 		return boss;
 	}
 
-	[Fact]
-	public void CommanderRoarsAtTheSquadAndTakesHitsOnlyWhileIdle()
+	/// <summary>In a tower too the boss roars and sweeps with its own effects.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void CommanderRoarsAtTheSquadAndTakesHitsOnlyWhileIdle(bool inTower)
 	{
 		BuildScene();
 		cam.gameObject.AddComponent<CameraShake>();
 		GameObject ninja = Ninja(0, Vector3.zero);
 		EnemyCommander boss = Commander(new Vector3(0, 0, 8));
+		boss.inTower = inTower;
 		boss.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
 		boss.gameObject.SetActive(true);
 		StartCombat();
@@ -758,8 +762,10 @@ public class EnemyTests : MissionTest
 		Assert.Empty(Host.Errors);
 	}
 
-	[Fact]
-	public void FrostGiantBreathFreezesASquadMemberWhoseIceATapBreaks()
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void FrostGiantBreathFreezesASquadMemberWhoseIceATapBreaks(bool inTower)
 	{
 		PlayerPrefs.SetInt("FrostGiantTutorial", 1);
 		BuildScene();
@@ -778,6 +784,7 @@ public class EnemyTests : MissionTest
 		giant.roarFX = Host.CreatePrefab("Breath");
 		giant.roarFX.AddComponent<AudioSource>();
 		giant.gunAudio = giant.gameObject.AddComponent<AudioSource>();
+		giant.inTower = inTower;
 		giant.transform.rotation = Quaternion.LookRotation(-Vector3.forward);
 		giant.gameObject.SetActive(true);
 		StartCombat();
