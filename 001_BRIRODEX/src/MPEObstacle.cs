@@ -13,7 +13,7 @@ public class MPEObstacle : MPEObject
 	public int experienceAwarded;
 	public int timeGemsAwarded;
 	/// <summary>
-	/// Compared against Range(1, 100) in CalculateTimePassed, so a value below 1 never awards.
+	/// The chance, from 0 to 1, that a removal completed in CalculateTimePassed awards time gems.
 	/// </summary>
 	public float timeGemAwardChance = 0.48f;
 	public float localTimer;
@@ -147,7 +147,7 @@ public class MPEObstacle : MPEObject
 			GameObject.Find("PlayerStats").GetComponent<PlayerLevelCollection>().AddXP(experienceAwarded);
 			MPEController.instance.DestroyObstacle(this);
 			
-			float randNum = UnityEngine.Random.Range(1, 100);
+			float randNum = UnityEngine.Random.Range(0f, 1f);
 			Debug.Log("RandNum is: " + randNum);
 			if (randNum <= timeGemAwardChance)
 			{

@@ -305,6 +305,28 @@ public class BaseTests : GameTest
 		Assert.Empty(Host.Errors);
 	}
 
+	/// <summary>A removal that ended while the player was away completes on load, with its award.</summary>
+	[Fact]
+	public void AnObstacleRemovedWhileAwayIsGoneOnLoadAndAwardsItsTimeGems()
+	{
+		EnterBase();
+		MPEObstacle prefab = (Resources.Load("Destructible Buildings/Rock_MP") as GameObject).GetComponent<MPEObstacle>();
+		prefab.timeGemsAwarded = 5;
+		prefab.timeGemAwardChance = 1f;
+		MPEObstacle rock = GameObject.Find("Rock_MP").GetComponent<MPEObstacle>();
+		rock.Remove();
+		Host.Step(10, 1f);
+		rock.SetLastKnownTime(System.DateTime.UtcNow.AddMinutes(-2));
+		Host.SendApplicationPause(true);
+		int gems = ItemManager.Instance.GetTimeGems();
+
+		LoadManager.Instance.LoadSceneAndMPEditor();
+		Host.Step(5);
+		Assert.Null(GameObject.Find("Rock_MP(Clone)"));
+		Assert.Equal(gems + 5, ItemManager.Instance.GetTimeGems());
+		Assert.Empty(Host.Errors);
+	}
+
 	static string Label(Component c, string field)
 	{
 		return Get<UILabel>(c, field).text;
