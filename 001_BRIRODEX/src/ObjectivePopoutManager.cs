@@ -199,6 +199,7 @@ public class ObjectivePopoutManager : MonoBehaviour
 		}
 
 		int childCount = 0;
+		int firstShown = displayObjectives.Count;
 		foreach (Objective obj in objectivesToShow)
 		{
 			i = parentAnchor.childCount;
@@ -221,6 +222,10 @@ public class ObjectivePopoutManager : MonoBehaviour
 			{
 				foreach (Transform transform in parentAnchor)
 				{
+					// Banners made earlier in this call stay and are not counted, so each queued
+					// completion is shown.
+					if (displayObjectives.IndexOf(transform.gameObject) >= firstShown)
+						continue;
 					Debug.Log("I'm in foreach loop "+i);
 					UILabel childType = transform.Find("ObjectiveType").GetComponent<UILabel>();
 					if (childType.text == "OBJECTIVE MET")
@@ -228,8 +233,8 @@ public class ObjectivePopoutManager : MonoBehaviour
 						transform.SendMessage("KillSequence");
 						Destroy(transform.gameObject);
 					}
-					// childCount adds up over all objectives in the loop and counts every child it
-					// visits, not only the destroyed ones.
+					// childCount adds up over all objectives in the loop and counts every older
+					// child it visits, not only the destroyed ones.
 					childCount++;
 				}
 			}

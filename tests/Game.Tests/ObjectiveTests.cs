@@ -271,6 +271,35 @@ public class ObjectiveTests : GameTest
 		Level.Clean();
 	}
 
+	/// <summary>Two goals met while the fact panel is open both show, one under the other, once it closes.</summary>
+	[Fact]
+	public void ObjectivesMetUnderTheFactPanelEachShowTheirBannerWhenItCloses()
+	{
+		GameObject gem = null, coin = null;
+		Level.Build("Level 2-1", man =>
+		{
+			gem = new GameObject("Gem");
+			coin = new GameObject("Coin");
+			Level.AddObjective<CollectObj>(man, "Gem", Objective.ObjectiveType.Primary, "Collect the gem").collectables = new List<GameObject> { gem };
+			Level.AddObjective<CollectObj>(man, "Coin", Objective.ObjectiveType.Secondary, "Collect the coin").collectables = new List<GameObject> { coin };
+			ReachDestObj exit = Level.AddObjective<ReachDestObj>(man, "Exit", Objective.ObjectiveType.Primary, "Reach the portal");
+			exit.endObjective = true;
+			exit.transform.position = new Vector3(50, 0, 0);
+		});
+		Host.Step(200);
+		GameObject facts = new GameObject("ChronoFactPanel(Clone)");
+		Object.Destroy(gem);
+		Object.Destroy(coin);
+		Host.Step(2);
+		Assert.Empty(Level.Banners());
+
+		Object.Destroy(facts);
+		Host.Step(15);
+		Assert.Equal(new List<string> { "OBJECTIVE MET: COLLECT THE GEM", "OBJECTIVE MET: COLLECT THE COIN" }, Level.Banners());
+		Assert.NotEqual(Level.Anchor.transform.GetChild(0).localPosition.y, Level.Anchor.transform.GetChild(1).localPosition.y);
+		Level.Clean();
+	}
+
 	[Fact]
 	public void ObjectivesFailByTheirRulesAndTheTimeOutEndsTheMissionFailed()
 	{
