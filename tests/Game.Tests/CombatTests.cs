@@ -735,7 +735,7 @@ public class EnemyTests : MissionTest
 		return boss;
 	}
 
-	/// <summary>In a tower too the boss roars and sweeps with its own effects.</summary>
+	/// <summary>In a tower too the boss makes its roar effect and roars at the squad.</summary>
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
